@@ -1,0 +1,14 @@
+namespace TORDENO.DataModel
+{
+    /// <summary>
+    /// Aggregate function applied by an AggregateQuery.
+    /// </summary>
+    public enum DMAggregateFunction
+    {
+        Count,
+        Sum,
+        Min,
+        Max,
+        Avg
+    }
+}

@@ -1,0 +1,10 @@
+namespace TORDENO.DataModel
+{
+    /// <summary>
+    /// Object that restores its state from a DMRestoreContext.
+    /// </summary>
+    public interface IDMRestore
+    {
+        void Restore( DMRestoreContext ctx );
+    }
+}

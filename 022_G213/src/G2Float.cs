@@ -1,0 +1,25 @@
+using System;
+using System.Globalization;
+
+namespace G2_13 {
+    public sealed class G2Float : G2FieldType {
+        private static NumberFormatInfo f_nf;
+
+        static G2Float() {
+            f_nf = new NumberFormatInfo();
+            f_nf.CurrencyDecimalSeparator = ".";
+            f_nf.CurrencyGroupSeparator = "";
+            f_nf.CurrencySymbol = "";
+        }
+
+        public G2Float(G2_13_BaseSource owner, string name) : base(owner, name) { }
+        public override Object Parse(string source) {
+            if ((string.IsNullOrWhiteSpace(source)))
+                return null;
+
+            // A fresh NumberFormatInfo gives culture-independent settings, so "." is always the
+            // decimal point. For example, "12.5" gives 12.5m on any machine culture.
+            return decimal.Parse(source, f_nf);
+        }
+    }
+}

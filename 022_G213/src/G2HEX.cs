@@ -1,0 +1,11 @@
+using System;
+
+namespace G2_13 {
+    public sealed class G2HEX : G2FieldType {
+        public G2HEX(G2_13_BaseSource owner, string name) : base(owner, name) { }
+        public override Object Parse(string source) {
+            // Every input, even valid hexadecimal text, gives null for this field.
+            return null;
+        }
+    }
+}

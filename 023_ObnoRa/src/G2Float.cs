@@ -1,0 +1,38 @@
+using System.Globalization;
+
+namespace ObnoRa
+{
+	public sealed class G2Float : G2FieldType
+	{
+		#region Static
+
+		private static NumberFormatInfo f_nf;
+
+		static G2Float()
+		{
+			f_nf = new NumberFormatInfo();
+			f_nf.CurrencyDecimalSeparator = ".";
+			f_nf.CurrencyGroupSeparator = "";
+			f_nf.CurrencySymbol = "";
+		}
+
+		#endregion
+		#region Constructor
+
+		public G2Float(ObnoRa_BaseSource owner, string name) : base(owner, name) { }
+
+		#endregion
+
+		public override object Parse(string source)
+		{
+			if (string.IsNullOrWhiteSpace(source))
+			{
+				return null;
+			}
+
+			// A fresh NumberFormatInfo makes '.' the decimal point on any machine culture. Unlike
+			// other types, "null" text throws.
+			return decimal.Parse(source, f_nf);
+		}
+	}
+}

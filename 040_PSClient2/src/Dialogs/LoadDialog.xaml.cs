@@ -1,0 +1,24 @@
+using System.Windows;
+using Xceed.Wpf;
+
+namespace PSClient2.Dialogs
+{
+    /// <summary>
+    /// Логика взаимодействия для LoadDialog.xaml
+    /// </summary>
+    public partial class LoadDialog : Window
+    {
+        public LoadDialog()
+        {
+            InitializeComponent();
+        }
+
+        public void UpdateProgress(string message)
+        {
+            this.label.Dispatcher.Invoke(() =>
+            {
+                this.label.Content = message;
+            });
+        }
+    }
+}

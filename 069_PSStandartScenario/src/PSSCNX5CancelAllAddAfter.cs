@@ -1,0 +1,55 @@
+using PSSDB;
+using LORSAVIO;
+using PSServerBase;
+using System;
+using PSBase;
+
+namespace PSStandartScenario
+{
+    [PSDBAutoCreate(false)]
+    public sealed class PSSCNX5CancelAllAddAfter : PSSCNSimpleBasketAnalyzer
+    {
+        PSDBTransaction f_last_add;
+
+        [PSControlGenerate(PSControlType.Integer, "Минимальное число удаляемых товаров")
+        , PSBinaryConfigField]
+        public int MinChain { get; set; }
+
+        [PSControlGenerate(PSControlType.TimeSpan, "Таймаут до начала отмены")
+        , PSBinaryConfigField]
+        public TimeSpan Timeout { get; set; }
+
+        public PSSCNX5CancelAllAddAfter()
+            : base("PSSCNX5CancelAllAddAfter", 1001, "Отмена всех товаров в чеке с последующим добавлением позиций в этот же чек", 1, "Автоматические",
+                "Мошенничество строится на том, что покупатель забывает забрать чек, " +
+                "или кассир умышленно тянет время, и покупатель уходит, не дождавшись чека. \r\n" +
+                "После этого кассир отменяет все товарные позиций в чеке первого покупателя, " +
+                "а затем закрывает чек на небольшую сумму или добавляет в этот чек товары следующего покупателя.\r\n" +
+                "Таким образом, кассир присваивает деньги первого покупателя, как неучтенные излишки денежных средств.")
+        {
+            // By default three additions must precede the emptied basket, and there is no delay
+            // requirement.
+            MinChain = 3;
+            Timeout = TimeSpan.Zero;
+        }
+#region implemented
+        protected override bool HasViolation(PSSCNBasketAnalyzerCtx context, PSDBTransaction transaction)
+        {
+            // Open, Close and DisableBasket end the chain. A sale or return becomes the latest
+            // addition, so f_last_add is already this transaction when the check below runs.
+            if (transaction.OperType == OperType.Close ||
+                transaction.OperType == OperType.Open ||
+                transaction.OperType == OperType.DisableBasket)
+                f_last_add = null;
+            else if (transaction.OperType == OperType.Sale || transaction.OperType == OperType.Return)
+                f_last_add = transaction;
+            // A sale fires only after at least MinChain additions and while the basket is empty.
+            // With MinChain 3, three items added and all cancelled, the next sale is flagged.
+            return transaction.OperType == OperType.Sale && context.AddCount >= MinChain && context.Basket.Count == 0 &&
+               (f_last_add == null || Timeout > TimeSpan.Zero || transaction.Date - f_last_add.Date >= Timeout);
+
+        }
+
+#endregion
+    }
+}

@@ -1,0 +1,9 @@
+namespace ReportLib
+{
+    public class ManagedParameter
+    {
+        static ManagedParameter()
+        {
+        }
+    }
+}
