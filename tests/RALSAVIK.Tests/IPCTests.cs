@@ -1,0 +1,40 @@
+using System;
+using RALSAVIK;
+using Xunit;
+
+namespace RALSAVIK.Tests
+{
+    public class IPCTests
+    {
+        /// <summary>
+        /// The child side: serves the parent's requests over its standard input and output.
+        /// </summary>
+        private static void Main()
+        {
+            new IPCServer().Run();
+        }
+
+        private static string Echo(string text) { return text + " @" + System.Diagnostics.Process.GetCurrentProcess().Id; }
+        private static int Fail(int code) { throw new ArgumentOutOfRangeException("code", code, "bad code"); }
+
+        [Fact]
+        public void Client_InvokesInChildProcess_AndGetsResponse()
+        {
+            var exe = new Uri(typeof(IPCTests).Assembly.CodeBase).LocalPath;
+            var client = Type.GetType("Mono.Runtime") != null ? new IPCClient("mono", "\"" + exe + "\"") : new IPCClient(exe);
+            try
+            {
+                var result = (string)client.Invoke(new Func<string, string>(Echo), "ping");
+                Assert.Equal("ping @" + client.Process.Id, result);
+                var error = Assert.Throws<ArgumentOutOfRangeException>(() => client.Invoke(new Func<int, int>(Fail), 7));
+                Assert.Equal(7, error.ActualValue);
+            }
+            finally
+            {
+                client.Close();
+                if (!client.Process.WaitForExit(10000))
+                    client.Process.Kill();
+            }
+        }
+    }
+}
