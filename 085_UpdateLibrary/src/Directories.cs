@@ -77,9 +77,7 @@ namespace UpdateLibrary
 
         public static DirectoryInfo GetUpdateLocalInTempDirectory()
         {
-            // GetTempPath already ends with a separator, so the path has a doubled backslash,
-            // which Windows path handling accepts.
-            var directory = new DirectoryInfo($@"{Path.GetTempPath()}\{tempDirectoryName}\{Settings.GetUpdateLocalDirectoryName()}");
+            var directory = new DirectoryInfo(Path.Combine(Path.GetTempPath(), tempDirectoryName, Settings.GetUpdateLocalDirectoryName()));
             if (!directory.Exists)
                 directory.Create();
 
@@ -88,7 +86,7 @@ namespace UpdateLibrary
 
         public static DirectoryInfo GetBackupInTempDirectory()
         {
-            var directory = new DirectoryInfo($@"{Path.GetTempPath()}\{tempDirectoryName}\{Settings.GetBackupDirectoryName()}");
+            var directory = new DirectoryInfo(Path.Combine(Path.GetTempPath(), tempDirectoryName, Settings.GetBackupDirectoryName()));
             if (!directory.Exists)
                 directory.Create();
 
@@ -99,7 +97,7 @@ namespace UpdateLibrary
         {
             // DirectoryInfo.ToString gives the path it was built from, so this nests Backup under
             // the current directory.
-            var directory = new DirectoryInfo($@"{Directories.GetInstallDirectory()}\{Settings.GetBackupDirectoryName()}");
+            var directory = new DirectoryInfo(Path.Combine(Directories.GetInstallDirectory().ToString(), Settings.GetBackupDirectoryName()));
             if (!directory.Exists)
                 directory.Create();
 
@@ -108,7 +106,7 @@ namespace UpdateLibrary
 
         public static DirectoryInfo GetLogsInTempDirectory()
         {
-            var filePath = $@"{Path.GetTempPath()}\{tempDirectoryName}\{Settings.GetLogDirectoryName()}";
+            var filePath = Path.Combine(Path.GetTempPath(), tempDirectoryName, Settings.GetLogDirectoryName());
             var directoryInfo = new DirectoryInfo(filePath);
 
             if (!directoryInfo.Exists)
@@ -124,7 +122,7 @@ namespace UpdateLibrary
 
         public static DirectoryInfo GetLogsFromInstallDirectory()
         {
-            var filePath = $@"{Directories.GetInstallDirectory()}\{Settings.GetLogDirectoryName()}";
+            var filePath = Path.Combine(Directories.GetInstallDirectory().FullName, Settings.GetLogDirectoryName());
             var directoryInfo = new DirectoryInfo(filePath);
 
             if (!directoryInfo.Exists)
@@ -139,7 +137,7 @@ namespace UpdateLibrary
 
         public static DirectoryInfo GetUpdateUtilityInTempDirectory()
         {
-            var filePath = $@"{Path.GetTempPath()}\{tempDirectoryName}\{Settings.GetUpdateUtilityDirectoryName()}";
+            var filePath = Path.Combine(Path.GetTempPath(), tempDirectoryName, Settings.GetUpdateUtilityDirectoryName());
             var directoryInfo = new DirectoryInfo(filePath);
 
             if (!directoryInfo.Exists)

@@ -23,7 +23,7 @@ namespace UpdateLibrary
                 {
                     // Append creates the file when missing; failures to open or write are
                     // swallowed so logging never throws to callers.
-                    fileStream = new FileStream($@"{Directories.GetLogsInTempDirectory()}\{Settings.GetLogFileName()}", FileMode.Append);
+                    fileStream = new FileStream(Path.Combine(Directories.GetLogsInTempDirectory().FullName, Settings.GetLogFileName()), FileMode.Append);
                     using (StreamWriter streamWriter = new StreamWriter(fileStream))
                     {
                         // Local time padded to two digits, for example 5 March 2024 9:07:03 gives
@@ -73,8 +73,8 @@ namespace UpdateLibrary
         /// </summary>
         public void CopyLogFromTempToInstall()
         {
-            var logsFileFromTemp = $@"{Directories.GetLogsInTempDirectory()}\{Settings.GetLogFileName()}";
-            var logsFileFromInstall = $@"{Directories.GetLogsFromInstallDirectory()}\{Settings.GetLogFileName()}";
+            var logsFileFromTemp = Path.Combine(Directories.GetLogsInTempDirectory().FullName, Settings.GetLogFileName());
+            var logsFileFromInstall = Path.Combine(Directories.GetLogsFromInstallDirectory().FullName, Settings.GetLogFileName());
 
             try
             {
@@ -93,7 +93,7 @@ namespace UpdateLibrary
         /// </summary>
         public void ClearLog()
         {
-            var logsFileFromTemp = $@"{Directories.GetLogsInTempDirectory()}\{Settings.GetLogFileName()}";
+            var logsFileFromTemp = Path.Combine(Directories.GetLogsInTempDirectory().FullName, Settings.GetLogFileName());
 
             if (File.Exists(logsFileFromTemp))
             {

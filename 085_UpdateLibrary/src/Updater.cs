@@ -96,9 +96,9 @@ namespace UpdateLibrary
                 // The client file is checked first, so an installation holding both client and
                 // server reports the client's file version.
                 if (ClientInstalled())
-                    return new Version(FileVersionInfo.GetVersionInfo($"{dirName}\\{Settings.GetClientName()}").FileVersion);
+                    return new Version(FileVersionInfo.GetVersionInfo(Path.Combine(dirName, Settings.GetClientName())).FileVersion);
                 else if (ServerInstalled())
-                    return new Version(FileVersionInfo.GetVersionInfo($"{dirName}\\{Settings.GetServerName()}").FileVersion);
+                    return new Version(FileVersionInfo.GetVersionInfo(Path.Combine(dirName, Settings.GetServerName())).FileVersion);
                 else
                     return null;
             }
@@ -138,8 +138,8 @@ namespace UpdateLibrary
             string serverFileName = Settings.GetServerName();
             // Client and server presence is read once here; a release only matches when its set of
             // executables is exactly the same as the installation's.
-            bool isCurrentInstallationClient = File.Exists($"{installDirName}\\{clientFileName}");
-            bool isCurrentInstallationServer = File.Exists($"{installDirName}\\{serverFileName}");
+            bool isCurrentInstallationClient = File.Exists(Path.Combine(installDirName, clientFileName));
+            bool isCurrentInstallationServer = File.Exists(Path.Combine(installDirName, serverFileName));
 
             var remoteUpdates = Directories.GetUpdatesFromRemoteDirectory().GetDirectories();
             List<DirectoryInfo> foundedUpdates = new List<DirectoryInfo>();
@@ -167,8 +167,8 @@ namespace UpdateLibrary
                         if (remoteVer <= currentInstallationVersion)
                         continue;
 
-                    bool IsRemoteUpdateForClientAssembly = File.Exists($"{remoteUpdate.FullName}\\{clientFileName}");
-                    bool IsRemoteUpdateForServerAssembly = File.Exists($"{remoteUpdate.FullName}\\{serverFileName}");
+                    bool IsRemoteUpdateForClientAssembly = File.Exists(Path.Combine(remoteUpdate.FullName, clientFileName));
+                    bool IsRemoteUpdateForServerAssembly = File.Exists(Path.Combine(remoteUpdate.FullName, serverFileName));
 
                     // Accepted combinations are client only, server only, or client and server on
                     // both sides, so a client-only release never goes onto a server installation.
@@ -607,7 +607,7 @@ namespace UpdateLibrary
             string installDirName = Directories.GetInstallDirectory().FullName;
             string clientFileName = Settings.GetClientName();
 
-            return File.Exists($"{installDirName}\\{clientFileName}");
+            return File.Exists(Path.Combine(installDirName, clientFileName));
         }
 
         //Установлен ли сервер в директории инсталляции
@@ -616,7 +616,7 @@ namespace UpdateLibrary
             string installDirName = Directories.GetInstallDirectory().FullName;
             string serverFileName = Settings.GetServerName();
 
-            return File.Exists($"{installDirName}\\{serverFileName}");
+            return File.Exists(Path.Combine(installDirName, serverFileName));
         }
 
         /// <summary>
@@ -632,7 +632,7 @@ namespace UpdateLibrary
                 throw new ArgumentNullException(nameof(copiedDirectory));
 
             DirectoryInfo subDir = isCreateMainFolder ?
-                new DirectoryInfo($"{directoryTo.FullName}\\{copiedDirectory.Name}") :
+                new DirectoryInfo(Path.Combine(directoryTo.FullName, copiedDirectory.Name)) :
                 directoryTo;
 
             if (!subDir.Exists)
@@ -655,7 +655,7 @@ namespace UpdateLibrary
 
                 // Every copy reuses the shared eventArgs, so handlers see only the latest file
                 // name and must not keep the object.
-                fileInSubDir.CopyTo($"{subDir.FullName}\\{fileInSubDir.Name}", true);
+                fileInSubDir.CopyTo(Path.Combine(subDir.FullName, fileInSubDir.Name), true);
 
                 eventArgs.CurrentProcessedFileName = fileInSubDir.Name;
 
