@@ -275,7 +275,10 @@ namespace PSBase
         /// <summary>
         /// Native copy between two unmanaged pointers, which Marshal.Copy cannot do.
         /// </summary>
-        [DllImport("kernel32.dll", EntryPoint = "CopyMemory", SetLastError = true)]
-        public static extern void CopyMemory(IntPtr destination, IntPtr source, uint length);
+        public static unsafe void CopyMemory(IntPtr destination, IntPtr source, uint length)
+        {
+            // kernel32 exports no CopyMemory (it is a macro), and Mono has no kernel32: copy in managed code.
+            Buffer.MemoryCopy((void*)source, (void*)destination, length, length);
+        }
     }
 }

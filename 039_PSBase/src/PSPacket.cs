@@ -131,7 +131,7 @@ namespace PSBase
         /// Checks for a duplicate name and role before creating the field, so a rejected call
         /// leaves the packet unchanged.
         /// </summary>
-        public PSField Add(string name, object value = null, PSFieldType type = PSFieldType.Value)
+        public PSField Add(string name, object value = null, PSFieldType type = PSFieldType.Normal)
         {
             CheckReadOnly();
 
@@ -140,9 +140,9 @@ namespace PSBase
             if (f_map.ContainsKey(name))
                 throw new ArgumentException(string.Format("Поле {0} уже существует в пакете.", name), "name");
 
-            if (type == PSFieldType.EventType && f_event_field != null)
+            if (type == PSFieldType.Event && f_event_field != null)
                 throw new ArgumentException("Пакет уже имеет поле номера события.", "type");
-            if (type == PSFieldType.SouceID && f_source_field != null)
+            if (type == PSFieldType.SourceID && f_source_field != null)
                 throw new ArgumentException("Пакет уже имеет поле источника события.", "type");
             if (type == PSFieldType.DateTime && f_date_time_field != null)
                 throw new ArgumentException("Пакет уже имеет поле даты события.", "type");
@@ -152,9 +152,9 @@ namespace PSBase
             PSField res = new PSField(this, name, value, type);
             f_list.Add(res);
             f_map[res.Name] = res;
-            if (type == PSFieldType.EventType)
+            if (type == PSFieldType.Event)
                 f_event_field = res;
-            else if (type == PSFieldType.SouceID)
+            else if (type == PSFieldType.SourceID)
                 f_source_field = res;
             else if (type == PSFieldType.DateTime)
                 f_date_time_field = res;

@@ -98,7 +98,7 @@ namespace PSFileSource
                         // held back, so that part of the file is lost.
                         using (GetReaderStateLock())
                         {
-                            if (State == PSFilterState.Started)
+                            if (State == PSFilterState.Running)
                             {
                                 // ReadLine strips the line ending; this puts back the platform
                                 // one, "\r\n" on Windows, whatever the file used.

@@ -136,7 +136,7 @@ public sealed class TCP : PSSourceFilter
       {
         if(f_port != value)
         {
-          if(State != PSServerIntrf.PSFilterState.Stop) throw new PSObjectException(this, "Невозможно установить номер порта в активном режиме.");
+          if(State != PSServerIntrf.PSFilterState.Stopped) throw new PSObjectException(this, "Невозможно установить номер порта в активном режиме.");
           f_port = value;
           f_name = string.Format("TCPS[{0}]", Port);
         }
@@ -282,7 +282,7 @@ public sealed class TCP : PSSourceFilter
     {
       // Once stopping has begun, the callback fired by listener shutdown returns without calling
       // EndAcceptTcpClient and does not rearm accept.
-      if(State != PSServerIntrf.PSFilterState.Run) return;
+      if(State != PSServerIntrf.PSFilterState.Running) return;
       TcpClient client  = f_listener.EndAcceptTcpClient(ar);
       // The channel registers itself and starts its own thread, so no reference is kept here.
       new Channel(this, client, Logger);

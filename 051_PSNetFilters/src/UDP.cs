@@ -51,7 +51,7 @@ public sealed class UDP : PSSourceFilter
       {
         if(f_port != value)
         {
-          if(State != PSServerIntrf.PSFilterState.Stop) throw new PSObjectException(this, "Невозможно установить номер порта в активном режиме.");
+          if(State != PSServerIntrf.PSFilterState.Stopped) throw new PSObjectException(this, "Невозможно установить номер порта в активном режиме.");
           f_port = value;
           f_name = string.Format("UDP[{0}]", Port);
         }
@@ -73,7 +73,7 @@ public sealed class UDP : PSSourceFilter
       {
         if(f_buffer_size != value)
         {
-          if(State != PSServerIntrf.PSFilterState.Stop) throw new PSObjectException(this, "Невозможно установить размер буфера в активном режиме.");
+          if(State != PSServerIntrf.PSFilterState.Stopped) throw new PSObjectException(this, "Невозможно установить размер буфера в активном режиме.");
           f_buffer_size = value;
         }
       }

@@ -1,14 +1,8 @@
-using DataModel.PSStream.PTO.PTS;
 using PS3Intrf;
 using PSBase;
-using PSDiagnostic;
-using PSIUtils;
 using PSServerIntrf;
 using System;
 using System.Collections.Generic;
-using DataModel.PSStream;
-using DataModel.PSStream.Processing;
-using GroupInfo = PS3Intrf.GroupInfo;
 
 namespace PSServerBase
 {

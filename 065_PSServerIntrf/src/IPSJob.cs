@@ -16,6 +16,14 @@ namespace PSServerIntrf
         /// RestartTimeSpan sets the wait before a failed job is run again.
         /// </summary>
         RestartOnFail     = 0x0004,
+        /// <summary>
+        /// Run does not return while the server works (a host or a listener).
+        /// </summary>
+        PSJ_NOEXIT        = 0x0008,
+        /// <summary>
+        /// Run once when the server starts, without a Sheduler.
+        /// </summary>
+        PSJ_STARTED       = 0x0010,
     }
 
     public interface IPSJob : IPSObject

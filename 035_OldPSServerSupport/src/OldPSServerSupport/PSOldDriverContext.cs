@@ -100,7 +100,7 @@ namespace OldPSServerSupport
             f_state_lock.AcquireReaderLock(Consts.DefaultReaderTimeOut);
             try
             {
-                if (State == PSFilterState.work)
+                if (State == PSFilterState.Running)
                 {
                     if (Destination != null)
                     {
