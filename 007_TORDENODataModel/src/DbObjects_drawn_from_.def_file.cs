@@ -561,7 +561,7 @@ namespace TORDENO.DataModel
 				if(SupportedTypes.Length == 1)
 					sb.Append(SupportedTypes[0]);
 				else
-					sb.Append(String.Format("[{0}]", String.Join("|", SupportedTypes)));
+					sb.Append(String.Format("[{0}]", String.Join("|", (object[])SupportedTypes)));
 			}
 			if(Length > 0)
 				sb.Append(String.Format(" ({0})", Length));
@@ -756,7 +756,7 @@ namespace TORDENO.DataModel
 	/// names. Enumerating through the dictionary interface follows map order, while every other
 	/// enumeration follows insertion order.
 	/// </summary>
-	public sealed class DbNamedObjectCollection<TChild> : IList<TChild>, IDictionary<string, TChild> where TChild : DBNamedObject
+	public sealed class DbNamedObjectCollection<TChild> : IList<TChild> where TChild : DBNamedObject
 	{
 		#region Поля и свойства
 
@@ -884,7 +884,7 @@ namespace TORDENO.DataModel
 			Owner.NotifyCollectionRemove(this, item.Value);
 			return true;
 		}
-		IEnumerator<KeyValuePair<string, TChild>> IEnumerable<KeyValuePair<string, TChild>>.GetEnumerator()
+		public IEnumerator<KeyValuePair<string, TChild>> GetPairEnumerator()
 		{
 			return f_map.GetEnumerator();
 		}

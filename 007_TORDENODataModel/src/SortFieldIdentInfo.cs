@@ -13,7 +13,7 @@ namespace TORDENO.DataModel
         public SortOrder Order { get; private set; }
         public JoinWay Way { get; private set; }
 
-        public SortFieldIdentInfo(FieldDefIdent field_def_ident, SortOrder order, JoinWay way)
+        public SortFieldIdentInfo(FieldDefIdent field_def_ident, SortOrder order, JoinWay way = null)
         {
             #region Защита
             if (field_def_ident == null) throw new ArgumentNullException("field_def_ident");

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using TORDENO.DataModel.DataFilters;
+using static TORDENO.DataModel.DataFilters;
 
 namespace TORDENO.DataModel
 {

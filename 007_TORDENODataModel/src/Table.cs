@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TORDENO.DataModel.DataFilters;
+using static TORDENO.DataModel.DataFilters;
 
 namespace TORDENO.DataModel
 {
