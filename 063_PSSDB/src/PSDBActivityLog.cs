@@ -17,7 +17,7 @@ namespace PSSDB
 		/// <summary>
 		/// Время действия
 		/// </summary>
-		[DMDataField("date", "Дата", null, 0, false, false, false, false, false, true), DMColumn("dd.MM.yyyy HH:mm:ss", DMVisualizationLevel.Lowest)]
+		[DMDataField("date", "Дата", null, 0, false, false, false, false, false, true), DMColumn(null, "dd.MM.yyyy HH:mm:ss", DMVisualizationLevel.VisitCard)]
 		public DateTime Date
 		{
 			get;
@@ -27,7 +27,7 @@ namespace PSSDB
 		/// <summary>
 		/// Действие
 		/// </summary>
-		[DMMasterReference("activity_action", "action", "Действие"), DMColumn(null, null, DMVisualizationLevel.Medium)]
+		[DMMasterReference("activity_action", "action", "Действие"), DMColumn(null, null, DMVisualizationLevel.Administration)]
 		public EntityMasterReference<int, PSDBActivityAction> DB_Action
 		{
 			get;
@@ -47,7 +47,7 @@ namespace PSSDB
 		/// <summary>
 		/// Название действия
 		/// </summary>
-		[DMLookup("action->name", "action_name", "Действие"), DMColumn(null, null, DMVisualizationLevel.Lowest)]
+		[DMLookup("action->name", "action_name", "Действие"), DMColumn(null, null, DMVisualizationLevel.VisitCard)]
 		public string ActionName
 		{
 			get;
@@ -57,7 +57,7 @@ namespace PSSDB
 		/// <summary>
 		/// Источник действия
 		/// </summary>
-		[DMDataField("source", "Источник", null, 128), DMColumn(null, null, DMVisualizationLevel.Normal)]
+		[DMDataField("source", "Источник", null, 128), DMColumn(null, null, DMVisualizationLevel.Standart)]
 		public string Source
 		{
 			get;
@@ -67,7 +67,7 @@ namespace PSSDB
 		/// <summary>
 		/// Пользователь
 		/// </summary>
-		[DMMasterReference("user", "user", "Пользователь", null, 0, false, false, false, false, true), DMColumn(null, null, DMVisualizationLevel.Medium)]
+		[DMMasterReference("user", "user", "Пользователь", null, 0, false, false, false, false, true), DMColumn(null, null, DMVisualizationLevel.Administration)]
 		public EntityMasterReference<Guid, PSDBUser> User
 		{
 			get;
@@ -77,7 +77,7 @@ namespace PSSDB
 		/// <summary>
 		/// Название пользователя
 		/// </summary>
-		[DMLookup("user->login", "login", "Пользователь"), DMColumn(null, null, DMVisualizationLevel.Low)]
+		[DMLookup("user->login", "login", "Пользователь"), DMColumn(null, null, DMVisualizationLevel.Compact)]
 		public string LoginName
 		{
 			get;
@@ -87,7 +87,7 @@ namespace PSSDB
 		/// <summary>
 		/// Продолжительность
 		/// </summary>
-		[DMDataField("duration", "Продолжительность", null, 0, true), DMColumn("hh\\:mm\\:ss", DMVisualizationLevel.Low)]
+		[DMDataField("duration", "Продолжительность", null, 0, true), DMColumn(null, "hh\\:mm\\:ss", DMVisualizationLevel.Compact)]
 		public TimeSpan? Duration
 		{
 			get;
@@ -97,7 +97,7 @@ namespace PSSDB
 		/// <summary>
 		/// Параметр 1
 		/// </summary>
-		[DMDataField("p1", "Параметр 1", null, 1024, true), DMColumn(null, null, DMVisualizationLevel.Normal)]
+		[DMDataField("p1", "Параметр 1", null, 1024, true), DMColumn(null, null, DMVisualizationLevel.Standart)]
 		public string P1
 		{
 			get;
@@ -107,7 +107,7 @@ namespace PSSDB
 		/// <summary>
 		/// Параметр 2
 		/// </summary>
-		[DMDataField("p2", "Параметр 2", null, 1024, true), DMColumn(null, null, DMVisualizationLevel.Normal)]
+		[DMDataField("p2", "Параметр 2", null, 1024, true), DMColumn(null, null, DMVisualizationLevel.Standart)]
 		public string P2
 		{
 			get;
@@ -117,7 +117,7 @@ namespace PSSDB
 		/// <summary>
 		/// Параметр 3
 		/// </summary>
-		[DMDataField("p3", "Параметр 3", null, 1024, true), DMColumn(null, null, DMVisualizationLevel.Normal)]
+		[DMDataField("p3", "Параметр 3", null, 1024, true), DMColumn(null, null, DMVisualizationLevel.Standart)]
 		public string P3
 		{
 			get;

@@ -11,35 +11,35 @@ namespace PSSDB
 	[DMIndex("name", true), DMIndex("source", true)]
 	public class PSDBBolidConfig : PSDBGUIDRecord
 	{
-		[DMDataField("name", "Наименование", null, 127, false, false, false, false, true), DMColumn(null, null, DMVisualizationLevel.Lowest)]
+		[DMDataField("name", "Наименование", null, 127, false, false, false, false, true), DMColumn(null, null, DMVisualizationLevel.VisitCard)]
 		public string Name
 		{
 			get;
 			set;
 		}
 
-		[DMDataField("is_active", "Активна", null, 0, false, false, false, false, false, false, NBOOL.Null, NBOOL.Null, NBOOL.True), DMColumn(null, null, DMVisualizationLevel.Lowest)]
+		[DMDataField("is_active", "Активна", null, 0, false, false, false, false, false, false, NBOOL.Null, NBOOL.Null, NBOOL.True), DMColumn(null, null, DMVisualizationLevel.VisitCard)]
 		public bool IsActive
 		{
 			get;
 			set;
 		}
 
-		[DMDataField("source", "Источник", null, 20), DMColumn(null, null, DMVisualizationLevel.Lowest)]
+		[DMDataField("source", "Источник", null, 20), DMColumn(null, null, DMVisualizationLevel.VisitCard)]
 		public string Source
 		{
 			get;
 			set;
 		}
 
-		[DMDataField("device_type", "Код устройства", null), DMColumn(null, null, DMVisualizationLevel.Medium)]
+		[DMDataField("device_type", "Код устройства", null), DMColumn(null, null, DMVisualizationLevel.Administration)]
 		public int DeviceType
 		{
 			get;
 			set;
 		}
 
-		[DMDataField("extra_info", "Доп.информация", null, 128, true), DMColumn(null, null, DMVisualizationLevel.Lowest)]
+		[DMDataField("extra_info", "Доп.информация", null, 128, true), DMColumn(null, null, DMVisualizationLevel.VisitCard)]
 		public string ExtraInfo
 		{
 			get;
@@ -70,14 +70,14 @@ namespace PSSDB
 	[DMIndex("config_id")]
 	public class PSDBBolidElement : PSDBGUIDRecord
 	{
-		[DMDataField("el_id", "EID", "Идентификатор элемента"), DMColumn(null, null, DMVisualizationLevel.Lowest)]
+		[DMDataField("el_id", "EID", "Идентификатор элемента"), DMColumn(null, null, DMVisualizationLevel.VisitCard)]
 		public int Code
 		{
 			get;
 			set;
 		}
 
-		[DMDataField("name", "Название элемента", null, 255, false, false, false, false, true), DMColumn(null, null, DMVisualizationLevel.Lowest)]
+		[DMDataField("name", "Название элемента", null, 255, false, false, false, false, true), DMColumn(null, null, DMVisualizationLevel.VisitCard)]
 		public string Name
 		{
 			get;
@@ -87,7 +87,7 @@ namespace PSSDB
 		/// <summary>
 		/// Parent element's Code within the same configuration rather than a record GUID.
 		/// </summary>
-		[DMDataField("owner_id", "EID", "ID родительского элемента"), DMColumn(null, null, DMVisualizationLevel.Lowest)]
+		[DMDataField("owner_id", "EID", "ID родительского элемента"), DMColumn(null, null, DMVisualizationLevel.VisitCard)]
 		public int OwnerCode
 		{
 			get;
@@ -97,7 +97,7 @@ namespace PSSDB
 		/// <summary>
 		/// The reference is nullable, yet Type reads TypedKey as if it always holds a value.
 		/// </summary>
-		[DMMasterReference("element_type", "type", "Тип", null, 0, true), DMColumn(null, null, DMVisualizationLevel.Medium)]
+		[DMMasterReference("element_type", "type", "Тип", null, 0, true), DMColumn(null, null, DMVisualizationLevel.Administration)]
 		public EntityMasterReference<int, PSDBElementType> _Type
 		{
 			get;
@@ -114,21 +114,21 @@ namespace PSSDB
 			set { _Type.TypedKey = (int)value; }
 		}
 
-		[DMMasterReference("bolid_config", "config_id", "Конфигурация"), DMColumn(null, null, DMVisualizationLevel.Medium)]
+		[DMMasterReference("bolid_config", "config_id", "Конфигурация"), DMColumn(null, null, DMVisualizationLevel.Administration)]
 		public EntityMasterReference<Guid, PSDBBolidConfig> Config
 		{
 			get;
 			set;
 		}
 
-		[DMDataField("modbus_id", "ModbusID", "ModbusID"), DMColumn(null, null, DMVisualizationLevel.Lowest)]
+		[DMDataField("modbus_id", "ModbusID", "ModbusID"), DMColumn(null, null, DMVisualizationLevel.VisitCard)]
 		public int ModbusID
 		{
 			get;
 			set;
 		}
 
-		[DMDataField("is_main", "Главное", "Главное"), DMColumn(null, null, DMVisualizationLevel.Medium)]
+		[DMDataField("is_main", "Главное", "Главное"), DMColumn(null, null, DMVisualizationLevel.Administration)]
 		public bool IsMain
 		{
 			get;

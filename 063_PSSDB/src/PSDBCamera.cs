@@ -12,12 +12,12 @@ namespace PSSDB
 	/// <summary>
 	/// Code and name are each unique within a point of sale, not across all points of sale.
 	/// </summary>
-	[PSRefEditor(PSRefShowType.Normal, true, "PSClient2.CameraEditor"),
+	[PSRefEditor(PSRefShowType.Grid, true, "PSClient2.CameraEditor"),
 	 DMRecord("camera", "Каналы"),
 	 DMIndex("pos_object;code", true), DMIndex("pos_object;name", true)]
-	public class PSDBCamera : PSDBGUIDRecord, IPSDBCamera
+	public class PSDBCamera : PSDBGUIDRecord, IPSDBCamera, IPSNamedItem
 	{
-		[DMDataField("code", "Код", "Номер камеры внутри данной точки продаж.", 0, false, false, false, true), DMColumn(null, null, DMVisualizationLevel.Lowest)]
+		[DMDataField("code", "Код", "Номер камеры внутри данной точки продаж.", 0, false, false, false, true), DMColumn(null, null, DMVisualizationLevel.VisitCard)]
 		public int Code
 		{
 			get;
@@ -27,42 +27,42 @@ namespace PSSDB
 		/// <summary>
 		/// Точка продаж
 		/// </summary>
-		[DMMasterReference("pos_object", "pos_object", "Точка продаж"), DMColumn(null, null, DMVisualizationLevel.Normal)]
+		[DMMasterReference("pos_object", "pos_object", "Точка продаж"), DMColumn(null, null, DMVisualizationLevel.Standart)]
 		public EntityMasterReference<int, PSDBPOSObject> POSObject
 		{
 			get;
 			private set;
 		}
 
-		[DMDataField("name", "Наименование", null, 50, false, false, false, false, true), DMColumn(null, null, DMVisualizationLevel.Lowest)]
+		[DMDataField("name", "Наименование", null, 50, false, false, false, false, true), DMColumn(null, null, DMVisualizationLevel.VisitCard)]
 		public string Name
 		{
 			get;
 			set;
 		}
 
-		[DMDataField("driver", "Драйвер", null, 1024, true), DMColumn(null, null, DMVisualizationLevel.Medium)]
+		[DMDataField("driver", "Драйвер", null, 1024, true), DMColumn(null, null, DMVisualizationLevel.Administration)]
 		public string Driver
 		{
 			get;
 			set;
 		}
 
-		[DMDataField("show_queue", "Показывать очередь", null), DMColumn(null, null, DMVisualizationLevel.Medium)]
+		[DMDataField("show_queue", "Показывать очередь", null), DMColumn(null, null, DMVisualizationLevel.Administration)]
 		public bool ShowQueue
 		{
 			get;
 			set;
 		}
 
-		[DMDataField("is_counter", "Счетчик посетителей", null), DMColumn(null, null, DMVisualizationLevel.Medium)]
+		[DMDataField("is_counter", "Счетчик посетителей", null), DMColumn(null, null, DMVisualizationLevel.Administration)]
 		public bool IsCounter
 		{
 			get;
 			set;
 		}
 
-		[DMDataField("ident", "Идентификатор", "Специфичная для драйвера строка подключения к данной камере.", 1024, true), DMColumn(null, null, DMVisualizationLevel.Medium)]
+		[DMDataField("ident", "Идентификатор", "Специфичная для драйвера строка подключения к данной камере.", 1024, true), DMColumn(null, null, DMVisualizationLevel.Administration)]
 		public string Ident
 		{
 			get;
@@ -72,7 +72,7 @@ namespace PSSDB
 		/// <summary>
 		/// Титрователь живого видео
 		/// </summary>
-		[DMMasterReference("titler", "corner_titler", "Титрователь живого видео", null, 0, true), DMColumn(null, null, DMVisualizationLevel.Medium)]
+		[DMMasterReference("titler", "corner_titler", "Титрователь живого видео", null, 0, true), DMColumn(null, null, DMVisualizationLevel.Administration)]
 		public EntityMasterReference<int, PSDBTitler> CornerTitler
 		{
 			get;
@@ -82,7 +82,7 @@ namespace PSSDB
 		/// <summary>
 		/// Титрователь для видео с архива
 		/// </summary>
-		[DMMasterReference("titler", "overlay_titler", "Титрователь архивного видео", null, 0, true), DMColumn(null, null, DMVisualizationLevel.Medium)]
+		[DMMasterReference("titler", "overlay_titler", "Титрователь архивного видео", null, 0, true), DMColumn(null, null, DMVisualizationLevel.Administration)]
 		public EntityMasterReference<int, PSDBTitler> OverlayTitler
 		{
 			get;

@@ -13,48 +13,48 @@ namespace PSSDB {
 	[DMRecord("cash", "Кассы")]
 	[DMIndex("pos_object;code", true)]
 	[DMIndex("pos_object;name", true)]
-	[PSRefEditor(PSRefShowType.InteractiveOnly, true, "PSClient2.CashEditor")]
+	[PSRefEditor(PSRefShowType.Grid, true, "PSClient2.CashEditor")]
 	public class PSDBCash : PSDBGUIDRecord, IPSNamedItem, IPSDBCash, IDMColorRecord {
-		[DMDataField("code", "Код", "Номер кассы внутри данной точки продаж.", AllowNull = false)]
-		[DMColumn(Level = DMVisualizationLevel.Full)]
+		[DMDataField("code", "Код", "Номер кассы внутри данной точки продаж.", allow_nulls: false)]
+		[DMColumn(visualization_level: DMVisualizationLevel.VisitCard)]
 		public int Code { get; set; }
 
 		[DMMasterReference(
 			"pos_object", "pos_object",
-			DMEntityName = "Точка продаж",
-			AllowNull = false
+			friendly_name: "Точка продаж",
+			allow_nulls: false
 		)]
-		[DMColumn(Level = DMVisualizationLevel.User)]
+		[DMColumn(visualization_level: DMVisualizationLevel.Standart)]
 		public EntityMasterReference<int, PSDBPOSObject> POSObject { get; private set; }
 
 		[DMMasterReference("camera", "camera", 
-			AllowNull = true, AltKeyFieldName = "camera_name",
-			DMEntityName = "Камера", UseForSynchro = true)]
-		[DMColumn(Level = DMVisualizationLevel.Expert)]
+			allow_nulls: true, name_column: "camera_name",
+			friendly_name: "Камера")]
+		[DMColumn(visualization_level: DMVisualizationLevel.Administration)]
 		public EntityMasterReference<Guid, PSDBCamera> Camera { get; private set; }
 
-		[DMLookup("camera->code", "camera_code", DMEntityName = "Камера(код)")]
-		[DMColumn(Level = DMVisualizationLevel.Compact, VisualCategory = "Камера")]
+		[DMLookup("camera->code", "camera_code", friendly_name: "Камера(код)")]
+		[DMColumn(visualization_level: DMVisualizationLevel.Compact)]
 		public int? CameraCode { get; private set; }
 
-		[DMLookup("camera->name", "camera_name", DMEntityName = "Камера(Наименование)")]
-		[DMColumn(Level = DMVisualizationLevel.User, VisualCategory = "Камера")]
+		[DMLookup("camera->name", "camera_name", friendly_name: "Камера(Наименование)")]
+		[DMColumn(visualization_level: DMVisualizationLevel.Standart)]
 		public String CameraName { get; private set; }
 		
-		[DMDataField("name", "Наименование", Length = 255)]
-		[DMColumn(Level = DMVisualizationLevel.Full)]
+		[DMDataField("name", "Наименование", length: 255)]
+		[DMColumn(visualization_level: DMVisualizationLevel.VisitCard)]
 		public String Name { get; set; }
 
-		[DMDataField("ip", "IP", AllowNull = true, Length = 20)]
-		[DMColumn(Level = DMVisualizationLevel.Full)]
+		[DMDataField("ip", "IP", allow_nulls: true, length: 20)]
+		[DMColumn(visualization_level: DMVisualizationLevel.VisitCard)]
 		public String IP { get; set; }
 
-		[DMDataField("extra_cameras", "Дополнительные камеры", AllowNull = true, Length = 255)]
-		[DMColumn(Level = DMVisualizationLevel.Full)]
+		[DMDataField("extra_cameras", "Дополнительные камеры", allow_nulls: true, length: 255)]
+		[DMColumn(visualization_level: DMVisualizationLevel.VisitCard)]
 		public String ExtraCameras { get; set; }
 
-		[DMDataField("not_active", "Не активна", DefaultValue = NBOOL.False)]
-		[DMColumn(Level = DMVisualizationLevel.Full)]
+		[DMDataField("not_active", "Не активна")]
+		[DMColumn(visualization_level: DMVisualizationLevel.VisitCard)]
 		public Boolean IsNotActive { get; set; }
 
 		[DMNestedTable("document", "cash_id")]

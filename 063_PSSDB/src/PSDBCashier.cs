@@ -18,20 +18,20 @@ namespace PSSDB
 		/// The cashier code is a string of up to 50 characters, not a number.
 		/// </summary>
 		[DMDataField("code", "Код кассира", 
-			Description = "Код кассира внутри данной точки продаж.", 
-			Length = 50, AllowNull = false)]
-		[DMColumn(Level = DMVisualizationLevel.Full)]
+			description: "Код кассира внутри данной точки продаж.", 
+			length: 50, allow_nulls: false)]
+		[DMColumn(visualization_level: DMVisualizationLevel.VisitCard)]
 		public String Code { get; set; }
 
-		[DMDataField("name", "Имя", Length = 255)]
-		[DMColumn(Level = DMVisualizationLevel.Full)]
+		[DMDataField("name", "Имя", length: 255)]
+		[DMColumn(visualization_level: DMVisualizationLevel.VisitCard)]
 		public String Name { get; set; }
 		
 		[DMMasterReference(
 			"cashier_type", "type", 
-			DMEntityName = "Тип",
-			AskValueFromOwner = true, AltKeyFieldName = "type_name")]
-		[DMColumn(Level = DMVisualizationLevel.Expert)]
+			friendly_name: "Тип",
+			name_column: "type_name")]
+		[DMColumn(visualization_level: DMVisualizationLevel.Administration)]
 		public EntityMasterReference<int, PSDBCashierTypeRecord> _Type { get; set; }
 
 		/// <summary>
@@ -43,8 +43,8 @@ namespace PSSDB
 			set { _Type.TypedKey = (int)value; }
 		}
 
-		[DMLookup("type->name", "type_name", DMEntityName = "Тип")]
-		[DMColumn(Level = DMVisualizationLevel.Compact)]
+		[DMLookup("type->name", "type_name", friendly_name: "Тип")]
+		[DMColumn(visualization_level: DMVisualizationLevel.Compact)]
 		public String TypeName {
 			// Reads and writes go through the lookup built in InitRecord, so this property must
 			// not be used before InitRecord runs.
@@ -52,9 +52,8 @@ namespace PSSDB
 			private set { f_lookup_type_name.Value = value; }
 		}
 
-		[DMDataField("scan_time", "Среднее врямя сканирования", 
-			DefaultValue = "00:00:00.0000000")]
-		[DMColumn(Level = DMVisualizationLevel.Expert)]
+		[DMDataField("scan_time", "Среднее врямя сканирования")]
+		[DMColumn(visualization_level: DMVisualizationLevel.Administration)]
 		public TimeSpan ScanTime { get; set; }
 				
 		[DMNestedTable("document", "cashier_code")]

@@ -10,37 +10,37 @@ namespace PSSDB
 	{
 		private PSLookup<int, PSDBElementType, string> f_lookup_eltype_name;
 
-		[DMDataField("date", "Дата", AddToReportWidth = 15)]
-		[DMColumn(Format="dd.MM.yyyy HH:mm:ss")]
+		[DMDataField("date", "Дата")]
+		[DMColumn(string_format: "dd.MM.yyyy HH:mm:ss")]
 		public DateTime Date { get; set; }
 
-		[DMDataField("el_id", "EID", "Идентификатор элемента", Size = 50)]
+		[DMDataField("el_id", "EID", "Идентификатор элемента", length: 50)]
 		[DMColumn]
 		public string Code { get; set; }
 
-		[DMDataField("el_path", "EPath", "Путь элемента", IsNullable = true, Size = 50)]
+		[DMDataField("el_path", "EPath", "Путь элемента", allow_nulls: true, length: 50)]
 		[DMColumn]
 		public string ElPath { get; set; }
 
-		[DMDataField("name", "Название элемента", Size = 255, IsTranslatable = true)]
+		[DMDataField("name", "Название элемента", length: 255)]
 		[DMColumn]
 		public string Name { get; set; }
 
-		[DMDataField("owner_id", "EID", "ID родительского элемента", IsNullable = true, Size = 50)]
+		[DMDataField("owner_id", "EID", "ID родительского элемента", allow_nulls: true, length: 50)]
 		[DMColumn]
 		public string OwnerCode { get; set; }
 
-		[DMDataField("owner_name", "Название родительского элемента", IsNullable = true, Size = 255)]
+		[DMDataField("owner_name", "Название родительского элемента", allow_nulls: true, length: 255)]
 		[DMColumn]
 		public string OwnerName { get; set; }
 
 		[DMMasterReference("element_type", "type", "Тип", 
-			 IsNullable = true, 
-			 Lookup="type_name"
+			 allow_nulls: true, 
+			 name_column: "type_name"
         ) 
         ]
     
-    [DMColumn(Level=DMVisualizationLevel.Brief)]
+    [DMColumn(visualization_level: DMVisualizationLevel.Administration)]
 		public EntityMasterReference<int, PSDBElementType> _Type { get; set; }
 		public ElementType Type
 		{
@@ -53,8 +53,8 @@ namespace PSSDB
 		/// Filled from the "type_name" lookup of the type reference, which is why the setter is
 		/// private.
 		/// </summary>
-		[DMLookup("type->name", "type_name",  "Тип", AddToReportWidth = 15)]
-		[DMColumn(Level=DMVisualizationLevel.Page)]
+		[DMLookup("type->name", "type_name",  "Тип")]
+		[DMColumn(visualization_level: DMVisualizationLevel.Standart)]
 		public string TypeName
 		{
 			// f_lookup_eltype_name is only created in InitRecord, so TypeName must not be read or
@@ -65,14 +65,14 @@ namespace PSSDB
 
 
 		[DMDataField("status", "Статус")]
-		[DMColumn(Level=DMVisualizationLevel.Miniboard)]
+		[DMColumn(visualization_level: DMVisualizationLevel.Compact)]
 		public int Status { get; set; }
 
 		/// <summary>
 		/// Nullable, unlike Date, so a record can exist that has never been updated.
 		/// </summary>
-		[DMDataField("updated", "Обновлено", IsNullable=true)]
-		[DMColumn(Format="dd.MM.yyyy HH:mm:ss")]
+		[DMDataField("updated", "Обновлено", allow_nulls: true)]
+		[DMColumn(string_format: "dd.MM.yyyy HH:mm:ss")]
 		public DateTime? Updated { get; set; }
 
 
@@ -82,17 +82,17 @@ namespace PSSDB
 
 
 		[DMDataField("state", "Состояние")]
-		[DMColumn(Level=DMVisualizationLevel.Miniboard)]
+		[DMColumn(visualization_level: DMVisualizationLevel.Compact)]
 		public int State { get; set; }
 
 
-		[DMDataField("extra_info", "Доп.инфо", "Доп.инфо", Size = 255, IsNullable=true)]
-		[DMColumn(Level=DMVisualizationLevel.Brief)]
+		[DMDataField("extra_info", "Доп.инфо", "Доп.инфо", length: 255, allow_nulls: true)]
+		[DMColumn(visualization_level: DMVisualizationLevel.Administration)]
 		public string ExtraInfo { get; set; }
 
 
-		[DMDataField("error", "Ошибка", "Ошибка", Size = 255, IsNullable=true)]
-		[DMColumn(Level=DMVisualizationLevel.Brief)]
+		[DMDataField("error", "Ошибка", "Ошибка", length: 255, allow_nulls: true)]
+		[DMColumn(visualization_level: DMVisualizationLevel.Administration)]
 		public string Error { get; set; }
 
 

@@ -12,20 +12,19 @@ namespace PSSDB {
 	public class PSDBElementType : PSDBIntRecord, IPSNamedItem, IDMColorRecord {
 		private PSLookup<Int32, PSDBServicePriority, String> f_lookup_priority_name;
 
-		[DMDataField("name", "Наименование", Length = 255)]
-		[DMColumn(Level = DMVisualizationLevel.Full)]
+		[DMDataField("name", "Наименование", length: 255)]
+		[DMColumn(visualization_level: DMVisualizationLevel.VisitCard)]
 		public new String Name { get; set; }
 				
 		[DMMasterReference(
 			"service_priority", "priority", 
-			DMEntityName = "Приоритет",
-			AskValueFromOwner = true,
-			AltKeyFieldName = "priority_name")]
-		[DMColumn(Level = DMVisualizationLevel.Expert)]
+			friendly_name: "Приоритет",
+			name_column: "priority_name")]
+		[DMColumn(visualization_level: DMVisualizationLevel.Administration)]
 		public EntityMasterReference<int, PSDBServicePriority> Priority { get; private set; }
 
-		[DMLookup("priority->name", "priority_name", DMEntityName = "Приоритет обслуживания")]
-		[DMColumn(Level = DMVisualizationLevel.Compact)]
+		[DMLookup("priority->name", "priority_name", friendly_name: "Приоритет обслуживания")]
+		[DMColumn(visualization_level: DMVisualizationLevel.Compact)]
 		public String PriorityName {
 			get { return f_lookup_priority_name.Value; }
 			private set { f_lookup_priority_name.Value = value; }

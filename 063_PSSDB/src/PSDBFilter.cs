@@ -1,11 +1,6 @@
 using System;
-using PS3.SystemLib.Data;
-using PS3.SystemLib.Core;
 using LORSAVIO;
 using TORDENO.DataModel;
-using PS3.TORDENO.Base;
-using TORDENO.Engine;
-using TORDENO.Engine.DBObjects;
 
 namespace PSSDB
 {

@@ -17,7 +17,7 @@ namespace PSSDB
 		/// <summary>
 		/// Уникальный идентификатор записи.
 		/// </summary>
-		[DMDataField("id", "Идентификатор", "Уникальный идентификатор записи")]
+		[DMDataField("id", "Идентификатор", "Уникальный идентификатор записи", is_primary_key: true)]
 		[DMColumn]
 		public Guid ID { get; set; }
 

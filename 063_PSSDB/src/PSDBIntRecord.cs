@@ -15,8 +15,8 @@ namespace PSSDB
 		/// <summary>
 		/// Уникальный код записи, он же ID.
 		/// </summary>
-		[DMDataField("code", "Код", "Уникальный целочисленный первичный ключ записи", PrimaryKey = true)]
-		[DMColumn(Level = DMVisualizationLevel.mandatory)]
+		[DMDataField("code", "Код", "Уникальный целочисленный первичный ключ записи", is_primary_key: true)]
+		[DMColumn(visualization_level: DMVisualizationLevel.Compact)]
 		public int Code { get; set; }
 
 		/// <summary>

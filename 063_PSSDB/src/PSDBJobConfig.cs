@@ -10,21 +10,21 @@ namespace PSSDB {
 		/// <summary>
 		/// Схема
 		/// </summary>
-		[DMDataField("shema", "Схема", Length = 32)]
-		[DMColumn(Level = DMVisualizationLevel.Full)]
+		[DMDataField("shema", "Схема", length: 32)]
+		[DMColumn(visualization_level: DMVisualizationLevel.VisitCard)]
 		public String Shema { get; set; }
 
 		/// <summary>
 		/// Название задачи
 		/// </summary>
-		[DMDataField("name", "Название задачи", Length = 32)]
-		[DMColumn(Level = DMVisualizationLevel.Full)]
+		[DMDataField("name", "Название задачи", length: 32)]
+		[DMColumn(visualization_level: DMVisualizationLevel.VisitCard)]
 		public String Name { get; set; }
 		/// <summary>
 		/// Файл содержаший данные сонфигурации
 		/// </summary>
-		[DMDataField("source", "Файл данных", AllowNull = true, IsLarge = true)]
-		[DMColumn(Level = DMVisualizationLevel.Expert)]
+		[DMDataField("source", "Файл данных", allow_nulls: true)]
+		[DMColumn(visualization_level: DMVisualizationLevel.Administration)]
 		public String Source { get; set; }
 
 		/// <summary>
@@ -48,15 +48,15 @@ namespace PSSDB {
 		/// <summary>
 		/// флаг активности конфигурации
 		/// </summary>
-		[DMDataField("is_active", "Активна", DefaultValue = "False")]
-		[DMColumn(Level = DMVisualizationLevel.Full)]
+		[DMDataField("is_active", "Активна")]
+		[DMColumn(visualization_level: DMVisualizationLevel.VisitCard)]
 		public Boolean IsActive { get; set; }
 
 		/// <summary>
 		/// Флаг конфигурации по-умолчанию
 		/// </summary>
-		[DMDataField("is_def", "Исходная", DefaultValue = "False")]
-		[DMColumn(Level = DMVisualizationLevel.Full)]
+		[DMDataField("is_def", "Исходная")]
+		[DMColumn(visualization_level: DMVisualizationLevel.VisitCard)]
 		public Boolean IsDefault { get; set; }
 
 		public PSDBJobConfig(EntityRecord<PSDBJobConfig> wrapper)

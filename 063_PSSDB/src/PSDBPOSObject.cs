@@ -11,96 +11,96 @@ namespace PSSDB
     /// <summary>
     /// Торговая точка
     /// </summary>
-    [DMRecord("pos_object", DisplayName = "Объект", Comment = "Точка продаж, на которой стоит отдельный сервер POS-Security")]
-    [DMIndex("name", Unique = true)]
+    [DMRecord("pos_object", friendly_name: "Объект", description: "Точка продаж, на которой стоит отдельный сервер POS-Security")]
+    [DMIndex("name", is_unique: true)]
     public class PSDBPOSObject : PSDBIntRecord, IPSNamedItem
     {
         /// <summary>
         /// Наименование объекта
         /// </summary>
-        [DMDataField("name", DisplayName = "Наименование", MaxLength = 50,
-            AllowEmptyString = false, Required = true)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Default)]
+        [DMDataField("name", friendly_name: "Наименование", length: 50,
+            allow_nulls: false)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Compact)]
         public string Name { get; set; }
 
         /// <summary>
         /// Код объекта в POS-Security
         /// </summary>
-        [DMDataField("id", DisplayName = "Код объекта", MaxLength = 50,
-           AllowEmptyString = false, Required = false)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Default)]
+        [DMDataField("id", friendly_name: "Код объекта", length: 50,
+           allow_nulls: true)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Compact)]
         public string ID { get; set; }
 
         /// <summary>
         /// Торговая сеть
         /// </summary>
-        [DMDataField("distributor", DisplayName = "Торговая сеть", MaxLength = 255,
-           AllowEmptyString = true, Required = false)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Default)]
+        [DMDataField("distributor", friendly_name: "Торговая сеть", length: 255,
+           allow_nulls: true)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Compact)]
         public string Distributor { get; set; }
 
         /// <summary>
         /// Регион
         /// </summary>
-        [DMDataField("region", DisplayName = "Регион", MaxLength = 255,
-           AllowEmptyString = true, Required = false)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Default)]
+        [DMDataField("region", friendly_name: "Регион", length: 255,
+           allow_nulls: true)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Compact)]
         public string Region { get; set; }
 
         /// <summary>
         /// Дивизион
         /// </summary>
-        [DMDataField("division", DisplayName = "Дивизион", MaxLength = 255,
-           AllowEmptyString = true, Required = false)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Default)]
+        [DMDataField("division", friendly_name: "Дивизион", length: 255,
+           allow_nulls: true)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Compact)]
         public string Division { get; set; }
 
         /// <summary>
         /// Кластер
         /// </summary>
-        [DMDataField("cluster", DisplayName = "Кластер", MaxLength = 255,
-           AllowEmptyString = true, Required = false)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Default)]
+        [DMDataField("cluster", friendly_name: "Кластер", length: 255,
+           allow_nulls: true)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Compact)]
         public string Cluster { get; set; }
 
         /// <summary>
         /// Город
         /// </summary>
-        [DMDataField("city", DisplayName = "Город", MaxLength = 255,
-           AllowEmptyString = true, Required = false)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Default)]
+        [DMDataField("city", friendly_name: "Город", length: 255,
+           allow_nulls: true)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Compact)]
         public string City { get; set; }
 
         /// <summary>
         /// Адрес точки
         /// </summary>
-        [DMDataField("address", DisplayName = "Адрес", MaxLength = 1024,
-           AllowEmptyString = true, Required = false)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Full)]
+        [DMDataField("address", friendly_name: "Адрес", length: 1024,
+           allow_nulls: true)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Standart)]
         public string Address { get; set; }
 
         /// <summary>
         /// Контактное лицо
         /// </summary>
-        [DMDataField("person", DisplayName = "Контактное лицо", MaxLength = 255,
-           AllowEmptyString = true, Required = false)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Full)]
+        [DMDataField("person", friendly_name: "Контактное лицо", length: 255,
+           allow_nulls: true)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Standart)]
         public string Person { get; set; }
 
         /// <summary>
         /// Телефон для связи
         /// </summary>
-        [DMDataField("phone", DisplayName = "Телефон", MaxLength = 50,
-           AllowEmptyString = true, Required = false)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Full)]
+        [DMDataField("phone", friendly_name: "Телефон", length: 50,
+           allow_nulls: true)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Standart)]
         public string Phone { get; set; }
 
         /// <summary>
         /// Адрес для связи по e-mail
         /// </summary>
-        [DMDataField("mail", DisplayName = "Электронная почта", MaxLength = 255,
-           AllowEmptyString = true, Required = false)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Full)]
+        [DMDataField("mail", friendly_name: "Электронная почта", length: 255,
+           allow_nulls: true)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Standart)]
         public string Mail { get; set; }
 
         /// <summary>

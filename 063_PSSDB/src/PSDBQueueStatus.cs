@@ -25,52 +25,45 @@ namespace PSSDB
         /// The status time. The date index and the date with queue_count index serve period queries
         /// and ranking by queue length within a period.
         /// </summary>
-        [DMDataField("date", DisplayName = "Дата",
-           AllowEmptyValue = false, Indexed = true, Comment = "Диапазон дат")]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Default, Format = "dd.MM.yyyy HH:mm:ss")]
+        [DMDataField("date", friendly_name: "Дата",
+           description: "Диапазон дат")]
+        [DMColumn(visualization_level: DMVisualizationLevel.Standart, string_format: "dd.MM.yyyy HH:mm:ss")]
         public DateTime Date { get; set; }
-        [DMDataField("cash_no", DisplayName = "Касса",
-          AllowEmptyValue = false)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.HighLevel)]
+        [DMDataField("cash_no", friendly_name: "Касса")]
+        [DMColumn(visualization_level: DMVisualizationLevel.Compact)]
         public int CashNo { get; set; }
         /// <summary>
         /// Left out of SELECT, so this value is not filled when rows are loaded, and code reading
         /// loaded records must not rely on it.
         /// </summary>
-        [DMDataField("is_active", DisplayName = "Активность",
-           IncludeInSelect = false)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.HighLevel)]
+        [DMDataField("is_active", friendly_name: "Активность")]
+        [DMColumn(visualization_level: DMVisualizationLevel.Compact)]
         public int IsActive { get; set; }
         /// <summary>
         /// The queue length in people for this till at this time. Empty values are not allowed.
         /// </summary>
-        [DMDataField("queue_count", DisplayName = "Длина очереди",
-          AllowEmptyValue = false)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.HighLevel)]
+        [DMDataField("queue_count", friendly_name: "Длина очереди")]
+        [DMColumn(visualization_level: DMVisualizationLevel.Compact)]
         public int QueueCount { get; set; }
-        [DMDataField("active_cash_count", DisplayName = "Количество активных касс",
-        AllowEmptyValue = false)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.HighLevel)]
+        [DMDataField("active_cash_count", friendly_name: "Количество активных касс")]
+        [DMColumn(visualization_level: DMVisualizationLevel.Compact)]
         public int CashCount { get; set; }
         /// <summary>
         /// Unlike the alarm log, the store code may be empty here, so rows without a store code are
         /// valid.
         /// </summary>
-        [DMDataField("id_obj", DisplayName = "Код объекта", 
-            AllowEmptyString = true, MaxLength=50)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Default)]
+        [DMDataField("id_obj", friendly_name: "Код объекта", 
+            length: 50)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Standart)]
         public string IDObject { get; set; }
-        [DMDataField("name_obj", DisplayName = "Наименование объекта", MaxLength = 255, 
-            AllowEmptyString = true, ReadOnly = true)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Default)]
+        [DMDataField("name_obj", friendly_name: "Наименование объекта", length: 255)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Standart)]
         public string NameObject { get; set; }
-        [DMDataField("region_obj", DisplayName = "Регион", MaxLength = 255,
-            AllowEmptyString = true)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Default)]
+        [DMDataField("region_obj", friendly_name: "Регион", length: 255)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Standart)]
         public string Region { get; set; }
-        [DMDataField("division_obj", DisplayName = "Дивизион", MaxLength = 255,
-          AllowEmptyString = true)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Default)]
+        [DMDataField("division_obj", friendly_name: "Дивизион", length: 255)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Standart)]
         public string Division { get; set; }
 
 

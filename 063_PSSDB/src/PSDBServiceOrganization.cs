@@ -12,8 +12,8 @@ namespace PSSDB
 	/// Name is a unique index and Code is declared unique, so two organizations can share neither.
 	/// </summary>
 	[DMRecord("service_organization", "Обслуживающие организации")]
-	[DMIndex("name", IsUnique = true)]
-	[PSRefEditor(PSRefShowType.Modal, true, "PSClient2.ServiceOrganizationEditor")]
+	[DMIndex("name", is_unique: true)]
+	[PSRefEditor(PSRefShowType.Grid, true, "PSClient2.ServiceOrganizationEditor")]
 	public class PSDBServiceOrganization : PSDBRecord, IPSNamedItem
 	{
 		public PSDBServiceOrganization(EntityRecord<PSDBServiceOrganization> wrapper) : base(wrapper)
@@ -52,28 +52,28 @@ namespace PSSDB
 			return list;
 		}
 
-		[DMDataField("code", "Код", false, false, "Обслуживающая организация", DataNullable = false, DataUnique = true)]
-		[DMColumn(VisualLevel = DMVisualizationLevel.Optional10)]
+		[DMDataField("code", "Код", "Обслуживающая организация", allow_nulls: false, is_primary_key: true)]
+		[DMColumn(visualization_level: DMVisualizationLevel.Compact)]
 		public int Code { get; set; }
 
-		[DMDataField("name", "Наименование", DataLength = 255, DataNullable = false)]
-		[DMColumn(VisualLevel = DMVisualizationLevel.Optional10)]
+		[DMDataField("name", "Наименование", length: 255, allow_nulls: false)]
+		[DMColumn(visualization_level: DMVisualizationLevel.Compact)]
 		public string Name { get; set; }
 
-		[DMDataField("email", "Электронная почта", DataLength = 255)]
-		[DMColumn(VisualLevel = DMVisualizationLevel.Optional5)]
+		[DMDataField("email", "Электронная почта", length: 255)]
+		[DMColumn(visualization_level: DMVisualizationLevel.Standart)]
 		public string EMail { get; set; }
 
-		[DMDataField("phone", "Телефон", DataLength = 20)]
-		[DMColumn(VisualLevel = DMVisualizationLevel.Optional5)]
+		[DMDataField("phone", "Телефон", length: 20)]
+		[DMColumn(visualization_level: DMVisualizationLevel.Standart)]
 		public string Phone { get; set; }
 
-		[DMDataField("fio", "Контактное лицо", DataLength = 255)]
-		[DMColumn(VisualLevel = DMVisualizationLevel.Optional5)]
+		[DMDataField("fio", "Контактное лицо", length: 255)]
+		[DMColumn(visualization_level: DMVisualizationLevel.Standart)]
 		public string FIO { get; set; }
 
-		[DMDataField("id_obj", "ID объектов", DataLength = 255)]
-		[DMColumn(VisualLevel = DMVisualizationLevel.Optional5)]
+		[DMDataField("id_obj", "ID объектов", length: 255)]
+		[DMColumn(visualization_level: DMVisualizationLevel.Standart)]
 		public string IDObjects { get; set; }
 
 		#region IPSNamedItem Members

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using PS3.SystemLib.Data;
-using PS3.TORDENO.Base;
-using TORDENO.Engine.DBObjects;
 using TORDENO.DataModel;
 
 namespace PSSDB
@@ -18,19 +15,19 @@ namespace PSSDB
     public class PSDBServiceReglament : PSDBIntRecord
     {
         [DMDataField("name", "Наименование", null, 255)]
-        [DMColumn(DMVisualizationLevel.Extended)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Standart)]
         public string Name { get; set; }
 
         [DMDataField("is_active", "Активна", null, 0)]
-        [DMColumn(DMVisualizationLevel.Extended)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Standart)]
         public bool IsActive { get; set; }
 
         [DMDataField("comment", "Описание", null, 1024, true)]
-        [DMColumn(DMVisualizationLevel.Extended)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Standart)]
         public string Comment { get; set; }
 
         [DMDataField("schedule", "Расписание", null, 1024, true)]
-        [DMColumn(DMVisualizationLevel.Composite)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Administration)]
         public string Schedule { get; private set; }
         /// <summary>
         /// Stores the schedule as "month&gt;day-day" groups joined by ';', e.g. {3:[1,15], 12:[31]}

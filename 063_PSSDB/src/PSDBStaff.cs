@@ -1,6 +1,3 @@
-using PS3.SystemLib.Data;
-using PS3.TORDENO.Base;
-using TORDENO.Engine.DBObjects;
 using TORDENO.DataModel;
 using PS3Intrf;
 
@@ -20,7 +17,7 @@ namespace PSSDB
         /// The sixth argument is set only on this field, so it is passed as true here alone.
         /// </summary>
         [DMDataField("id", "Табельный номер", null, 50, false, true)]
-        [DMColumn(DMVisualizationLevel.Default)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Administration)]
         public string ID { get; set; }
 
         /// <summary>

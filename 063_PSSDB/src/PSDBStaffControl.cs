@@ -1,9 +1,5 @@
 using System;
-using PS3.SystemLib.Data;
-using PS3.TORDENO.Base;
-using TORDENO.Engine.DBObjects;
 using TORDENO.DataModel;
-using TORDENO.Engine;
 
 
 namespace PSSDB

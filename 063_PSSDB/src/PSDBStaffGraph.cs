@@ -1,11 +1,6 @@
 using System;
 using SELRABEX;
-using SELRABEX.Data;
-using SELRABEX.Data.Production;
-using LorsaVio.KProto;
-using TORDENO.Data;
 using TORDENO.DataModel;
-using TORDENO.Data.Linq;
 using System.Linq.Expressions;
 
 namespace PSSDB {
@@ -19,22 +14,22 @@ namespace PSSDB {
         /// </summary>
         public PSDBStaffGraph(EntityRecord<PSDBStaffGraph> wrapper) : base(wrapper) { }
 
-        [DMDataField("date", "Дата", isExpression: true, isFilter: true, addFilterText: "Диапазон дат")][DMColumn(DMVisualizationLevel.Optional, format: "dd.MM.yyyy")] public DateTime Date { get; set; }
-        [DMMasterReference("staff", "person_id", "ID сотрудника", 50, true, masterNameField: "person_name")][DMColumn()] public EntityMasterReference<string, PSDBStaff> Person { get; set; }
-        [DMDataField("person_name", "ФИО", length: 255, dbIsNull: true)][DMColumn(DMVisualizationLevel.Optional)] public string PersonName { get; set; }
+        [DMDataField("date", "Дата", IncludeToFilters: NBOOL.True, FilterName: "Диапазон дат")][DMColumn(visualization_level: DMVisualizationLevel.Compact, string_format: "dd.MM.yyyy")] public DateTime Date { get; set; }
+        [DMMasterReference("staff", "person_id", "ID сотрудника", length: 50, allow_nulls: true, name_column: "person_name")][DMColumn()] public EntityMasterReference<string, PSDBStaff> Person { get; set; }
+        [DMDataField("person_name", "ФИО", length: 255, allow_nulls: true)][DMColumn(visualization_level: DMVisualizationLevel.Compact)] public string PersonName { get; set; }
         /// <summary>
         /// Minutes from midnight of Date, so 0 to 1439 for a time within the day; 540 is 09:00.
         /// </summary>
         [DMDataField("start", "Начало")][DMColumn()] public int StartMin { get; set; }
         [DMDataField("end", "Конец")][DMColumn()] public int EndMin { get; set; }
-        [DMDataField("period", "Период", length: 20, dbIsNull: true)][DMColumn(DMVisualizationLevel.Optional)] public string FormatPeriod { get; set; }
-        [DMDataField("zone_name", "Зона", length: 50, dbIsNull: true)][DMColumn(DMVisualizationLevel.Optional)] public string ZoneName { get; set; }
+        [DMDataField("period", "Период", length: 20, allow_nulls: true)][DMColumn(visualization_level: DMVisualizationLevel.Compact)] public string FormatPeriod { get; set; }
+        [DMDataField("zone_name", "Зона", length: 50, allow_nulls: true)][DMColumn(visualization_level: DMVisualizationLevel.Compact)] public string ZoneName { get; set; }
 
         /// <summary>
         /// Stored as given, with no check against the start and end minutes.
         /// </summary>
-        [DMDataField("work_time", "Время работы")][DMColumn(DMVisualizationLevel.Optional)] public int TimeWork { get; set; }
-        [DMDataField("dinner_time", "Время обеда")][DMColumn(DMVisualizationLevel.Optional)] public int TimeDinner { get; set; }
+        [DMDataField("work_time", "Время работы")][DMColumn(visualization_level: DMVisualizationLevel.Compact)] public int TimeWork { get; set; }
+        [DMDataField("dinner_time", "Время обеда")][DMColumn(visualization_level: DMVisualizationLevel.Compact)] public int TimeDinner { get; set; }
 
         //  ***** --------------------------- *****  Методы и свойства для кода  ***** --------------------------- *****  
         public DateTime StartTime { get { return Date + TimeSpan.FromMinutes(StartMin); } }

@@ -1,14 +1,8 @@
 using System;
 using SELRABEX;
-using SELRABEX.Data;
-using SELRABEX.Data.Production;
-using LorsaVio.KProto;
-using TORDENO.Data;
 using TORDENO.DataModel;
-using TORDENO.Data.Linq;
 using System.Linq.Expressions;
 
-using DBTransaction = TORDENO.Data.DBTransaction;
 
 namespace PSSDB {
     //  ***** =========================== *****     PSDBStatViolationCashier     ***** =========================== *****  
@@ -24,7 +18,7 @@ namespace PSSDB {
         /// </summary>
         public PSDBStatViolationCashier(EntityRecord<PSDBStatViolationCashier> wrapper) : base(wrapper) { }
 
-        [DMDataField("date", "Дата", isExpression: true, isFilter: true, addFilterText: "Диапазон дат")][DMColumn(DMVisualizationLevel.Optional, format: "dd.MM.yyyy")] public DateTime Date { get; set; }
+        [DMDataField("date", "Дата", IncludeToFilters: NBOOL.True, FilterName: "Диапазон дат")][DMColumn(visualization_level: DMVisualizationLevel.Compact, string_format: "dd.MM.yyyy")] public DateTime Date { get; set; }
         [DMDataField("srv_id", "Код объекта", length: 50)] public string ServerID { get; set; }
         [DMDataField("srv_name", "Имя объекта", length: 50)] public string ServerName { get; set; }
         /// <summary>
@@ -35,7 +29,7 @@ namespace PSSDB {
         [DMMasterReference("violation_type", "v_type", "Тип(код)")][DMColumn()] public TORDENO.DataModel.EntityMasterReference<Int32, PSSDB.PSDBViolationType> ViolationType { get; private set; }
         [DMDataField("cnt", "Общее количество")] public int Count { get; set; }
         [DMDataField("confirmed_cnt", "Количество подтвержденных")] public int ConfirmedCount { get; set; }
-        [DMDataField("srv_type", "Тип сервера", length: 20, dbIsNull: true)] public string ServerType { get; set; }
+        [DMDataField("srv_type", "Тип сервера", length: 20, allow_nulls: true)] public string ServerType { get; set; }
 
     } // public class PSDBStatViolationCashier
 

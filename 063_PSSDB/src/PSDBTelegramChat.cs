@@ -11,19 +11,19 @@ namespace PSSDB
 	{
 		public PSDBTelegramChat(EntityRecord<PSDBTelegramChat> wrapper) : base(wrapper) { }
 
-		[DMDataField("chat_id", "Чат", DataNullable = true, DataLength = 64)]
-		[DMColumn(VisualLevel = DMVisualizationLevel.Optional10)]
+		[DMDataField("chat_id", "Чат", allow_nulls: true, length: 64)]
+		[DMColumn(visualization_level: DMVisualizationLevel.Compact)]
 		public string ChatID { get; set; }
 
-		[DMDataField("user", "Пользователь", DataLength = 50, DataNullable = true)]
-		[DMColumn(VisualLevel = DMVisualizationLevel.Optional10)]
+		[DMDataField("user", "Пользователь", length: 50, allow_nulls: true)]
+		[DMColumn(visualization_level: DMVisualizationLevel.Compact)]
 		public string User { get; set; }
 
 		/// <summary>
 		/// The only required field here. ChatID and User may be null.
 		/// </summary>
-		[DMDataField("bot_id", "ID бота", DataLength = 64, DataNullable = false)]
-		[DMColumn(VisualLevel = DMVisualizationLevel.Optional10)]
+		[DMDataField("bot_id", "ID бота", length: 64, allow_nulls: false)]
+		[DMColumn(visualization_level: DMVisualizationLevel.Compact)]
 		public string BotID { get; set; }
 	}
 }

@@ -27,16 +27,16 @@ namespace PSSDB
         private PSLookup<int, PSDBServicePriority, string> f_lookup_priority_name;
 
         [DMDataField("date", "Дата", null, 0, false, false, false, false, false, true,
-            NBOOL.not, NBOOL.not, NBOOL.not, NBOOL.not, NBOOL.not, "Диапазон дат")]
-        [DMColumn(null, "dd.MM.yyyy HH:mm:ss", DMVisualizationLevel.All)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, "Диапазон дат")]
+        [DMColumn(null, "dd.MM.yyyy HH:mm:ss", DMVisualizationLevel.VisitCard)]
         public DateTime Date { get; set; }
 
-        [DMColumn(null, null, DMVisualizationLevel.All, "Состояние")]
+        [DMColumn(null, null, DMVisualizationLevel.VisitCard, "Состояние")]
         public string StateTypeName { get { return EnumUtils.GetDescription(StateType); } }
 
-        [DMDataField("external_id", "Код", null, 20, false, false, false, false, false, false, NBOOL.not, NBOOL.TRUE, NBOOL.not,
-            NBOOL.not, NBOOL.not)]
-        [DMColumn(null, null, DMVisualizationLevel.All)]
+        [DMDataField("external_id", "Код", null, 20, false, false, false, false, false, false, NBOOL.Null, NBOOL.True, NBOOL.Null,
+            NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.VisitCard)]
         public string ExternalID { get; set; }
 
         /// <summary>
@@ -57,26 +57,26 @@ namespace PSSDB
         }
 
 
-        [DMDataField("srv_name", "Имя объекта", null, 50, false, false, false, false, false, false, NBOOL.TRUE, NBOOL.not, NBOOL.FALSE,
-            NBOOL.not)]
-        [DMColumn(null, null, DMVisualizationLevel.All)]
+        [DMDataField("srv_name", "Имя объекта", null, 50, false, false, false, false, false, false, NBOOL.True, NBOOL.Null, NBOOL.False,
+            NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.VisitCard)]
         public string ServerName { get; set; }
 
-        [DMDataField("el_name", "Название элемента", null, 255, false, false, false, false, false, false, NBOOL.TRUE, NBOOL.not, NBOOL.not,
-            NBOOL.not)]
-        [DMColumn(null, null, DMVisualizationLevel.All)]
+        [DMDataField("el_name", "Название элемента", null, 255, false, false, false, false, false, false, NBOOL.True, NBOOL.Null, NBOOL.Null,
+            NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.VisitCard)]
         public string Name { get; set; }
         /// <summary>Путь к владельцу (не лучшее решение хранить в заявке, но сделано на будущее, чтобы всегда было понятно
         /// где именно находятся неисправности
         /// </summary>
-        [DMDataField("el_owner", "Родительский элемент", null, 255, true, false, false, false, false, false, NBOOL.TRUE, NBOOL.not,
-            NBOOL.not, NBOOL.not)]
-        [DMColumn(null, null, DMVisualizationLevel.Default)]
+        [DMDataField("el_owner", "Родительский элемент", null, 255, true, false, false, false, false, false, NBOOL.True, NBOOL.Null,
+            NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart)]
         public string ElementOwner { get; set; }
 
-        [DMMasterReference("element_type", "el_type", "Тип элемента", null, 0, true, false, false, false, false, NBOOL.not, NBOOL.not,
-            NBOOL.not, NBOOL.not, NBOOL.not, null, null, null, null, (SqlTypeCode)(-1), NBOOL.not, NBOOL.not, "type_name")]
-        [DMColumn(null, null, DMVisualizationLevel.Synthetic)]
+        [DMMasterReference("element_type", "el_type", "Тип элемента", null, 0, true, false, false, false, false, NBOOL.Null, NBOOL.Null,
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, null, null, null, null, (SqlTypeCode)(-1), NBOOL.Null, NBOOL.Null, "type_name")]
+        [DMColumn(null, null, DMVisualizationLevel.Administration)]
         public EntityMasterReference<int, PSDBElementType> _Type { get; set; }
 
         /// <summary>
@@ -90,7 +90,7 @@ namespace PSSDB
         }
 
         [DMLookup("el_type->name", "type_name", "Тип элемента")]
-        [DMColumn(null, null, DMVisualizationLevel.Major)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart)]
         public string TypeName
         {
             get { return this.f_lookup_eltype_name.Value; }
@@ -98,69 +98,69 @@ namespace PSSDB
         }
 
         [DMDataField("el_status", "Статус элемента", null, 0, false, false, false, false, false, false,
-            NBOOL.TRUE, NBOOL.not, NBOOL.not, NBOOL.not, NBOOL.not)]
-        [DMColumn(null, null, DMVisualizationLevel.All)]
+            NBOOL.True, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.VisitCard)]
         public int ElementStatus { get; set; }
 
         [DMDataField("date_closed", "Закрытие", null, 0, true, false, false, false, false, false,
-            NBOOL.TRUE, NBOOL.not, NBOOL.not, NBOOL.not, NBOOL.not)]
-        [DMColumn(null, "dd.MM.yyyy HH:mm:ss", DMVisualizationLevel.Default)]
+            NBOOL.True, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, "dd.MM.yyyy HH:mm:ss", DMVisualizationLevel.Standart)]
         public DateTime? DateClosed { get; set; }
 
         /// <summary>
         /// The raw t_type number is cast to TicketType. EnumUtils then supplies the display text.
         /// </summary>
-        [DMColumn(null, null, DMVisualizationLevel.All, "Тип")]
+        [DMColumn(null, null, DMVisualizationLevel.VisitCard, "Тип")]
         public string TicketTypeName { get { return EnumUtils.GetDescription((TicketType)TicketTypeNum); } }
 
         [DMDataField("interval", "Реагирование (мин.)", null, 0, false, false, false, false, false, false,
-                     NBOOL.TRUE,NBOOL.not,NBOOL.not,NBOOL.not, NBOOL.not)]
-        [DMColumn(null,null,DMVisualizationLevel.Default)]
+                     NBOOL.True,NBOOL.Null,NBOOL.Null,NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null,null,DMVisualizationLevel.Standart)]
         public int Interval { get; set; }
 
-        [DMDataField("comment", "Комментарий", null, 255, true, false, false, false, false, false, NBOOL.TRUE, NBOOL.not,
-            NBOOL.not, NBOOL.not)]
-        [DMColumn(null, null, DMVisualizationLevel.All)]
+        [DMDataField("comment", "Комментарий", null, 255, true, false, false, false, false, false, NBOOL.True, NBOOL.Null,
+            NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.VisitCard)]
         public string Comment { get; set; }
 
         [DMDataField("late_hours", "Отклонение (час)", null, 0, false, false, false, false, false, false,
-            NBOOL.TRUE, NBOOL.not, NBOOL.not, NBOOL.not, NBOOL.not)]
-        [DMColumn(null, null, DMVisualizationLevel.Major)]
+            NBOOL.True, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart)]
         public int LateHours { get; set; }
 
-        [DMDataField("srv_id", "ID объекта", null, 50, false, false, false, false, false, false, NBOOL.not, NBOOL.not,
-            NBOOL.FALSE, NBOOL.not)]
-        [DMColumn(null, null, DMVisualizationLevel.Synthetic)]
+        [DMDataField("srv_id", "ID объекта", null, 50, false, false, false, false, false, false, NBOOL.Null, NBOOL.Null,
+            NBOOL.False, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Administration)]
         public string ServerID { get; set; }
 
-        [DMDataField("state", "Статус заявки", null, 0, false, false, false, false, false, false, NBOOL.TRUE, NBOOL.not, NBOOL.not,
-            NBOOL.not)]
-        [DMColumn(null, null, DMVisualizationLevel.Synthetic)]
+        [DMDataField("state", "Статус заявки", null, 0, false, false, false, false, false, false, NBOOL.True, NBOOL.Null, NBOOL.Null,
+            NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Administration)]
         public int StateNum { get; set; }
 
-        [DMDataField("t_type", "Тип заявки", null, 0, false, false, false, false, false, false, NBOOL.TRUE, NBOOL.not, NBOOL.not,
-            NBOOL.not)]
-        [DMColumn(null, null, DMVisualizationLevel.Synthetic)]
+        [DMDataField("t_type", "Тип заявки", null, 0, false, false, false, false, false, false, NBOOL.True, NBOOL.Null, NBOOL.Null,
+            NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Administration)]
         public int TicketTypeNum { get; set; }
 
-        [DMDataField("el_code", "Код элемента", null, 50, false, false, false, false, false, false, NBOOL.TRUE, NBOOL.not,
-            NBOOL.not, NBOOL.not)]
-        [DMColumn(null, null, DMVisualizationLevel.All)]
+        [DMDataField("el_code", "Код элемента", null, 50, false, false, false, false, false, false, NBOOL.True, NBOOL.Null,
+            NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.VisitCard)]
         public string ElementCode { get; set; }
 
-        [DMDataField("extra_info", "Доп.инфо", "Доп.инфо", 255, true, false, false, false, false, false, NBOOL.TRUE, NBOOL.not, NBOOL.not)]
-        [DMColumn(null, null, DMVisualizationLevel.Synthetic)]
+        [DMDataField("extra_info", "Доп.инфо", "Доп.инфо", 255, true, false, false, false, false, false, NBOOL.True, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Administration)]
         public string ExtraInfo { get; set; }
 
         [DMDataField("need_send_close", "Отправить состояние Закрыта", null, 0, false, false, false, false, false, false,
-            NBOOL.TRUE, NBOOL.not, NBOOL.not, NBOOL.not, NBOOL.not)]
-        [DMColumn(null, null, DMVisualizationLevel.Synthetic)]
+            NBOOL.True, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Administration)]
         public bool NeedSendClose { get; set; }
 
         [DMMasterReference("service_organization", "org_id", "Код организации", null, 0, true, false, false, false, false, 
-            NBOOL.FALSE, NBOOL.TRUE,NBOOL.not, NBOOL.not, NBOOL.not, "Обслуживающая организация", null, null, null, (SqlTypeCode)(-1), NBOOL.FALSE,NBOOL.not,
+            NBOOL.False, NBOOL.True,NBOOL.Null, NBOOL.Null, NBOOL.Null, "Обслуживающая организация", null, null, null, (SqlTypeCode)(-1), NBOOL.False,NBOOL.Null,
             "org_name")]
-        [DMColumn(null, null, DMVisualizationLevel.Synthetic)]
+        [DMColumn(null, null, DMVisualizationLevel.Administration)]
         public EntityMasterReference<int, PSDBServiceOrganization> ServiceOrg { get; private set; }
 
         /// <summary>
@@ -170,7 +170,7 @@ namespace PSSDB
         private object f_lookup_lock = new object();
         private string f_org_name;
         [DMLookup("org_id->name")]
-        [DMColumn("org_name", null, DMVisualizationLevel.All, "Обслуживающая организация")]
+        [DMColumn("org_name", null, DMVisualizationLevel.VisitCard, "Обслуживающая организация")]
         public string OrgName
         {
             get
@@ -192,22 +192,22 @@ namespace PSSDB
             }
         }
 
-        [DMMasterReference("service_priority", "priority", "Приоритет", null, 0, true, false, false, false, false, NBOOL.TRUE, NBOOL.not,
-            NBOOL.not, NBOOL.not, NBOOL.not, null, null, null, null, (SqlTypeCode)(-1), NBOOL.not, NBOOL.not, "priority_name")]
-        [DMColumn(null, null, DMVisualizationLevel.Synthetic)]
+        [DMMasterReference("service_priority", "priority", "Приоритет", null, 0, true, false, false, false, false, NBOOL.True, NBOOL.Null,
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, null, null, null, null, (SqlTypeCode)(-1), NBOOL.Null, NBOOL.Null, "priority_name")]
+        [DMColumn(null, null, DMVisualizationLevel.Administration)]
         public EntityMasterReference<int, PSDBServicePriority> Priority { get; private set; }
 
         [DMLookup("priority->name", "priority_name", "Приоритет обслуживания")]
-        [DMColumn(null, null, DMVisualizationLevel.Major)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart)]
         public string PriorityName
         {
             get { return this.f_lookup_priority_name.Value; }
             private set { this.f_lookup_priority_name.Value = value; }
         }
 
-        [DMDataField("reg_code", "Код реглам. работы", null, 0, false, false, false, false, false, false, NBOOL.TRUE, NBOOL.not,
-            NBOOL.not, NBOOL.not, NBOOL.not)]
-        [DMColumn(null, null, DMVisualizationLevel.Synthetic)]
+        [DMDataField("reg_code", "Код реглам. работы", null, 0, false, false, false, false, false, false, NBOOL.True, NBOOL.Null,
+            NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Administration)]
         public int ReglamentCode { get; set; }
         
         /// <summary>

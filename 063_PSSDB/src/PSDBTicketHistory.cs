@@ -14,26 +14,26 @@ namespace PSSDB
     [DefaultIsolationLevelAttribute(IsolationLevel.ReadUncommitted)]
     public class PSDBTicketHistory : PSDBGUIDRecord
     {
-        [DMDataField("date", "Дата", null, 0, false, false, false, false, false, true, NBOOL.not, NBOOL.not, NBOOL.not, NBOOL.not, NBOOL.not,
+        [DMDataField("date", "Дата", null, 0, false, false, false, false, false, true, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null,
             "Диапазон дат")]
-        [DMColumn(null, "dd.MM.yyyy HH:mm:ss", DMVisualizationLevel.Major)]
+        [DMColumn(null, "dd.MM.yyyy HH:mm:ss", DMVisualizationLevel.Standart)]
         public DateTime Date { get; set; }
 
-        [DMMasterReference("ticket", "ticket_id", "Идентификатор заявки", null, 0, false, false, false, false, false, NBOOL.TRUE,
-            NBOOL.not, NBOOL.TRUE, NBOOL.not, NBOOL.not)]
-        [DMColumn(null, null, DMVisualizationLevel.Major)]
+        [DMMasterReference("ticket", "ticket_id", "Идентификатор заявки", null, 0, false, false, false, false, false, NBOOL.True,
+            NBOOL.Null, NBOOL.True, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart)]
         public EntityMasterReference<Guid, PSDBTicket> Ticket { get; set; }
 
         /// <summary>
         /// The setter is private. Assign through StateType so the value always comes from a
         /// TicketState.
         /// </summary>
-        [DMDataField("state", "Код статуса", null, 0, false, false, false, false, false, false, NBOOL.TRUE, NBOOL.not,
-            NBOOL.not, NBOOL.not, NBOOL.not)]
-        [DMColumn(null, null, DMVisualizationLevel.Major)]
+        [DMDataField("state", "Код статуса", null, 0, false, false, false, false, false, false, NBOOL.True, NBOOL.Null,
+            NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart)]
         public int StateNum { get; private set; }
 
-        [DMColumn(null, null, DMVisualizationLevel.Major, "Статус заявки")]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, "Статус заявки")]
         public string StateName { get { return EnumUtils.GetDescription((TicketState)this.StateNum); } }
 
         /// <summary>

@@ -33,7 +33,7 @@ namespace PSSDB
 
     [DefaultIsolationLevel(IsolationLevel.ReadUncommitted)]
     [Serializable]
-    public class PSDBTransaction : PSDBGUIDRecord, IPSPacket, IPSDBEvent, IDMColorRecord, IPSDBRiskRecord
+    public class PSDBTransaction : PSDBGUIDRecord, IPSPacket, IPSDBEvent, IPSNamedItem, IDMColorRecord, IPSDBRiskRecord
     {
         #region
 
@@ -402,7 +402,7 @@ namespace PSSDB
         private string f_oper_name;
 
         [DMLookup("oper->name", null)]
-        [DMColumn("oper_name", null, DMVisualizationLevel.Extended, "Тип операции", null, "Тип операции(название)")]
+        [DMColumn("oper_name", null, DMVisualizationLevel.VisitCard, "Тип операции", null, "Тип операции(название)")]
         public string OperName
         {
             get
@@ -435,7 +435,7 @@ namespace PSSDB
         private PSReferenceLookup<int, PSDBDocumentTypeRecord> f_lookup_document_type_name;
 
         [DMLookup("document_type->name", null)]
-        [DMColumn("document_type_name", null, DMVisualizationLevel.Complex, "Тип документа", null, "Тип документа(название)")]
+        [DMColumn("document_type_name", null, DMVisualizationLevel.Standart, "Тип документа", null, "Тип документа(название)")]
         public string DocumentTypeName
         {
             // Every lookup-backed name below is resolved from the reference passed in InitRecord.
@@ -447,7 +447,7 @@ namespace PSSDB
         private PSReferenceLookup<int, PSDBCashierTypeRecord> f_lookup_cashier_type_name;
 
         [DMLookup("cashier_type->name", "cashier_type_name", null)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, "Тип кассира", null, "Тип кассира(название)")]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, "Тип кассира", null, "Тип кассира(название)")]
         public string CashierTypeName
         {
             get { return f_lookup_cashier_type_name.Value; }
@@ -457,7 +457,7 @@ namespace PSSDB
         private PSReferenceLookup<int, PSDBGoodTypeRecord> f_lookup_good_type_name;
 
         [DMLookup("good_type->name", "good_type_name", null)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, "Тип товара", null, "Тип товара(название)")]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, "Тип товара", null, "Тип товара(название)")]
         public string GoodTypeName
         {
             get { return f_lookup_good_type_name.Value; }
@@ -467,7 +467,7 @@ namespace PSSDB
         private PSReferenceLookup<int, PSDBInputKindRecord> f_lookup_input_kind_name;
 
         [DMLookup("input_kind->name", "input_kind_name", "Метод ввода(название)", null)]
-        [DMColumn(null, null, DMVisualizationLevel.Maximum, "Метод ввода", null, null)]
+        [DMColumn(null, null, DMVisualizationLevel.Compact, "Метод ввода", null, null)]
         public string InputKindName
         {
             get { return f_lookup_input_kind_name.Value; }
@@ -477,7 +477,7 @@ namespace PSSDB
         private PSReferenceLookup<int, PSDBPayTypeRecord> f_lookup_pay_type_name;
 
         [DMLookup("pay_type->name", "pay_type_name", "Тип оплаты(название)", null)]
-        [DMColumn(null, null, DMVisualizationLevel.Maximum, "Тип оплаты", null, null)]
+        [DMColumn(null, null, DMVisualizationLevel.Compact, "Тип оплаты", null, null)]
         public string PayTypeName
         {
             get { return f_lookup_pay_type_name.Value; }
@@ -487,7 +487,7 @@ namespace PSSDB
         private PSReferenceLookup<int, PSDBModeTypeRecord> f_lookup_mode_name;
 
         [DMLookup("mode->name", "mode_name", null, null)]
-        [DMColumn(null, null, DMVisualizationLevel.Maximum, "Режим ККМ", null, "Режим ККМ(название)")]
+        [DMColumn(null, null, DMVisualizationLevel.Compact, "Режим ККМ", null, "Режим ККМ(название)")]
         public string ModeName
         {
             get { return f_lookup_mode_name.Value; }
@@ -497,7 +497,7 @@ namespace PSSDB
         private PSReferenceLookup<int, PSDBCardTypeRecord> f_lookup_card_type_name;
 
         [DMLookup("card_type->name", "card_type_name", "Тип карты(название)", null)]
-        [DMColumn(null, null, DMVisualizationLevel.Maximum, "Тип карты", null, null)]
+        [DMColumn(null, null, DMVisualizationLevel.Compact, "Тип карты", null, null)]
         public string CardTypeName
         {
             get { return f_lookup_card_type_name.Value; }
@@ -509,7 +509,7 @@ namespace PSSDB
         private PSReferenceLookup<int, PSDBEditTypeRecord> f_lookup_edit_type_name;
 
         [DMLookup("edit_type->name", "edit_name", null, null)]
-        [DMColumn(null, null, DMVisualizationLevel.Maximum, "Изменения", null, "Изменения")]
+        [DMColumn(null, null, DMVisualizationLevel.Compact, "Изменения", null, "Изменения")]
         public string EditName
         {
             get { return f_lookup_edit_type_name.Value; }
@@ -519,7 +519,7 @@ namespace PSSDB
         private PSReferenceLookup<int, PSDBBoxTypeRecord> f_lookup_box_type_name;
 
         [DMLookup("box_type->name", "box_name", null, null)]
-        [DMColumn(null, null, DMVisualizationLevel.Maximum, "Упаковка", null, "Упаковка")]
+        [DMColumn(null, null, DMVisualizationLevel.Compact, "Упаковка", null, "Упаковка")]
         public string BoxName
         {
             get { return f_lookup_box_type_name.Value; }
@@ -529,7 +529,7 @@ namespace PSSDB
         private PSReferenceLookup<int, PSDBInspectionTypeRecord> f_lookup_inspection_type_name;
 
         [DMLookup("inspection_type->name", "inspection_type_name", "Тип приемки(название)", null)]
-        [DMColumn(null, null, DMVisualizationLevel.Maximum, "Тип приемки(название)", null, null)]
+        [DMColumn(null, null, DMVisualizationLevel.Compact, "Тип приемки(название)", null, null)]
         public string InspectionTypeName
         {
             get { return f_lookup_inspection_type_name.Value; }
@@ -539,7 +539,7 @@ namespace PSSDB
         private PSReferenceLookup<int, PSDBCardOperationTypeRecord> f_lookup_card_operation_type_name;
 
         [DMLookup("card_operation_type->name", "card_operation_type_name", "Тип операции по карте(название)", null)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, "Тип операции по карте", null, null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, "Тип операции по карте", null, null)]
         public string CardOperationTypeName
         {
             get { return f_lookup_card_operation_type_name.Value; }
@@ -549,7 +549,7 @@ namespace PSSDB
         private PSReferenceLookup<int, PSDBDeviceRecord> f_lookup_device_name;
 
         [DMLookup("device->name", "device_name", "Внешнее устройство", null)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string DeviceName
         {
             get { return f_lookup_device_name.Value; }
@@ -559,7 +559,7 @@ namespace PSSDB
         private PSReferenceLookup<int, PSDBSourceRecord> f_lookup_source_name;
 
         [DMLookup("source->name", "source_name", "Источник данных", null)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string SourceName
         {
             get { return f_lookup_source_name.Value; }
@@ -569,7 +569,7 @@ namespace PSSDB
         private PSReferenceLookup<int, PSDBPointTypeRecord> f_lookup_point_type_name;
 
         [DMLookup("point_type->name", "point_type_name", "Тип поста (название)", null)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string PointTypeName
         {
             get { return f_lookup_point_type_name.Value; }
@@ -579,7 +579,7 @@ namespace PSSDB
         private PSReferenceLookup<int, PSDBActDiffRecord> f_lookup_actdiff_name;
 
         [DMLookup("actdiff_type->name", "actdiff_type_name", "Тип акта (название)", null)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string ActDiffName
         {
             get { return f_lookup_actdiff_name.Value; }
@@ -590,8 +590,8 @@ namespace PSSDB
         #region Простые комлексные поля.
 
         [DMMasterReference("card_type", "card_type", "Тип скидочной карты", null, 0, true, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Normal, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Administration, null, null, null)]
         public EntityMasterReference<int, PSDBCardTypeRecord> _CardType { get; set; }
 
         public PSDBCardType CardType
@@ -603,8 +603,8 @@ namespace PSSDB
         }
 
         [DMMasterReference("card_operation_type", "card_operation_type", "Тип операции по карте", null, 0, true, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, null, null, null, null, SqlTypeCode.Default, NBOOL.NotSet, NBOOL.NotSet, "card_operation_type_name")]
-        [DMColumn(null, null, DMVisualizationLevel.Normal, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, null, null, null, null, SqlTypeCode.Auto, NBOOL.Null, NBOOL.Null, "card_operation_type_name")]
+        [DMColumn(null, null, DMVisualizationLevel.Administration, null, null, null)]
         public EntityMasterReference<int, PSDBCardOperationTypeRecord> _CardOperationType { get; set; }
 
         public PSDBCardOperationType CardOperationType
@@ -614,8 +614,8 @@ namespace PSSDB
         }
 
         [DMMasterReference("document_type", "document_type", "Тип документа(код)", null, 0, true, false, false, false, false,
-            NBOOL.NotSet, NBOOL.True, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, "Тип документа", null, null, null, SqlTypeCode.Default, NBOOL.NotSet, NBOOL.NotSet, "document_type_name")]
-        [DMColumn(null, null, DMVisualizationLevel.Normal, null, null, null)]
+            NBOOL.Null, NBOOL.True, NBOOL.Null, NBOOL.Null, NBOOL.Null, "Тип документа", null, null, null, SqlTypeCode.Auto, NBOOL.Null, NBOOL.Null, "document_type_name")]
+        [DMColumn(null, null, DMVisualizationLevel.Administration, null, null, null)]
         public EntityMasterReference<int, PSDBDocumentTypeRecord> _DocumentType { get; private set; }
 
         public PSDBDocumentType DocumentType
@@ -625,13 +625,13 @@ namespace PSSDB
         }
 
         [DMMasterReference("cashier", "cashier_code", "Код кассира", null, 50, true, false, false, false, false,
-            NBOOL.NotSet, NBOOL.True, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, "Кассир", null, null, null, SqlTypeCode.Default, NBOOL.NotSet, NBOOL.NotSet, "cashier_name")]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.True, NBOOL.Null, NBOOL.Null, NBOOL.Null, "Кассир", null, null, null, SqlTypeCode.Auto, NBOOL.Null, NBOOL.Null, "cashier_name")]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public EntityMasterReference<string, PSDBCashier> Cashier { get; private set; }
 
         [DMMasterReference("cashier_type", "cashier_type", "Тип кассира", null, 0, true, false, false, false, false,
-            NBOOL.NotSet, NBOOL.True, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, null, null, null, null, SqlTypeCode.Default, NBOOL.NotSet, NBOOL.NotSet, "cashier_type_name")]
-        [DMColumn(null, null, DMVisualizationLevel.Normal, null, null, null)]
+            NBOOL.Null, NBOOL.True, NBOOL.Null, NBOOL.Null, NBOOL.Null, null, null, null, null, SqlTypeCode.Auto, NBOOL.Null, NBOOL.Null, "cashier_type_name")]
+        [DMColumn(null, null, DMVisualizationLevel.Administration, null, null, null)]
         public EntityMasterReference<int, PSDBCashierTypeRecord> _CashierType { get; set; }
 
         public PSDBCashierType CashierType
@@ -641,13 +641,13 @@ namespace PSSDB
         }
 
         [DMMasterReference("good", "good_code", "Код товара", null, 50, true, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.True, "Товар", null, null, null, SqlTypeCode.Default, NBOOL.NotSet, NBOOL.NotSet, "name")]
-        [DMColumn(null, null, DMVisualizationLevel.Maximum, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.True, "Товар", null, null, null, SqlTypeCode.Auto, NBOOL.Null, NBOOL.Null, "name")]
+        [DMColumn(null, null, DMVisualizationLevel.Compact, null, null, null)]
         public EntityMasterReference<string, PSDBGood> Good { get; set; }
 
         [DMMasterReference("good_type", "good_type", "Тип товара", null, 0, true, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, null, null, null, null, SqlTypeCode.Default, NBOOL.NotSet, NBOOL.NotSet, "good_type_name")]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, null, null, null, null, SqlTypeCode.Auto, NBOOL.Null, NBOOL.Null, "good_type_name")]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public EntityMasterReference<int, PSDBGoodTypeRecord> _GoodType { get; set; }
 
         public PSDBGoodType GoodType
@@ -657,8 +657,8 @@ namespace PSSDB
         }
 
         [DMMasterReference("input_kind", "input_kind", "Метод ввода", null, 0, true, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, null, null, null, null, SqlTypeCode.Default, NBOOL.NotSet, NBOOL.NotSet, "input_kind_name")]
-        [DMColumn(null, null, DMVisualizationLevel.Normal, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, null, null, null, null, SqlTypeCode.Auto, NBOOL.Null, NBOOL.Null, "input_kind_name")]
+        [DMColumn(null, null, DMVisualizationLevel.Administration, null, null, null)]
         public EntityMasterReference<int, PSDBInputKindRecord> _InputKind { get; set; }
 
         public PSDBInputKind InputKind
@@ -668,8 +668,8 @@ namespace PSSDB
         }
 
         [DMMasterReference("pay_type", "pay_type", "Тип оплаты", null, 0, true, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, null, null, null, null, SqlTypeCode.Default, NBOOL.NotSet, NBOOL.NotSet, "pay_type_name")]
-        [DMColumn(null, null, DMVisualizationLevel.Normal, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, null, null, null, null, SqlTypeCode.Auto, NBOOL.Null, NBOOL.Null, "pay_type_name")]
+        [DMColumn(null, null, DMVisualizationLevel.Administration, null, null, null)]
         public EntityMasterReference<int, PSDBPayTypeRecord> _PayType { get; set; }
 
         public PSDBPayType PayType
@@ -679,8 +679,8 @@ namespace PSSDB
         }
 
         [DMMasterReference("mode_type", "mode", "Режим ККМ", null, 0, true, false, false, false, false,
-            NBOOL.False, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, null, null, "Режим работы кассы(код)", null, SqlTypeCode.Default, NBOOL.NotSet, NBOOL.NotSet, "mode_name")]
-        [DMColumn(null, null, DMVisualizationLevel.Normal, null, null, null)]
+            NBOOL.False, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, null, null, "Режим работы кассы(код)", null, SqlTypeCode.Auto, NBOOL.Null, NBOOL.Null, "mode_name")]
+        [DMColumn(null, null, DMVisualizationLevel.Administration, null, null, null)]
         public EntityMasterReference<int, PSDBModeTypeRecord> _Mode { get; set; }
 
         public PSDBModeType Mode
@@ -690,8 +690,8 @@ namespace PSSDB
         }
 
         [DMMasterReference("currency", "currency", "Валюта", null, 0, true, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public EntityMasterReference<int, PSDBCurrencyTypeRecord> _Currency { get; set; }
 
         public PSDBCurrencyType Currency
@@ -701,8 +701,8 @@ namespace PSSDB
         }
 
         [DMMasterReference("edit_type", "edit_type", "Тип редактирования", null, 0, true, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public EntityMasterReference<int, PSDBEditTypeRecord> _EditType { get; set; }
 
         public PSDBEditType EditType
@@ -712,8 +712,8 @@ namespace PSSDB
         }
 
         [DMMasterReference("box_type", "box_type", "Тип упаковки", null, 0, true, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public EntityMasterReference<int, PSDBBoxTypeRecord> _BoxType { get; set; }
 
         public PSDBBoxType BoxType
@@ -723,8 +723,8 @@ namespace PSSDB
         }
 
         [DMMasterReference("service_code", "service_code", "Код услуги", null, 0, true, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public EntityMasterReference<int, PSDBServiceCodeRecord> _ServiceCode { get; set; }
 
         public PSDBServiceType ServiceCode
@@ -734,8 +734,8 @@ namespace PSSDB
         }
 
         [DMMasterReference("promo_type", "promo_type", "Тип промо на товар", null, 0, true, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public EntityMasterReference<int, PSDBPromoTypeRecord> _PromoType { get; set; }
 
         public PSDBPromoType PromoType
@@ -745,8 +745,8 @@ namespace PSSDB
         }
 
         [DMMasterReference("inspection_type", "inspection_type", "Тип приемки", null, 0, true, false, false, false, false,
-            NBOOL.False, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Normal, null, null, null)]
+            NBOOL.False, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Administration, null, null, null)]
         public EntityMasterReference<int, PSDBInspectionTypeRecord> _InspectionType { get; set; }
 
         public PSDBInspectionType InspectionType
@@ -756,8 +756,8 @@ namespace PSSDB
         }
 
         [DMMasterReference("cash_type", "cash_type", "Идентификатор модели", null, 0, true, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public EntityMasterReference<int, PSDBModelIDRecord> _ModelType { get; set; }
 
         public PSDBModelType ModelType
@@ -767,8 +767,8 @@ namespace PSSDB
         }
 
         [DMMasterReference("device", "device", "Тип внешнего устройства", null, 0, true, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Normal, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Administration, null, null, null)]
         public EntityMasterReference<int, PSDBDeviceRecord> _Device { get; private set; }
 
         public PSDBDeviceType DeviceType
@@ -778,8 +778,8 @@ namespace PSSDB
         }
 
         [DMMasterReference("source", "source", "Тип источника данных", null, 0, true, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Normal, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Administration, null, null, null)]
         public EntityMasterReference<int, PSDBSourceRecord> _Source { get; private set; }
 
         public PSDBSourceType SourceType
@@ -789,8 +789,8 @@ namespace PSSDB
         }
 
         [DMMasterReference("point_type", "point_type", "Тип поста", null, 0, true, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public EntityMasterReference<int, PSDBPointTypeRecord> _PointType { get; private set; }
 
         public PSDBPointType PointType
@@ -799,8 +799,8 @@ namespace PSSDB
             set { _PointType.TypedKey = (int)value; }
         }
         [DMMasterReference("actdiff_type", "actdiff_type", "Тип акта", null, 0, true, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Normal, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Administration, null, null, null)]
         public EntityMasterReference<int, PSDBActDiffRecord> _ActDiff { get; private set; }
 
         public PSDBActDiffType ActDiffType
@@ -810,8 +810,8 @@ namespace PSSDB
         }
 
         [DMMasterReference("key_state", "key_state", "Положение ключа", null, 0, true, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, null, null, null, null, SqlTypeCode.Default, NBOOL.NotSet, NBOOL.NotSet, "key_state_name")]
-        [DMColumn(null, null, DMVisualizationLevel.Normal, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, null, null, null, null, SqlTypeCode.Auto, NBOOL.Null, NBOOL.Null, "key_state_name")]
+        [DMColumn(null, null, DMVisualizationLevel.Administration, null, null, null)]
         public EntityMasterReference<int,PSDBKeyStateRecord> _KeyState { get; set; } 
 
         public PSDBKeyState KeyState
@@ -823,7 +823,7 @@ namespace PSSDB
 		private PSReferenceLookup<int,PSDBKeyStateRecord> f_lookup_key_state_name;
 
 		[DMLookup("key_state->name", "key_state_name", "Положение ключа(название)",null)]
-		[DMColumn(null, null, DMVisualizationLevel.Complex, "Положение ключа", null, null)]
+		[DMColumn(null, null, DMVisualizationLevel.Standart, "Положение ключа", null, null)]
 		public string KeyStateName
 		{
 			get { return f_lookup_key_state_name.Value; }
@@ -835,13 +835,13 @@ namespace PSSDB
         #region Простые поля, не относящиеся к справочникам
 
         [DMDataField("date", "Дата", null, 0, false, false, false, false, false, true,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, "Диапазон дат", null, null, null)]
-        [DMColumn(null, "dd.MM.yyyy HH:mm:ss", DMVisualizationLevel.Extended, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, "Диапазон дат", null, null, null)]
+        [DMColumn(null, "dd.MM.yyyy HH:mm:ss", DMVisualizationLevel.VisitCard, null, null, null)]
         public DateTime Date { get; set; }
 
         [DMMasterReference("oper", "oper", "Тип операции", null, 0, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, "Тип операции", null, "Тип операции(код)", null, SqlTypeCode.Default, NBOOL.False, NBOOL.NotSet, "oper_name")]
-        [DMColumn(null, null, DMVisualizationLevel.Normal, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, "Тип операции", null, "Тип операции(код)", null, SqlTypeCode.Auto, NBOOL.False, NBOOL.Null, "oper_name")]
+        [DMColumn(null, null, DMVisualizationLevel.Administration, null, null, null)]
         public EntityMasterReference<int, PSDBOper> Oper { get; private set; }
 
         public OperType OperType
@@ -851,13 +851,13 @@ namespace PSSDB
         }
 
         [DMMasterReference("cash", "cash_id", "Идентификатор кассы", null, 0, false, false, false, false, false,
-            NBOOL.False, NBOOL.True, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, "Касса", null, null, null, SqlTypeCode.Default, NBOOL.False, NBOOL.NotSet, "cash_no")]
-        [DMColumn(null, null, DMVisualizationLevel.Normal, null, null, null)]
+            NBOOL.False, NBOOL.True, NBOOL.Null, NBOOL.Null, NBOOL.Null, "Касса", null, null, null, SqlTypeCode.Auto, NBOOL.False, NBOOL.Null, "cash_no")]
+        [DMColumn(null, null, DMVisualizationLevel.Administration, null, null, null)]
         public EntityMasterReference<Guid, PSDBCash> Cash { get; set; }
 
         [DMDataField("cash_no", "Код кассы", null, 0, false, false, false, false, false, false,
-            NBOOL.True, NBOOL.NotSet, NBOOL.True, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.True, NBOOL.Null, NBOOL.True, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public int CashNo
         {
             get
@@ -888,44 +888,44 @@ namespace PSSDB
         }
 
         [DMMasterReference("document", "document_id", "Идентификатор документа", null, 0, true, false, false, false, false,
-            NBOOL.True, NBOOL.NotSet, NBOOL.True, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Normal, null, null, null)]
+            NBOOL.True, NBOOL.Null, NBOOL.True, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Administration, null, null, null)]
         public EntityMasterReference<Guid, PSDBDocument> Document { get; set; }
 
         [DMDataField("document_number", "Номер документа", null, 32, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.True, NBOOL.True, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.True, NBOOL.True, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string DocumentNumber { get; set; }
 
         [DMDataField("fo_document_number", "Номер документа FO", null, 32, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.True, NBOOL.True, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.True, NBOOL.True, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string FODocumentNumber { get; set; }
 
         [DMDataField("fiscal_document_number", "Фискальный номер документа", null, 32, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.True, NBOOL.True, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.True, NBOOL.True, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string FiscalDocumentNumber { get; set; }
 
         [DMDataField("cashier_name", "Кассир", null, 255, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.True, NBOOL.True, NBOOL.NotSet, NBOOL.NotSet, "Имя кассира")]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.True, NBOOL.True, NBOOL.Null, NBOOL.Null, "Имя кассира")]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string CashierName { get; set; }
 
         [DMDataField("shift_number", "№ смены", null, 0, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.True, NBOOL.NotSet, NBOOL.True, NBOOL.NotSet, "№ смены")]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.True, NBOOL.Null, NBOOL.True, NBOOL.Null, "№ смены")]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public int? ShiftNumber { get; set; }
 
         [DMDataField("sorter", "Индексатор", null, 0, false, false, false, false, false, false,
-            NBOOL.True, NBOOL.NotSet, NBOOL.True, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Invisible, null, null, null)]
+            NBOOL.True, NBOOL.Null, NBOOL.True, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.System, null, null, null)]
         public long Sorter { get; set; }
 
         [DMDataField("position", "Позиция", null, 0, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.True,
-            NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.True,
+            NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public int? Position { get; set; }
 
         public int GetPosition(object caller = null)
@@ -942,18 +942,18 @@ namespace PSSDB
         }
 
         [DMDataField("bar_code", "Штрих-код", null, 15, true, false, false, false, false, false,
-          NBOOL.NotSet, NBOOL.NotSet, NBOOL.True, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Maximum, null, null, null)]
+          NBOOL.Null, NBOOL.Null, NBOOL.True, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Compact, null, null, null)]
         public string BarCode { get; set; }
 
         [DMDataField("name", "Наименование товара", null, 255, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.True, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Extended, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.True, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.VisitCard, null, null, null)]
         public string Name { get; set; }
 
         [DMDataField("price", "Цена", null, 0, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.True, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, "F2", DMVisualizationLevel.Maximum, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.True, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, "F2", DMVisualizationLevel.Compact, null, null, null)]
         public decimal? Price { get; set; }
 
         public decimal GetPrice(object caller = null)
@@ -966,8 +966,8 @@ namespace PSSDB
         }
 
         [DMDataField("quantity", "Количество", null, 0, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.True, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, "F4", DMVisualizationLevel.Maximum, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.True, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, "F4", DMVisualizationLevel.Compact, null, null, null)]
         public decimal? Quantity { get; set; }
 
         public decimal GetQuantity(object caller = null)
@@ -980,8 +980,8 @@ namespace PSSDB
         }
 
         [DMDataField("total", "Всего", null, 0, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.True, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, "F2", DMVisualizationLevel.Extended, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.True, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, "F2", DMVisualizationLevel.VisitCard, null, null, null)]
         public decimal? Total { get; set; }
 
         public decimal GetTotal(object caller = null)
@@ -998,151 +998,151 @@ namespace PSSDB
         }
 
         [DMDataField("total_doc", "Всего по документу", null, 0, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.True, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, "F2", DMVisualizationLevel.Maximum, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.True, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, "F2", DMVisualizationLevel.Compact, null, null, null)]
         public decimal? TotalDoc { get; set; }
 
         [DMDataField("payment", "Оплата", null, 0, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, "F2", DMVisualizationLevel.Maximum, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, "F2", DMVisualizationLevel.Compact, null, null, null)]
         public decimal? Payment { get; set; }
 
         [DMDataField("payback", "Сдача", null, 0, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, "F2", DMVisualizationLevel.Maximum, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, "F2", DMVisualizationLevel.Compact, null, null, null)]
         public decimal? Payback { get; set; }
 
         [DMDataField("discount", "Скидка", null, 0, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, "F2", DMVisualizationLevel.Maximum, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, "F2", DMVisualizationLevel.Compact, null, null, null)]
         public decimal? Discount { get; set; }
 
         [DMDataField("discount_code", "Код скидки", null, 0, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public int? DiscountCode { get; set; }
 
         [DMDataField("weight_netto", "Вес нетто, кг.", null, 0, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.True, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, "F4", DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.True, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, "F4", DMVisualizationLevel.Standart, null, null, null)]
         public decimal? WeightNetto { get; set; }
 
         [DMDataField("weight_tara", "Вес тары, кг.", null, 0, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.True, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, "F4", DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.True, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, "F4", DMVisualizationLevel.Standart, null, null, null)]
         public decimal? WeightTara { get; set; }
 
         [DMDataField("weight_total", "Вес, кг.", null, 0, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.True, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, "F4", DMVisualizationLevel.Maximum, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.True, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, "F4", DMVisualizationLevel.Compact, null, null, null)]
         public decimal? WeightTotal { get; set; }
 
         [DMDataField("card_number", "Номер карты", null, 50, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.False,
-            NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.False,
+            NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string CardNumber { get; set; }
 
         [DMDataField("card_holder_name", "Держатель карты", null, 255, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet,
-            NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null,
+            NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string CardHolderName { get; set; }
 
         [DMDataField("certificate_number", "№ сертификата", null, 50, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.True, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.True, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string CertificateNumber { get; set; }
 
         [DMDataField("device_data", "Данные внешнего устройства", null, 255, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.True,
-            NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.True,
+            NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string DeviceData { get; set; }
 
         [DMDataField("block_number", "Блок", null, 0, true, false, false, false, false, false,
-            NBOOL.True, NBOOL.NotSet, NBOOL.True, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.True, NBOOL.Null, NBOOL.True, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public int? BlockNumber { get; set; }
 
         [DMDataField("scan_time", "Время сканирования", null, 0, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, @"h\:mm\:ss\.fff", DMVisualizationLevel.Maximum, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, @"h\:mm\:ss\.fff", DMVisualizationLevel.Compact, null, null, null)]
         public TimeSpan? ScanTime { get; set; }
 
         [DMDataField("text", "Текст", null, 4086, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.True,
-            NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.True,
+            NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string Text { get; set; }
 
         [DMDataField("old_value", "Предыдущее значение", null, 2048, true, false, false, false, false, false,
-            NBOOL.True, NBOOL.NotSet, NBOOL.True,
-            NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.True, NBOOL.Null, NBOOL.True,
+            NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string OldValue { get; set; }
 
 
         [DMDataField("current_value", "Текущее значение", null, 2048, true, false, false, false, false, false,
-           NBOOL.True, NBOOL.NotSet, NBOOL.True,
-           NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+           NBOOL.True, NBOOL.Null, NBOOL.True,
+           NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string CurrentValue { get; set; }
 
         #endregion
 
         #region Переносимые из sh_spv
         [DMDataField("plt_exst_old", "Наличие (old)", null, 5, true, false, false, false, false, false,
-        NBOOL.True, NBOOL.NotSet, NBOOL.True,
-        NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+        NBOOL.True, NBOOL.Null, NBOOL.True,
+        NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string PltExistOld { get; set; }
 
         [DMDataField("plt_exst_new", "Наличие", null, 5, true, false, false, false, false, false,
-        NBOOL.True, NBOOL.NotSet, NBOOL.True,
-        NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+        NBOOL.True, NBOOL.Null, NBOOL.True,
+        NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string PltExistNew { get; set; }
 
         [DMDataField("plt_diff_old", "Расхождение (old)", null, 5, true, false, false, false, false, false,
-        NBOOL.True, NBOOL.NotSet, NBOOL.True,
-        NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+        NBOOL.True, NBOOL.Null, NBOOL.True,
+        NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string PltDiffOld { get; set; }
 
         [DMDataField("plt_diff_new", "Расхождение", null, 5, true, false, false, false, false, false,
-        NBOOL.True, NBOOL.NotSet, NBOOL.True,
-        NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+        NBOOL.True, NBOOL.Null, NBOOL.True,
+        NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string PltDiffNew { get; set; }
 
         [DMDataField("plt_wreck_old", "Развал (old)", null, 5, true, false, false, false, false, false,
-        NBOOL.True, NBOOL.NotSet, NBOOL.True,
-        NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+        NBOOL.True, NBOOL.Null, NBOOL.True,
+        NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string PltWreckOld { get; set; }
 
         [DMDataField("plt_wreck_new", "Развал", null, 5, true, false, false, false, false, false,
-        NBOOL.True, NBOOL.NotSet, NBOOL.True,
-        NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+        NBOOL.True, NBOOL.Null, NBOOL.True,
+        NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string PltWreckNew { get; set; }
 
         [DMDataField("plt_open_old", "Вскрытие (old)", null, 5, true, false, false, false, false, false,
-        NBOOL.True, NBOOL.NotSet, NBOOL.True,
-        NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+        NBOOL.True, NBOOL.Null, NBOOL.True,
+        NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string PltOpenOld { get; set; }
 
         [DMDataField("plt_open_new", "Вскрытие", null, 5, true, false, false, false, false, false,
-        NBOOL.True, NBOOL.NotSet, NBOOL.True,
-        NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+        NBOOL.True, NBOOL.Null, NBOOL.True,
+        NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string PltOpenNew { get; set; }
 
         [DMDataField("quantity_old", "Количество (old)", null, 0, true, false, false, false, false, false,
-        NBOOL.True, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+        NBOOL.True, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public decimal? QuantityOld { get; set; }
 
         #endregion
@@ -1150,148 +1150,148 @@ namespace PSSDB
         #region Переносимые из computers eqp_barcode_labels при IsBC = 1
 
         [DMDataField("plt_code", "SSCC код паллеты", null, 32, true, false, false, false, false, false,
-        NBOOL.NotSet, NBOOL.False, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, "SSCC код паллеты")]
-        [DMColumn(null, null, DMVisualizationLevel.Maximum, null, null, null)]
+        NBOOL.Null, NBOOL.False, NBOOL.Null, NBOOL.Null, NBOOL.Null, "SSCC код паллеты")]
+        [DMColumn(null, null, DMVisualizationLevel.Compact, null, null, null)]
         public string PalletSSCC { get; set; }
 
         [DMDataField("plt_id", "Код паллеты", null, 32, true, false, false, false, false, false,
-        NBOOL.True, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Maximum, null, null, null)]
+        NBOOL.True, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Compact, null, null, null)]
         public string PalletID { get; set; }
 
         [DMDataField("plt_uncounted", "Непросчитанные паллеты", null, 256, true, false, false, false, false, false,
-        NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Maximum, null, null, null)]
+        NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Compact, null, null, null)]
         public string PalletUncounted { get; set; }
 
         [DMDataField("num_pd", "Номер П.Д.", null, 32, true, false, false, false, false, false,
-        NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Maximum, null, null, null)]
+        NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Compact, null, null, null)]
         public string NumberPD { get; set; }
 
         [DMDataField("shipper_id", "Код поставщика", null, 32, true, false, false, false, false, false,
-        NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Maximum, null, null, null)]
+        NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Compact, null, null, null)]
         public string ShipperID { get; set; }
 
         [DMDataField("retailer", "Наименование торгового предприятия", null, 255, true, false, false, false, false, false,
-        NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Normal, null, null, null)]
+        NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Administration, null, null, null)]
         public string Retailer { get; set; }
 
         [DMDataField("cell_num", "Номер ячейки", null, 10, true, false, false, false, false, false,
-        NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+        NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string CellNum { get; set; }
 
         [DMDataField("box_num", "Номер короба", null, 20, true, false, false, false, false, false,
-        NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+        NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string BoxNum { get; set; }
 
         [DMDataField("ean", "EAN", null, 20, true, false, false, false, false, false,
-        NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+        NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string EAN { get; set; }
 
         [DMDataField("article", "Артикул", null, 20, true, false, false, false, false, false,
-        NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+        NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string Article { get; set; }
 
         [DMDataField("size", "Размер", null, 3, true, false, false, false, false, false,
-        NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+        NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string Size { get; set; }
 
         [DMDataField("pack_no", "Номер упак. листа", null, 20, true, false, false, false, false, false,
-        NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+        NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string PackNo { get; set; }
 
         [DMDataField("site_order", "Номер заказа на сайте", null, 20, true, false, false, false, false, false,
-        NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+        NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string SiteOrder { get; set; }
 
         [DMDataField("num", "Порядковый номер", null, 0, true, false, false, false, false, false,
-        NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+        NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public int? Number { get; set; }
 
         [DMDataField("rfid", "RFID", null, 255, true, false, false, false, false, false,
-        NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+        NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string RFID { get; set; }
 
         #endregion
 
         [DMDataField("client_id", "ID Клиента", null, 16, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet,
-            NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null,
+            NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string ClientID { get; set; }
 
         [DMDataField("client_name", "ФИО клиента", null, 128, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet,
-            NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null,
+            NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string ClientName { get; set; }
 
         [DMDataField("error_code", "Код ошибки", null, 0, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public int? ErrorCode { get; set; }
 
         [DMDataField("sum_return", "Сумма возвратов", null, 0, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public decimal? SumReturn { get; set; }
 
         [DMDataField("sum_bonus", "Сумма  в бонусах", null, 0, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public decimal? SumBonus { get; set; }
 
         [DMDataField("inn", "ИНН", null, 0, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public int? INN { get; set; }
 
         [DMDataField("limit_out", "Превышение лимита", null, 0, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public int? LimitOut { get; set; }
 
         [DMDataField("cash_box_amount", "Сумма в кассе", null, 0, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public decimal? CashBoxAmount { get; set; }
 
         [DMDataField("cash_box_difference", "Разница с отчетом", null, 0, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public decimal? CashBoxDifference { get; set; }
 
         [DMDataField("cash_register_mode", "Тип регистрации", null, 0, true, false, false, false, false, false,
             NBOOL.True, NBOOL.True, NBOOL.True, NBOOL.True, NBOOL.True)]
-        [DMColumn(null, null, DMVisualizationLevel.Normal, null, null, null)]
+        [DMColumn(null, null, DMVisualizationLevel.Administration, null, null, null)]
         public int? CashRegisterMode { get; set; }
 
         [DMDataField("key_code", "Код клавиши", null, 0, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public int? KeyCode { get; set; }
 
         [DMMasterReference("oper", "denied_oper", "Тип отказанной операции", null, 0, true, false, false, true, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, NBOOL.NotSet, "Тип отказанной операции", null, "Тип отказанной операции(код)", null, SqlTypeCode.Default, NBOOL.NotSet, NBOOL.NotSet, "denied_oper_name")]
-        [DMColumn(null, null, DMVisualizationLevel.Normal, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, "Тип отказанной операции", null, "Тип отказанной операции(код)", null, SqlTypeCode.Auto, NBOOL.Null, NBOOL.Null, "denied_oper_name")]
+        [DMColumn(null, null, DMVisualizationLevel.Administration, null, null, null)]
         public EntityMasterReference<int, PSDBOper> DeniedOper { get; private set; }
 
         private string f_denied_oper_name;
 
         [DMLookup("denied_oper->name", null)]
-        [DMColumn("denied_oper_name", null, DMVisualizationLevel.Complex, "Тип отказанной операции", null, "Тип отказанной операции(название)")]
+        [DMColumn("denied_oper_name", null, DMVisualizationLevel.Standart, "Тип отказанной операции", null, "Тип отказанной операции(название)")]
         public string DeniedOperName
         {
             get
@@ -1320,8 +1320,8 @@ namespace PSSDB
         }
 
         [DMDataField("extra_info", "Дополнительная информация", null, 1024, true, false, false, false, false, false,
-            NBOOL.NotSet, NBOOL.NotSet, NBOOL.True, NBOOL.NotSet, NBOOL.NotSet)]
-        [DMColumn(null, null, DMVisualizationLevel.Complex, null, null, null)]
+            NBOOL.Null, NBOOL.Null, NBOOL.True, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
         public string ExtraInfo { get; set; }
 
         /// <summary>
@@ -1360,27 +1360,27 @@ namespace PSSDB
         #region Риск
 
         [DMLookup("oper->risk", "risk", "Риск", null)]
-        [DMColumn(null, null, DMVisualizationLevel.Normal, null, null, null)]
+        [DMColumn(null, null, DMVisualizationLevel.Administration, null, null, null)]
         public int RiskCode { get; private set; }
 
         [DMLookup("oper->risk->back_color", "risk_back_color", "Цвет фона(целочисленный)", null)]
-        [DMColumn(null, null, DMVisualizationLevel.Invisible, null, null, null)]
+        [DMColumn(null, null, DMVisualizationLevel.System, null, null, null)]
         public int DB_RiskBackColor { get; private set; }
 
         [DMLookup("oper->risk->fore_color", "risk_fore_color", "Цвет(целочисленный)", null)]
-        [DMColumn(null, null, DMVisualizationLevel.Invisible, null, null, null)]
+        [DMColumn(null, null, DMVisualizationLevel.System, null, null, null)]
         public int DB_RiskForeColor { get; private set; }
 
         [DMLookup("good_code->main_group->back_color", "good_back_color", "Цвет фона", null)]
-        [DMColumn(null, null, DMVisualizationLevel.Invisible, null, null, null)]
+        [DMColumn(null, null, DMVisualizationLevel.System, null, null, null)]
         public int DB_GoodBackColor { get; private set; }
 
         [DMLookup("good_code->main_group->fore_color", "good_fore_color", "Цвет", null)]
-        [DMColumn(null, null, DMVisualizationLevel.Invisible, null, null, null)]
+        [DMColumn(null, null, DMVisualizationLevel.System, null, null, null)]
         public int DB_GoodForeColor { get; private set; }
 
         [DMLookup("oper->risk->priority", "risk_priority", "Риск", null)]
-        [DMColumn(null, null, DMVisualizationLevel.Normal, null, null, null)]
+        [DMColumn(null, null, DMVisualizationLevel.Administration, null, null, null)]
         public int RiskLevel { get; private set; }
 
         /// <summary>
@@ -1388,7 +1388,7 @@ namespace PSSDB
         /// </summary>
         private int f_cash_no = int.MinValue;
 
-        [DMColumn(null, null, DMVisualizationLevel.Invisible, null, null, null)]
+        [DMColumn(null, null, DMVisualizationLevel.System, null, null, null)]
         public Color BackColor
         {
             // The displayed background comes from the risk colour only. The goods colour is stored
@@ -1403,7 +1403,7 @@ namespace PSSDB
             }
         }
 
-        [DMColumn(null, null, DMVisualizationLevel.Invisible, null, null, null)]
+        [DMColumn(null, null, DMVisualizationLevel.System, null, null, null)]
         public Color ForeColor
         {
             get { return ColorTools.ToColor(DB_RiskForeColor); }

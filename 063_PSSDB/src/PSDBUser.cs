@@ -20,35 +20,35 @@ namespace PSSDB
     /// Код доступа к системе
     /// </summary>
     [DMDataField("login", "Логин", null, 255, false, false, false, false, true, false)]
-    [DMColumn(null, null, DMVisualizationLevel.Standard, null, null, null)]
+    [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
     public string Login { get; set; }
 
     /// <summary>
     /// Авто вход
     /// </summary>
     [DMDataField("auto_login", "Авто вход", null, 0, false, false, false, false, false, false)]
-    [DMColumn(null, null, DMVisualizationLevel.Standard, null, null, null)]
+    [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
     public bool AutoLogin { get; set; }
 
     /// <summary>
     /// Имя пользователя
     /// </summary>
     [DMDataField("name", "Имя", null, 512, false, false, false, false, false, false)]
-    [DMColumn(null, null, DMVisualizationLevel.Standard, null, null, null)]
+    [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
     public string Name { get; set; }
 
     /// <summary>
     /// Роль пользователя
     /// </summary>
     [DMMasterReference("role", "role", "Код роли", null, 0, false, false, false, false, false)]
-    [DMColumn(null, null, DMVisualizationLevel.Readonly, null, null, null)]
+    [DMColumn(null, null, DMVisualizationLevel.Administration, null, null, null)]
     public EntityMasterReference<Int32, PSDBRole> Role { get; private set; }
 
     /// <summary>
     /// Имя роли пользователя
     /// </summary>
     [DMLookup("role->name", "role_name", "Наименование роли", null)]
-    [DMColumn(null, null, DMVisualizationLevel.Informative, null, null, null)]
+    [DMColumn(null, null, DMVisualizationLevel.Standart, null, null, null)]
     public string RoleName { get; private set; }
 
     /// <summary>

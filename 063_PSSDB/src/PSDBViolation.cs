@@ -30,28 +30,28 @@ namespace PSSDB
         /// <summary>
         /// Дата нарушения
         /// </summary>
-        [DMDataField("date", "Дата", Order = 0, Filter = FilterType.FullDateRange, LookupName = "Диапазон дат")]
-        [DMColumn(Indexing = DMIndexing.Descending, Format = "dd.MM.yyyy HH:mm:ss", VisualizationLevel = DMVisualizationLevel.All)]
+        [DMDataField("date", "Дата", IncludeToFilters: NBOOL.True, FilterName: "Диапазон дат")]
+        [DMColumn(string_format: "dd.MM.yyyy HH:mm:ss", visualization_level: DMVisualizationLevel.VisitCard)]
         public DateTime Date { get; set; }
 
         /// <summary>
         /// Наименование типа нарушения
         /// </summary>
-        [DMDataField("name", "Наименование", Size = 255, SearchOnline = true, SearchFastText = true, Order = 2)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.All)]
+        [DMDataField("name", "Наименование", length: 255)]
+        [DMColumn(visualization_level: DMVisualizationLevel.VisitCard)]
         public String Name { get; set; }
 
         /// <summary>
         /// Признак обновленности события
         /// </summary>
-        [DMDataField("updated", "Обновлено", IsNullable = false, Order = -1)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Normal)]
+        [DMDataField("updated", "Обновлено", allow_nulls: false)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Administration)]
         public Boolean IsUpdated { get; set; }
 
         /// <summary>
         /// Список id, разделенный пробелами или зяпятыми или ;
         /// </summary>
-        [DMDataField("related_transactions", "Связанные события", Size = 1024, IsNullable = true, Order = -1)]
+        [DMDataField("related_transactions", "Связанные события", length: 1024, allow_nulls: true)]
         [DMColumn]
         public String RelatedTransactionsID { get; private set; }
 
@@ -84,17 +84,16 @@ namespace PSSDB
         }
 
 
-        [DMDataField("comment", "Комментарий", Size = 4086, IsNullable = true, SearchFastText=true,Order = -1)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Extended)]
+        [DMDataField("comment", "Комментарий", length: 4086, allow_nulls: true)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Standart)]
         public String Comment { get; set; }
 
         /// <summary>
         /// Статус (код)
         /// </summary>
-        [DMDataField("state", "Статус(код)", Order = -1, NotSaveRecord = true,
-            LookupName = "Статус тревожного события", FilterCaption = "Статус",
-            Filter = FilterType.Custom, FilterFieldType = "PSClient2.ViolationStateFilter")]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Normal)]
+        [DMDataField("state", "Статус(код)", FilterName: "Статус тревожного события", ColumnName: "Статус",
+            IncludeToFilters: NBOOL.True, special_filter: "PSClient2.ViolationStateFilter")]
+        [DMColumn(visualization_level: DMVisualizationLevel.Administration)]
         public Int32 DB_State { get; set; }
 
         /// <summary>
@@ -117,7 +116,7 @@ namespace PSSDB
         /// <summary>
         /// Статус (название)
         /// </summary>
-        [DMColumn("state_name", Header = "Статус", Alias = "Статус(название)", VisualizationLevel = DMVisualizationLevel.All)]
+        [DMColumn("state_name", friendly_name: "Статус", select_name: "Статус(название)", visualization_level: DMVisualizationLevel.VisitCard)]
         public String StateName
         {
             get
@@ -129,10 +128,9 @@ namespace PSSDB
         /// <summary>
         /// Состояние (код)
         /// </summary>
-        [DMDataField("resolve", "Состояние(код)", Order = -1, NotSaveRecord = true,
-            LookupName = "Состояние тревожного события", FilterCaption = "Состояние",
-            Filter = FilterType.Custom, FilterFieldType = "PSClient2.ViolationResolveFilter")]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Normal)]
+        [DMDataField("resolve", "Состояние(код)", FilterName: "Состояние тревожного события", ColumnName: "Состояние",
+            IncludeToFilters: NBOOL.True, special_filter: "PSClient2.ViolationResolveFilter")]
+        [DMColumn(visualization_level: DMVisualizationLevel.Administration)]
         public Int32 VResolve { get; set; }
 
         /// <summary>
@@ -155,7 +153,7 @@ namespace PSSDB
         /// <summary>
         /// Состояние (название)
         /// </summary>
-        [DMColumn("resolve_name", Header = "Состояние", Alias = "Состояние(название)", VisualizationLevel = DMVisualizationLevel.All)]
+        [DMColumn("resolve_name", friendly_name: "Состояние", select_name: "Состояние(название)", visualization_level: DMVisualizationLevel.VisitCard)]
         public String ResolveName
         {
             get
@@ -167,63 +165,61 @@ namespace PSSDB
         /// <summary>
         /// Идентификатор типа нарушения
         /// </summary>
-        [DMMasterReference("violation_type", "type", FilterFieldName = "type_name",
-            LookupName = "Тип тревожного события", FilterCaption = "Код типа", Alias = "Тип(код)")]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Normal)]
+        [DMMasterReference("violation_type", "type", name_column: "type_name",
+            FilterName: "Тип тревожного события", ColumnName: "Код типа", SelectColumnName: "Тип(код)")]
+        [DMColumn(visualization_level: DMVisualizationLevel.Administration)]
         public EntityMasterReference<Int32, PSDBViolationType> ViolationType { get; private set; }
 
         /// <summary>
         /// Наименование типа нарушения
         /// </summary>
-        [DMLookup("type->name", "type_name", Alias = "Тип(название)")]
-        [DMColumn(Header = "Тип", VisualizationLevel = DMVisualizationLevel.Details)]
+        [DMLookup("type->name", "type_name", friendly_name: "Тип(название)")]
+        [DMColumn(friendly_name: "Тип", visualization_level: DMVisualizationLevel.Compact)]
         public String TypeName { get; private set;}
 
         /// <summary>
         /// Кассовый аппарат
         /// </summary>
-        [DMMasterReference("cash", "cash_id", AllowNulls = false,
-            LookupName = "Касса", Alias = "Идентификатор кассы", FilterFieldName = "cash_no")]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Normal)]
+        [DMMasterReference("cash", "cash_id", allow_nulls: false,
+            FilterName: "Касса", SelectColumnName: "Идентификатор кассы", name_column: "cash_no")]
+        [DMColumn(visualization_level: DMVisualizationLevel.Administration)]
         public EntityMasterReference<Guid, PSDBCash> Cash { get; set; }
 
         /// <summary>
         /// Номер кассы
         /// </summary>
-        [DMLookup("cash_id->code", "cash_no", Alias = "Касса", InitField = true)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.All)]
+        [DMLookup("cash_id->code", "cash_no", friendly_name: "Касса")]
+        [DMColumn(visualization_level: DMVisualizationLevel.VisitCard)]
         public Int32 CashNo { get; set; }
 
         /// <summary>
         /// Код кассира
         /// </summary>
-        [DMMasterReference("cashier", "cashier_code", Size=50, SearchFastText=true, SearchOnline=true,
-            AllowNulls = true, LookupName = "Кассир", FilterFieldName = "cashier_name",
-            Alias = "Код кассира")]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Extended)]
+        [DMMasterReference("cashier", "cashier_code", length: 50, allow_nulls: true, FilterName: "Кассир",
+            name_column: "cashier_name", SelectColumnName: "Код кассира")]
+        [DMColumn(visualization_level: DMVisualizationLevel.Standart)]
         public EntityMasterReference<String, PSDBCashier> Cashier { get; private set; }
 
         /// <summary>
         /// Имя кассира
         /// </summary>
-        [DMDataField("cashier_name", "Кассир", Size = 255, IsNullable = true,
-            SearchFastText = true, SearchOnline = true, Order = 4,
-            LookupName = "Имя кассира")]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Details)]
+        [DMDataField("cashier_name", "Кассир", length: 255, allow_nulls: true,
+            FilterName: "Имя кассира")]
+        [DMColumn(visualization_level: DMVisualizationLevel.Compact)]
         public String CashierName { get; set; }
 
         /// <summary>
         /// Идентификатор документа
         /// </summary>
-        [DMMasterReference("document", "document_id", DependsOn="Cashier",
-            Alias = "Идентификатор документа", AllowNulls = true, IgnoreField = true)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Normal)]
+        [DMMasterReference("document", "document_id", SelectColumnName: "Идентификатор документа",
+            allow_nulls: true)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Administration)]
         public EntityMasterReference<Guid, PSDBDocument> Document { get; set; }
 
         /// <summary>
         /// Сумма документа
         /// </summary>
-        [DMColumn("document_total", Header = "Сумма", VisualizationLevel = DMVisualizationLevel.Details)]
+        [DMColumn("document_total", friendly_name: "Сумма", visualization_level: DMVisualizationLevel.Compact)]
         public Decimal DocumentTotal
         {
             get
@@ -270,9 +266,9 @@ namespace PSSDB
         /// <summary>
         /// Идентификатор операции
         /// </summary>
-        [DMMasterReference("transaction", "transaction_id", Alias = "Идентификатор операции",
-            AllowNulls = true, IgnoreField = true, DependsOn="Cashier")]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Normal)]
+        [DMMasterReference("transaction", "transaction_id", SelectColumnName: "Идентификатор операции",
+            allow_nulls: true)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Administration)]
         public EntityMasterReference<Guid, PSDBTransaction> Transaction { get; set; }
 
         /// <summary>
@@ -295,35 +291,35 @@ namespace PSSDB
         /// <summary>
         /// Задает необходимость использования специальных цветов из типа события или от принадлежности к риску цвет
         /// </summary>
-        [DMLookup("type->special_colors", "special_colors", Alias = "Спец. цвета", Order=0)]
+        [DMLookup("type->special_colors", "special_colors", friendly_name: "Спец. цвета")]
         [DMColumn]
         public bool UseSpecialColors { get; set; }
 
         /// <summary>
         /// Целочисленное представление цвета фона
         /// </summary>
-        [DMLookup("type->back_color", "type_back_color", Alias = "Цвет фона(целочисленный)")]
+        [DMLookup("type->back_color", "type_back_color", friendly_name: "Цвет фона(целочисленный)")]
         [DMColumn]
         public Int32 DB_TypeBackColor { get; private set;}
 
         /// <summary>
         /// Целочисленное представление цвета текста
         /// </summary>
-        [DMLookup("type->fore_color", "type_fore_color", Alias = "Цвет(целочисленный)")]
+        [DMLookup("type->fore_color", "type_fore_color", friendly_name: "Цвет(целочисленный)")]
 		[DMColumn]
         public Int32 DB_TypeForeColor { get; private set;}
 
         /// <summary>
         /// Цвет фона (целочисленное)
         /// </summary>
-        [DMLookup("type->risk->back_color", "risk_back_color", Alias = "Цвет фона")]
+        [DMLookup("type->risk->back_color", "risk_back_color", friendly_name: "Цвет фона")]
         [DMColumn]
         public Int32 DB_RiskBackColor { get; private set;}
 
         /// <summary>
         /// Цвет текста (целочисленное)
         /// </summary>
-        [DMLookup("type->risk->fore_color", "risk_fore_color", Alias = "Цвет")]
+        [DMLookup("type->risk->fore_color", "risk_fore_color", friendly_name: "Цвет")]
         [DMColumn]
         public Int32 DB_RiskForeColor { get; private set;}
 
@@ -381,24 +377,23 @@ namespace PSSDB
         /// <summary>
         /// Идентификатор пользователя, определившего тревожное событие
         /// </summary>
-        [DMMasterReference("user", "user", AllowNulls = true, IsNullable = true,
-            Alias = "Пользователь", SearchFastText = false, SearchOnline = false, InitField = true,
-            FilterFieldName = "user_name")]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Normal)]
+        [DMMasterReference("user", "user", allow_nulls: true, SelectColumnName: "Пользователь",
+            name_column: "user_name")]
+        [DMColumn(visualization_level: DMVisualizationLevel.Administration)]
         public EntityMasterReference<Guid, PSDBUser> User { get; set; }
 
         /// <summary>
         /// Логин пользователя
         /// </summary>
-        [DMLookup("user->login", "user_login", Alias = "Логин", Order = 4)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Extended)]
+        [DMLookup("user->login", "user_login", friendly_name: "Логин")]
+        [DMColumn(visualization_level: DMVisualizationLevel.Standart)]
         public String UserLogin { get; private set; }
 
         /// <summary>
         /// Имя пользователя
         /// </summary>
-        [DMLookup("user->name", "user_name", Alias = "Пользователь", Order = 5)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Extended)]
+        [DMLookup("user->name", "user_name", friendly_name: "Пользователь")]
+        [DMColumn(visualization_level: DMVisualizationLevel.Standart)]
         public String UserName { get; private set; }
 
         #endregion
@@ -406,8 +401,8 @@ namespace PSSDB
         /// <summary>
         /// Код риска
         /// </summary>
-        [DMLookup("type->risk", "risk_code", Alias = "Риск")]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Normal)]
+        [DMLookup("type->risk", "risk_code", friendly_name: "Риск")]
+        [DMColumn(visualization_level: DMVisualizationLevel.Administration)]
         public Int32 Risk { get; set; }
 
         /// <summary>

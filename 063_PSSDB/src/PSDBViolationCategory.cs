@@ -11,7 +11,7 @@ namespace PSSDB
     /// Отображение таблицы категории нарушений
     /// </summary>
     [DMRecord("violation_category", "Категории нарушений")]
-    [DMIndex("name", IsUnique = true)]
+    [DMIndex("name", is_unique: true)]
     public class PSDBViolationCategory : PSDBIntRecord, IPSNamedItem
     {
         #region Поля
@@ -19,8 +19,8 @@ namespace PSSDB
         /// <summary>
         /// Имя категории
         /// </summary>
-        [DMDataField("name", "Наименование", Size = 255)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.All)]
+        [DMDataField("name", "Наименование", length: 255)]
+        [DMColumn(visualization_level: DMVisualizationLevel.VisitCard)]
         public String Name { get; set; }
 
         /// <summary>

@@ -1,4 +1,3 @@
-using PSIUtils;
 using PS3Intrf;
 using TORDENO.DataModel;
 using LORSAVIO;

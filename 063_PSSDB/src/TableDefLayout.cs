@@ -18,7 +18,7 @@ namespace PSSDB
 		/// Группа раскладок.
 		/// </summary>
 		[DMMasterReference("layout_group", "layout_group", "Группа раскладок")]
-		[DMColumn(Level = DMVisualizationLevel.never)]
+		[DMColumn(visualization_level: DMVisualizationLevel.System)]
 		public EntityMasterReference<Guid, PSDBLayoutGroup> LayoutGroup { get; private set; }
 
 		/// <summary>
@@ -26,12 +26,12 @@ namespace PSSDB
 		/// Под этим именем она видна в списке раскладок группы.
 		/// Данное наименование обязательно и должно быть уникальным в группе.
 		/// </summary>
-		[DMDataField("name", "Наименование", DataSize = 0x100, IsNotNull = true)]
-		[DMColumn(Level = DMVisualizationLevel.mandatory)]
+		[DMDataField("name", "Наименование", length: 0x100, allow_nulls: false)]
+		[DMColumn(visualization_level: DMVisualizationLevel.Compact)]
 		public string Name { get; set; }
 
 		[DMDataField("width", "Ширина")]
-		[DMColumn(Level = DMVisualizationLevel.mandatory)]
+		[DMColumn(visualization_level: DMVisualizationLevel.Compact)]
 		public int Width
 		{
 			get { return f_width; }
@@ -50,7 +50,7 @@ namespace PSSDB
 		}
 
 		[DMDataField("height", "Высота")]
-		[DMColumn(Level = DMVisualizationLevel.mandatory)]
+		[DMColumn(visualization_level: DMVisualizationLevel.Compact)]
 		public int Height
 		{
 			get { return f_height; }
@@ -69,7 +69,7 @@ namespace PSSDB
 		/// Локальный порядок сортировки.
 		/// </summary>
 		[DMDataField("sorter", "Порядок")]
-		[DMColumn(Level = DMVisualizationLevel.minimal)]
+		[DMColumn(visualization_level: DMVisualizationLevel.Administration)]
 		public int Sorter { get; set; }
 
 		/// <summary>
@@ -136,21 +136,21 @@ namespace PSSDB
 		/// Ссылка на головную раскладку.
 		/// </summary>
 		[DMMasterReference("layout", "layout", "Раскладка")]
-		[DMColumn(Level = DMVisualizationLevel.never)]
+		[DMColumn(visualization_level: DMVisualizationLevel.System)]
 		public EntityMasterReference<Guid, PSDBLayout> Layout { get; private set; }
 
 		[DMDataField("user", "Пользователь")]
-		[DMColumn(Level = DMVisualizationLevel.never)]
+		[DMColumn(visualization_level: DMVisualizationLevel.System)]
 		public Guid User { get; set; }
 
 		[DMDataField("version", "Версия")]
-		[DMColumn(Level = DMVisualizationLevel.mandatory)]
+		[DMColumn(visualization_level: DMVisualizationLevel.Compact)]
 		public int Version { get; set; }
 		
 		/// <summary>
 		/// The data blob is capped at 4086 bytes and, unlike the group data, is not marked big.
 		/// </summary>
-		[DMDataField("data", "Данные", DataSize = 4086)]
+		[DMDataField("data", "Данные", length: 4086)]
 		[DMColumn]
 		public byte[] Data { get; set; }
 

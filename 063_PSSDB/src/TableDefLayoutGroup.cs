@@ -10,7 +10,7 @@ namespace PSSDB
 	/// <summary>
 	/// Группа раскладок.
 	/// </summary>
-	[PSRefEditor(PSRefShowType.OwnForm, true, "PSClient2.Editors.LayoutGroupsEditor")]
+	[PSRefEditor(PSRefShowType.Grid, true, "PSClient2.Editors.LayoutGroupsEditor")]
 	[DMRecord("layout_group", "Группы раскладок")]
 	[DMIndex("pos_object;name", true)]
 	public class PSDBLayoutGroup : PSDBGUIDRecord, IPSNamedItem
@@ -19,7 +19,7 @@ namespace PSSDB
 		/// Пункт продаж.
 		/// </summary>
 		[DMMasterReference("pos_object", "pos_object", "Точка продаж")]
-		[DMColumn(Level = DMVisualizationLevel.never)]
+		[DMColumn(visualization_level: DMVisualizationLevel.System)]
 		public EntityMasterReference<int, PSDBPOSObject> POSObject { get; private set; }
 
 		/// <summary>
@@ -27,22 +27,22 @@ namespace PSSDB
 		/// Под этим именем он виден в списке раскладок.
 		/// Данное наименование обязательно и должно быть уникальным в пределах точки продаж.
 		/// </summary>
-		[DMDataField("name", "Наименование", DataSize = 0x100, IsNotNull = true)]
-		[DMColumn(Level = DMVisualizationLevel.mandatory)]
+		[DMDataField("name", "Наименование", length: 0x100, allow_nulls: false)]
+		[DMColumn(visualization_level: DMVisualizationLevel.Compact)]
 		public string Name { get; set; }
 
 		/// <summary>
 		/// Пользователь создавший раскладку.
 		/// </summary>
 		[DMDataField("user", "Пользователь")]
-		[DMColumn(Level = DMVisualizationLevel.never)]
+		[DMColumn(visualization_level: DMVisualizationLevel.System)]
 		public Guid User { get; set; }
 
 		/// <summary>
 		/// Доступно всем пользователям.
 		/// </summary>
 		[DMDataField("all_users", "Доступно всем")]
-		[DMColumn(Level = DMVisualizationLevel.common)]
+		[DMColumn(visualization_level: DMVisualizationLevel.Standart)]
 		public bool AllUsers { get; set; }
 
 		/// <summary>
@@ -79,7 +79,7 @@ namespace PSSDB
 		/// Отдельные камеры для группы.
 		/// </summary>
 		[DMDataField("individual_camaras", "Индивидуальные камеры")]
-		[DMColumn(Level = DMVisualizationLevel.common)]
+		[DMColumn(visualization_level: DMVisualizationLevel.Standart)]
 		public bool IndividualCameras { get; set; } = true;
 
 		/// <summary>
@@ -130,35 +130,35 @@ namespace PSSDB
 		/// Ссылка на головную раскладку (группу разкладок).
 		/// </summary>
 		[DMMasterReference("layout_group", "layout_group", "Группа раскладок")]
-		[DMColumn(Level = DMVisualizationLevel.never)]
+		[DMColumn(visualization_level: DMVisualizationLevel.System)]
 		public EntityMasterReference<Guid, PSDBLayoutGroup> LayoutGroup { get; private set; }
 
 		/// <summary>
 		/// Пользователь для которого создана данная запись с частными параметрами.
 		/// </summary>
 		[DMDataField("user", "Пользователь")]
-		[DMColumn(Level = DMVisualizationLevel.never)]
+		[DMColumn(visualization_level: DMVisualizationLevel.System)]
 		public Guid User { get; set; }
 
 		/// <summary>
 		/// Глобальный титрователь.
 		/// </summary>
 		[DMDataField("global_titler", "Глобальный титрователь")]
-		[DMColumn(Level = DMVisualizationLevel.minimal)]
+		[DMColumn(visualization_level: DMVisualizationLevel.Administration)]
 		public bool GlobalTitler { get; set; }
 
 		/// <summary>
 		/// Боковой титрователь.
 		/// </summary>
 		[DMDataField("corner_titler", "Боковой титрователь")]
-		[DMColumn(Level = DMVisualizationLevel.minimal)]
+		[DMColumn(visualization_level: DMVisualizationLevel.Administration)]
 		public bool CornerTitler { get; set; }
 
 		/// <summary>
 		/// Последняя раскладка.
 		/// </summary>
 		[DMDataField("last_layout", "Последняя раскладка")]
-		[DMColumn(Level = DMVisualizationLevel.never)]
+		[DMColumn(visualization_level: DMVisualizationLevel.System)]
 		public Guid LastLayout { get; set; }
 
 		/// <summary>
@@ -167,13 +167,13 @@ namespace PSSDB
 		/// чтобы на клиенте не идентифицировать его по XML, что может занимать много времени.
 		/// </summary>
 		[DMDataField("version", "Версия")]
-		[DMColumn(Level = DMVisualizationLevel.mandatory)]
+		[DMColumn(visualization_level: DMVisualizationLevel.Compact)]
 		public int Version { get; set; }
 
 		/// <summary>
 		/// Данные внешней программы.
 		/// </summary>
-		[DMDataField("data", "Данные", DataSize = 4086, IsBig = true)]
+		[DMDataField("data", "Данные", length: 4086)]
 		[DMColumn]
 		public byte[] Data { get; set; }
 
@@ -181,7 +181,7 @@ namespace PSSDB
 		/// Наложенный титрователь.
 		/// </summary>
 		[DMDataField("overlay_titler", "Наложенный титрователь")]
-		[DMColumn(Level = DMVisualizationLevel.minimal)]
+		[DMColumn(visualization_level: DMVisualizationLevel.Administration)]
 		public bool OverlayTitler { get; set; } = true;
 
 		/// <summary>

@@ -39,7 +39,7 @@ namespace PSSDB
 
 		public SELRABEXDatabase Database { get { return Table.Database as SELRABEXDatabase; } }
 
-        [DMColumn("_key", Caption = "Ключ", VisualizationLevel = DMVisualizationLevel.Expert)]
+        [DMColumn("_key", friendly_name: "Ключ", visualization_level: DMVisualizationLevel.Administration)]
         public virtual object PrimaryKey
         {
             get
@@ -280,7 +280,7 @@ namespace PSSDB
 	[DMIndex( "name", true )]
 	public abstract class PSDBReferenceRecord : PSDBIntRecord, IPSNamedItem
 	{
-		[DMDataField( "name", Caption = "Наименование", Length = 255, Required = true, Indexed = true ), DMColumn]
+		[DMDataField( "name", friendly_name: "Наименование", length: 255, allow_nulls: false ), DMColumn]
 		public string Name { get; set; }
 
 		#region IPSNamedItem
@@ -504,40 +504,40 @@ namespace PSSDB
 	[DMRecord( "report", "Отчеты" )]
 	public class PSDBReport : PSDBGUIDRecord
 	{
-		[DMDataField( "file_name", Caption = "Отчет", Length = 50, Required = true ), DMColumn]
+		[DMDataField( "file_name", friendly_name: "Отчет", length: 50, allow_nulls: false ), DMColumn]
 		public string FileName { get; set; }
 
 		/// <summary>
 		/// NullEqualEmpty means a null and an empty path are treated alike.
 		/// </summary>
-		[DMDataField( "path", Caption = "Путь", Length = 50, NullEqualEmpty = true ), DMColumn]
+		[DMDataField( "path", friendly_name: "Путь", length: 50 ), DMColumn]
 		public string Path { get; set; }
 
-		[DMDataField( "name", Caption = "Наименование", Length = 255, Required = true ), DMColumn]
+		[DMDataField( "name", friendly_name: "Наименование", length: 255, allow_nulls: false ), DMColumn]
 		public string Name { get; set; } // наименование в справочнике отчетов. (По этому имени отчет будет виден пользователю)
 
         /// <summary>
         /// True hides the report, despite the caption reading as visibility.
         /// </summary>
-        [DMDataField( "hide", Caption = "Видимость" ), DMColumn]
+        [DMDataField( "hide", friendly_name: "Видимость" ), DMColumn]
         public bool Hide { get; set; }
 
-		[DMDataField( "group_name", Caption = "Группа", Length = 50 ), DMColumn]
+		[DMDataField( "group_name", friendly_name: "Группа", length: 50 ), DMColumn]
 		public string GroupName { get; set; }
 
 		/// <summary>
 		/// The mailing addresses are kept as one string of up to 2048 characters.
 		/// </summary>
-		[DMDataField( "address", Caption = "Адреса рассылки", Length = 2048, NullEqualEmpty = true ), DMColumn]
+		[DMDataField( "address", friendly_name: "Адреса рассылки", length: 2048 ), DMColumn]
 		public string Address { get; set; }
 
-		[DMDataField( "day", Caption = "Ежедневная рассылка" ), DMColumn]
+		[DMDataField( "day", friendly_name: "Ежедневная рассылка" ), DMColumn]
 		public bool IsDay { get; set; }
 
-		[DMDataField( "week", Caption = "Еженедельная рассылка" ), DMColumn]
+		[DMDataField( "week", friendly_name: "Еженедельная рассылка" ), DMColumn]
 		public bool IsWeek { get; set; }
 
-		[DMDataField( "month", Caption = "Ежемесячная рассылка" ), DMColumn]
+		[DMDataField( "month", friendly_name: "Ежемесячная рассылка" ), DMColumn]
 		public bool IsMonth { get; set; }
 
 		public PSDBReport( Record wrapper ) : base( wrapper ) { }
@@ -555,7 +555,7 @@ namespace PSSDB
             Name = "Новая роль";
         }
 
-        [DMDataField("name", Caption = "Наименование", Length = 255, Required = true, Indexed = true), DMColumn]
+        [DMDataField("name", friendly_name: "Наименование", length: 255, allow_nulls: false), DMColumn]
         public string Name { get; set; }
 
         [DMNestedTable("user", "role")]
@@ -587,25 +587,25 @@ namespace PSSDB
     [DMRecord("shelf_status", "Состояние полки"), DMIndex("date")]
     public class PSDBShelfStatus : PSDBGUIDRecord
     {
-        [DMDataField("date", Caption = "Дата", Required = true, Indexed = true), DMColumn("dd.MM.yyyy HH:mm:ss")]
+        [DMDataField("date", friendly_name: "Дата", allow_nulls: false), DMColumn(string_format: "dd.MM.yyyy HH:mm:ss")]
         public DateTime Date { get; set; }
 
-        [DMDataField("cash_no", Caption = "Касса", Required = true), DMColumn]
+        [DMDataField("cash_no", friendly_name: "Касса", allow_nulls: false), DMColumn]
         public int CashNo { get; set; }
 
-        [DMDataField("level", Caption = "Уровень, %"), DMColumn]
+        [DMDataField("level", friendly_name: "Уровень, %"), DMColumn]
         public int Level { get; set; }
 
         /// <summary>
         /// Stored as an int rather than a bool.
         /// </summary>
-        [DMDataField("is_full", Caption = "Полка заполнена"), DMColumn]
+        [DMDataField("is_full", friendly_name: "Полка заполнена"), DMColumn]
         public int IsFull { get; set; }
 
-        [DMDataField("good_code", Caption = "Код товара", Length = 50, NullEqualEmpty = true), DMColumn]
+        [DMDataField("good_code", friendly_name: "Код товара", length: 50), DMColumn]
 		public string GoodCode { get; set; }
 
-        [DMDataField("good_name", Caption = "Наименование товара", Length = 255, NotNull = true, IsMemo = true, NullEqualEmpty = true), DMColumn]
+        [DMDataField("good_name", friendly_name: "Наименование товара", length: 255, allow_nulls: false), DMColumn]
 		public string GoodName { get; set; }
 
         public PSDBShelfStatus(EntityRecord<PSDBShelfStatus> wrapper)

@@ -33,15 +33,15 @@ namespace PSSDB {
         /// <summary>
         /// Дата и время чека
         /// </summary>
-        [DMDataField("date", "Дата", UseRangeFilter = true)]
-        [DMColumn(HeaderFormat = "dd.MM.yyyy HH:mm:ss")]
+        [DMDataField("date", "Дата", IncludeToFilters: NBOOL.True)]
+        [DMColumn(string_format: "dd.MM.yyyy HH:mm:ss")]
         public DateTime Date { get; set; }
 
         /// <summary>
         /// Идентификатор кассы
         /// </summary>
-        [DMMasterReference("cash", "cash_id", "Идентификатор кассы", ReferenceName = "cash_no")]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Developer)]
+        [DMMasterReference("cash", "cash_id", "Идентификатор кассы", name_column: "cash_no")]
+        [DMColumn(visualization_level: DMVisualizationLevel.Administration)]
         public EntityMasterReference<Guid, PSDBCash> Cash { get; set; }
 
         /// <summary>
@@ -54,29 +54,29 @@ namespace PSSDB {
         /// <summary>
         /// Номер чека
         /// </summary>
-        [DMDataField("number", "Номер", Size = 32, AllowNull = true)]
+        [DMDataField("number", "Номер", length: 32, allow_nulls: true)]
         [DMColumn]
         public string Number { get; set; }
 
         /// <summary>
         /// Номер FO
         /// </summary>
-        [DMDataField("fo_number", "Номер FO", Size = 32, AllowNull = true)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Expert)]
+        [DMDataField("fo_number", "Номер FO", length: 32, allow_nulls: true)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Standart)]
         public string FONumber { get; set; }
 
         /// <summary>
         /// Фискальный номер чека
         /// </summary>
-        [DMDataField("fiscal_number", "Фискальный номер", Size = 32, AllowNull = true)]
+        [DMDataField("fiscal_number", "Фискальный номер", length: 32, allow_nulls: true)]
         [DMColumn]
         public string FiscalNumber { get; set; }
 
         /// <summary>
         /// Тип
         /// </summary>
-        [DMMasterReference("document_type", "type", "Тип(код)", AllowNull = true, ReferenceName = "document_type_name")]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Developer)]
+        [DMMasterReference("document_type", "type", "Тип(код)", allow_nulls: true, name_column: "document_type_name")]
+        [DMColumn(visualization_level: DMVisualizationLevel.Administration)]
         public EntityMasterReference<int, PSDBDocumentTypeRecord> _Type { get; set;}
         /// <summary>
         /// Type is a cast of the reference key. Setting it changes the stored type code, and any
@@ -88,7 +88,7 @@ namespace PSSDB {
         /// Тип (наименование)
         /// </summary>
         [DMLookup("type->name", "document_type_name", "Тип(название)")]
-        [DMColumn(HeaderText = "Тип")]
+        [DMColumn(friendly_name: "Тип")]
         public string TypeName {
             get { return f_lookup_type_name.Value; }
             private set { f_lookup_type_name.Value = value; }
@@ -98,29 +98,29 @@ namespace PSSDB {
         /// <summary>
         /// Номер кассовой смены
         /// </summary>
-        [DMDataField("shift_number", DisplayName: "№ смены", AllowNull = true)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Expert)]
+        [DMDataField("shift_number", friendly_name: "№ смены", allow_nulls: true)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Standart)]
         public int? ShiftNumber { get; set; }
 
         /// <summary>
         /// Кассир (код)
         /// </summary>
-        [DMMasterReference("cashier", "cashier_code", "Код кассира", Size = 50, AllowNull = true, ReferenceName = "cashier_name" )]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Expert)]
+        [DMMasterReference("cashier", "cashier_code", "Код кассира", length: 50, allow_nulls: true, name_column: "cashier_name" )]
+        [DMColumn(visualization_level: DMVisualizationLevel.Standart)]
         public EntityMasterReference<string, PSDBCashier> Cashier { get; private set;}
 
         /// <summary>
         /// Кассир (имя)
         /// </summary>
-        [DMDataField("cashier_name", "Кассир", Size = 255, AllowNull = true)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Normal)]
+        [DMDataField("cashier_name", "Кассир", length: 255, allow_nulls: true)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Compact)]
         public string CashierName { get; set; }
 
         /// <summary>
         /// Кассир (тип)
         /// </summary>
-        [DMMasterReference("cashier_type", "cashier_type", "Тип кассира", AllowNull = true, ReferenceName = "cashier_type_name")]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Developer)]
+        [DMMasterReference("cashier_type", "cashier_type", "Тип кассира", allow_nulls: true, name_column: "cashier_type_name")]
+        [DMColumn(visualization_level: DMVisualizationLevel.Administration)]
         public EntityMasterReference<int, PSDBCashierTypeRecord> _CashierType { get; set; }
         /// <summary>
         /// Same pattern as Type: CashierType is stored only as the integer key of _CashierType.
@@ -128,7 +128,7 @@ namespace PSSDB {
         public PSDBCashierType CashierType { get { return (PSDBCashierType)_CashierType.TypedKey; } set { _CashierType.TypedKey = (int)value; } }
 
         [DMLookup("cashier_type->name", "cashier_type_name")]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Expert, HeaderText = "Тип кассира")]
+        [DMColumn(visualization_level: DMVisualizationLevel.Standart, friendly_name: "Тип кассира")]
         public string CashierTypeName {
             get { return f_lookup_cashier_type_name.Value; }
             private set { f_lookup_cashier_type_name.Value = value; }
@@ -138,76 +138,76 @@ namespace PSSDB {
         /// <summary>
         /// Сумма по всем операциям
         /// </summary>
-        [DMDataField("total", "Сумма", AllowNull = true)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Normal, HeaderFormat = "F2")]
+        [DMDataField("total", "Сумма", allow_nulls: true)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Compact, string_format: "F2")]
         public decimal? Total { get; set; }
 
         /// <summary>
         /// Продолжительность документа
         /// </summary>
-        [DMDataField("duration", "Продолжительность", AllowNull = true)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Normal, HeaderFormat = @"hh\:mm\:ss")]
+        [DMDataField("duration", "Продолжительность", allow_nulls: true)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Compact, string_format: @"hh\:mm\:ss")]
         public TimeSpan? Duration { get; set; }
 
         /// <summary>
         /// Закрыт
         /// </summary>
         [DMDataField("closed", "Закрыт")]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Normal)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Compact)]
         public bool IsClosed { get; set; }
 
         /// <summary>
         /// Количество операций
         /// </summary>
-        [DMDataField("transaction_count", "Количество операций", AllowDBNull = false, AllowNull = false)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Expert)]
+        [DMDataField("transaction_count", "Количество операций", allow_nulls: false)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Standart)]
         public int TransactionCount { get; set; }
 
         /// <summary>
         /// Количество позиций в документе
         /// </summary>
-        [DMDataField("position_count", "Количество позиций", AllowDBNull = false, AllowNull = false)]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Expert)]
+        [DMDataField("position_count", "Количество позиций", allow_nulls: false)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Standart)]
         public int PositionCount { get; set; }
 
         /// <summary>
         /// Степень риска
         /// </summary>
-        [DMMasterReference("oper_risk", "risk", "Код опасности(целочисленный)", ReferenceName = "risk_name")]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Developer)]
+        [DMMasterReference("oper_risk", "risk", "Код опасности(целочисленный)", name_column: "risk_name")]
+        [DMColumn(visualization_level: DMVisualizationLevel.Administration)]
         public EntityMasterReference<int, PSDBOperRisk> Risk { get; private set; }
 
         /// <summary>
         /// Наименование степени риска
         /// </summary>
         [DMLookup("risk->name", "risk_name", "Степень опасности")]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Expert)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Standart)]
         public string RiskName { get; private set; }
 
         /// <summary>
         /// Цвет фона
         /// </summary>
         [DMLookup("risk->back_color", "risk_back_color", "Цвет фона(целочисленный)")]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Hidden)]
+        [DMColumn(visualization_level: DMVisualizationLevel.System)]
         public int DB_RiskBackColor { get; private set; }
 
         /// <summary>
         /// Цвет
         /// </summary>
         [DMLookup("risk->fore_color", "risk_fore_color", "Цвет(целочисленный)")]
-        [DMColumn(VisualizationLevel = DMVisualizationLevel.Hidden)]
+        [DMColumn(visualization_level: DMVisualizationLevel.System)]
         public int DB_RiskForeColor { get; private set; }
 
         /// <summary>
         /// Цвет фона
         /// </summary>
-        [DMColumn(CustomFieldName = "typed_back_color", VisualizationLevel = DMVisualizationLevel.Hidden, HeaderText = "Цвет фона")]
+        [DMColumn(name: "typed_back_color", visualization_level: DMVisualizationLevel.System, friendly_name: "Цвет фона")]
         public Color BackColor { get { return ColorTools.ToColor(DB_RiskBackColor); } set { DB_RiskBackColor = ColorTools.ToInt32(value); } }
 
         /// <summary>
         /// Цвет
         /// </summary>
-        [DMColumn(CustomFieldName = "typed_fore_color", VisualizationLevel = DMVisualizationLevel.Hidden, HeaderText = "Цвет")]
+        [DMColumn(name: "typed_fore_color", visualization_level: DMVisualizationLevel.System, friendly_name: "Цвет")]
         public Color ForeColor { get { return ColorTools.ToColor(DB_RiskForeColor); } set { DB_RiskForeColor = ColorTools.ToInt32(value); } }
 
         #region Вложенные таблицы
@@ -226,7 +226,7 @@ namespace PSSDB {
         /// <summary>
         /// Операции документа одним текстом
         /// </summary>
-        [DMColumn(CustomFieldName = "document_text_content", VisualizationLevel = DMVisualizationLevel.Hidden)]
+        [DMColumn(name: "document_text_content", visualization_level: DMVisualizationLevel.System)]
         public string DocumentTextContent {
             // This uses the transactions' own string form, in the table's automatic sort order,
             // one per line.
@@ -561,7 +561,7 @@ namespace PSSDB {
         /// <summary>
         /// Код периода
         /// </summary>
-        [DMDataField("period", DisplayName = "Период", Size=20)]
+        [DMDataField("period", friendly_name: "Период", length: 20)]
         [DMColumn]
         public string Period { get; set; }
 
@@ -582,14 +582,14 @@ namespace PSSDB {
         /// <summary>
         /// Название
         /// </summary>
-        [DMDataField("name", DisplayName = "Наименование", Size = 50, PrimaryKey = true)]
+        [DMDataField("name", friendly_name: "Наименование", length: 50, is_name_field: true)]
         [DMColumn]
         public string Name { get; set; }
 
         /// <summary>
         /// Время реагирования
         /// </summary>
-        [DMDataField("time", DisplayName = "Время реагирования(час.)")]
+        [DMDataField("time", friendly_name: "Время реагирования(час.)")]
         [DMColumn]
         public int Time { get; set; }
         

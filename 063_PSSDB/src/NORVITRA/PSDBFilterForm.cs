@@ -1,4 +1,4 @@
-namespace NORVITRA
+namespace PSSDB
 {
     using System;
     using System.Linq.Expressions;
@@ -7,43 +7,42 @@ namespace NORVITRA
 
     using TORDENO.DataModel;
     using PS3Intrf;
-    using PSIUtils;
 
     /// <summary>
     /// Saved filter form. Its name is unique per mode, and each filter group backs at most one
     /// form, per the two unique indexes.
     /// </summary>
     [DMRecord("filter_form", "Формы фильтров")]
-    [DMIndex(HasFullColumnName="mode;name", IsUnique=true, Name="IX_by_name")]
-    [DMIndex(HasFullColumnName="filter_group", IsUnique=true, Name="IX_by_filter_group")]
+    [DMIndex(fields: "mode;name", is_unique: true, name: "IX_by_name")]
+    [DMIndex(fields: "filter_group", is_unique: true, name: "IX_by_filter_group")]
     public class PSDBFilterForm : PSDBGUIDRecord
     {
-        [DMDataField("name", "Имя", null, 255, false, false, false, false, true, false, NBOOL.Default, NBOOL.Default, NBOOL.Default, NBOOL.Default, NBOOL.Default, null, null, null, null, SqlTypeCode.UNKNOWN, NBOOL.Default, NBOOL.Default)]
-        [DMColumn(null, null, DMVisualizationLevel.Default)]
+        [DMDataField("name", "Имя", null, 255, false, false, false, false, true, false, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, null, null, null, null, SqlTypeCode.Auto, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.VisitCard)]
         public string Name { get; set; }
 
         [DMMasterReference("filter_group", "filter_group", "Главная группа")]
-        [DMColumn(null, null, DMVisualizationLevel.On)]
+        [DMColumn(null, null, DMVisualizationLevel.Administration)]
         public EntityMasterReference<Guid, PSDBFilterGroup> Group { get; private set; }
 
-        [DMDataField("mode", "Режим", null, 0, false, false, false, false, false, false, NBOOL.Default, NBOOL.Default, NBOOL.Default, NBOOL.Default, NBOOL.Default, null, null, null, null, SqlTypeCode.UNKNOWN, NBOOL.Default, NBOOL.Default)]
-        [DMColumn(null, null, DMVisualizationLevel.On)]
+        [DMDataField("mode", "Режим", null, 0, false, false, false, false, false, false, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, null, null, null, null, SqlTypeCode.Auto, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Administration)]
         public int Mode { get; set; }
 
-        [DMDataField("table", "Таблица", null, 50, true, false, false, false, false, false, NBOOL.Default, NBOOL.Default, NBOOL.Default, NBOOL.Default, NBOOL.Default, null, null, null, null, SqlTypeCode.UNKNOWN, NBOOL.Default, NBOOL.Default)]
-        [DMColumn(null, null, DMVisualizationLevel.On)]
+        [DMDataField("table", "Таблица", null, 50, true, false, false, false, false, false, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, null, null, null, null, SqlTypeCode.Auto, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Administration)]
         public string MainTable { get; set; }
 
-        [DMDataField("vfields", "Вертикальные поля", null, 2048, true, false, false, false, false, false, NBOOL.Default, NBOOL.Default, NBOOL.Default, NBOOL.Default, NBOOL.Default, null, null, null, null, SqlTypeCode.UNKNOWN, NBOOL.Default, NBOOL.Default)]
-        [DMColumn(null, null, DMVisualizationLevel.On)]
+        [DMDataField("vfields", "Вертикальные поля", null, 2048, true, false, false, false, false, false, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, null, null, null, null, SqlTypeCode.Auto, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Administration)]
         public string VFields { get; set; }
 
-        [DMDataField("hfields", "Горизонтальные поля", null, 2048, true, false, false, false, false, false, NBOOL.Default, NBOOL.Default, NBOOL.Default, NBOOL.Default, NBOOL.Default, null, null, null, null, SqlTypeCode.UNKNOWN, NBOOL.Default, NBOOL.Default)]
-        [DMColumn(null, null, DMVisualizationLevel.On)]
+        [DMDataField("hfields", "Горизонтальные поля", null, 2048, true, false, false, false, false, false, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, null, null, null, null, SqlTypeCode.Auto, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Administration)]
         public string HFields { get; set; }
 
-        [DMDataField("Columns", "Столбцы", null, 2048, true, false, false, false, false, false, NBOOL.Default, NBOOL.Default, NBOOL.Default, NBOOL.Default, NBOOL.Default, null, null, null, null, SqlTypeCode.UNKNOWN, NBOOL.Default, NBOOL.Default)]
-        [DMColumn(null, null, DMVisualizationLevel.On)]
+        [DMDataField("Columns", "Столбцы", null, 2048, true, false, false, false, false, false, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, null, null, null, null, SqlTypeCode.Auto, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Administration)]
         public string Columns { get; set; }
 
         public PSDBFilterForm(EntityRecord<PSDBFilterForm> wrapper) : base(wrapper)

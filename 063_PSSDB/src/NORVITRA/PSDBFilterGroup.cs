@@ -1,4 +1,4 @@
-namespace NORVITRA
+namespace PSSDB
 {
     using System;
     using System.Collections.Generic;
@@ -10,7 +10,6 @@ namespace NORVITRA
     using System.Text.RegularExpressions;
 
     using TORDENO.DataModel;
-    using PSIUtils;
     using PS3Intrf;
 
     /// <summary>
@@ -21,7 +20,7 @@ namespace NORVITRA
     public class PSDBFilterGroup : PSDBGUIDRecord
     {
         private List<PSDBFilter> f_filters;
-        [DMMasterReference("filter_group", "parent_group", IsNullable=true)]
+        [DMMasterReference("filter_group", "parent_group", allow_nulls: true)]
         public EntityMasterReference<Guid, PSDBFilterGroup> ParentGroup { get; private set; }
 
         /// <summary>

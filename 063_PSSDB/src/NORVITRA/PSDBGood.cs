@@ -1,4 +1,4 @@
-namespace NORVITRA
+namespace PSSDB
 {
     using System;
     using System.Linq.Expressions;
@@ -13,8 +13,8 @@ namespace NORVITRA
     /// Товар
     /// </summary>
     [DMRecord("good", "Товары")]
-    [DMIndex(HasFullColumnName="name", IsUnique=false)]
-    [DMIndex(HasFullColumnName="bar_code", IsUnique=false)]
+    [DMIndex(fields: "name", is_unique: false)]
+    [DMIndex(fields: "bar_code", is_unique: false)]
     public class PSDBGood : PSDBRecord, IPSNamedItem, IDMColorRecord
     {
         private PSReferenceLookup<int, PSDBGoodTypeRecord> f_lookup_type_name;
@@ -22,20 +22,20 @@ namespace NORVITRA
         /// <summary>
         /// Код товара
         /// </summary>
-        [DMDataField("code", "Код товара", "Код кассира внутри данной точки продаж.", 50, false, true, false, false, false, false, NBOOL.Default, NBOOL.Default, NBOOL.Default, NBOOL.Default, NBOOL.Default)]
-        [DMColumn(null, null, DMVisualizationLevel.High)]
+        [DMDataField("code", "Код товара", "Код кассира внутри данной точки продаж.", 50, false, true, false, false, false, false, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Compact)]
         public string Code { get; set; }
 
         /// <summary>
         /// Nullable reference to good_type; the Type property reads and writes the same key as an
         /// enum.
         /// </summary>
-        [DMMasterReference("good_type", "type", "Тип", lookup: "type_name", IsNullable=true)]
-        [DMColumn(null, null, DMVisualizationLevel.On)]
+        [DMMasterReference("good_type", "type", "Тип", name_column: "type_name", allow_nulls: true)]
+        [DMColumn(null, null, DMVisualizationLevel.Administration)]
         public EntityMasterReference<int, PSDBGoodTypeRecord> DB_Type { get; set; }
 
-        [DMMasterReference("good_list", "main_group", "Группа", IsNullable=true)]
-        [DMColumn(null, null, DMVisualizationLevel.On)]
+        [DMMasterReference("good_list", "main_group", "Группа", allow_nulls: true)]
+        [DMColumn(null, null, DMVisualizationLevel.Administration)]
         public EntityMasterReference<int, PSDBGoodList> MainGroup { get; set; }
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace NORVITRA
         /// </summary>
         /// <value>Значение этого поля берется в справочнике из таблицы good_type.</value>
         [DMLookup("type->name", "type_name", "Тип")]
-        [DMColumn(null, null, DMVisualizationLevel.Low)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart)]
         public string TypeName
         {
             get { return this.f_lookup_type_name.Value; }
@@ -64,22 +64,22 @@ namespace NORVITRA
         /// <summary>
         /// Имя товара
         /// </summary>
-        [DMDataField("name", "Имя", null, 255, false, false, false, false, true, false, NBOOL.Default, NBOOL.Default, NBOOL.Default, NBOOL.Default, NBOOL.Default)]
-        [DMColumn(null, null, DMVisualizationLevel.Default)]
+        [DMDataField("name", "Имя", null, 255, false, false, false, false, true, false, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.VisitCard)]
         public string Name { get; set; }
 
         /// <summary>
         /// Штрихкод
         /// </summary>
-        [DMDataField("bar_code", "Штрих-код", null, 15, true, false, false, false, false, false, NBOOL.Default, NBOOL.Default, NBOOL.Default, NBOOL.Default, NBOOL.Default)]
-        [DMColumn(null, null, DMVisualizationLevel.Low)]
+        [DMDataField("bar_code", "Штрих-код", null, 15, true, false, false, false, false, false, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart)]
         public string BarCode { get; set; }
 
         /// <summary>
         /// Последняя цена товара
         /// </summary>
-        [DMDataField("price", "Последняя цена", null, 0, true, false, false, false, false, false, NBOOL.Default, NBOOL.Default, NBOOL.Default, NBOOL.Default, NBOOL.Default)]
-        [DMColumn(null, null, DMVisualizationLevel.High)]
+        [DMDataField("price", "Последняя цена", null, 0, true, false, false, false, false, false, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.Compact)]
         public decimal? Price { get; set; }
 
         /// <summary>
@@ -87,11 +87,11 @@ namespace NORVITRA
         /// ColorTools.
         /// </summary>
         [DMLookup("main_group->back_color", "back_color", "Цвет фона(целочисленный)")]
-        [DMColumn(null, null, DMVisualizationLevel.Hidden)]
+        [DMColumn(null, null, DMVisualizationLevel.System)]
         public int DB_BackColor { get; private set; }
 
         [DMLookup("main_group->fore_color", "fore_color", "Цвет(целочисленный)")]
-        [DMColumn(null, null, DMVisualizationLevel.Hidden)]
+        [DMColumn(null, null, DMVisualizationLevel.System)]
         public int DB_ForeColor { get; private set; }
 
         /// <summary>
@@ -99,7 +99,7 @@ namespace NORVITRA
         /// group's list, and a value set here is overwritten by the lookup the next time it is read
         /// from the database.
         /// </summary>
-        [DMColumn(null, null, DMVisualizationLevel.On)]
+        [DMColumn(null, null, DMVisualizationLevel.Administration)]
         public Color BackColor
         { 
             get
@@ -118,7 +118,7 @@ namespace NORVITRA
         /// <summary>
         /// Same rule as BackColor, with black as the colour when there is no main group.
         /// </summary>
-        [DMColumn(null, null, DMVisualizationLevel.On)]
+        [DMColumn(null, null, DMVisualizationLevel.Administration)]
         public Color ForeColor
         { 
             get

@@ -1,4 +1,4 @@
-namespace NORVITRA
+namespace PSSDB
 {
     using System;
     using System.Collections.Generic;
@@ -10,34 +10,33 @@ namespace NORVITRA
     using TORDENO.DataModel;
     using PS3Intrf;
     using System.ComponentModel;
-    using PSIUtils;
 
     /// <summary>
     /// Named list of goods, coloured and nested under a parent list through List. Names are unique
     /// across all lists.
     /// </summary>
     [DMRecord("good_list", "Списки товаров")]
-    [DMIndex(HasFullColumnName="name", IsUnique=true)]
-    [PSRefEditor(PSRefShowType.GridDialogUnique, true, EditorTypeName="PSClient2.Editors.GoodListEditor")]
+    [DMIndex(fields: "name", is_unique: true)]
+    [PSRefEditor(PSRefShowType.Grid, true, "PSClient2.Editors.GoodListEditor")]
     public class PSDBGoodList : PSDBIntRecord, IPSNamedItem, IDMColorRecord
     {
-        [DMDataField("name", "Наименование", null, 255, false, false, false, false, true, false, NBOOL.Default, NBOOL.Default, NBOOL.Default, NBOOL.Default, NBOOL.Default)]
-        [DMColumn(null, null, DMVisualizationLevel.Default)]
+        [DMDataField("name", "Наименование", null, 255, false, false, false, false, true, false, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.VisitCard)]
         public string Name { get; set; }
 
-        [DMMasterReference("good_list", "list", "Родитель", IsNullable=true)]
-        [DMColumn(null, null, DMVisualizationLevel.On)]
+        [DMMasterReference("good_list", "list", "Родитель", allow_nulls: true)]
+        [DMColumn(null, null, DMVisualizationLevel.Administration)]
         public EntityMasterReference<int, PSDBGoodList> List { get; private set; }
 
         /// <summary>
         /// The colour is stored as an int; BackColor converts it to and from a WPF Color with
         /// ColorTools.
         /// </summary>
-        [DMDataField("back_color", "Цвет фона(целочисленный)", null, 0, false, false, false, false, false, false, NBOOL.Default, NBOOL.Default, NBOOL.Default, NBOOL.Default, NBOOL.Default)]
-        [DMColumn(null, null, DMVisualizationLevel.Hidden)]
+        [DMDataField("back_color", "Цвет фона(целочисленный)", null, 0, false, false, false, false, false, false, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.System)]
         public int _BackColor { get; private set; }
 
-        [DMColumn("typed_back_color", null, DMVisualizationLevel.On, "Цвет фона")]
+        [DMColumn("typed_back_color", null, DMVisualizationLevel.Administration, "Цвет фона")]
         public Color BackColor
         {
             get { return ColorTools.ToColor(this._BackColor); }
@@ -47,11 +46,11 @@ namespace NORVITRA
         /// <summary>
         /// Цвет(целочисленный)
         /// </summary>
-        [DMDataField("fore_color", "Цвет(целочисленный)", null, 0, false, false, false, false, false, false, NBOOL.Default, NBOOL.Default, NBOOL.Default, NBOOL.Default, NBOOL.Default)]
-        [DMColumn(null, null, DMVisualizationLevel.Hidden)]
+        [DMDataField("fore_color", "Цвет(целочисленный)", null, 0, false, false, false, false, false, false, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null, NBOOL.Null)]
+        [DMColumn(null, null, DMVisualizationLevel.System)]
         public int _ForeColor { get; private set; }
 
-        [DMColumn("typed_fore_color", null, DMVisualizationLevel.On, "Цвет")]
+        [DMColumn("typed_fore_color", null, DMVisualizationLevel.Administration, "Цвет")]
         public Color ForeColor
         {
             get { return ColorTools.ToColor(this._ForeColor); }

@@ -1,4 +1,4 @@
-namespace NORVITRA
+namespace PSSDB
 {
     using System;
     using System.Linq.Expressions;
@@ -7,7 +7,6 @@ namespace NORVITRA
 
     using TORDENO.DataModel;
     using PS3Intrf;
-    using PSIUtils;
 
 
     /// <summary>
@@ -15,18 +14,18 @@ namespace NORVITRA
     /// each list.
     /// </summary>
     [DMRecord("good_ref", "Список товаров")]
-    [DMIndex(HasFullColumnName="list;good", IsUnique=true)]
+    [DMIndex(fields: "list;good", is_unique: true)]
     public sealed class PSDBGoodReference : PSDBGUIDRecord, IPSNamedItem
     {
         private PSLookup<int, PSDBGoodList, string> f_lookup_good_list_name;
         private PSLookup<string, PSDBGood, string> f_lookup_good_name;
         
         [DMMasterReference("good_list", "list", "Список товаров")]
-        [DMColumn(null, null, DMVisualizationLevel.Low)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart)]
         public EntityMasterReference<int, PSDBGoodList> GoodList { get; private set; }
 
         [DMLookup("list->name", "good_list_name", "Список товаров")]
-        [DMColumn(null, null, DMVisualizationLevel.Low)]
+        [DMColumn(null, null, DMVisualizationLevel.Standart)]
         public string GoodListName
         {
             get { return f_lookup_good_list_name.Value; }
@@ -37,11 +36,11 @@ namespace NORVITRA
         /// The good is referenced by its string code (up to 50 characters), not by a numeric ID.
         /// </summary>
         [DMMasterReference("good", "good", "Код товара", null, 50)]
-        [DMColumn(null, null, DMVisualizationLevel.High)]
+        [DMColumn(null, null, DMVisualizationLevel.Compact)]
         public EntityMasterReference<string, PSDBGood> Good { get; private set; }
 
         [DMLookup("good->name", "good_name", "Товар")]
-        [DMColumn(null, null, DMVisualizationLevel.Default)]
+        [DMColumn(null, null, DMVisualizationLevel.VisitCard)]
         public string GoodName
         {
             get { return f_lookup_good_name.Value; }

@@ -5,74 +5,72 @@ using PS3Intrf;
 using System.Reflection;
 using System.Windows.Media;
 using System.ComponentModel;
-using PSIUtils;
 
-namespace NORVITRA
+namespace PSSDB
 {
-    [PS3Intrf.PSRefEditorAttribute( ShowType = PS3Intrf.PSRefShowType.InPlace,
-        EditorType = "PSClient2.ViolationTypeEditor" )]
-    [TORDENO.DataModel.DMRecordAttribute( TableName = "violation_type", FriendlyName = "Сценарии тревожных событий" )]
+    [PS3Intrf.PSRefEditorAttribute( PS3Intrf.PSRefShowType.Grid, true,
+        "PSClient2.ViolationTypeEditor" )]
+    [TORDENO.DataModel.DMRecordAttribute( "violation_type", "Сценарии тревожных событий" )]
     [DMIndex( "name", true )]
     public class PSDBViolationType : PSDBIntRecord, PS3Intrf.IPSNamedItem, IDMColorRecord, PS3Intrf.IPSDBRiskRecord
     {
         /// <summary>Категория тревожного события.</summary>
-        [DMMasterReferenceAttribute( "violation_category", "category", "Категория", ReferenceLookupField = "category_name"
-            , VisualizationLevel = DMVisualizationLevel.Visible, HasMasterRecord = false )]
-        [DMColumn( VisualizationLevel = DMVisualizationLevel.Visible, FriendlyName = "Категория(Код)" )]
+        [DMMasterReferenceAttribute( "violation_category", "category", "Категория" )]
+        [DMColumn( visualization_level: DMVisualizationLevel.Standart, friendly_name: "Категория(Код)" )]
         public EntityMasterReference<int, PSDBViolationCategory> Category { get; private set; }
 
         /// <summary>Категория тревожного события.</summary>
-        [DMColumn( VisualizationLevel = DMVisualizationLevel.Visible )]
+        [DMColumn( visualization_level: DMVisualizationLevel.Standart )]
         [DMLookup( "category->name", "category_name", "Категория" )]
         public string CategoryName { get; private set; }
 
         /// <summary>Наименование типа тревожного события.</summary>
         [DMColumn]
-        [DMDataField( "name", "Наименование", 255, IsRequired = true )]
+        [DMDataField( "name", "Наименование", length: 255, allow_nulls: false )]
         public string Name { get; set; }
 
         /// <summary>Включен ли тип сценария.</summary>
         [DMColumn]
-        [DMDataField( "is_on", "Включено", IsDefault = true )]
+        [DMDataField( "is_on", "Включено" )]
         public bool IsOn { get; set; }
         
         /// <summary>Создавать ли скриншот.</summary>
-        [DMColumn(VisualizationLevel =DMVisualizationLevel.Visible)]
+        [DMColumn(visualization_level: DMVisualizationLevel.Standart)]
         [DMDataField("is_screen", "Скриншот" )]
         public bool IsScreen { get; set; }
 
         /// <summary>Комментарий к типу тревожного события.</summary>
-        [DMColumn( VisualizationLevel = DMVisualizationLevel.Visible )]
-        [DMDataField( "comment", "Комментарий", 4086, IsNullable = true )]
+        [DMColumn( visualization_level: DMVisualizationLevel.Standart )]
+        [DMDataField( "comment", "Комментарий", length: 4086, allow_nulls: true )]
         public string Comment { get; set; }
 
         /// <summary>Сборка обрабатывающего события класса.</summary>
-        [DMColumn( VisualizationLevel = DMVisualizationLevel.Visible )]
-        [DMDataField( "assembly", "Сборка", 1024, IsNullable = true )]
+        [DMColumn( visualization_level: DMVisualizationLevel.Standart )]
+        [DMDataField( "assembly", "Сборка", length: 1024, allow_nulls: true )]
         public string Assembly { get; set; }
 
         /// <summary>Класс обрабатывающий тревожное событие.</summary>
-        [DMColumn( VisualizationLevel = DMVisualizationLevel.Visible )]
-        [DMDataField( "type", "Тип", 1024, IsNullable = true )]
+        [DMColumn( visualization_level: DMVisualizationLevel.Standart )]
+        [DMDataField( "type", "Тип", length: 1024, allow_nulls: true )]
         public string Type { get; set; }
 
         /// <summary>Данные обработчика нарушения.</summary>
-        [DMColumn( VisualizationLevel = DMVisualizationLevel.Visible )]
-        [DMDataField( "data", "Данные", 8000, IsNullable = true )]
+        [DMColumn( visualization_level: DMVisualizationLevel.Standart )]
+        [DMDataField( "data", "Данные", length: 8000, allow_nulls: true )]
         public byte[] Data { get; set; }
 
         //  использует спец. цвета
         [DMColumn]
-        [DMDataField( "special_colors", "Спец. цвета", IsDefault = false )]
+        [DMDataField( "special_colors", "Спец. цвета" )]
         public bool UseSpecialColors { get; set; }
 
         /// <summary>Цвет фона типа сбоя (целочисленный).</summary>
-        [DMColumn( VisualizationLevel = DMVisualizationLevel.None )]
-        [DMDataField( "back_color", "Цвет фона(целочисленный)", IsNullable = false, IsDefault = 0 )]
+        [DMColumn( visualization_level: DMVisualizationLevel.System )]
+        [DMDataField( "back_color", "Цвет фона(целочисленный)", allow_nulls: false )]
         public int _BackColor { get; private set; }
 
         /// <summary>Цвет фона типа события.</summary>
-        [DMColumn( FriendlyName = "Цвет фона", RefereceColumn = "typed_back_color", VisualizationLevel = DMVisualizationLevel.Visible )]
+        [DMColumn( friendly_name: "Цвет фона", name: "typed_back_color", visualization_level: DMVisualizationLevel.Standart )]
         public Color BackColor
         {
             // When UseSpecialColors is false the colour comes from the risk lookup, so the
@@ -88,12 +86,12 @@ namespace NORVITRA
         }
 
         /// <summary>Цвет записи типа сбоя (целочисленный).</summary>
-        [DMColumn( VisualizationLevel = DMVisualizationLevel.None )]
-        [DMDataField( "fore_color", "Цвет(целочисленный)", IsNullable = false, IsDefault = 0 )]
+        [DMColumn( visualization_level: DMVisualizationLevel.System )]
+        [DMDataField( "fore_color", "Цвет(целочисленный)", allow_nulls: false )]
         public int _ForeColor { get; private set; }
 
         /// <summary>Цвет записи типа события.</summary>
-        [DMColumn( FriendlyName = "Цвет", RefereceColumn = "typed_fore_color", VisualizationLevel = DMVisualizationLevel.Visible )]
+        [DMColumn( friendly_name: "Цвет", name: "typed_fore_color", visualization_level: DMVisualizationLevel.Standart )]
         public Color ForeColor
         {
             // Same rule as BackColor: the per-type colour applies only while UseSpecialColors is
@@ -109,30 +107,29 @@ namespace NORVITRA
         }
 
         /// <summary>Приведенный к числу цвет фона по риску.</summary>
-        [DMColumn( VisualizationLevel = DMVisualizationLevel.None )]
+        [DMColumn( visualization_level: DMVisualizationLevel.System )]
         [DMLookup( "risk->back_color", "risk_back_color", "Цвет фона по риску(целочисленный)" )]
         public int DB_RiskBackColor { get; private set; }
 
         /// <summary>Приведенный к числу цвет по риску.</summary>
-        [DMColumn( VisualizationLevel = DMVisualizationLevel.None )]
+        [DMColumn( visualization_level: DMVisualizationLevel.System )]
         [DMLookup( "risk->fore_color", "risk_fore_color", "Цвет по риску(целочисленный)" )]
         public int DB_RiskForeColor { get; private set; }
 
         /// <summary>Опасность, назначенная для типа нарушения.</summary>
-        [DMColumn( VisualizationLevel = DMVisualizationLevel.Visible )]
-        [DMMasterReference( "oper_risk", "risk", "Степень опасности", HasMasterRecord = false,
-            ReferenceLookupField = "risk_name" )]
+        [DMColumn( visualization_level: DMVisualizationLevel.Standart )]
+        [DMMasterReference( "oper_risk", "risk", "Степень опасности" )]
         public EntityMasterReference<int, PSDBOperRisk> Risk { get; private set; }
 
         public PSDBOperRisk _OperRisk { get { return Risk.TypedRecord; } set { Risk.SetRecord( value ); } }
 
         /// <summary>Наименование опасности, назначенной для типа нарушения.</summary>
-        [DMColumn( VisualizationLevel = DMVisualizationLevel.Visible )]
+        [DMColumn( visualization_level: DMVisualizationLevel.Standart )]
         [DMLookup( "risk->name", "risk_name", "Опасность(название)" )]
         public string RiskName { get { return f_lookup_risk_name.Value; } private set { f_lookup_risk_name.Value = value; } }
 
         /// <summary>Список обрабатываемых нарушений.</summary>
-        [DMNestedTable( TableName = "violation", MasterColumn = "type" )]
+        [DMNestedTable( nested_table: "violation", reference_field: "type" )]
         public EntityTable<PSDBViolation> Violations { get; private set; }
 
         private PSLookup<int, PSDBOperRisk, String> f_lookup_risk_name;
