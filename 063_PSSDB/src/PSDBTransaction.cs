@@ -134,7 +134,7 @@ namespace PSSDB
                 {
                     // The formatter is built from this record's table definition, so the field
                     // names in the format refer to this table's columns.
-                    SELRABEXFormatter formatter = new SELRABEXFormatter(Wrapper.Defination, format, true);
+                    SELRABEXFormatter formatter = new SELRABEXFormatter(Defination, format, true);
 
                     return formatter.ToString(this);
                 }

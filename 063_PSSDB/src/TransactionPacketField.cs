@@ -62,14 +62,14 @@ namespace PSSDB
         // Name matching ignores case, so "OPER", "Cash_No" or "DATE" get the same types as their
         // lower-case forms.
         if (Name.Equals("Oper", StringComparison.InvariantCultureIgnoreCase))
-          return PS3Intrf.PSFieldType.Date;
+          return PS3Intrf.PSFieldType.Event;
         if (Name.Equals("cash_no", StringComparison.InvariantCultureIgnoreCase))
-          return PS3Intrf.PSFieldType.Integer;
+          return PS3Intrf.PSFieldType.SourceID;
         if (Name.Equals("date", StringComparison.InvariantCultureIgnoreCase))
           return PS3Intrf.PSFieldType.DateTime;
 
         // Every field not named above is reported as a string, whatever the stored value is.
-        return PS3Intrf.PSFieldType.String;
+        return PS3Intrf.PSFieldType.Normal;
       }
     }
    
