@@ -137,7 +137,9 @@ namespace TORDENO.DataModel {
             }
 
             Length = attr.Length;
-            AllowNulls = attr.AllowNulls;
+            // allow_nulls defaults to true, so for a property that cannot hold null the default
+            // gives a NOT NULL field.
+            AllowNulls = attr.AllowNulls && TypeSupportsNulls;
 
             IsUsed = attr.IsUsed;
 

@@ -31,7 +31,7 @@ namespace PSSDB
 
         [DMDataField("font_size", "Размер шрифта")]
         [DMColumn(visualization_level: DMVisualizationLevel.Standart)]
-        public double FontSize { get; set; }
+        public decimal _FontSize { get; private set; }
 
         [DMDataField("color", "Цвет(целочисленный)")]
         [DMColumn(visualization_level: DMVisualizationLevel.System)]
@@ -52,6 +52,12 @@ namespace PSSDB
         [DMDataField("bottom", "Снизу, %")]
         [DMColumn(visualization_level: DMVisualizationLevel.Administration)]
         public int Bottom { get; set; }
+
+        public double FontSize
+        {
+            get { return (double)_FontSize; }
+            set { _FontSize = (decimal)value; }
+        }
 
         public Typeface Font
         {
