@@ -1,4 +1,3 @@
-using PSIntrf3;
 using PSDeviceIntrf;
 
 namespace PSVideoIntrf
