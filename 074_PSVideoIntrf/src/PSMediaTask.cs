@@ -89,6 +89,11 @@ namespace PSVideoIntrf
 
     public int Height { get; set; } = 480;
 
+    /// <summary>
+    /// Native window that drivers rendering by themselves draw the video into.
+    /// </summary>
+    public IntPtr CurrentPlayHandle { get; set; }
+
     protected PSMediaTask(PSMediaTaskType type, IPSMediaSource source)
     {
       Status = PSMediaTaskStatus.NotCompleted;
