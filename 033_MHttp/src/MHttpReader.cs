@@ -136,7 +136,7 @@ namespace MHttp
                 {
                     Thread.Sleep(2000);
                     if (this.Stream.Read(bytes, 0, 1) != 1)
-                        throw new EndOfStreamException("Видеопоток прерван");
+                        return sb.Length == 0 ? null : throw new EndOfStreamException("Видеопоток прерван");
                 }
                 this.Encoding.GetChars(bytes, 0, 1, chars, 0);
                 char ch = chars[0];
