@@ -47,37 +47,37 @@ namespace PSNVDMacroscop {
         MajorType = PSFrameMajorType.Video;
         Format = PSFrameFormat.MJPEG;
         // JPEG frames are whole pictures, so they get no I/P/B kind.
-        Type = PSFrameType.Uncompressed;
+        Type = PSFrameType.Unknown;
       }
       else if (packet.Header.ContentType.Contains("h264")) {
         MajorType = PSFrameMajorType.Video;
         Format = PSFrameFormat.H264;
 
         if (packet.Header.ContentType.Contains("I-frame")) {
-          Type = PSFrameType.IFrame;
+          Type = PSFrameType.I;
         }
         else if (packet.Header.ContentType.Contains("P-frame")) {
-          Type = PSFrameType.PFrame;
+          Type = PSFrameType.P;
         }
         else if (packet.Header.ContentType.Contains("B-frame")) {
-          Type = PSFrameType.BFrame;
+          Type = PSFrameType.B;
         }
         else {
           // H.264 without a recognised frame marker is treated as uncompressed.
-          Type = PSFrameType.Uncompressed;
+          Type = PSFrameType.Unknown;
         }
       }
       else if (packet.Header.ContentType.Contains("audio")) {
         MajorType = PSFrameMajorType.Audio;
         
         if (packet.Header.ContentType.Contains("PCMU")) {
-          Format = PSFrameFormat.MULAW;
+          Format = PSFrameFormat.G711;
         }
         else {
           Format = PSFrameFormat.Unknown;
         }
 
-        Type = PSFrameType.Uncompressed;
+        Type = PSFrameType.Unknown;
       }
       else {
         throw new Exception("MCFrame: Невозможно определить тип кадра.");

@@ -143,11 +143,11 @@ namespace PSNVDMacroscop
                 PSMediaTaskType task_type = task.Type;
                 switch (task_type)
                 {
-                    case PSMediaTaskType.StreamLive:
+                    case PSMediaTaskType.Live:
                         url = Camera.CreateLiveUrl(true, task.UseLowQuality);
                         break;
-                    case PSMediaTaskType.StreamArchive:
-                    case PSMediaTaskType.StreamArchiveDiag:
+                    case PSMediaTaskType.Archive:
+                    case PSMediaTaskType.Snapshot:
                         url = Camera.CreateArchiveUrl(task.Position, task.Speed, true, task.ServerTimeZone);
                         break;
                     default:
@@ -176,7 +176,7 @@ namespace PSNVDMacroscop
                         // video.
                         if (packet == null)
                         {
-                            if (task.Type == PSMediaTaskType.StreamLive)
+                            if (task.Type == PSMediaTaskType.Live)
                             {
                                 throw new Exception("Поток живого видео был прерван.");
                             }
@@ -192,7 +192,7 @@ namespace PSNVDMacroscop
                         if (!i_frame)
                         {
                             // Wait for Key Frame
-                            if (frame.Format != PSFrameFormat.PSF_Jpeg || frame.Type == PSFrameType.PSF_KeyFrame)
+                            if (frame.Format != PSFrameFormat.H264 || frame.Type == PSFrameType.I)
                             {
                                 Trace.WriteLine("MCSource: Обнаружен I-Frame.");
                                 i_frame = true;
@@ -206,7 +206,7 @@ namespace PSNVDMacroscop
                                         return;
                                     }
 
-                                    SetSourceState(task, PSMediaSourceState.Running);
+                                    SetSourceState(task, PSMediaSourceState.Connected);
                                 }
                             }
                             else
@@ -232,7 +232,7 @@ namespace PSNVDMacroscop
 						// with an error so the caller can reconnect instead of queueing more.
 						if (Thread.VolatileRead(ref f_unprocessed_frames) < MAX_UNPROCESSED_COUNT)
 						{
-                            if (frame.Type == PSFrameType.PSF_KeyFrame)
+                            if (frame.Type == PSFrameType.I)
                             {
                                 ++i_frame_count;
                                 // The CPU sample is taken only on key frames, so the sample
@@ -262,7 +262,7 @@ namespace PSNVDMacroscop
                                 }
 
                                 // Producing event to process
-                                if (task.Type != PSMediaTaskType.StreamLive || !cpu_limited || frame.Type == PSFrameType.PSF_KeyFrame)
+                                if (task.Type != PSMediaTaskType.Live || !cpu_limited || frame.Type == PSFrameType.I)
                                 {
                                     if (f_frame_received_handler != null)
                                     {
@@ -324,7 +324,7 @@ namespace PSNVDMacroscop
                 f_fetcher_thread.Name = "PSNVDMacroscop.MCSource";
                 f_fetcher_thread.IsBackground = true;
 
-                SetSourceState(task, PSMediaSourceState.Initialization);
+                SetSourceState(task, PSMediaSourceState.Connecting);
                 f_fetcher_thread.Start(task);
             }
         }
