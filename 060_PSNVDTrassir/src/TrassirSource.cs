@@ -19,7 +19,7 @@ namespace PSNVDTrassir
 
         private Exception f_error;
         private volatile Thread f_fetcher_thread;
-        private PSMediaSourceState f_source_state = PSMediaSourceState.Idle;
+        private PSMediaSourceState f_source_state = PSMediaSourceState.Disconnected;
         private object f_source_state_lock = new object();
         private PSVideoCaps? f_video_caps;
         private object f_video_caps_lock = new object();
@@ -134,7 +134,7 @@ namespace PSNVDTrassir
                         url = Camera.CreateLiveUrl(task.UseLowQuality);
                         break;
                     case PSMediaTaskType.Archive:
-                    case PSMediaTaskType.NearestFrame:
+                    case PSMediaTaskType.Snapshot:
                         // Archive positions in the future are rejected before any connection is
                         // made.
                         if (task.Position > DateTime.Now) { throw new Exception("Превышен допустимый диапазон"); }
@@ -201,11 +201,11 @@ namespace PSNVDTrassir
                                     Camera.Driver.GetServer(Camera).ArchivePlay(Camera.Token, task.Position, task.Speed);
                                     task_position_base = task.Position;
                                     task_start = DateTime.Now;
-                                    SetSourceState(task, PSMediaSourceState.Receiving);
+                                    SetSourceState(task, PSMediaSourceState.Connected);
                                 }
                                 else
                                 {
-                                    SetSourceState(task, PSMediaSourceState.Receiving);
+                                    SetSourceState(task, PSMediaSourceState.Connected);
                                 }
                             }
                         }
@@ -225,7 +225,7 @@ namespace PSNVDTrassir
 
                         // The consumer is expected to decrement f_unprocessed_frames as it handles
                         // frames. When 90 frames are outstanding, throwing sends the source to
-                        // Disconnected, and the consumer can then reconnect.
+                        // Error, and the consumer can then reconnect.
                         if (Thread.VolatileRead(ref f_unprocessed_frames) >= MAX_UNPROCESSED_COUNT)
                         {
                             Trace.WriteLine("TrassirSource: Restarting due to frames not processed.");
@@ -280,7 +280,7 @@ namespace PSNVDTrassir
             }
             catch (Exception error)
             {
-                task.Status = PSMediaTaskStatus.Failed;
+                task.Status = PSMediaTaskStatus.Error;
                 lock (f_source_state_lock)
                 {
                     // Only the current thread reports an error. A superseded thread just ends with
@@ -293,12 +293,12 @@ namespace PSNVDTrassir
                 return;
             }
 
-            task.Status = PSMediaTaskStatus.Succeeded;
+            task.Status = PSMediaTaskStatus.Completed;
             lock (f_source_state_lock)
             {
                 if (f_fetcher_thread == Thread.CurrentThread)
                 {
-                    SetSourceState(task, PSMediaSourceState.Idle);
+                    SetSourceState(task, PSMediaSourceState.Disconnected);
                 }
             }
         }
@@ -322,7 +322,7 @@ namespace PSNVDTrassir
         private void SetSourceError(PSMediaTask task, Exception e)
         {
             f_error = e;
-            SetSourceState(task, PSMediaSourceState.Disconnected);
+            SetSourceState(task, PSMediaSourceState.Error);
         }
 
         public void Disconnect()
@@ -330,7 +330,7 @@ namespace PSNVDTrassir
             lock (f_source_state_lock)
             {
                 f_fetcher_thread = null;
-                SetSourceState(null, PSMediaSourceState.Idle);
+                SetSourceState(null, PSMediaSourceState.Disconnected);
             }
         }
 

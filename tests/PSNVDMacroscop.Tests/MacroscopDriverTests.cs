@@ -7,10 +7,10 @@ using Xunit;
 
 namespace PSNVDMacroscop.Tests
 {
-    public class MacroscopDriverTests : IDisposable
+    public class MacroscopDriverTests
     {
         static readonly int s_port = DriverHarness.FreePort();
-        readonly MacroscopServer.MacroscopServer f_server = new MacroscopServer.MacroscopServer(s_port, "admin", "secret");
+        static readonly MacroscopServer.MacroscopServer s_server = new MacroscopServer.MacroscopServer(s_port, "admin", "secret");
 
         static DriverHarness Open(string user = "admin:secret", int port = 0)
         {
@@ -50,11 +50,6 @@ namespace PSNVDMacroscop.Tests
             Assert.Equal(PSMediaSourceState.Error, h.Source.State);
             Assert.Equal(PSMediaTaskStatus.Error, h.Task.Status);
             Assert.NotNull(h.Source.Error);
-        }
-
-        public void Dispose()
-        {
-            f_server.Dispose();
         }
     }
 }
