@@ -118,7 +118,7 @@ namespace SelteVex
 												if (f_fetcher_thread != Thread.CurrentThread)
 													return;
 
-												SetSourceState(task, PSMediaSourceState.Running);
+												SetSourceState(task, PSMediaSourceState.Connected);
 											}
 										}
 										else
@@ -181,8 +181,8 @@ namespace SelteVex
 							break;
 						}
 
-					case PSMediaTaskType.ForwardArchive:
-					case PSMediaTaskType.ReverseArchive:
+					case PSMediaTaskType.Archive:
+					case PSMediaTaskType.Snapshot:
 						{
 							var sprev_date = DateTime.MinValue;
 							var sprev_time = DateTime.MinValue;
@@ -198,9 +198,9 @@ namespace SelteVex
 									task.Position = task.Position - TimeSpan.FromSeconds(10);
 									reserve = 10;
 								}
-								// Reverse playback always gets a reserve of 5, overriding the 10
+								// A snapshot always gets a reserve of 5, overriding the 10
 								// set above; forward non-export gets 600, export keeps 0 or 10.
-								if (task.Type == PSMediaTaskType.ReverseArchive)
+								if (task.Type == PSMediaTaskType.Snapshot)
 									reserve = 5;
 								else
 								{
@@ -229,7 +229,7 @@ namespace SelteVex
 									if (!started)
 									{
 										started = true;
-										SetSourceState(task, PSMediaSourceState.Running);
+										SetSourceState(task, PSMediaSourceState.Connected);
 									}
 
 									task.Position = nextPack.Timestamp;
@@ -347,7 +347,7 @@ namespace SelteVex
 
 		/// <summary>
 		/// Dropping the old thread reference makes any previous fetcher exit; state goes to
-		/// Connected before the new thread can set Running.
+		/// Connecting before the new thread can set Connected.
 		/// </summary>
 		void IPSMediaSource.SendTask(PSMediaTask task)
 		{
@@ -357,7 +357,7 @@ namespace SelteVex
 				f_fetcher_thread = new Thread(Run);
 				f_fetcher_thread.Name = "SelteVex.DevSource";
 				f_fetcher_thread.IsBackground = true;
-				SetSourceState(task, PSMediaSourceState.Connected);
+				SetSourceState(task, PSMediaSourceState.Connecting);
 				f_fetcher_thread.Start(task);
 			}
 		}
