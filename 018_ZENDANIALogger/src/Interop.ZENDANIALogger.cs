@@ -107,6 +107,7 @@ namespace ZENDANIALogger
         [MethodImpl(MethodImplOptions.InternalCall)]
         [DispId(3)]
         public virtual extern void ReadRecord([In()] int index);
+        public virtual extern event INLBLogFileEvents_OnNewRecordsEventHandler OnNewRecords;
     }
 
     [Guid("B763F569-97F2-423D-B812-4EA4A5E1BF78")]

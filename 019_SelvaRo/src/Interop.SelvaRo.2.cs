@@ -60,6 +60,9 @@ namespace SelvaRo
 		[DispId(14)]
 		void SetNetworkPlaybackTime(int time);
 
+		[DispId(15)]
+		int SelectChannel { [DispId(15)] get; }
+
 		[DispId(16)]
 		void Paint();
 
@@ -174,6 +177,9 @@ namespace SelvaRo
 
 		[DispId(48)]
 		void SetOSD_VideoLoss(int onoff);
+
+		[DispId(49)]
+		int SplitMode { [DispId(49)] get; }
 
 		[DispId(50)]
 		void GetRecordTime2(int t, int nDls);
