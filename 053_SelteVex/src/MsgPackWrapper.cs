@@ -35,8 +35,8 @@ namespace SelteVex
 				else if (big >> 1 == 5)
 				{
 					var bytes = new List<byte>();
-					// Fixstr: length is the low 5 bits of the byte less the top bit, but only the
-					// low 4 bits are used here.
+					// Fixstr: length is the low 5 bits of the byte.
+					small = current & 31;
 					for (var i = currentIndex + 1; i <= currentIndex + small; i++)
 					{
 						bytes.Add(source[i]);

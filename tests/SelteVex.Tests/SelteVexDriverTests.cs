@@ -64,3 +64,21 @@ namespace SelteVex.Tests
         }
     }
 }
+
+namespace SelteVex.Tests
+{
+    public class MsgPackWrapperTests
+    {
+        [Fact]
+        public void ParseMsgPack_ReadsStringsUpTo31Bytes()
+        {
+            // {"format": "video/h264; profile", "n": 500}
+            var bytes = new byte[] { 0x82, 0xA6 }.Concat(System.Text.Encoding.ASCII.GetBytes("format"))
+                .Concat(new byte[] { 0xB3 }).Concat(System.Text.Encoding.ASCII.GetBytes("video/h264; profile"))
+                .Concat(new byte[] { 0xA1, (byte)'n', 0xCD, 0x01, 0xF4 }).ToArray();
+            var map = MsgPackWrapper.ParseMsgPack(bytes);
+            Assert.Equal("video/h264; profile", map["format"]);
+            Assert.Equal(500, map["n"]);
+        }
+    }
+}
