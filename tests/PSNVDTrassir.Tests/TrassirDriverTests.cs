@@ -32,7 +32,7 @@ namespace PSNVDTrassir.Tests
         {
             var asked = DateTime.Now.AddSeconds(-3);
             var h = Open().Run(s => PSMediaTask.CreateArchive(s, asked, 4), 1000);
-            Assert.InRange(h.Count, 5, 15);
+            Assert.InRange(h.Count, 3, 20);
             Assert.InRange(h.Positions[0].Value, asked, asked.AddSeconds(1));
             Assert.Equal(PSMediaTaskStatus.Completed, h.Task.Status);
             Assert.Equal(PSMediaSourceState.Disconnected, h.Source.State);

@@ -46,7 +46,7 @@ namespace SelteVex.Tests
         {
             var now = DateTime.Now;
             var asked = now.AddTicks(-now.Ticks % TimeSpan.TicksPerSecond).AddSeconds(-60);
-            var h = Open().Run(s => PSMediaTask.CreateSnapshot(s, asked), 1000, 10000);
+            var h = Open().Run(s => PSMediaTask.CreateSnapshot(s, asked), 1000);
             Assert.Equal(50, h.Count);
             Assert.Equal(asked.AddSeconds(4.9), h.Positions.Last());
         }
