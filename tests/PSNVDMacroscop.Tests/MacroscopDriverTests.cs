@@ -35,7 +35,7 @@ namespace PSNVDMacroscop.Tests
             var h = Open().Run(s => PSMediaTask.CreateArchive(s, asked, 4), 1000);
             Assert.True(h.Count >= 20);
             Assert.Equal(asked, h.Positions[0]);
-            Assert.InRange(h.Positions.Last().Value, asked.AddSeconds(2.5), now);
+            Assert.InRange(h.Positions.Last().Value, asked.AddSeconds(2.5), DateTime.Now);
             Assert.Equal(PSMediaTaskStatus.Completed, h.Task.Status);
             Assert.Equal(PSMediaSourceState.Disconnected, h.Source.State);
         }

@@ -36,7 +36,7 @@ namespace SelteVex.Tests
             var h = Open().Run(s => PSMediaTask.CreateArchive(s, asked), 1000);
             Assert.True(h.Count >= 15);
             Assert.Equal(asked, h.Positions[0]);
-            Assert.InRange(h.Positions.Last().Value, asked.AddSeconds(1.5), now);
+            Assert.InRange(h.Positions.Last().Value, asked.AddSeconds(1.5), DateTime.Now);
             Assert.Equal(PSMediaTaskStatus.Completed, h.Task.Status);
             Assert.Equal(PSMediaSourceState.Disconnected, h.Source.State);
         }
