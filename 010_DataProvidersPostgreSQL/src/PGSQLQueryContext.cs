@@ -25,12 +25,12 @@ namespace DataProviders.PostgreSQL
 		}
 
 		/// <summary>
-		/// Kept as an override only to pass through; names reach the query exactly as the base
-		/// context produces them.
+		/// Quotes the name as the provider's DDL does, so reserved words (user, end, table) and
+		/// capitals stay as the model names them.
 		/// </summary>
 		public override string TransformName(string name)
 		{
-			return base.TransformName(name);
+			return PGSQLProvider.QuoteName(base.TransformName(name));
 		}
 	}
 }

@@ -29,9 +29,9 @@ namespace DataProviders.PostgreSQL
 			StringBuilder sb = new StringBuilder();
 
 			sb.Append(this.SqlTypeName);
-			// Unlike the standard converter, no type is exempted here; only the NoLength
+			// Unlike the standard converter, no type is exempted here; only the FixedLength
 			// capability suppresses the length.
-			if ((include_length && !this.Type.Caps.HasFlag(SqlTypeCaps.NoLength)))
+			if ((include_length && !this.Type.Caps.HasFlag(SqlTypeCaps.FixedLength)))
 			{
 				sb.AppendFormat("({0})", fd.Length);
 			}

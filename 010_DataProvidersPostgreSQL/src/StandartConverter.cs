@@ -17,7 +17,7 @@ namespace DataProviders.PostgreSQL
 
 			sb.Append(this.SqlTypeName);
 			// Binary gets no length even when requested, since "bytea" takes no size.
-			if (include_length && !this.Type.Caps.HasFlag(SqlTypeCaps.NoLength) && this.Type != SqlTypes.Binary)
+			if (include_length && !this.Type.Caps.HasFlag(SqlTypeCaps.FixedLength) && this.Type != SqlTypes.Binary)
 			{
 				// Length comes from the field, e.g. a String field of 50 gives "character
 				// varying(50)".

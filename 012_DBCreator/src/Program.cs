@@ -3,7 +3,6 @@ using System.Linq;
 using System.Resources;
 using System.Threading;
 using PSSDB;
-using PSSDBDef;
 using PSBase;
 using PSServerBase;
 using TORDENO;

@@ -1,6 +1,5 @@
 using System;
 using PS3Intrf;
-using PS3Intrf.PSSDBDef;
 using TORDENO.DataModel;
 
 namespace PSBase

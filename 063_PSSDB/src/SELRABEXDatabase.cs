@@ -895,8 +895,10 @@ namespace PSSDB
             int cat_offset;
             int offset;
             DefaultUpdateManualViolationTypes(violation_default, out cat_offset, out offset);
-            // PSStandartScenario.dll is loaded from the working directory. If it is missing, an
-            // exception ends CreateDatabase.
+            // PSStandartScenario.dll is loaded from the working directory. Without it only the
+            // manual violation type is written.
+            if (!File.Exists("PSStandartScenario.dll"))
+                return;
             Assembly ass = Assembly.LoadFrom("PSStandartScenario.dll");
             foreach (Type t in ass.GetTypes())
             {

@@ -5,7 +5,6 @@ using PSBase;
 using PS3Intrf;
 using TORDENO.DataModel;
 using PSSDB;
-using TORDENO.DataModel.Expressions;
 
 namespace PSServerBase
 {
@@ -115,10 +114,10 @@ namespace PSServerBase
                 states.Remove(PSDBViolationState.Approved);
 
             if (SaveCanceledViolations)
-                states.Remove(PSDBViolationState.Canceled);
+                states.Remove(PSDBViolationState.Deflected);
 
             if (SaveUnprocessedViolations)
-                states.Remove(PSDBViolationState.Unprocessed);
+                states.Remove(PSDBViolationState.NonExamined);
 
             string state_in_str, state_nin_str;
 

@@ -55,6 +55,30 @@ namespace System.Windows.Media
         public static Color White { get { return Color.FromRgb(0xFF, 0xFF, 0xFF); } }
     }
 
+    public static class ColorConverter
+    {
+        /// <summary>
+        /// Reads "#AARRGGBB", "#RRGGBB" (as Color.ToString writes them) or a colour name of Colors.
+        /// </summary>
+        public static object ConvertFromString(string value)
+        {
+            if (value == null)
+                throw new ArgumentNullException("value");
+            var text = value.Trim();
+            if (text.StartsWith("#") && (text.Length == 9 || text.Length == 7))
+            {
+                uint argb = Convert.ToUInt32(text.Substring(1), 16);
+                if (text.Length == 7)
+                    argb |= 0xFF000000;
+                return Color.FromArgb((byte)(argb >> 24), (byte)(argb >> 16), (byte)(argb >> 8), (byte)argb);
+            }
+            var named = typeof(Colors).GetProperty(text, Reflection.BindingFlags.Public | Reflection.BindingFlags.Static | Reflection.BindingFlags.IgnoreCase);
+            if (named == null)
+                throw new FormatException(string.Format("Unknown colour {0}.", value));
+            return named.GetValue(null);
+        }
+    }
+
     public abstract class Brush
     {
     }
