@@ -55,10 +55,10 @@ namespace TextDriver
                 foreach (var item in f_lst_text)
                 {
                     PSBase.PSPacket pck = new PSBase.PSPacket();
-                    pck.Add("_cash_no", sid.SourceID, PSFieldType.Integer);
-                    pck.Add("_date", DateTime.Now, PSFieldType.Date);
-                    pck.Add("oper", 26, PS3Intrf.PSFieldType.Byte);
-                    pck.Add("text", item, PS3Intrf.PSFieldType.CI4String);
+                    pck.Add("_cash_no", sid.SourceID, PSFieldType.SourceID);
+                    pck.Add("_date", DateTime.Now, PSFieldType.DateTime);
+                    pck.Add("oper", 26, PS3Intrf.PSFieldType.Event);
+                    pck.Add("text", item, PS3Intrf.PSFieldType.Normal);
 
                     SendData(new PSData(pck, sid));
                 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using PS3Intrf;
-using PSIUtils;
 using PSSDB;
 using TORDENO.DataModel;
 
