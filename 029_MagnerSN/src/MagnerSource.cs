@@ -117,8 +117,8 @@ namespace MagnerSN
 
                                 PSPacket P = new PSPacket();
                                 PSSourceIDIdent id = new PSSourceIDIdent(iCashNo, this);
-                                P.Add("Event", PSExchangeEvent.BankNoteAccepting, PSFieldType.Integer);
-                                P.Add("CashNo", id.SourceID, PSFieldType.String);
+                                P.Add("Event", PSExchangeEvent.BankNoteAccepting, PSFieldType.Event);
+                                P.Add("CashNo", id.SourceID, PSFieldType.SourceID);
                                 P.Add("Date", dt, PSFieldType.DateTime);
                                 P.Add("DocNum", docId);
                                 SendData(new PSData(P, id));
@@ -232,8 +232,8 @@ namespace MagnerSN
 
                                     PSPacket P = new PSPacket();
                                     PSSourceIDIdent id = new PSSourceIDIdent(iCashNo, this);
-                                    P.Add("Event", PSExchangeEvent.BankNoteAccepting, PSFieldType.Integer);
-                                    P.Add("CashNo", id.SourceID, PSFieldType.String);
+                                    P.Add("Event", PSExchangeEvent.BankNoteAccepting, PSFieldType.Event);
+                                    P.Add("CashNo", id.SourceID, PSFieldType.SourceID);
                                     P.Add("Date", dt, PSFieldType.DateTime);
                                     P.Add("DocNum", docId);
                                     SendData(new PSData(P, id));
@@ -292,8 +292,8 @@ namespace MagnerSN
             int iCashNo = Convert.ToInt32(data.ID.Substring((data.ID.Length - 4), 4));
             PSPacket P = new PSPacket();
             PSSourceIDIdent id = new PSSourceIDIdent(iCashNo, this);
-            P.Add("Event", PSExchangeEvent.CashMediaMsg, PSFieldType.Integer);
-            P.Add("CashNo", id.SourceID, PSFieldType.String);
+            P.Add("Event", PSExchangeEvent.CashMediaMsg, PSFieldType.Event);
+            P.Add("CashNo", id.SourceID, PSFieldType.SourceID);
             P.Add("Date", dt, PSFieldType.DateTime);
             P.Add("Nominal", data.Nominal);
             P.Add("Number", data.SerialNum);

@@ -149,16 +149,16 @@ namespace POSTrace
                     PSSourceIDIdent ident = null;
                     foreach (var pair in f_fields_dic)
                     {
-                        var type = PSFieldType.None;
-                        if (pair.Key == "FunctionNumber") type = PSFieldType.FunctionNumber;
+                        var type = PSFieldType.Normal;
+                        if (pair.Key == "FunctionNumber") type = PSFieldType.Event;
                         else if (pair.Key == "AparatoNr")
                         {
-                            type = PSFieldType.DeviceNumber;
+                            type = PSFieldType.SourceID;
                             // AparatoNr must hold an integer, or Convert throws and the block is
                             // dropped.
                             ident = new PSSourceIDIdent(Convert.ToInt32(pair.Value), this);
                         }
-                        else if (pair.Key == "Date") type = PSFieldType.Date;
+                        else if (pair.Key == "Date") type = PSFieldType.DateTime;
 
                         packet.Add(pair.Key, pair.Value, type);
                     }

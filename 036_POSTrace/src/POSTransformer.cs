@@ -23,7 +23,7 @@ namespace POSTrace
         /// </summary>
         public override void Load()
         {
-            f_db = PSStatic.GetDatabase();
+            f_db = PSStatic.GetDatabase(false);
             AddEventMappings();
             AddFieldMappings();
 
@@ -36,31 +36,31 @@ namespace POSTrace
         /// </summary>
         void AddEventMappings()
         {
-            AddEventMapping(2000, (Int32)PSEvents.ReceiptOpen);   // DOCUMENT OPENING
+            AddEventMapping(2000, (Int32)OperType.НачалоДокумента);   // DOCUMENT OPENING
             AddEventMapping(2001, 4);                               // CARD PAYMENT
-            AddEventMapping(2002, PSEventsExtend.POSTransactionLineVoid);     // LINE VOID
-            AddEventMapping(2003, (Int32)PSEvents.CashierMessages);        // CASHIER MESSAGE
-            AddEventMapping(2004, (Int32)PSEvents.ReceiptAmount);   // END RECEIPT
-            AddEventMapping(2005, (Int32)PSEvents.ReceiptAmount);   // END RECEIPT
+            AddEventMapping(2002, (Int32)OperType.ОтменаСтрокиТовара);     // LINE VOID
+            AddEventMapping(2003, (Int32)OperType.Сообщение);        // CASHIER MESSAGE
+            AddEventMapping(2004, (Int32)OperType.Итог);   // END RECEIPT
+            AddEventMapping(2005, (Int32)OperType.Итог);   // END RECEIPT
             AddEventMapping(2006, 2006);                            // CASH PAYMENT
-            AddEventMapping(2007, (Int32)PSEvents.CashieCodeEnter); // CASHIER CODE CHANGE
-            AddEventMapping(2008, (Int32)PSEvents.PLUSale);         // SubPLUS
-            AddEventMapping(2009, (Int32)PSEvents.PLUReturn);       // PLU RETURN 
-            AddEventMapping(2010, (Int32)PSEvents.CashWithdrawal);  // CASH WITHDRAWAL
-            AddEventMapping(2011, (Int32)PSEvents.CashWithdrawal);  // CASH WITHDRAWAL
-            AddEventMapping(2012, (Int32)PSEvents.PLUSale);         // SALE PLU 
-            AddEventMapping(2013, (Int32)PSEvents.ReceiptDiscountPercent);    // RECEIPT DISCOUNT
-            AddEventMapping(2014, (Int32)PSEvents.PluAmountDiscount);         // PLU DISCOUNT TOTAL
+            AddEventMapping(2007, (Int32)OperType.АвторизацияПользователя); // CASHIER CODE CHANGE
+            AddEventMapping(2008, (Int32)OperType.ДобавлениеТовараВДокумент);         // SubPLUS
+            AddEventMapping(2009, (Int32)OperType.Возврат);       // PLU RETURN 
+            AddEventMapping(2010, (Int32)OperType.Инкассация);  // CASH WITHDRAWAL
+            AddEventMapping(2011, (Int32)OperType.Инкассация);  // CASH WITHDRAWAL
+            AddEventMapping(2012, (Int32)OperType.ДобавлениеТовараВДокумент);         // SALE PLU 
+            AddEventMapping(2013, (Int32)OperType.НазначениеСкидкиНаДокумент);    // RECEIPT DISCOUNT
+            AddEventMapping(2014, (Int32)OperType.НазначениеСкидкиНаТовар);         // PLU DISCOUNT TOTAL
             AddEventMapping(2015, 2015);                            // PLU DISCOUNT PERCENT
-            AddEventMapping(2016, (Int32)PSEvents.CashDeposite);    // CASH DEPOSIT
-            AddEventMapping(2017, PSEventsExtend.POSDocumentPrint);          // DOCUMENT PRINT
-            AddEventMapping(2018, PSEventsExtend.POSDocumentPrint);          // DOCUMENT PRINT
-            AddEventMapping(2019, PSEventsExtend.POSDocumentClose);          // END DOCUMENT TRANSACTION
-            AddEventMapping(2020, (Int32)PSEvents.DrawerOpen);      // CASH DRAWER OPEN
-            AddEventMapping(2021, (Int32)PSEvents.ReceiptAmount);   // END RECEIPT with DOCUMENT          
-            AddEventMapping(2022, (Int32)PSEvents.ReceiptOpen);     // PLU SELLING (can include return)
-            AddEventMapping(2023, (Int32)PSEvents.DrawerOpen);      // CASH DRAWER OPEN
-            AddEventMapping(2025, PSEventsExtend.POSDocumentPrint);          // CUSTOMER AUTOMATE MESSAGE 
+            AddEventMapping(2016, (Int32)OperType.ВнесениеДенегВКассу);    // CASH DEPOSIT
+            AddEventMapping(2017, (Int32)OperType.ПечатьФинансовогоДокумента);          // DOCUMENT PRINT
+            AddEventMapping(2018, (Int32)OperType.ПечатьФинансовогоДокумента);          // DOCUMENT PRINT
+            AddEventMapping(2019, (Int32)OperType.КонецДокумента);          // END DOCUMENT TRANSACTION
+            AddEventMapping(2020, (Int32)OperType.ОткрытКассовыйЯщик);      // CASH DRAWER OPEN
+            AddEventMapping(2021, (Int32)OperType.Итог);   // END RECEIPT with DOCUMENT          
+            AddEventMapping(2022, (Int32)OperType.НачалоДокумента);     // PLU SELLING (can include return)
+            AddEventMapping(2023, (Int32)OperType.ОткрытКассовыйЯщик);      // CASH DRAWER OPEN
+            AddEventMapping(2025, (Int32)OperType.ПечатьФинансовогоДокумента);          // CUSTOMER AUTOMATE MESSAGE 
         }
 
         void AddFieldMappings()

@@ -6,7 +6,7 @@ using PSServerIntrf;
 using PSServerBase;
 using PS3Intrf;
 using System.Net.Sockets;
-using SELRABEX.SendersClass;
+using static SELRABEX.SendersClass;
 using PSBase;
 using System.Threading;
 
@@ -289,13 +289,13 @@ namespace Torveza
                     string fs = ReadChars(ft.Length, ref s);
                     // 0 marks an ordinary field. Only Mode and Number get a special PSFieldType.
                     PSFieldType fst = 0;
-                    if (ft.Name == "Mode") fst = PSFieldType.Oper;
-                    if (ft.Name == "Number") fst = PSFieldType.Number;
+                    if (ft.Name == "Mode") fst = PSFieldType.Event;
+                    if (ft.Name == "Number") fst = PSFieldType.SourceID;
                     field_number++;
                     object fv;
                     try
                     {
-                        if (fst == PSFieldType.Number)
+                        if (fst == PSFieldType.SourceID)
                         {
                             // A PSSourceIDIdent already on the input wins, and the Number field
                             // then carries its SourceID instead of the parsed text. Otherwise the

@@ -5,7 +5,6 @@ using System.Text;
 
 using PS3Intrf;
 using PSBase;
-using PSSDBDef;
 using PSServerBase;
 using PSServerIntrf;
 using PSServer3;
@@ -145,21 +144,21 @@ namespace RKeeper
                     PSSourceIDIdent PS_CHANNEL_IDENT = null;
                     foreach (KeyValuePair<string, object> field in data.Fields)
                     {
-                        PSFieldType currentType = PSFieldType.PSOther;
+                        PSFieldType currentType = PSFieldType.Normal;
 
                         switch (field.Key)
                         {
                             case "item_code":
-                                currentType = PS3Intrf.PSFieldType.PSString;
+                                currentType = PS3Intrf.PSFieldType.Event;
                                 break;
 
                             case "unit_code":
-                                currentType = PS3Intrf.PSFieldType.PSInteger;
+                                currentType = PS3Intrf.PSFieldType.SourceID;
                                 PS_CHANNEL_IDENT = new PSServerBase.PSSourceIDIdent(Convert.ToInt32(field.Value), this, input.ChannelIdent);
                                 break;
 
                             case "date":
-                                currentType = PS3Intrf.PSFieldType.PSDateTime;
+                                currentType = PS3Intrf.PSFieldType.DateTime;
                                 break;
                         }
 

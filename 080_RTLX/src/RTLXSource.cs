@@ -213,16 +213,16 @@ namespace RTLX
                     PSSourceIDIdent new_ident = null;
                     foreach (var key in f_dic)
                     {
-                        var f_type = PSFieldType.GENERIC;
+                        var f_type = PSFieldType.Normal;
                         if (key.Key == "TransactionType")
-                            f_type = PSFieldType.EVENT;
+                            f_type = PSFieldType.Event;
                         if (key.Key == "Terminal")
                         {
-                            f_type = PSFieldType.SOURCE;
+                            f_type = PSFieldType.SourceID;
                             new_ident = new PSSourceIDIdent(Convert.ToInt32(key.Value), this, data.ChannelIdent);
                         }
                         else if (key.Key == "TimeStamp")
-                            f_type = PSFieldType.UNIQ;
+                            f_type = PSFieldType.DateTime;
                         packet.Add(key.Key, key.Value, f_type);
                     }
 
@@ -249,16 +249,16 @@ namespace RTLX
             PSSourceIDIdent new_ident = null;
             foreach (var key in f_dic)
             {
-                var f_type = PSFieldType.GENERIC;
+                var f_type = PSFieldType.Normal;
                 if (key.Key == "TransactionType")
-                    f_type = PSFieldType.EVENT;
+                    f_type = PSFieldType.Event;
                 if (key.Key == "Terminal")
                 {
-                    f_type = PSFieldType.SOURCE;
+                    f_type = PSFieldType.SourceID;
                     new_ident = new PSSourceIDIdent(Convert.ToInt32(key.Value), this, id);
                 }
                 else if (key.Key == "TimeStamp")
-                    f_type = PSFieldType.UNIQ;
+                    f_type = PSFieldType.DateTime;
                 packet.Add(key.Key, key.Value, f_type);
             }
 

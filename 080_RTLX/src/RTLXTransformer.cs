@@ -6,7 +6,6 @@ using System.ComponentModel;
 using PS3Intrf;
 using PSServer3;
 using TORDENO.DataModel;
-using AppServer3;
 using PSSDB;
 using PSBase;
 using PSServerIntrf;
@@ -107,11 +106,11 @@ namespace RTLX
                         switch (Convert.ToInt32(v))
                         {
                             case 1:
-                                return (int)DocumentType.SALE;
+                                return (int)PSDBDocumentType.Sale;
                             case 2:
-                                return (int)DocumentType.RETURN;
+                                return (int)PSDBDocumentType.Return;
                             default:
-                                return (int)DocumentType.UNKNOWN;
+                                return (int)PSDBDocumentType.Unknown;
                         }
                     });
 
@@ -175,7 +174,7 @@ namespace RTLX
             // Registers the pay type codes the lambda below can produce, so it must list every
             // value returned there.
             SetRefCodes(f_trans_tab.GetFieldDef(i => i._PayType).MasterTableDef,
-               (int)PayType.CASH, (int)PayType.CASH_LESS, (int)PayType.BALANCE, (int)PayType.CARD, (int)PayType.UNKNOWN);
+               (int)PSDBPayType.Cash, (int)PSDBPayType.Ведомости, (int)PSDBPayType.Account, (int)PSDBPayType.Card, (int)PSDBPayType.Unknown);
 
             AddFieldMapping("Tender Type",
                 f_trans_tab.GetFieldDef(i => i._PayType),
@@ -186,15 +185,15 @@ namespace RTLX
                         switch (Convert.ToInt32(v))
                         {
                             case 1:
-                                return (int)PayType.CASH;
+                                return (int)PSDBPayType.Cash;
                             case 8:
-                                return (int)PayType.CASH_LESS;
+                                return (int)PSDBPayType.Ведомости;
                             case 0:
-                                return (int)PayType.CARD;
+                                return (int)PSDBPayType.Card;
                             case 3:
-                                return (int)PayType.BALANCE;
+                                return (int)PSDBPayType.Account;
                             default:
-                                return (int)PayType.UNKNOWN;
+                                return (int)PSDBPayType.Unknown;
                         }
                     });
 

@@ -254,19 +254,19 @@ namespace ITV
                     {
                         // Every field except these three is typed as a string, even when
                         // GetFieldValue returns a number or date.
-                        PSFieldType fieldType = PSFieldType.pftString;
+                        PSFieldType fieldType = PSFieldType.Normal;
 
                         if (kvp.Key == "Terminal")
                         {
-                            fieldType = PSFieldType.pftInt;
+                            fieldType = PSFieldType.SourceID;
                         }
                         else if (kvp.Key == "FunctionNumber")
                         {
-                            fieldType = PSFieldType.pftEnum;
+                            fieldType = PSFieldType.Event;
                         }
                         else if (kvp.Key == "CashTime")
                         {
-                            fieldType = PSFieldType.pftDateTime;
+                            fieldType = PSFieldType.DateTime;
                         }
 
                         object val = GetFieldValue(kvp.Key, kvp.Value);
