@@ -102,7 +102,7 @@ namespace QueueAnalysis
                     PSPacket pack = new PSPacket();
                     pack.Add("_cash_no", t_ident.SourceID);
                     pack.Add("_date", DateTime.Now);
-                    pack.Add("oper", 30);
+                    pack.Add("oper", 30, PSFieldType.Event);
                     pack.Add("quantity", iQueue);
                     pack.Add("text", iQueue);
                     pack.Add("cashier_no", 10000001);
@@ -208,7 +208,7 @@ namespace QueueAnalysis
                     PSPacket pack = new PSPacket();
                     pack.Add("_cash_no", t_ident.SourceID);
                     pack.Add("_date", DateTime.Now);
-                    pack.Add("oper", 30012);
+                    pack.Add("oper", 30012, PSFieldType.Event);
                     pack.Add("quantity", level);
                     pack.Add("text", bFull);
                     pack.Add("cashier_no", 10000001);
@@ -328,11 +328,11 @@ namespace QueueAnalysis
                     // The exit lookup must run before this record is inserted. Otherwise the
                     // database fallback in AddOut would find this exit rather than the previous
                     // entry.
-                    if (type==(int)PSDBZoneAction.Entry)
+                    if (type==(int)PSDBZoneAction.In)
                     {
                         f_staff_wrapper.AddEntry(zone, fio);
                     }
-                    else if (type==(int)PSDBZoneAction.Exit)
+                    else if (type==(int)PSDBZoneAction.Out)
                     {
                         var res=f_staff_wrapper.AddOut(zone, fio);
                         // Duration and entry time are set only when at least one whole minute is
@@ -572,11 +572,11 @@ namespace QueueAnalysis
             else
             {
                 //Узнаем последний вход в БД, если не задан
-                var arr = f_db.StaffControl.Select(i => i.Date > cur_date.AddDays(-1) && i.Type != (int)PSDBZoneAction.None && i.ZoneName == zone && i.FIO == fio).ToArray();
+                var arr = f_db.StaffControl.Select(i => i.Date > cur_date.AddDays(-1) && i.Type != (int)PSDBZoneAction.Default && i.ZoneName == zone && i.FIO == fio).ToArray();
                 if (arr.Count() > 0)
                 {
                     var lastZone = arr.OrderBy(i => i.Date).Last();
-                    if (lastZone.Type == (int)PSDBZoneAction.Entry)
+                    if (lastZone.Type == (int)PSDBZoneAction.In)
                     {
                         time_inout = new Tuple<int, DateTime?>((int)(cur_date - lastZone.Date).TotalMinutes, lastZone.Date);
                     }
@@ -632,7 +632,7 @@ namespace QueueAnalysis
             Graphic graphic = GetGraphic(db_staff.ID);
             // An exit without a schedule, or with an entry date outside the schedule dates, counts
             // the exit but adds no worked minutes.
-            if (zone_action==PSDBZoneAction.Exit)//Не выход в основной зоне, не обрабатываем интервал
+            if (zone_action==PSDBZoneAction.Out)//Не выход в основной зоне, не обрабатываем интервал
             {
                 if (graphic == null)
                 {
@@ -666,11 +666,11 @@ namespace QueueAnalysis
                     return;
                 }
  
-                if (zone_action == PSDBZoneAction.Entry)
+                if (zone_action == PSDBZoneAction.In)
                 {
                     dbWork.InCount++;
                 }
-                else if (zone_action==PSDBZoneAction.Exit)
+                else if (zone_action==PSDBZoneAction.Out)
                 {
                     dbWork.OutCount++;
                     dbWork.FactTime += interval;
@@ -704,7 +704,7 @@ namespace QueueAnalysis
                         dbWork.ZoneName = graphic.Zone;
                     }
 
-                    if (zone_action == PSDBZoneAction.Entry)
+                    if (zone_action == PSDBZoneAction.In)
                     {
                         dbWork.InCount++;
 
@@ -715,7 +715,7 @@ namespace QueueAnalysis
                             dbWork.LateTime = (int)(cur_date-graphic.StartDate).TotalMinutes;
                         }
                     }
-                    else if (zone_action == PSDBZoneAction.Exit)
+                    else if (zone_action == PSDBZoneAction.Out)
                     {
                         dbWork.OutCount++;
                         dbWork.FactTime += interval;
