@@ -83,8 +83,8 @@ namespace Ixsario
 					bool oper_flag = false;
 					PSPacket data = new PSPacket();
 					// The cash number comes from the channel identity, not from the XML body.
-					data.Add("_cash_no", slon_ident.SourceID, PSFieldType.FtInteger);
-					data.Add("_date", DateTime.Now, PSFieldType.FtDateTime);
+					data.Add("_cash_no", slon_ident.SourceID, PSFieldType.SourceID);
+					data.Add("_date", DateTime.Now, PSFieldType.DateTime);
 					// Each loop pass consumes one whole child element, so the loop ends at the
 					// closing TransactionBlock or at any non-element node.
 					while(xml_reader.NodeType == System.Xml.XmlNodeType.Element)
@@ -119,13 +119,13 @@ namespace Ixsario
 						else if (field_info != null)
 							value = field_info.DefaultValue;
 						// Источник не попадает в стили oper_type_field и oper_sum_field, хотя должно бы
-						PSFieldType value_type = PSFieldType.FtUnknown;
+						PSFieldType value_type = PSFieldType.Normal;
 						// Only the first FunctionNumber is typed FtOperType; fields added later
 						// than it log their duplicates with the operation event.
 						if(!oper_flag && name == "FunctionNumber")
 						{
 							oper_flag = true;
-							value_type = PSFieldType.FtOperType;
+							value_type = PSFieldType.Event;
 						}
 						// A duplicate element is tolerated while at most one occurrence carries a
 						// value: an empty copy is ignored, and a non-empty value may fill an empty

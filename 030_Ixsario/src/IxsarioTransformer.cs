@@ -68,6 +68,13 @@ namespace Ixsario
 			public string Name {get; private set;}
 			public ContextScope Scope {get; private set;}
 			public object Value {get; set;}
+
+			public StateItem(string name, ContextScope scope, object value)
+			{
+				Name = name;
+				Scope = scope;
+				Value = value;
+			}
 		}
 		sealed partial class Context
 			: PSObject
@@ -171,10 +178,10 @@ namespace Ixsario
 		/// </summary>
 		private static readonly OperProcessorMap f_opers_map = new OperProcessorMap
 		{
-			new AutoOperProcessor(IxsarioOper.возобновление_отложенной_операции, OperType.Create, ContextScope.Document),
-			new AutoOperProcessor(IxsarioOper.выход, OperType.Logoff, ContextScope.Global),
-			new AutoOperProcessor(IxsarioOper.выход_пользователя, OperType.Info, ContextScope.Global),
-			new AutoOperProcessor(IxsarioOper.денежная_операция, OperType.Policy),
+			new AutoOperProcessor(IxsarioOper.возобновление_отложенной_операции, OperType.ВосстановлениеОтложенногоЧека, ContextScope.Document),
+			new AutoOperProcessor(IxsarioOper.выход, OperType.ВыходИзКассы, ContextScope.Global),
+			new AutoOperProcessor(IxsarioOper.выход_пользователя, OperType.РазрегистрацияПользователя, ContextScope.Global),
+			new AutoOperProcessor(IxsarioOper.денежная_операция, OperType.Инкассация),
 		};
 		#region Базовые заготовки для обработчиков полей
 		abstract class BaseFieldProcessor
