@@ -68,7 +68,7 @@ namespace MagnerSN
                         DateTime dateValue;
                         // Only subfolders whose last path segment is a yyyyMMdd date are scanned;
                         // any other folder is ignored and never deleted.
-                        if (DateTime.TryParseExact(dir.Split('\\').Last(), "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateValue))
+                        if (DateTime.TryParseExact(dir.Split('\\', '/').Last(), "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateValue))
                             todayDirs.Add(dir);
                     }
 
@@ -189,7 +189,7 @@ namespace MagnerSN
                     foreach (string dir in directories)
                     {
                         DateTime dateValue;
-                        if (DateTime.TryParseExact(dir.Split('\\').Last(), "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateValue))
+                        if (DateTime.TryParseExact(dir.Split('\\', '/').Last(), "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateValue))
                             todayDirs.Add(dir);
                     }
 

@@ -73,7 +73,7 @@ namespace MagnerSN
                         bool any1 = false;
                         // A leading NUL means the record is shifted one character left, so
                         // currency and serial fields are read one position earlier.
-                        if (curValue.StartsWith("\0"))
+                        if (curValue.StartsWith("\0", StringComparison.Ordinal))
                         {
                             curValue = dataArray[i].Substring(29, 8);
                             any1 = true;
@@ -100,7 +100,7 @@ namespace MagnerSN
                             sn = RemoveSymbol(curReal);
                         }
                         var curValue1 = dataArray[i].Substring(42, 60);
-                        if (curValue1.StartsWith("\0"))
+                        if (curValue1.StartsWith("\0", StringComparison.Ordinal))
                         {
                             curValue1 = dataArray[i].Substring(41, 60);
                         }

@@ -32,7 +32,7 @@ namespace PSTestTransformers
                 tr.Cash.SetRecord(f_cash_cache.GetByCode(tr.CashNo));
             }
             // The till number becomes the source identity of the outgoing packet.
-            SendData(new PSData(tr, new PSSourceIDIdent(tr.CashNo, this, input.ChannelIdent)));
+            SendData(new PSData(tr, new PSSourceIDIdent(tr.CashNo, this, input.ChannelIdent), input.SaveData));
             return true;
         }
 
