@@ -21,25 +21,31 @@ namespace Drivers2.Tests
         }
 
         /// <summary>
-        /// The blocks of cash 7 (by its IP): the cash's start gives the shift to all that follow, the document's
-        /// number lives from its creation to its closing. A block without the XML declaration, an unknown function
-        /// and the register's request to number positions give no transaction.
+        /// The blocks of cash 7 (by its IP), one of cash 8 between them: the cash's start gives the shift to all that
+        /// follow, the document's number lives from its creation to its closing, each for its own cash. A block
+        /// without the XML declaration, an unknown function and the register's request to number positions give no
+        /// transaction.
         /// </summary>
         [Fact]
         public void BlocksBecomeTransactionsInTheStateOfTheirCash()
         {
             var db = PSStatic.GetDatabase(true);
-            var cash = db.ActivePOSObject.Cashes.CreateEntityRecord();
-            cash.Code = 7;
-            cash.Name = "Ixsario";
-            cash.IP = "127.0.0.7";
-            cash.Insert();
+            foreach (var code in new[] { 7, 8 })
+            {
+                var cash = db.ActivePOSObject.Cashes.CreateEntityRecord();
+                cash.Code = code;
+                cash.Name = "Ixsario " + code;
+                cash.IP = "127.0.0." + code;
+                cash.Insert();
+            }
 
             using (var chain = new Chain("030"))
             {
                 var ident = new IPAddressIdent(null, IPAddress.Parse("127.0.0.7"));
                 chain.Push(Block(1, "10:30:00", "<shift_number>3</shift_number>"), ident);
                 chain.Push(Block(6, "10:30:05", "<op_code>" + DOC + "</op_code>"), ident);
+                // Another cash in between: it has neither the shift nor the document.
+                chain.Push(Block(12, "10:30:06", "<pos>1</pos>"), new IPAddressIdent(null, IPAddress.Parse("127.0.0.8")));
                 chain.Push(Encoding.UTF8.GetBytes("<TransactionBlock><FunctionNumber>12</FunctionNumber></TransactionBlock>"), ident);
                 chain.Push(Block(12, "10:30:10", "<pos>1</pos><quant>2</quant><price>12.50</price><opsum>25.00</opsum><manual_bc>1</manual_bc><found_by_name/>"), ident);
                 chain.Push(Block(19, "10:30:11"), ident);
@@ -48,7 +54,11 @@ namespace Drivers2.Tests
                 chain.Push(Block(8, "10:30:20", "<check_sum>25.00</check_sum>"), ident);
                 chain.Push(Block(17, "10:30:25"), ident);
 
-                var t = chain.Transactions;
+                var other = chain.Transactions.Single(i => i.CashNo == 8);
+                Assert.Null(other.DocumentNumber);
+                Assert.Null(other.ShiftNumber);
+
+                var t = chain.Transactions.Where(i => i.CashNo == 7).ToList();
                 Assert.Equal(new[] { OperType.СтартКассы, OperType.НачалоДокумента, OperType.ДобавлениеТовараВДокумент, OperType.ОплатаВыплата, OperType.КонецДокумента, OperType.ОткрытКассовыйЯщик },
                     t.Select(i => i.OperType).ToArray());
                 Assert.All(t, i => Assert.Equal(7, i.CashNo));
