@@ -46,10 +46,10 @@ namespace PSAPIServer
       var xml = new XElement("devices");
       // The null entry added below stands for an unknown device. Its owner id stays null, so the
       // element filter then picks up exactly the elements that have no OwnerCode.
-      var devices = statuses.Where(x => x.Type == ElementType.Device).ToList();
+      var devices = statuses.Where(x => x.Type == ElementType.VideoDecoder).ToList();
 
       //if true then add unknown device for elements without owner
-      if (statuses.Any(x => x.Type == ElementType.Element && x.OwnerCode == null))
+      if (statuses.Any(x => x.Type == ElementType.VideoCh && x.OwnerCode == null))
         devices.Add(null);
 
       foreach (var device in devices)
@@ -75,7 +75,7 @@ namespace PSAPIServer
 
         // Elements are sorted by Code within each device. Elements whose OwnerCode matches no
         // listed device are never output.
-        var ordered_elements = statuses.Where(x => x.Type == ElementType.Element && x.OwnerCode == device_owner_id).OrderBy(x => x.Code);
+        var ordered_elements = statuses.Where(x => x.Type == ElementType.VideoCh && x.OwnerCode == device_owner_id).OrderBy(x => x.Code);
         foreach (var elem in ordered_elements)
         {
           var el_xml = new XElement("el",
@@ -115,7 +115,7 @@ namespace PSAPIServer
       var xml = new XElement("devices");
       // The cash report is flat. It lists only Extension rows, and the OwnerCode goes in square
       // brackets in the name, e.g. "Till [12]".
-      var devices = statuses.Where(x => x.Type == ElementType.Extension).ToArray();
+      var devices = statuses.Where(x => x.Type == ElementType.Cash).ToArray();
       foreach (var extension in devices)
       {
         var xml_el = new XElement("device",
@@ -152,7 +152,7 @@ namespace PSAPIServer
       var xml = new XElement("devices");
       // Orion devices and elements are identified by ElPath, not Code. Child elements are matched
       // on OwnerCode with no type filter, so any row owned by a control's Code is nested under it.
-      var devices = statuses.Where(x => x.Type == ElementType.Control).ToArray();
+      var devices = statuses.Where(x => x.Type == ElementType.BolidDevice).ToArray();
 
       for (int d = 0; d < devices.Length; d++)
       {
@@ -215,7 +215,7 @@ namespace PSAPIServer
           new XAttribute("name", config.Name),
           new XAttribute("source", config.Source));
         foreach (var device in statuses.Where(
-            x => x.Type == ElementType.Control && x.ExtraInfo == config.FormatName))
+            x => x.Type == ElementType.BolidDevice && x.ExtraInfo == config.FormatName))
         {
           var xml_device = new XElement("device",
             new XAttribute("id", device.Code),
