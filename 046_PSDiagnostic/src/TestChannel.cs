@@ -64,7 +64,7 @@ namespace PSDiagnostic
                     // subscribe it twice.
                     f_frame_source.Received += new PSMediaFrameReceivedHandler(f_frame_source_Received);
                     f_task = PSMediaTask.CreateLive(f_source, false, true);
-                    f_task.Type = PSMediaTaskType.Unspecified;
+                    f_task.Type = PSMediaTaskType.Live;
                 }
                 f_source.SendTask(f_task);
             }
