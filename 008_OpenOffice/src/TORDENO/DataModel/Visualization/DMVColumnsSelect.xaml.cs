@@ -23,8 +23,8 @@ namespace TORDENO.DataModel.Visualization {
             else this.Columns = new List<DMVDataView.ColumnInfo>();
             // The lowest level among the current columns, capped at User, so every column already
             // shown stays listed.
-            var level = this.Columns.Count > 0 ? this.Columns.Min(i => i.Column.VisualizationLevel) : DMVisualizationLevel.User;
-            if (level > DMVisualizationLevel.User) level = DMVisualizationLevel.User;
+            var level = this.Columns.Count > 0 ? this.Columns.Min(i => i.Column.VisualizationLevel) : DMVisualizationLevel.Standart;
+            if (level > DMVisualizationLevel.Standart) level = DMVisualizationLevel.Standart;
             fields_box.ItemsSource = table.Defination.Columns.OrderedList.Where(
                 i => i.VisualizationLevel >= level && i.IsUsed != false
             ).OrderBy(i => i.FriendlyName);
