@@ -674,6 +674,29 @@ namespace PSSDB
 		/// <summary>
 		/// Начисление штрафа.
 		/// </summary>
-		НачислениеШтрафа = 30019
+		НачислениеШтрафа = 30019,
+
+		#region Операции сценариев (069) без кода
+		// The standard scenarios (069) test these operations, yet no driver or filter of the
+		// product produces them, so they have codes of their own that nothing sends: the checks
+		// on them never match until a driver maps an event to one of these codes.
+
+		CancelTotalDoc = 90001,
+		Count = 90002,
+		FieldChange = 90003,
+		GetUnitsMemory = 90004,
+		Help = 90005,
+		Increase = 90006,
+		OperServicePince = 90007,
+		OperServiceUnPince = 90008,
+		OperServiceAdjustADC = 90009,
+		OperServiceNulification = 90010,
+		OperServiceDayCloseAndPince = 90011,
+		PaymentOnCard = 90012,
+		PSO_ATTENTION = 90013,
+		PSO_MASK_SPECIAL = 90014,
+		Quantize = 90015,
+
+		#endregion
 	}
 }

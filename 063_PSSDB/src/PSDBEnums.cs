@@ -192,7 +192,11 @@ namespace PSSDB
 		/// <summary>
 		/// Карта бонусов.
 		/// </summary>
-		Bonus = 6
+		Bonus = 6,
+
+		// Tested by a scenario (069 TorvezaInstallment), produced by no driver: a code of its own
+		// that nothing sends.
+		Account = 90001
 	}
 
 	/// <summary>
@@ -320,6 +324,10 @@ namespace PSSDB
 		/// </summary>
 		R = 11,
 		#endregion
+
+		// Tested by a scenario (069 X5AverageCost), produced by no driver: a code of its own that
+		// nothing sends.
+		PliStorno = 90001,
 	}
 
 	/// <summary>
@@ -371,7 +379,11 @@ namespace PSSDB
 		/// <summary>
 		/// Весовой.
 		/// </summary>
-		Gravimetric = 2
+		Gravimetric = 2,
+
+		// Tested by a scenario (069 X5QuantityChangeMistake), produced by no driver: a code of its
+		// own that nothing sends.
+		Paybale = 90001
 	}
 
 	/// <summary>

@@ -49,7 +49,7 @@ namespace PSServerBase
 
 			switch (transaction.OperType)
 			{
-				case OperType.SaleAddItem:
+				case OperType.ДобавлениеТовараВДокумент:
 					try
 					{
 						PSSCNBasketPosition pos = new PSSCNBasketPosition(transaction);
@@ -66,8 +66,8 @@ namespace PSServerBase
 					}
 					break;
 
-				case OperType.SaleDeleteItem:
-				case OperType.CancelRegistration:
+				case OperType.УдалениеТовараИзДокумента:
+				case OperType.ОтменаСтрокиТовара:
 					CheckTransactionPosition(transaction);
 					// The slot is set to null rather than removed, so the numbers of the other
 					// positions stay the same.
@@ -75,7 +75,7 @@ namespace PSServerBase
 					DeleteCount++;
 					break;
 
-				case OperType.SaleQuantity:
+				case OperType.ИзменениеКоличестваТовара:
 					CheckTransactionPosition(transaction);
 					if (Basket[transaction.Position.Value] == null)
 					{
@@ -112,7 +112,7 @@ namespace PSServerBase
 					}
 					break;
 
-				case OperType.SalePrice:
+				case OperType.ИзменениеЦеныТовараВДокументе:
 					CheckTransactionPosition(transaction);
 					if (Basket[transaction.Position.Value] == null)
 					{

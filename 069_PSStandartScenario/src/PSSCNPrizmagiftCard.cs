@@ -13,15 +13,15 @@ namespace PSStandartScenario
   /// Runs per cash and counts positions of listed goods across consecutive receipts. It flags once
   /// the count reaches QuantityMax and attaches the counted positions as related transactions.
   /// </summary>
-  [PSDBAutoCreateAttribute(AutoCreate=false)]
+  [PSDBAutoCreateAttribute(false)]
   public sealed class PSSCNPrizmagiftCard : PSSCNStream
   {
     [PSBinaryConfigField]
-    [PSControlGenerate(Name = "Граница розничной закупки", Type = PSControlType.NUMBER)]
+    [PSControlGenerate(PSControlType.IntegerBox, "Граница розничной закупки")]
     public int QuantityMax { get; set; }
 
     [PSBinaryConfigField]
-    [PSControlGenerate(Name = "Контрольный список товаров", Type = PSControlType.INT, ExtraDataType = "good_list")]
+    [PSControlGenerate(PSControlType.ReferenceCombo, "Контрольный список товаров", "good_list")]
     public Int32 ListCode { get; set; }
 
     public PSSCNPrizmagiftCard() :
@@ -76,7 +76,7 @@ namespace PSStandartScenario
               continue;
             if (goods == null)
               continue;
-            if (Transaction.OperType == OperType.TRANS_SALE_POS)
+            if (Transaction.OperType == OperType.ДобавлениеТовараВДокумент)
             {
               if (goods.Contains(Transaction.Good.TypedKey))
               {
@@ -99,7 +99,7 @@ namespace PSStandartScenario
                 return violation;
               }
             }
-            else if (Transaction.OperType == OperType.TRANS_SALE_RES)
+            else if (Transaction.OperType == OperType.Итог)
             {
               // A receipt with no listed goods resets the tally. Receipts that contain listed
               // goods keep adding to it.

@@ -25,14 +25,14 @@ namespace PSStandartScenario
 
             protected override PSDBViolation Run()
             {
-                Wait(i => i.OperType == OperType.Open && i.DocumentType == PSDBDocumentType.Sell, null);
+                Wait(i => i.OperType == OperType.НачалоДокумента && i.DocumentType == PSDBDocumentType.Sale, null);
                 Log("[[Касса: {0}, Дата: {1}]]: Начало документа {2}", Transaction.CashNo, Now, Transaction.DocumentNumber);
-                Wait(i => i.OperType == OperType.Total, i => i.OperType != OperType.Open && i.OperType != OperType.Close && i.OperType != OperType.DisableBasket);
+                Wait(i => i.OperType == OperType.Итог, i => i.OperType != OperType.НачалоДокумента && i.OperType != OperType.КонецДокумента && i.OperType != OperType.АннулированиеДокумента);
                 // This is captured before the close wait, so the violation points at the Total
                 // transaction, not at Close.
                 var last = Transaction;
                 // Close is only waited for up to ten seconds after Total.
-                Wait(TimeSpan.FromSeconds(10), i => i.OperType == OperType.Close, null);
+                Wait(TimeSpan.FromSeconds(10), i => i.OperType == OperType.КонецДокумента, null);
                 Log("[[Касса: {0}, Дата: {1}]]: Конец документа {2}", Transaction.CashNo, Now, Transaction.DocumentNumber);
                 return CreateViolation(ViolationType, last);
             }

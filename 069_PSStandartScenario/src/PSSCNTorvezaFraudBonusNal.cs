@@ -21,7 +21,7 @@ namespace PSStandartScenario
         /// Максимальное количество применений одной карты в день
         /// </summary>
         [PSBinaryConfigField]
-        [PSControlGenerate(PSControlType.Number, "Допустимое количество применений карты за день")]
+        [PSControlGenerate(PSControlType.IntegerBox, "Допустимое количество применений карты за день")]
         public int MaxCount { get; set; }
 
         /// <summary>
@@ -131,19 +131,19 @@ namespace PSStandartScenario
 
 
                     // проверяем не продажа ли это
-                    if (this.Transaction.OperType == OperType.PSEtOperSale)
+                    if (this.Transaction.OperType == OperType.ОплатаВыплата)
                     {
                         // Each sale line overwrites the flag with whether it was paid in cash. A
                         // bonus accrual is therefore judged by the pay type of the most recent
                         // sale, not by the whole check.
-                        if (this.Transaction.PayType == PSDBPayType.PSEtPayCash) this.f_was_nal = true;
+                        if (this.Transaction.PayType == PSDBPayType.Cash) this.f_was_nal = true;
                         else this.f_was_nal = false;
 
                     }
 
 
                     // проверяем не бонусная ли карта у покупателя
-                    if (this.Transaction.OperType != OperType.PSEtAddBonusByCard || !this.f_was_nal)
+                    if (this.Transaction.OperType != OperType.НачислениеБонусов || !this.f_was_nal)
                     {
                         return null;
                     }
@@ -212,7 +212,7 @@ namespace PSStandartScenario
         /// Максимальное количество применений одной карты в день
         /// </summary>
         [PSBinaryConfigField]
-        [PSControlGenerate(PSControlType.Number, "Допустимое количество применений карты за день")]
+        [PSControlGenerate(PSControlType.IntegerBox, "Допустимое количество применений карты за день")]
         public int MaxCount { get; set; }
 
         /// <summary>
@@ -316,18 +316,18 @@ namespace PSStandartScenario
 
                     // проверяем не продажа ли это
                     // и безнал ли пошел
-                    if (this.Transaction.OperType == OperType.PSEtOperSale)
+                    if (this.Transaction.OperType == OperType.ОплатаВыплата)
                     {
                         // Each sale overwrites the flag with whether it was a cashless payment.
                         // Later bonus accruals are judged by the most recent sale only.
-                        if (this.Transaction.PayType == PSDBPayType.PSEtPayBeznal) this.f_was_beznal = true;
+                        if (this.Transaction.PayType == PSDBPayType.Card) this.f_was_beznal = true;
                         else this.f_was_beznal = false;
 
                     }
 
 
                     // проверяем не бонусная ли карта у покупателя
-                    if (this.Transaction.OperType != OperType.PSEtAddBonusByCard || !this.f_was_beznal)
+                    if (this.Transaction.OperType != OperType.НачислениеБонусов || !this.f_was_beznal)
                     {
                         return null;
                     }
@@ -391,7 +391,7 @@ namespace PSStandartScenario
         /// Максимальное количество применений одной карты в день
         /// </summary>
         [PSBinaryConfigField]
-        [PSControlGenerate(PSControlType.Number, "Допустимое количество применений карты за день")]
+        [PSControlGenerate(PSControlType.IntegerBox, "Допустимое количество применений карты за день")]
         public int MaxCount { get; set; }
         /// <summary>
         /// Конструктор сценария
@@ -477,7 +477,7 @@ namespace PSStandartScenario
                 this.Wait();
 
                 // проверяем не новый ли это чек
-                if (this.Transaction.OperType == OperType.PSEtOperStart || this.Transaction.OperType == OperType.PSEtOperEnd)
+                if (this.Transaction.OperType == OperType.НачалоДокумента || this.Transaction.OperType == OperType.КонецДокумента)
                 {
                     f_was_nal = false;
                     f_bonuspay = null;
@@ -500,7 +500,7 @@ namespace PSStandartScenario
 
                 // если не продажа
                 // обновляем последнюю транзакцию и выходим
-                if (this.Transaction.OperType != OperType.PSEtOperSale)
+                if (this.Transaction.OperType != OperType.ОплатаВыплата)
                 {
                     this.f_last_trans = this.Transaction;
                     return null;
@@ -508,7 +508,7 @@ namespace PSStandartScenario
                 int l_cnt;
                 // Only the first cash payment in a check is handled. Later cash lines fall through
                 // to the final return null because f_was_nal is already true.
-                if (this.Transaction.PayType == PSDBPayType.PSEtPayCash && !f_was_nal)
+                if (this.Transaction.PayType == PSDBPayType.Cash && !f_was_nal)
                 {
                     f_was_nal = true;
                     // оплата наличными
@@ -551,7 +551,7 @@ namespace PSStandartScenario
                         return null;
                     }
                 }
-                else if (this.Transaction.PayType == PSDBPayType.PSEtPayBonus)
+                else if (this.Transaction.PayType == PSDBPayType.BonusCard)
                 {
                     String l_card = this.Transaction.CardNumber;
                     // если наличных еще не было -то запоминаем текущую транзакцию бонусной 
@@ -617,7 +617,7 @@ namespace PSStandartScenario
         /// Максимальное количество применений одной карты в день
         /// </summary>
         [PSBinaryConfigField]
-        [PSControlGenerate(PSControlType.Number, "Допустимое количество применений карты за день")]
+        [PSControlGenerate(PSControlType.IntegerBox, "Допустимое количество применений карты за день")]
         public int MaxCount { get; set; }
         /// <summary>
         /// Конструктор сценария
@@ -703,7 +703,7 @@ namespace PSStandartScenario
                 this.Wait();
 
                 // проверяем не новый ли это чек
-                if (this.Transaction.OperType == OperType.PSEtOperStart || this.Transaction.OperType == OperType.PSEtOperEnd)
+                if (this.Transaction.OperType == OperType.НачалоДокумента || this.Transaction.OperType == OperType.КонецДокумента)
                 {
                     f_was_beznal = false;
                     f_bonuspay = null;
@@ -725,7 +725,7 @@ namespace PSStandartScenario
 
                 // если не продажа
                 // обновляем последнюю транзакцию и выходим
-                if (this.Transaction.OperType != OperType.PSEtOperSale)
+                if (this.Transaction.OperType != OperType.ОплатаВыплата)
                 {
                     this.f_last_trans = this.Transaction;
                     return null;
@@ -734,7 +734,7 @@ namespace PSStandartScenario
 
                 // Only the first cashless payment in a check is handled. Repeats in the same check
                 // reach the final return null.
-                if (this.Transaction.PayType == PSDBPayType.PSEtPayBeznal && !f_was_beznal)
+                if (this.Transaction.PayType == PSDBPayType.Card && !f_was_beznal)
                 {
                     f_was_beznal = true;
                     // оплата безналом
@@ -778,7 +778,7 @@ namespace PSStandartScenario
                     }
                 }
 
-                else if (this.Transaction.PayType == PSDBPayType.PSEtPayBonus)
+                else if (this.Transaction.PayType == PSDBPayType.BonusCard)
                 {
                     String l_card = this.Transaction.CardNumber;
                     // если безнала еще не было -то запоминаем текущую транзакцию бонусной 
@@ -844,7 +844,7 @@ namespace PSStandartScenario
         /// Максимальное количество применений одной карты в день
         /// </summary>
         [PSBinaryConfigField]
-        [PSControlGenerate(PSControlType.Number, "Допустимое количество применений карты за день")]
+        [PSControlGenerate(PSControlType.IntegerBox, "Допустимое количество применений карты за день")]
         public int MaxCount { get; set; }
 
         /// <summary>
@@ -946,7 +946,7 @@ namespace PSStandartScenario
                     }
 
                     //  проверяем не новый ли этов чек
-                    if (this.Transaction.OperType == OperType.PSEtOperEnd || this.Transaction.OperType == OperType.PSEtOperStart)
+                    if (this.Transaction.OperType == OperType.КонецДокумента || this.Transaction.OperType == OperType.НачалоДокумента)
                     {
                         // Clearing this at the start or end of a check lets the next check be
                         // counted once again.
@@ -954,7 +954,7 @@ namespace PSStandartScenario
                     }
 
                     // проверяем не бонусная ли карта у покупателя
-                    if (this.Transaction.OperType != OperType.PSEtAddBonusByCard && (this.Transaction.OperType != OperType.PSEtOperPayment || this.Transaction.CardType != PSDBCardType.PSEtCardBnk))
+                    if (this.Transaction.OperType != OperType.НачислениеБонусов && (this.Transaction.OperType != OperType.ОплатаВыплата || this.Transaction.CardType != PSDBCardType.Credit))
                     {
                         return null;
                     }
@@ -1024,7 +1024,7 @@ namespace PSStandartScenario
         /// Максимальное количество применений одной карты в день
         /// </summary>
         [PSBinaryConfigField]
-        [PSControlGenerate(PSControlType.Number, "Допустимое количество применений карты за день")]
+        [PSControlGenerate(PSControlType.IntegerBox, "Допустимое количество применений карты за день")]
         public int MaxCount { get; set; }
 
         /// <summary>
@@ -1104,7 +1104,7 @@ namespace PSStandartScenario
                 this.Wait();
 
                 // проверяем не новый ли это чек
-                if (this.Transaction.OperType == OperType.PSEtOperStart || this.Transaction.OperType == OperType.PSEtOperEnd)
+                if (this.Transaction.OperType == OperType.НачалоДокумента || this.Transaction.OperType == OperType.КонецДокумента)
                 {
                     this.f_bonuspay = null;
                 }
@@ -1124,7 +1124,7 @@ namespace PSStandartScenario
 
                 // если не продажа
                 // обновляем последнюю транзакцию и выходим
-                if (this.Transaction.OperType != OperType.PSEtOperSale)
+                if (this.Transaction.OperType != OperType.ОплатаВыплата)
                 {
                     this.f_last_trans = this.Transaction;
                     return null;
@@ -1132,7 +1132,7 @@ namespace PSStandartScenario
 
                 int l_cnt;
 
-                if (this.Transaction.PayType == PSDBPayType.PSEtPayBonus)
+                if (this.Transaction.PayType == PSDBPayType.BonusCard)
                 {
                     // Only the first bonus payment in a check is counted. Extra bonus lines in the
                     // same check are ignored until the check boundary clears f_bonuspay.

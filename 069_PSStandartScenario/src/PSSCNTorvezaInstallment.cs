@@ -13,15 +13,15 @@ namespace PSStandartScenario
   /// Flags a receipt in which an operation with code 6056 is followed by a TRANS_SALE_AT on an
   /// Account card. With UseList set, a listed good must also have been sold earlier in the receipt.
   /// </summary>
-  [PSDBAutoCreateAttribute(AutoCreate = false)]
+  [PSDBAutoCreateAttribute(false)]
   public sealed class PSSCNTorvezaInstallment : PSSCNDocDistributor
   {
     [PSBinaryConfigField]
-    [PSControlGenerate(Name = "Фильтровать событие по товарам")]
+    [PSControlGenerate(caption: "Фильтровать событие по товарам")]
     public Boolean UseList { get; set; }
 
     [PSBinaryConfigField]
-    [PSControlGenerate(Name = "Контрольный список товаров", Type = PSControlType.INT, ExtraDataType = "good_list")]
+    [PSControlGenerate(PSControlType.ReferenceCombo, "Контрольный список товаров", "good_list")]
     public Int32 ListCode { get; set; }
     
     public HashSet <String> Goods
@@ -81,7 +81,7 @@ namespace PSStandartScenario
             return null;
           }
 
-          if (transaction.OperType == OperType.TRANS_SALE_POS)
+          if (transaction.OperType == OperType.ДобавлениеТовараВДокумент)
           {
             // Only positions sold before the card operation count toward the list condition.
             if (Owner.Goods.Contains(transaction.Good.TypedKey))
@@ -96,7 +96,7 @@ namespace PSStandartScenario
         {
           f_recovery_trans = transaction;
         }
-        else if (transaction.OperType == OperType.TRANS_SALE_AT && transaction.CardType == PSDBCardType.Account && f_recovery_trans != null)
+        else if (transaction.OperType == OperType.РегистрацияКарты && transaction.CardType == PSDBCardType.Account && f_recovery_trans != null)
         {
           if (!Owner.UseList || f_was_good)
           {

@@ -10,7 +10,7 @@ namespace PSStandartScenario
   /// Flags a sale receipt in which a TRANS_DOC_REG operation appears. The violation points at the
   /// receipt's opening transaction.
   /// </summary>
-  [PSDBAutoCreateAttribute(AutoCreate = false)]
+  [PSDBAutoCreateAttribute(false)]
   public sealed class PSSCNTorvezaInternetOrder : PSSCNDocDistributor
   {
     public PSSCNTorvezaInternetOrder() :
@@ -39,10 +39,10 @@ namespace PSStandartScenario
       public override PSDBViolation ProcessTransaction(PSDBViolationType vtype, PSDBTransaction transaction, IPSViolationSender sender)
       {        
         // Relies on StartDocument having set f_open_doc before any transaction of the receipt.
-        if (f_open_doc.DocumentType != PSDBDocumentType.SaleCheck)
+        if (f_open_doc.DocumentType != PSDBDocumentType.Sale)
           return null;
         
-        if (transaction.OperType == OperType.TRANS_DOC_REG)
+        if (transaction.OperType == OperType.ЗапросМягкогоЧека)
         {
           // Each TRANS_DOC_REG in a sale receipt produces its own violation, because no
           // per-receipt flag stops repeats.

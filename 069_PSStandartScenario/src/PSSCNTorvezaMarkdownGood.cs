@@ -12,7 +12,7 @@ namespace PSStandartScenario
   /// Flags a receipt when a position whose name starts with "уц" was sold in it. The check ignores
   /// leading spaces and letter case, and the violation fires when the receipt result arrives.
   /// </summary>
-  [PSDBAutoCreate(AutoCreate = false)]
+  [PSDBAutoCreate(false)]
   public sealed class PSSCNTorvezaMarkdownGood : PSSCNDocDistributor
   {
     public PSSCNTorvezaMarkdownGood() :
@@ -44,13 +44,13 @@ namespace PSStandartScenario
 
       public override PSDBViolation ProcessTransaction(PSDBViolationType vtype, PSDBTransaction transaction, IPSViolationSender sender)
       {
-        if (transaction.OperType == OperType.TRANS_SALE_POS)
+        if (transaction.OperType == OperType.ДобавлениеТовараВДокумент)
         {
           // Positions with a null name are skipped rather than treated as a match.
           if (transaction.Name != null && transaction.Name.TrimStart().ToLower().StartsWith("уц"))
             f_first_markdown = transaction;
         }
-        else if (transaction.OperType == OperType.TRANS_SALE_RES && f_first_markdown != null)
+        else if (transaction.OperType == OperType.Итог && f_first_markdown != null)
           return CreateViolation(vtype, f_first_markdown);
         return null;
       }

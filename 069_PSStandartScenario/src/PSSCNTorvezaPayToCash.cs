@@ -11,11 +11,11 @@ namespace PSStandartScenario
   /// Flags every cash-in operation whose amount is at most MinSum. The bound is inclusive: with the
   /// default, 10 flags but 10.01 does not.
   /// </summary>
-  [PSDBAutoCreateAttribute(AutoCreate = false)]
+  [PSDBAutoCreateAttribute(false)]
   public sealed class PSSCNTorvezaPayToCash : PSSCNStream
   {
     [PSBinaryConfigField]
-    [PSControlGenerate(Name = "Минимальная сумма внесения в кассу", Type = PSControlType.MONEY)]
+    [PSControlGenerate(PSControlType.DecimalBox, "Минимальная сумма внесения в кассу")]
     public decimal MinSum { get; set; }
 
     public PSSCNTorvezaPayToCash()
@@ -45,7 +45,7 @@ namespace PSStandartScenario
       {
         Wait();
 
-        if (Transaction.OperType == OperType.TRANS_ENCASHMENT_IN)
+        if (Transaction.OperType == OperType.ВнесениеДенегВКассу)
         {
           // A cash-in without an amount is never flagged.
           if (Transaction.TotalDoc.HasValue)

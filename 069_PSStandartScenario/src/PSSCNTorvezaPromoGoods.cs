@@ -14,19 +14,19 @@ namespace PSStandartScenario
   /// that position. With the list, quantities of listed goods are summed per receipt, and the
   /// receipt is flagged once the sum exceeds QuantityMax.
   /// </summary>
-  [PSDBAutoCreateAttribute(AutoCreate=false)]
+  [PSDBAutoCreateAttribute(false)]
   public sealed class PSSCNTorvezaPromoGoods : PSSCNDocDistributor
   {
     [PSBinaryConfigField]
-    [PSControlGenerate(Name = "Граница розничной закупки", Type = PSControlType.NUMBER)]
+    [PSControlGenerate(PSControlType.IntegerBox, "Граница розничной закупки")]
     public int QuantityMax{ get; set; }
 
     [PSBinaryConfigField]
-    [PSControlGenerate(Name = "Фильтровать событие по товарам")]
+    [PSControlGenerate(caption: "Фильтровать событие по товарам")]
     public Boolean UseList { get; set; }
 
     [PSBinaryConfigField]
-    [PSControlGenerate(Name = "Контрольный список товаров", Type = PSControlType.INT, ExtraDataType = "good_list")]
+    [PSControlGenerate(PSControlType.ReferenceCombo, "Контрольный список товаров", "good_list")]
     public Int32 ListCode { get; set; }
 
     public HashSet<String> Goods
@@ -83,7 +83,7 @@ namespace PSStandartScenario
         // At most one violation per receipt.
         if (f_was_violation)
           return null;
-        if (transaction.OperType == OperType.TRANS_SALE_POS)
+        if (transaction.OperType == OperType.ДобавлениеТовараВДокумент)
         {
           if (transaction.Quantity != null)
           {

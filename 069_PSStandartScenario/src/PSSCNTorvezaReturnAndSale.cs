@@ -14,11 +14,11 @@ namespace PSStandartScenario
   /// that follows it. The sale is flagged when it has the same position names and its total is
   /// lower by at least Discount percent of the returned total.
   /// </summary>
-  [PSDBAutoCreateAttribute(AutoCreate = false)]
+  [PSDBAutoCreateAttribute(false)]
   public sealed class PSSCNTorvezaReturnAndSale : PSSCNStream
   {
     [PSBinaryConfigField]
-    [PSControlGenerate(Name = "Максимально допустимое расхождение, %", Type = PSControlType.NUMBER)]
+    [PSControlGenerate(PSControlType.IntegerBox, "Максимально допустимое расхождение, %")]
     public int Discount { get; set; }
 
     public PSSCNTorvezaReturnAndSale()
@@ -61,47 +61,47 @@ namespace PSStandartScenario
       {
         Wait();
         
-        if (this.Transaction.OperType == OperType.TRANS_SALE)
+        if (this.Transaction.OperType == OperType.НачалоДокумента)
         {
-          if(this.Transaction.DocumentType == PSDBDocumentType.ReturnCheck)
+          if(this.Transaction.DocumentType == PSDBDocumentType.Return)
           {
             f_doc_type = this.Transaction.DocumentType;
             f_lst_goods_return.Clear();            
           }
-          else if(this.Transaction.DocumentType == PSDBDocumentType.SaleCheck)
+          else if(this.Transaction.DocumentType == PSDBDocumentType.Sale)
           {
             // The opening transaction of the sale receipt is the one the violation is attached to.
             f_last_sale = this.Transaction;
-            f_doc_type = PSDBDocumentType.SaleCheck;
+            f_doc_type = PSDBDocumentType.Sale;
             f_lst_goods_sale.Clear();
           }
           return null;
         }
 
-        if(this.Transaction.OperType == OperType.TRANS_SALE_POS)
+        if(this.Transaction.OperType == OperType.ДобавлениеТовараВДокумент)
         {
-          if(f_doc_type == PSDBDocumentType.ReturnCheck)
+          if(f_doc_type == PSDBDocumentType.Return)
           {
             f_lst_goods_return.Add(this.Transaction.Name);
           }
-          if (f_doc_type == PSDBDocumentType.SaleCheck)
+          if (f_doc_type == PSDBDocumentType.Sale)
           { 
             f_lst_goods_sale.Add(this.Transaction.Name);
           }
           return null;
         }
 
-        if (this.Transaction.OperType == OperType.TRANS_SALE_RES)
+        if (this.Transaction.OperType == OperType.Итог)
         {
           if (this.Transaction.TotalDoc.HasValue)
           {
-            if (f_doc_type == PSDBDocumentType.ReturnCheck)
+            if (f_doc_type == PSDBDocumentType.Return)
             {           
               // Return totals may be negative, so Abs makes them comparable with the sale total.
               // Only the latest return receipt's total is kept.
               f_total_return = (double)Math.Abs(this.Transaction.TotalDoc.Value);
             }
-            else if (f_doc_type == PSDBDocumentType.SaleCheck)
+            else if (f_doc_type == PSDBDocumentType.Sale)
             {
               if (f_lst_goods_sale.Count() == f_lst_goods_return.Count())
               {

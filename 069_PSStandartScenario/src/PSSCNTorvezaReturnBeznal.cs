@@ -11,7 +11,7 @@ namespace PSStandartScenario
   /// Flags a return receipt in which a TRANS_SALE_AT operation came before the TRANS_DOC_REG
   /// operation. The violation points at the receipt's opening transaction.
   /// </summary>
-  [PSDBAutoCreateAttribute(AutoCreate = false)]
+  [PSDBAutoCreateAttribute(false)]
   public sealed class PSSCNTorvezaReturnBeznal : PSSCNDocDistributor
   {
     public PSSCNTorvezaReturnBeznal() :
@@ -42,17 +42,17 @@ namespace PSStandartScenario
       public override PSDBViolation ProcessTransaction(PSDBViolationType vtype, PSDBTransaction transaction, IPSViolationSender sender)
       {      
         // Receipts that are not returns are ignored entirely.
-        if (f_open_doc.DocumentType != PSDBDocumentType.ReturnCheck)
+        if (f_open_doc.DocumentType != PSDBDocumentType.Return)
           return null;
 
         // Only card operations seen before the registration count, since the flag is checked when
         // TRANS_DOC_REG arrives.
-        if (transaction.OperType == OperType.TRANS_SALE_AT)
+        if (transaction.OperType == OperType.РегистрацияКарты)
         {
           f_has_beznal = true;
         }
 
-        if (transaction.OperType == OperType.TRANS_DOC_REG)
+        if (transaction.OperType == OperType.ЗапросМягкогоЧека)
         {
           if (f_has_beznal)
           {

@@ -35,11 +35,11 @@ namespace PSStandartScenario
             {
                 // This only reports inside a sell document. f_open_doc is set by StartDocument and
                 // cleared after a report.
-                if (f_open_doc == null || f_open_doc.DocumentType != PSDBDocumentType.Sell)
+                if (f_open_doc == null || f_open_doc.DocumentType != PSDBDocumentType.Sale)
                     return null;
                 // The name is trimmed first, so an item name with leading spaces still matches the
                 // prefix.
-                if (transaction.OperType == OperType.Sale && transaction.Name.Trim().StartsWith("Возвратная "))
+                if (transaction.OperType == OperType.ДобавлениеТовараВДокумент && transaction.Name.Trim().StartsWith("Возвратная "))
                 {
                     PSDBViolation retval = CreateViolation(vtype, f_open_doc);
                     // Clearing the document means at most one violation per document, until

@@ -11,7 +11,7 @@ namespace PSStandartScenario
   /// Flags a return receipt in one of two cases. Either an encashment came before TRANS_DOC_REG, or
   /// a cash payment came before the receipt result.
   /// </summary>
-  [PSDBAutoCreateAttribute(AutoCreate = false)]
+  [PSDBAutoCreateAttribute(false)]
   public sealed class PSSCNTorvezaReturnNal : PSSCNDocDistributor
   {
     public PSSCNTorvezaReturnNal() :
@@ -43,21 +43,21 @@ namespace PSStandartScenario
       public override PSDBViolation ProcessTransaction(PSDBViolationType vtype, PSDBTransaction transaction, IPSViolationSender sender)
       {      
         // A null f_open_doc also means this receipt has already been flagged.
-        if (f_open_doc == null || f_open_doc.DocumentType != PSDBDocumentType.ReturnCheck)
+        if (f_open_doc == null || f_open_doc.DocumentType != PSDBDocumentType.Return)
           return null;
 
-        if (transaction.OperType == OperType.TRANS_ENCASHMENT)
+        if (transaction.OperType == OperType.Инкассация)
         {
           f_has_encash = true;
         }
-        else if (transaction.OperType == OperType.TRANS_SALE_EP && transaction.PayType == PSDBPayType.ptCash)
+        else if (transaction.OperType == OperType.ОплатаВыплата && transaction.PayType == PSDBPayType.Cash)
         {
           f_has_nal = true;
         }
 
         // && binds tighter than ||, so this reads as (registration after encashment) or (result
         // after cash payment).
-        if (transaction.OperType == OperType.TRANS_DOC_REG && f_has_encash || transaction.OperType == OperType.TRANS_SALE_RES && f_has_nal)
+        if (transaction.OperType == OperType.ЗапросМягкогоЧека && f_has_encash || transaction.OperType == OperType.Итог && f_has_nal)
         {
           PSDBViolation v = CreateViolation(vtype, f_open_doc);
           // Clearing f_open_doc makes the check above skip the rest of the receipt, so a receipt

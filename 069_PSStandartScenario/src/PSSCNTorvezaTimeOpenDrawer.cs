@@ -12,19 +12,19 @@ namespace PSStandartScenario
   /// Flags a receipt whose result comes at least Timeout after the last drawer-open operation. The
   /// two options below can narrow this to receipts that also had a deletion or a bonus payment.
   /// </summary>
-  [PSDBAutoCreateAttribute(AutoCreate=false)]
+  [PSDBAutoCreateAttribute(false)]
   public sealed class PSSCNTorvezaTimeOpenDrawer : PSSCNDocDistributor
   {
     [PSBinaryConfigField]
-    [PSControlGenerate(Name = "Допустимый таймаут", Type = PSControlType.TIME)]
+    [PSControlGenerate(PSControlType.TimeSpan, "Допустимый таймаут")]
     public TimeSpan Timeout{ get; set; }
 
     [PSBinaryConfigField]
-    [PSControlGenerate(Name = "Чек включает операцию 'Удаление(сторно) товара'")]
+    [PSControlGenerate(caption: "Чек включает операцию 'Удаление(сторно) товара'")]
     public bool IsStorno { get; set; }
 
     [PSBinaryConfigField]
-    [PSControlGenerate(Name = "Чек включает операцию оплаты бонусами")]
+    [PSControlGenerate(caption: "Чек включает операцию оплаты бонусами")]
     public bool IsBonusPay { get; set; }
 
     public PSSCNTorvezaTimeOpenDrawer() :
@@ -59,13 +59,13 @@ namespace PSStandartScenario
       public override PSDBViolation ProcessTransaction(PSDBViolationType vtype, PSDBTransaction transaction, IPSViolationSender sender)
       {
         // Only the latest drawer open counts, so a second open restarts the interval.
-        if (transaction.OperType == OperType.TRANS_CASHDB)
+        if (transaction.OperType == OperType.ОткрытКассовыйЯщик)
           f_last_open = transaction;
-        else if (transaction.OperType == OperType.TRANS_SALE_POS_DEL || transaction.OperType == OperType.TRANS_SALE_STORNO)
+        else if (transaction.OperType == OperType.УдалениеТовараИзДокумента || transaction.OperType == OperType.ОтменаСтрокиТовара)
           f_was_storno = true;
-        else if (transaction.OperType == OperType.TRANS_SALE_EP && transaction.PayType == PSDBPayType.ptBonus)
+        else if (transaction.OperType == OperType.ОплатаВыплата && transaction.PayType == PSDBPayType.BonusCard)
           f_was_bonuspay = true;
-        else if (transaction.OperType == OperType.TRANS_SALE_RES && f_last_open != null && transaction.Date - f_last_open.Date >= this.Owner.Timeout)        
+        else if (transaction.OperType == OperType.Итог && f_last_open != null && transaction.Date - f_last_open.Date >= this.Owner.Timeout)        
         {
           // With neither option set, every late result is flagged. IsStorno alone requires a
           // deletion or storno, and IsBonusPay alone requires a bonus payment. With both set,

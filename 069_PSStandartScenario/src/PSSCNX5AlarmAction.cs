@@ -25,15 +25,15 @@ namespace PSStandartScenario
         }
 
         [PSBinaryConfigField]
-        [PSControlGenerate(PSControlType.ListRichTextBox, "Контролируемая операция", "oper")]
+        [PSControlGenerate(PSControlType.ReferenceCombo, "Контролируемая операция", "oper")]
         public int OperCode { get; set; }
 
         [PSBinaryConfigField]
-        [PSControlGenerate(PSControlType.IntegerRichTextBox, "Минимальный интервал реагирования, сек.", null)]
+        [PSControlGenerate(PSControlType.IntegerBox, "Минимальный интервал реагирования, сек.", null)]
         public int Interval { get; set; }
         
         [PSBinaryConfigField]
-        [PSControlGenerate(PSControlType.Checkbox, "Не повторять в документе", null)]
+        [PSControlGenerate(PSControlType.CheckBox, "Не повторять в документе", null)]
         public bool DocControl { get; set; }
         
         protected override PSSCNStreamContext CreateStreamContext(PSDBCash cash)
@@ -70,12 +70,12 @@ namespace PSStandartScenario
                         // change.
                         if(Owner.DocControl)
                         {
-                            if (Transaction.OperType == OperType.StartDoc)
+                            if (Transaction.OperType == OperType.НачалоДокумента)
                             {
                                 f_has_doc = true;
                                 f_was_alarm = false;
                             }
-                            else if (Transaction.OperType == OperType.CloseDoc)
+                            else if (Transaction.OperType == OperType.КонецДокумента)
                             {
                                 f_has_doc = false;
                                 f_was_alarm = false;

@@ -20,11 +20,11 @@ namespace PSStandartScenario
         }
 
         [PSBinaryConfigField]
-        [PSControlGenerate(PSControlType.IntegerRichTextBox, "Минимальное кол-во позиций", null)]
+        [PSControlGenerate(PSControlType.IntegerBox, "Минимальное кол-во позиций", null)]
         public int MinPositionCnt { get; set; }
 
         [PSBinaryConfigField]
-        [PSControlGenerate(PSControlType.DecimalRichTextBox, "Средняя стоимость позиции", null)]
+        [PSControlGenerate(PSControlType.DecimalBox, "Средняя стоимость позиции", null)]
         public decimal MinSum { get; set; }
 
         protected override PSSCNDocContext CreateContext(PSDBTransaction transaction)
@@ -51,7 +51,7 @@ namespace PSStandartScenario
             public override PSDBViolation ProcessTransaction(PSDBViolationType vtype, PSDBTransaction transaction, IPSViolationSender sender)
             {
                 // Subtotal operations are skipped entirely and do not count as positions.
-                if (transaction.OperType == OperType.Sbt)
+                if (transaction.OperType == OperType.ПредварительныйИтог)
                 {
                     return null;
                 }
@@ -60,7 +60,7 @@ namespace PSStandartScenario
 
                 // A positive TotalDoc takes precedence over Total. Zero or negative values leave
                 // the previous total in place.
-                if (transaction.OperType == OperType.Total)
+                if (transaction.OperType == OperType.Итог)
                 {
                     if (transaction.Total.HasValue)
                     {
@@ -78,7 +78,7 @@ namespace PSStandartScenario
                         }
                     }
                 }
-                else if (transaction.OperType == OperType.CloseDoc && transaction.DocumentType != PSDBDocumentType.PliStorno)
+                else if (transaction.OperType == OperType.КонецДокумента && transaction.DocumentType != PSDBDocumentType.PliStorno)
                 {
                     // If no Total operation supplied a value, the closing transaction's TotalDoc
                     // is used.
@@ -111,15 +111,15 @@ namespace PSStandartScenario
             /// </summary>
             void UpdatePosition(PSDBTransaction transaction)
             {
-                if (transaction.OperType == OperType.Pos)
+                if (transaction.OperType == OperType.ДобавлениеТовараВДокумент)
                 {
                     posCnt++;
                     return;
                 }
 
-                if (transaction.OperType == OperType.Ret)
+                if (transaction.OperType == OperType.Возврат)
                 {
-                    if (transaction.GoodType == PSDBGoodType.BarCode)
+                    if (transaction.GoodType == PSDBGoodType.Gravimetric)
                     {
                         posCnt--;
                         return;
@@ -129,9 +129,9 @@ namespace PSStandartScenario
                     return;
                 }
 
-                if (transaction.OperType == OperType.Sto)
+                if (transaction.OperType == OperType.УдалениеТовараИзДокумента)
                 {
-                    if (transaction.GoodType == PSDBGoodType.BarCode)
+                    if (transaction.GoodType == PSDBGoodType.Gravimetric)
                     {
                         posCnt--;
                         return;

@@ -21,7 +21,7 @@ namespace PSStandartScenario
         }
 
         [PSBinaryConfigField() ,
-            PSControlGenerate(PSControlType.TimeInterval, "Минимальный таймаут")]
+            PSControlGenerate(PSControlType.TimeSpan, "Минимальный таймаут")]
         public TimeSpan MinTimeout
         { get; set; }
 
@@ -53,7 +53,7 @@ namespace PSStandartScenario
                     return null;
                 }
 
-                if (transaction.OperType == OperType.PSO_CALC)
+                if (transaction.OperType == OperType.Калькулятор)
                 {
                     // A repeated calculator event replaces the pending one, so the timeout is
                     // measured from the latest one.
@@ -78,7 +78,7 @@ namespace PSStandartScenario
                         {
                             // Only an added item inside the timeout clears the pending event;
                             // other early operations leave it pending.
-                            if (transaction.OperType == OperType.PSO_ADD_GOOD)
+                            if (transaction.OperType == OperType.ДобавлениеТовараВДокумент)
                                 f_last_event = null;
                         }
                     }

@@ -11,7 +11,7 @@ namespace PSStandartScenario
     {
         PSDBTransaction f_last_add;
 
-        [PSControlGenerate(PSControlType.Integer, "Минимальное число удаляемых товаров")
+        [PSControlGenerate(PSControlType.IntegerBox, "Минимальное число удаляемых товаров")
         , PSBinaryConfigField]
         public int MinChain { get; set; }
 
@@ -37,15 +37,15 @@ namespace PSStandartScenario
         {
             // Open, Close and DisableBasket end the chain. A sale or return becomes the latest
             // addition, so f_last_add is already this transaction when the check below runs.
-            if (transaction.OperType == OperType.Close ||
-                transaction.OperType == OperType.Open ||
-                transaction.OperType == OperType.DisableBasket)
+            if (transaction.OperType == OperType.КонецДокумента ||
+                transaction.OperType == OperType.НачалоДокумента ||
+                transaction.OperType == OperType.АннулированиеДокумента)
                 f_last_add = null;
-            else if (transaction.OperType == OperType.Sale || transaction.OperType == OperType.Return)
+            else if (transaction.OperType == OperType.ДобавлениеТовараВДокумент || transaction.OperType == OperType.Возврат)
                 f_last_add = transaction;
             // A sale fires only after at least MinChain additions and while the basket is empty.
             // With MinChain 3, three items added and all cancelled, the next sale is flagged.
-            return transaction.OperType == OperType.Sale && context.AddCount >= MinChain && context.Basket.Count == 0 &&
+            return transaction.OperType == OperType.ДобавлениеТовараВДокумент && context.AddCount >= MinChain && context.Basket.Count == 0 &&
                (f_last_add == null || Timeout > TimeSpan.Zero || transaction.Date - f_last_add.Date >= Timeout);
 
         }

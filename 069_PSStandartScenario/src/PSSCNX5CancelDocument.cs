@@ -42,8 +42,8 @@ namespace PSStandartScenario
             /// Операции завершения чека
             /// </summary>
             private readonly OperType[] f_reset_opers = {
-                                                            OperType.BuyerReceipt,
-                                                            OperType.Cancel,
+                                                            OperType.КонецДокумента,
+                                                            OperType.АннулированиеДокумента,
                                                             OperType.CancelTotalDoc
                                                         };
 
@@ -66,10 +66,10 @@ namespace PSStandartScenario
                     {
                         // Key state is tracked on every event, so the last 10013 before the Z
                         // report decides administrator mode.
-                        f_admin_mode = ( Transaction.KeyState == PSDBKeyState.AdministratorKey );
+                        f_admin_mode = ( Transaction.KeyState == PSDBKeyState.Administrator );
                     }
                     //Закрытие смены не в состоянии администратора
-                    if( Transaction.OperType == OperType.Z_Report )
+                    if( Transaction.OperType == OperType.ЗакрытиеСмены )
                     {
                         if( !f_admin_mode || !Owner.AdminModeCheck )
                         {
@@ -110,7 +110,7 @@ namespace PSStandartScenario
                     if( Owner.AnalysisGoodsCheck )
                     {
                         //Открытие покупателя
-                        if( Transaction.OperType == OperType.OpenDoc )
+                        if( Transaction.OperType == OperType.НачалоДокумента )
                         {
                             // At each new receipt the previous receipt's goods are saved as the
                             // reference while a candidate is held, then the current list restarts.
@@ -122,7 +122,7 @@ namespace PSStandartScenario
                             id_goods.Clear();
                         }
                         //Добавление покупки
-                        else if( Transaction.OperType == OperType.Add )
+                        else if( Transaction.OperType == OperType.ДобавлениеТовараВДокумент )
                         {
                             // Barcodes are stored once each, so the comparison below uses distinct
                             // goods.

@@ -64,14 +64,14 @@ namespace PSStandartScenario
             {
                 // A closed receipt or Z report starts the watch window; the gap to the next
                 // OpenDoc or X report is measured from here.
-                if( transaction.OperType == OperType.CloseDoc || transaction.OperType == OperType.Z_Report )
+                if( transaction.OperType == OperType.КонецДокумента || transaction.OperType == OperType.ЗакрытиеСмены )
                 {
                     f_last = transaction;
                     return null;
                 }
                 // An X report counts only after a close was seen, so one arriving with nothing to
                 // measure from is ignored.
-                if( transaction.OperType == OperType.QXReport && transaction.DocumentType==PSDBDocumentType.XsReport && f_last != null )
+                if( transaction.OperType == OperType.ОтчетФР && transaction.DocumentType==PSDBDocumentType.XReport && f_last != null )
                 {
                     f_was_x = true;
                     f_last_x=transaction;
@@ -79,7 +79,7 @@ namespace PSStandartScenario
 
                 PSDBViolation result = null;
 
-                if( transaction.OperType == OperType.OpenDoc || transaction.OperType == OperType.QXReport )
+                if( transaction.OperType == OperType.НачалоДокумента || transaction.OperType == OperType.ОтчетФР )
                 {
                     // The gap must be strictly greater than MinTimeout; with the 30-second
                     // default, exactly 30 seconds does not trigger.
@@ -102,7 +102,7 @@ namespace PSStandartScenario
                     }
                     // A new receipt ends the window even when no violation fired, while an X
                     // report leaves it open for a later X report.
-                    if( transaction.OperType == OperType.OpenDoc )
+                    if( transaction.OperType == OperType.НачалоДокумента )
                     {
 
                         f_last_x = f_last = null;
@@ -110,8 +110,8 @@ namespace PSStandartScenario
                     }
                     return null;
                 }
-                else if( transaction.OperType != OperType.Login &&
-                    transaction.OperType != OperType.Logout &&
+                else if( transaction.OperType != OperType.АвторизацияПользователя &&
+                    transaction.OperType != OperType.РазрегистрацияПользователя &&
                     (int)transaction.OperType != 1051 &&
                     transaction.OperType != OperType.FieldChange &&
                     transaction.OperType != OperType.Count &&
@@ -133,7 +133,7 @@ namespace PSStandartScenario
                     (int)transaction.OperType != 10038 &&
                     (int)transaction.OperType != 10039 &&
                     transaction.OperType != OperType.Help &&
-                    transaction.OperType != OperType.Error &&
+                    transaction.OperType != OperType.ОтказОперации &&
                     (int)transaction.OperType != 30012 &&
                     (int)transaction.OperType != 6037
                     )
@@ -152,7 +152,7 @@ namespace PSStandartScenario
         /// <summary>
         /// Минимальный таймаут между открытием денежного ящика для внесения или выплаты и печатью отчета Х или Z
         /// </summary>
-        [PSControlGenerate( PSControlType.TimeInterval, "Минимальный таймаут" )]
+        [PSControlGenerate( PSControlType.TimeSpan, "Минимальный таймаут" )]
         [PSBinaryConfigField]
         public TimeSpan MinTimeout
         {

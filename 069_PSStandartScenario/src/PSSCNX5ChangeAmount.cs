@@ -28,7 +28,7 @@ namespace PSStandartScenario
         public bool UseList
         { get; set; }
 
-        [PSBinaryConfigField(), PSControlGenerate(PSControlType.AddressDataList, "Контрольный список товаров", "good_list")]
+        [PSBinaryConfigField(), PSControlGenerate(PSControlType.ReferenceCombo, "Контрольный список товаров", "good_list")]
         public int ListCode
         { get; set; }
         
@@ -79,7 +79,7 @@ namespace PSStandartScenario
 
                         Wait();
 
-                        if (Transaction.OperType == OperType.PSO_AMOUNT_GOOD)
+                        if (Transaction.OperType == OperType.ИзменениеКоличестваТовараВБуфере)
                         {
                             if (!Owner.UseList)
                                 return CreateViolation(base.ViolationType, Transaction);

@@ -42,11 +42,11 @@ namespace PSStandartScenario
 
                         Wait();
 
-                        if (Transaction.OperType == OperType.PSO_SETTINGS_MODE)
+                        if (Transaction.OperType == OperType.ВходВРежим)
                         {
                             // Any other mode change also ends the run, returning null without a
                             // violation.
-                            if (Transaction.Mode == PSDBModeType.PSMT_EDIT_GOOD_1)
+                            if (Transaction.Mode == PSDBModeType.EditStrings)
                             {
                                 return CreateViolation(base.ViolationType, Transaction);
                             }

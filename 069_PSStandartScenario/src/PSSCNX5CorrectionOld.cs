@@ -26,7 +26,7 @@ namespace PSStandartScenario
             MinTimeout = TimeSpan.FromSeconds(30);
         }
 
-        [PSBinaryConfigField(), PSControlGenerate(PSControlType.TimeInterval, "Минимальный таймаут")]
+        [PSBinaryConfigField(), PSControlGenerate(PSControlType.TimeSpan, "Минимальный таймаут")]
         public TimeSpan MinTimeout
         { get; set; }
 
@@ -57,7 +57,7 @@ namespace PSStandartScenario
                 }
 
                 // A question containing a null Text would throw here.
-                if (transaction.OperType == OperType.PSO_QUESTION
+                if (transaction.OperType == OperType.Сообщение
                     && Owner.text_keys.Any(transaction.Text.Contains))
                 {
                     f_last_event = transaction;

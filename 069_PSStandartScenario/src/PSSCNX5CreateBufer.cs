@@ -42,8 +42,8 @@ namespace PSStandartScenario
 
                     // Both the registration operation and the invoice type must match; other
                     // registrations are ignored.
-                    if (Transaction.OperType == OperType.PSO_REG_DOC1
-                        && Transaction.DocumentType == PSDBDocumentType.PSC_CASH_DOCUMENT_INVOICE)
+                    if (Transaction.OperType == OperType.НачалоДокумента
+                        && Transaction.DocumentType == PSDBDocumentType.Bufer)
                     {
                         break;
                     }

@@ -23,7 +23,7 @@ namespace PSStandartScenario
             ControlPosition = false;
         }
 
-        [PSBinaryConfigField(), PSControlGenerate(PSControlType.IntValue, "Минимальная сумма")]
+        [PSBinaryConfigField(), PSControlGenerate(PSControlType.IntegerBox, "Минимальная сумма")]
         public int MinPrice
         { get; set; }
 
@@ -32,7 +32,7 @@ namespace PSStandartScenario
         { get; set; }
 
 
-        [PSBinaryConfigField(), PSControlGenerate(PSControlType.TimeInterval, "Минимальный таймаут")]
+        [PSBinaryConfigField(), PSControlGenerate(PSControlType.TimeSpan, "Минимальный таймаут")]
         public TimeSpan MinTimeout
         { get; set; }
 
@@ -69,7 +69,7 @@ namespace PSStandartScenario
                 }
                 else
                 {
-                    if (transaction.OperType == OperType.PSO_ADD_GOOD)
+                    if (transaction.OperType == OperType.ДобавлениеТовараВДокумент)
                     {
                         f_last_add = transaction;
                         // A new item resets any earlier removal, so only a removal after the last
@@ -85,7 +85,7 @@ namespace PSStandartScenario
                             return null;
                         }
                         else
-                            if (transaction.OperType == OperType.PSO_CLOSE_DOC
+                            if (transaction.OperType == OperType.КонецДокумента
                                 && f_last_storno != null
                                 && f_last_storno.Position == f_last_add.Position
                                 && (f_last_storno.Date - f_last_add.Date) > Owner.MinTimeout)

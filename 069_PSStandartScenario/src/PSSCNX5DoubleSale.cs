@@ -18,7 +18,7 @@ namespace PSStandartScenario
         }
 
         [PSBinaryConfigField]
-        [PSControlGenerate(PSControlType.IntegerRichTextBox, "Количество первых позиций для сравнения, шт",null)]
+        [PSControlGenerate(PSControlType.IntegerBox, "Количество первых позиций для сравнения, шт",null)]
         public int CountPositionsForCompare { get; set; }
         
         protected override PSSCNDocContext CreateContext(PSDBTransaction transaction)
@@ -48,11 +48,11 @@ namespace PSStandartScenario
             /// </summary>
             public override PSDBViolation ProcessTransaction(PSDBViolationType vtype, PSDBTransaction transaction, IPSViolationSender sender)
             {
-                if (transaction.OperType == OperType.Pos)
+                if (transaction.OperType == OperType.ДобавлениеТовараВДокумент)
                 {
                     f_transactions.Add(transaction);
                 }
-                else if (transaction.OperType == OperType.CloseDoc)
+                else if (transaction.OperType == OperType.КонецДокумента)
                 {
                     if (f_transactions.Count == 0)
                     {

@@ -9,7 +9,7 @@ namespace PSStandartScenario
     [PSDBAutoCreate(false)]
     public sealed class PSSCNX5DoubleScan : PSSCNDocDistributor
     {
-        [PSControlGenerate(PSControlType.Decimal, "Максимальный таймаут, мс")
+        [PSControlGenerate(PSControlType.DecimalBox, "Максимальный таймаут, мс")
         , PSBinaryConfigField]
         public decimal TimeoutMS { get; set; }
 
@@ -37,14 +37,14 @@ namespace PSStandartScenario
 
             public override PSDBViolation ProcessTransaction(PSDBViolationType vtype, PSDBTransaction transaction, IPSViolationSender sender)
             {
-                if (transaction.OperType == OperType.Sale)
+                if (transaction.OperType == OperType.ДобавлениеТовараВДокумент)
                 {
                     // Same good, same price, and no more than TimeoutMS apart. With 333 ms, a
                     // repeat after 300 ms fires and one after 400 ms does not.
                     if (f_last_add != null && f_last_add.Good.TypedKey == transaction.Good.TypedKey &&
                         f_last_add.Price == transaction.Price &&
                         transaction.Date - f_last_add.Date <= TimeSpan.FromMilliseconds((double)Owner.TimeoutMS))
-                        if (transaction.InputKind == PSDBInputKind.ByScanner || transaction.InputKind == PSDBInputKind.ByHandScan)
+                        if (transaction.InputKind == PSDBInputKind.Scanner || transaction.InputKind == PSDBInputKind.ManuaBarcode)
                         {
                             PSDBViolation retval = CreateViolation(vtype, transaction);
                             // Clearing the reference means a third identical scan starts a new

@@ -43,7 +43,7 @@ namespace PSStandartScenario
                 Wait();
 
                 // Error events are skipped so they neither start nor clear the pause.
-                if( Transaction.OperType == OperType.Error || (int)Transaction.OperType == 30012 || (int)Transaction.OperType == 6037 )
+                if( Transaction.OperType == OperType.ОтказОперации || (int)Transaction.OperType == 30012 || (int)Transaction.OperType == 6037 )
                     return null;
 
                 else if( (int)Transaction.OperType == 10014 )
@@ -78,7 +78,7 @@ namespace PSStandartScenario
         /// <summary>
         /// Минимальное время между предыдущим и текущим обращением кассира к той же или к другой осуществляемой операции
         /// </summary>
-        [PSControlGenerate( PSControlType.TimeInterval, "Минимальный таймаут" )]
+        [PSControlGenerate( PSControlType.TimeSpan, "Минимальный таймаут" )]
         [PSBinaryConfigField]
         public TimeSpan MinTimeout
         {

@@ -40,7 +40,7 @@ namespace PSStandartScenario
             public override PSDBViolation ProcessTransaction( PSDBViolationType vtype, PSDBTransaction transaction, IPSViolationSender sender )
             {
                 // Error events neither start nor end an info-mode pause.
-                if( transaction.OperType == OperType.Error || (int)transaction.OperType == 30012 || (int)transaction.OperType == 6037 )
+                if( transaction.OperType == OperType.ОтказОперации || (int)transaction.OperType == 30012 || (int)transaction.OperType == 6037 )
                 {
                     return null;
                 }
@@ -63,7 +63,7 @@ namespace PSStandartScenario
                         f_last_event = null;
                         return result;
                     }
-                    else if( transaction.OperType == OperType.Add )
+                    else if( transaction.OperType == OperType.ДобавлениеТовараВДокумент )
                     {
                         f_last_event = null;
                     }
@@ -90,7 +90,7 @@ namespace PSStandartScenario
         /// <summary>
         /// Минимальное время между предыдущим и текущим обращением кассира к той же или к другой осуществляемой операции
         /// </summary>
-        [PSControlGenerate( PSControlType.TimeInterval, "Минимальный таймаут" )]
+        [PSControlGenerate( PSControlType.TimeSpan, "Минимальный таймаут" )]
         [PSBinaryConfigField]
         public TimeSpan MinTimeout
         {

@@ -17,8 +17,8 @@ namespace PSStandartScenario
         public override PSDBViolation ProcessTransaction(PSDBViolationType vtype, PSDBTransaction transaction, IPSViolationSender sender)
         {
             // Only goods entered manually or from memory are reported, on every such sale.
-            if (transaction.OperType == OperType.Sale && transaction.GoodType == PSDBGoodType.Good)
-                if (transaction.InputKind == PSDBInputKind.ByConsole || transaction.InputKind == PSDBInputKind.ByMemory)
+            if (transaction.OperType == OperType.ДобавлениеТовараВДокумент && transaction.GoodType == PSDBGoodType.Piece)
+                if (transaction.InputKind == PSDBInputKind.ManualCode || transaction.InputKind == PSDBInputKind.SpeedButton)
                     return CreateViolation(vtype, transaction);
 
             return null;

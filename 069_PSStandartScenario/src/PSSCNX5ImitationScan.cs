@@ -24,7 +24,7 @@ namespace PSStandartScenario
         public bool UseInDocument
         { get; set; }
 
-        [PSBinaryConfigField(), PSControlGenerate(PSControlType.IntValue, "Интервал реагирования, сек.")]
+        [PSBinaryConfigField(), PSControlGenerate(PSControlType.IntegerBox, "Интервал реагирования, сек.")]
         public int TimeReaction
         { get; set; }
 
@@ -69,13 +69,13 @@ namespace PSStandartScenario
                         f_last_cashier = Transaction.CashierName;
                     }
 
-                    if (Transaction.OperType == OperType.PSO_REG_DOC1)
+                    if (Transaction.OperType == OperType.НачалоДокумента)
                     {
                         f_is_alarm = false;
                         f_is_document = true;
                     }
                     else
-                        if (Transaction.OperType == OperType.PSO_CLOSE_DOC)
+                        if (Transaction.OperType == OperType.КонецДокумента)
                         {
                             // Clears the per-receipt flag so the next receipt can be reported
                             // again.
@@ -84,7 +84,7 @@ namespace PSStandartScenario
                         }
 
                     // The text match is case-sensitive.
-                    if ((Transaction.OperType == OperType.PSO_QUESTION && Transaction.Text.Contains("игнорируется")) ||
+                    if ((Transaction.OperType == OperType.Сообщение && Transaction.Text.Contains("игнорируется")) ||
                         Transaction.OperType == OperType.PSO_ATTENTION)
                     {
                         if (!string.IsNullOrEmpty(f_last_cashier) && Transaction.CashierName != f_last_cashier)

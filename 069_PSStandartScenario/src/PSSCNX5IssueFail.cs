@@ -13,7 +13,7 @@ namespace PSStandartScenario
         , PSBinaryConfigField]
         public TimeSpan MinTimeout { get; set; }
 
-        [PSControlGenerate(PSControlType.Decimal, "Минимальный размер скидки")
+        [PSControlGenerate(PSControlType.DecimalBox, "Минимальный размер скидки")
         , PSBinaryConfigField]
         public decimal MinDiscount { get; set; }
 
@@ -46,8 +46,8 @@ namespace PSStandartScenario
             {
                 // Adding, returning or repricing restarts the wait and cancels any pending late
                 // activity.
-                if (transaction.OperType == OperType.Sale || transaction.OperType == OperType.Return || 
-                    transaction.OperType == OperType.ChangePrice)
+                if (transaction.OperType == OperType.ДобавлениеТовараВДокумент || transaction.OperType == OperType.Возврат || 
+                    transaction.OperType == OperType.ИзменениеЦеныТовараВДокументе)
                 {
                       f_last_add = transaction;
                       f_last_activity = null;
@@ -58,10 +58,10 @@ namespace PSStandartScenario
                 {
                     // Because && binds tighter than ||, MinDiscount applies only to the two
                     // discount types. Cancels qualify at any amount.
-                    if ((transaction.OperType == OperType.TotalLocalDiscount || transaction.OperType == OperType.Discount)
-                        && transaction.Discount >= Owner.MinDiscount || transaction.OperType == OperType.CancelPayment
-                        || transaction.OperType == OperType.CancelReturn
-                        || transaction.OperType == OperType.CancelSale)
+                    if ((transaction.OperType == OperType.НазначениеСкидкиНаДокумент || transaction.OperType == OperType.НазначениеСкидкиНаТовар)
+                        && transaction.Discount >= Owner.MinDiscount || transaction.OperType == OperType.ОтменаОплаты
+                        || transaction.OperType == OperType.УдалениеТовараИзДокумента
+                        || transaction.OperType == OperType.УдалениеТовараИзДокумента)
                     {
                         f_last_activity = transaction;
                         return null;
@@ -69,7 +69,7 @@ namespace PSStandartScenario
                 }
                 // Payment after late activity reports the last addition once. Both fields are
                 // cleared for the next cycle.
-                if (f_last_activity != null && transaction.OperType == OperType.Payment)
+                if (f_last_activity != null && transaction.OperType == OperType.ОплатаВыплата)
                 {
                     PSDBViolation retval = CreateViolation(vtype, f_last_add);
                     f_last_add = null;

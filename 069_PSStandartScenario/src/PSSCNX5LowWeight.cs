@@ -37,7 +37,7 @@ namespace PSStandartScenario
             protected override PSDBViolation Run()
             {
                 Wait();
-                if( Transaction.OperType == OperType.Add )
+                if( Transaction.OperType == OperType.ДобавлениеТовараВДокумент )
                 {
                     // Grams are turned into the quantity unit by dividing by 1000, so 1 to 80 g
                     // gives 0.001 to 0.080, both ends included.
@@ -56,7 +56,7 @@ namespace PSStandartScenario
         /// <summary>
         /// Минимальный вес, г.
         /// </summary>
-        [PSControlGenerate( PSControlType.Int32, "Минимальный вес, г." )]
+        [PSControlGenerate( PSControlType.IntegerBox, "Минимальный вес, г." )]
         [PSBinaryConfigField]
         public int MinWeight
         {
@@ -67,7 +67,7 @@ namespace PSStandartScenario
         /// <summary>
         /// Максимальный вес, г.
         /// </summary>
-        [PSControlGenerate( PSControlType.Int32, "Максимальный вес, г." )]
+        [PSControlGenerate( PSControlType.IntegerBox, "Максимальный вес, г." )]
         [PSBinaryConfigField]
         public int MaxWeight
         {

@@ -10,7 +10,7 @@ namespace PSStandartScenario
     [PSDBAutoCreate(false)]
     public sealed class PSSCNX5MissedBasket : PSSCNBasketAnalyzer
     {
-        [PSControlGenerate(PSControlType.Decimal, "Максимальная стоимость контрольного товара")
+        [PSControlGenerate(PSControlType.DecimalBox, "Максимальная стоимость контрольного товара")
         , PSBinaryConfigField]
         public decimal MaxTotal { get; set; }
 
@@ -43,8 +43,8 @@ namespace PSStandartScenario
                 PSDBViolation retval = null;
                 // f_generated limits this to one violation per document context.
                 if (!f_generated)
-                    if (transaction.OperType == OperType.ShowSubTotal || transaction.OperType == OperType.Payment)
-                        if (Basket.Count == 1 && Basket.First().Total <= Owner.MaxTotal && transaction.DocumentType == PSDBDocumentType.Sell)
+                    if (transaction.OperType == OperType.ПредварительныйИтог || transaction.OperType == OperType.ОплатаВыплата)
+                        if (Basket.Count == 1 && Basket.First().Total <= Owner.MaxTotal && transaction.DocumentType == PSDBDocumentType.Sale)
                         {
                             retval = CreateViolation(vtype, transaction);
                             f_generated = true;

@@ -45,8 +45,8 @@ namespace PSStandartScenario
 
             public override PSDBViolation ProcessTransaction(PSDBViolationType vtype, PSDBTransaction transaction, IPSViolationSender sender)
             {
-                if (transaction.OperType == OperType.Sale &&
-                    (transaction.InputKind == PSDBInputKind.ByHandScan || transaction.InputKind == PSDBInputKind.ByScanner))
+                if (transaction.OperType == OperType.ДобавлениеТовараВДокумент &&
+                    (transaction.InputKind == PSDBInputKind.ManuaBarcode || transaction.InputKind == PSDBInputKind.Scanner))
                 {
                     // There is no gap until a previous scanned sale exists.
                     var diff = f_last_add != null ? transaction.Date - f_last_add.Date : TimeSpan.Zero;
@@ -64,8 +64,8 @@ namespace PSStandartScenario
                         f_last_add = transaction;
                 }
                 else
-                    if (transaction.OperType != OperType.Quantize && transaction.OperType != OperType.Balance &&
-                        transaction.OperType != OperType.GetUnitsMemory &&  transaction.OperType != OperType.DInfoStartInput)
+                    if (transaction.OperType != OperType.Quantize && transaction.OperType != OperType.ЗапросБаланса &&
+                        transaction.OperType != OperType.GetUnitsMemory &&  transaction.OperType != OperType.ВводИнформации)
                         f_last_add = null;
                 return null;
 

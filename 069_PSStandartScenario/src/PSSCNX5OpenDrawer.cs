@@ -37,13 +37,13 @@ namespace PSStandartScenario
 
             public override PSDBViolation ProcessTransaction( PSDBViolationType vtype, PSDBTransaction transaction, IPSViolationSender sender )
             {
-                if( transaction.OperType == OperType.Z_Report )
+                if( transaction.OperType == OperType.ЗакрытиеСмены )
                 {
                     return null;
                 }
                 // The later positive TotalDoc overrides Total; zero or negative values leave the
                 // last total in place.
-                if( transaction.OperType == OperType.Total )
+                if( transaction.OperType == OperType.Итог )
                 {
                     if( transaction.Total.HasValue )
                     {
@@ -58,7 +58,7 @@ namespace PSStandartScenario
                     }
                 }
 
-                else if( transaction.OperType == OperType.CloseDoc && transaction.DocumentType != PSDBDocumentType.Return )
+                else if( transaction.OperType == OperType.КонецДокумента && transaction.DocumentType != PSDBDocumentType.Return )
                 {
                     // If no Total event set a sum, the close event's TotalDoc is used.
                     if( total == 0 )
@@ -93,7 +93,7 @@ namespace PSStandartScenario
         /// <summary>
         /// Минимальная сумма чека
         /// </summary>
-        [PSControlGenerate( PSControlType.Money, "Сумма контроля" )]
+        [PSControlGenerate( PSControlType.DecimalBox, "Сумма контроля" )]
         [PSBinaryConfigField]
         public decimal MinSum
         {

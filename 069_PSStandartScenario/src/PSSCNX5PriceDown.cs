@@ -17,7 +17,7 @@ namespace PSStandartScenario
 #region implemented
         protected override bool HasViolation(PSSCNBasketAnalyzerCtx context, PSDBTransaction transaction)
         {
-            if (transaction.OperType != OperType.ChangePrice)
+            if (transaction.OperType != OperType.ИзменениеЦеныТовараВДокументе)
                 return false;
             // Unknown positions give no violation.
             var pos = context.Basket[transaction.GetPosition(this)];

@@ -18,7 +18,7 @@ namespace PSStandartScenario
 #region implemented
         protected override bool HasViolation(PSSCNBasketAnalyzerCtx context, PSDBTransaction transaction)
         {
-            if (transaction.OperType != OperType.ChangePrice)
+            if (transaction.OperType != OperType.ИзменениеЦеныТовараВДокументе)
                 return false;
             // The position is looked up by the transaction's position index. No position means no
             // violation.

@@ -9,11 +9,11 @@ namespace PSStandartScenario
     [PSDBAutoCreate(false)]
     public sealed class PSSCNX5QuantityChangeMistake : PSSCNDocDistributor
     {
-        [PSControlGenerate(PSControlType.Boolean, "Применять только для штучного товара")
+        [PSControlGenerate(PSControlType.CheckBox, "Применять только для штучного товара")
         , PSBinaryConfigField]
         public bool PieceOnly { get; set; }
 
-        [PSControlGenerate(PSControlType.Decimal, "Минимальное количество")
+        [PSControlGenerate(PSControlType.DecimalBox, "Минимальное количество")
         , PSBinaryConfigField]
         public decimal MinQuantity { get; set; }
 
@@ -43,7 +43,7 @@ namespace PSStandartScenario
 
             public override PSDBViolation ProcessTransaction(PSDBViolationType vtype, PSDBTransaction transaction, IPSViolationSender sender)
             {
-                if (transaction.OperType == OperType.Sale || transaction.OperType == OperType.Return)
+                if (transaction.OperType == OperType.ДобавлениеТовараВДокумент || transaction.OperType == OperType.Возврат)
                 {
                     // Only a large sale or return is remembered. A smaller one replaces it with
                     // null.
@@ -57,13 +57,13 @@ namespace PSStandartScenario
                 // even after them.
                 if (f_last_add != null)
                 {
-                    if (transaction.OperType == OperType.CancelSale || transaction.OperType == OperType.CancelReturn)
+                    if (transaction.OperType == OperType.УдалениеТовараИзДокумента || transaction.OperType == OperType.УдалениеТовараИзДокумента)
                     {
                         // The cancel must be for the same good as the remembered large line.
                         if (transaction.Good.TypedKey == f_last_add.Good.TypedKey)
                         {
                             // When PieceOnly is set, only Good and Paybale types qualify.
-                            if (!Owner.PieceOnly || transaction.GoodType == PSDBGoodType.Good || transaction.GoodType == PSDBGoodType.Paybale)
+                            if (!Owner.PieceOnly || transaction.GoodType == PSDBGoodType.Piece || transaction.GoodType == PSDBGoodType.Paybale)
                             {
                                 // The large line is reported, not the cancel, and cleared so it
                                 // fires once.

@@ -44,7 +44,7 @@ namespace PSStandartScenario
             /// </summary>
             protected override PSDBViolation Run()
             {
-                WaitDocumentStart(PSDBDocumentType.BuyerReceipt);
+                WaitDocumentStart(PSDBDocumentType.Sale);
                 Guid document_key = Transaction.Document.TypedKey;
 
                 SortedList<int, BasketItem> basket = new SortedList<int, BasketItem>();
@@ -54,10 +54,10 @@ namespace PSStandartScenario
                 {
                     Wait();
 
-                    if( Transaction.Document.TypedKey != document_key || Transaction.OperType == OperType.Z_Report )
+                    if( Transaction.Document.TypedKey != document_key || Transaction.OperType == OperType.ЗакрытиеСмены )
                         return null;
 
-                    if( Transaction.OperType == OperType.Add )
+                    if( Transaction.OperType == OperType.ДобавлениеТовараВДокумент )
                     {
                         // An item with no position cannot be tracked in the basket, so the whole
                         // receipt is abandoned.
@@ -72,7 +72,7 @@ namespace PSStandartScenario
                             };
                         last_quantity_transaction = null;
                     }
-                    else if( Transaction.OperType == OperType.Quantity || Transaction.OperType == OperType.RecommendedPrice )
+                    else if( Transaction.OperType == OperType.ИзменениеКоличестваТовара || Transaction.OperType == OperType.ИзменениеЦеныТовараВДокументе )
                     {
                         if( Transaction.Position == null )
                             return null;
@@ -102,11 +102,11 @@ namespace PSStandartScenario
                             return null;
                         }
                     }
-                    else if( Transaction.OperType == OperType.RemoveItem || Transaction.OperType == OperType.Discount )
+                    else if( Transaction.OperType == OperType.УдалениеТовараИзДокумента || Transaction.OperType == OperType.НазначениеСкидкиНаТовар )
                     {
                         last_quantity_transaction = null;
                     }
-                    else if( Transaction.OperType == OperType.CloseDoc )
+                    else if( Transaction.OperType == OperType.КонецДокумента )
                         break;
                 }
 

@@ -200,17 +200,17 @@ namespace PSStandartScenario
                                                 throw new Exception("Ошибка PlaySound! Не указаны параметры системы звукового оповещения");
                                             }
 
-                                            if (cmdParams.Mode == SoundAlertMode.SendUDP)
+                                            if (cmdParams.Mode == SoundAlertMode.UDP)
                                             {
                                                 PlaySoundUtils.PlayCommandPlayerUDP(cmdParams.Host, cmdParams.Port, cmdParams.Command, cmdParams.CodePage);
                                                 needPlaySound = true;
                                             }
-                                            else if (cmdParams.Mode == SoundAlertMode.SendTCP)
+                                            else if (cmdParams.Mode == SoundAlertMode.TCP)
                                             {
                                                 PlaySoundUtils.PlayCommandPlayerTCP(cmdParams.Host, cmdParams.Port, cmdParams.Command, cmdParams.CodePage);
                                                 needPlaySound = true;
                                             }
-                                            else if (cmdParams.Mode == SoundAlertMode.SendCOM)
+                                            else if (cmdParams.Mode == SoundAlertMode.COM)
                                             {
                                                 // The serial port is created once from the first
                                                 // command's settings and then reused. Later changes
@@ -429,68 +429,68 @@ namespace PSStandartScenario
         /// Допустимое количество людей в очереди
         /// </summary>
         [PSBinaryConfigField]
-        [PSControlGenerate(PSControlType.IntegerRichTextBox, "Допустимое количество людей в очереди", null)]
+        [PSControlGenerate(PSControlType.IntegerBox, "Допустимое количество людей в очереди", null)]
         public int MaxQueue { get; set; }
         /// <summary>
         /// Период мониторинга
         /// </summary>
         [PSBinaryConfigField]
-        [PSControlGenerate(PSControlType.IntegerRichTextBox, "Период мониторинга, мин.", null)]
+        [PSControlGenerate(PSControlType.IntegerBox, "Период мониторинга, мин.", null)]
         public int TimeScan { get; set; }
         /// <summary>
         /// Количество подтверждений инцидента
         /// </summary>
         [PSBinaryConfigField]
-        [PSControlGenerate(PSControlType.IntegerRichTextBox, "Количество подтверждений инцидента", null)]
+        [PSControlGenerate(PSControlType.IntegerBox, "Количество подтверждений инцидента", null)]
         public int PreAlarmCount { get; set; }
         /// <summary>
         /// Период ожидания
         /// </summary>
         [PSBinaryConfigField]
-        [PSControlGenerate(PSControlType.IntegerRichTextBox, "Период ожидания, мин.", null)]
+        [PSControlGenerate(PSControlType.IntegerBox, "Период ожидания, мин.", null)]
         public int TimeReaction { get; set; }
         /// <summary>
         /// Период запроса данных
         /// </summary>
         [PSBinaryConfigField]
-        [PSControlGenerate(PSControlType.IntegerRichTextBox, "Частота обработки данных, сек.", null)]
+        [PSControlGenerate(PSControlType.IntegerBox, "Частота обработки данных, сек.", null)]
         public int TimeGetData { get; set; }
         /// <summary>
         /// Пропуск звукового оповещения
         /// </summary>
         [PSBinaryConfigField]
-        [PSControlGenerate(PSControlType.IntegerRichTextBox, "Вывод звукового уведомления (через N раз)", null)]
+        [PSControlGenerate(PSControlType.IntegerBox, "Вывод звукового уведомления (через N раз)", null)]
         public int SoundNotificationSkipCount { get; set; }
         /// <summary>
         /// Интервал деактивации звукового оповещения
         /// </summary>
         [PSBinaryConfigField]
-        [PSControlGenerate(PSControlType.TextRichTextBox, "Период деактивации звукового уведомления (формат 00:00-08:00)", null)]
+        [PSControlGenerate(PSControlType.TextBox, "Период деактивации звукового уведомления (формат 00:00-08:00)", null)]
         public string SoundIntervalDeactivate { get; set; }
         /// <summary>
         /// Тип системы звукового оповещения
         /// </summary>
         [PSBinaryConfigField]
-        [PSControlGenerate(PSControlType.SList, "Система звукового оповещения", null, Parameters = new object[] { "WindowsPlayer", "Barix" })]
+        [PSControlGenerate(PSControlType.Combo, "Система звукового оповещения", null, Parameters = new object[] { "WindowsPlayer", "Barix" })]
         public string SoundTypeName { get; set; }
         /// <summary>
         /// Звуковой файл
         /// </summary>
         [PSBinaryConfigField]
-        [PSControlGenerate(PSControlType.PathBox, "Файл звукового уведомления (для WindowsPlayer)", null)]
+        [PSControlGenerate(PSControlType.FileSelector, "Файл звукового уведомления (для WindowsPlayer)", null)]
         public string SoundFile { get; set; }
         /// <summary>
         /// Параметры системы звукового оповещения
         /// </summary>
         [PSBinaryConfigField]
-        [PSControlGenerate(PSControlType.TextRichTextBox, "Параметры системы звукового оповещения (для Barix)", null)]
+        [PSControlGenerate(PSControlType.TextBox, "Параметры системы звукового оповещения (для Barix)", null)]
         public string SoundCommand { get; set; }
 
         /// <summary>
         /// Адрес глобального сервера
         /// </summary>
         [PSBinaryConfigField]
-        [PSControlGenerate(PSControlType.TextRichTextBox, "Глобальный сервер (формат 127.0.0.1:1000)", null)]
+        [PSControlGenerate(PSControlType.TextBox, "Глобальный сервер (формат 127.0.0.1:1000)", null)]
         public string Host { get; set; }
 
         private Dictionary<int, int> f_dic_queues = new Dictionary<int, int>();
@@ -527,7 +527,7 @@ namespace PSStandartScenario
                     // Only status transactions carry queue lengths; all other operations are
                     // ignored.
                     this.Wait();
-                    if ((int)this.Transaction.OperType == (int)OperType.Status)
+                    if ((int)this.Transaction.OperType == (int)OperType.СостояниеОчереди)
                     {
                         PSDBViolation result = Owner.AnalyseContext(this.Transaction, this.ViolationType);
                         if(result != null)

@@ -33,8 +33,8 @@ namespace PSStandartScenario
             {
                 // These operations are ignored entirely: they are neither reported nor recorded as
                 // last.
-                if (transaction.OperType == OperType.Balance || transaction.OperType == OperType.GetUnitsMemory ||
-                    transaction.OperType == OperType.DInfoStartInput)
+                if (transaction.OperType == OperType.ЗапросБаланса || transaction.OperType == OperType.GetUnitsMemory ||
+                    transaction.OperType == OperType.ВводИнформации)
                     return null;
                 // The first transaction only seeds f_last.
                 if (f_last == null)
@@ -44,32 +44,32 @@ namespace PSStandartScenario
                 }
 
                 // A service restart is always reported.
-                if (transaction.OperType == OperType.OperServiceRestart)
+                if (transaction.OperType == OperType.ПерезапускКассы)
                 {
                     f_last = transaction;
                     return CreateViolation(vtype, transaction);
                 }
-                else if (transaction.OperType == OperType.Login)
+                else if (transaction.OperType == OperType.АвторизацияПользователя)
                     switch (f_last.OperType)
                     {
-                        case OperType.Sale:
-                        case OperType.Discount:
-                        case OperType.TotalLocalDiscount:
+                        case OperType.ДобавлениеТовараВДокумент:
+                        case OperType.НазначениеСкидкиНаТовар:
+                        case OperType.НазначениеСкидкиНаДокумент:
                         case OperType.PaymentOnCard:
-                        case OperType.CancelPayment:
-                        case OperType.ShowSubTotal:
-                        case OperType.LocalDiscount:
-                        case OperType.ChangePrice:
-                        case OperType.Payment:
-                        case OperType.Return:
-                        case OperType.Message:
+                        case OperType.ОтменаОплаты:
+                        case OperType.ПредварительныйИтог:
+                        case OperType.Скидка:
+                        case OperType.ИзменениеЦеныТовараВДокументе:
+                        case OperType.ОплатаВыплата:
+                        case OperType.Возврат:
+                        case OperType.Сообщение:
                         case OperType.Increase:
                         case OperType.OperServicePince:
                         case OperType.OperServiceUnPince:
-                        case OperType.OperServiceDayClose:
+                        case OperType.ЗакрытиеСмены:
                         case OperType.OperServiceAdjustADC:
                         case OperType.OperServiceNulification:
-                        case OperType.CancelSale:
+                        case OperType.УдалениеТовараИзДокумента:
                         case OperType.OperServiceDayCloseAndPince:
                             PSDBViolation retval = CreateViolation(vtype, f_last);
                             f_last = transaction;

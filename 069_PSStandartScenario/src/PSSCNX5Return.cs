@@ -58,7 +58,7 @@ namespace PSStandartScenario
                 Wait();
                 if( Owner.AdminModeCheck == false )
                 {
-                    if( Transaction.OperType == OperType.OpenDoc && Transaction.DocumentType == PSDBDocumentType.Return )
+                    if( Transaction.OperType == OperType.НачалоДокумента && Transaction.DocumentType == PSDBDocumentType.Return )
                     {
                         f_open_doc = Transaction;
                         f_was_queury = false;
@@ -74,13 +74,13 @@ namespace PSStandartScenario
 
                     // A SetupHardware event or a cash payment on the return counts as the
                     // intermediate query that makes the return legitimate.
-                    if( Transaction.OperType == OperType.SetupHardware )
+                    if( Transaction.OperType == OperType.ПредварительныйИтог )
                     {
                         f_was_queury = true;
                         return null;
                     }
 
-                    if( Owner.DayReturn && Transaction.OperType == OperType.Payment && Transaction.PayType == PSDBPayType.Cash && f_open_doc != null )
+                    if( Owner.DayReturn && Transaction.OperType == OperType.ОплатаВыплата && Transaction.PayType == PSDBPayType.Cash && f_open_doc != null )
                     {
                         f_was_queury = true;
                         return null;
@@ -88,7 +88,7 @@ namespace PSStandartScenario
 
                     // A same-day return closed with no query or cash payment is flagged against
                     // its opening transaction.
-                    if( Transaction.OperType == OperType.CloseDoc && f_was_queury == false )
+                    if( Transaction.OperType == OperType.КонецДокумента && f_was_queury == false )
                     {
                         if( f_open_doc != null )
                         {
@@ -105,7 +105,7 @@ namespace PSStandartScenario
                 {
                     ProcessFlags();
 
-                    if( Transaction.OperType == OperType.OpenDoc && Transaction.DocumentType == PSDBDocumentType.Return )
+                    if( Transaction.OperType == OperType.НачалоДокумента && Transaction.DocumentType == PSDBDocumentType.Return )
                     {
                         // Returns opened in return mode without an administrator key are followed
                         // until the receipt closes, when they are flagged.
@@ -129,10 +129,10 @@ namespace PSStandartScenario
                                 if( !f_return_mode )
                                     break;
 
-                                if( Transaction.OperType == OperType.CloseDoc )
+                                if( Transaction.OperType == OperType.КонецДокумента )
                                     return CreateViolation( ViolationType, transaction_violation );
 
-                            } while( Transaction.OperType != OperType.Z_Report );
+                            } while( Transaction.OperType != OperType.ЗакрытиеСмены );
 
                             return null;
                         } 
@@ -155,7 +155,7 @@ namespace PSStandartScenario
                 else if( (int)Transaction.OperType == 10013 )
                 {
                     // Состояние ключа
-                    f_admin_mode = f_return_mode && Transaction.KeyState == PSDBKeyState.AdministratorKey;
+                    f_admin_mode = f_return_mode && Transaction.KeyState == PSDBKeyState.Administrator;
                 }
             }
 

@@ -25,13 +25,13 @@ namespace PSStandartScenario
         /// Интервал, в течении которого не срабатывает сигнал, час
         /// </summary>
         [PSBinaryConfigField]
-        [PSControlGenerate(PSControlType.IntegerRichTextBox, "Частота срабатывания, час", null)]
+        [PSControlGenerate(PSControlType.IntegerBox, "Частота срабатывания, час", null)]
         public int Interval { get; set; }
         /// <summary>
         /// Количество подтверждений
         /// </summary>
         [PSBinaryConfigField]
-        [PSControlGenerate(PSControlType.IntegerRichTextBox, "Количество подтверждений", null)]
+        [PSControlGenerate(PSControlType.IntegerBox, "Количество подтверждений", null)]
         public int AlarmCount { get; set; }
 
         protected override PSSCNStreamContext CreateStreamContext(PSDBCash cash)

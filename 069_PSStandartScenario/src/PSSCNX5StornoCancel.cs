@@ -43,7 +43,7 @@ namespace PSStandartScenario
 
             protected override PSDBViolation Run()
             {
-                WaitDocumentStart( PSDBDocumentType.BuyerReceipt );
+                WaitDocumentStart( PSDBDocumentType.Sale );
                 Guid document_key = Transaction.Document.TypedKey;
 
                 SortedList<int, BasketItem> basket = new SortedList<int, BasketItem>();
@@ -55,11 +55,11 @@ namespace PSStandartScenario
 
                     // Closing the receipt ends the watch: voiding everything and then closing is
                     // normal.
-                    if( Transaction.Document.TypedKey != document_key || Transaction.OperType == OperType.Z_Report || Transaction.OperType == OperType.CloseDoc )
+                    if( Transaction.Document.TypedKey != document_key || Transaction.OperType == OperType.ЗакрытиеСмены || Transaction.OperType == OperType.КонецДокумента )
                         return null;
 
 
-                    if( Transaction.OperType == OperType.Add )
+                    if( Transaction.OperType == OperType.ДобавлениеТовараВДокумент )
                     {
                         // Empty basket plus a long gap before the next item means a new customer
                         // is being served on the same receipt.
@@ -76,7 +76,7 @@ namespace PSStandartScenario
                         last_decrement = null;
                     }
 
-                    else if( Transaction.OperType == OperType.Quantity || Transaction.OperType == OperType.RecommendedPrice )
+                    else if( Transaction.OperType == OperType.ИзменениеКоличестваТовара || Transaction.OperType == OperType.ИзменениеЦеныТовараВДокументе )
                     {
                         int pos = Transaction.GetPosition( this );
                         BasketItem bitem;
@@ -90,7 +90,7 @@ namespace PSStandartScenario
 
                         last_decrement = null;
                     }
-                    else if( Transaction.OperType == OperType.RemoveItem || Transaction.OperType == OperType.Discount )
+                    else if( Transaction.OperType == OperType.УдалениеТовараИзДокумента || Transaction.OperType == OperType.НазначениеСкидкиНаТовар )
                     {
                         // A removal or discount takes the position out of the basket and starts
                         // the timer; a quantity change stops it.
@@ -104,7 +104,7 @@ namespace PSStandartScenario
         /// <summary>
         /// Минимальное время между покупателями
         /// </summary>
-        [PSControlGenerate( PSControlType.TimeInterval, "Таймаут до следующего покупателя" )]
+        [PSControlGenerate( PSControlType.TimeSpan, "Таймаут до следующего покупателя" )]
         [PSBinaryConfigField]
         public TimeSpan Timeout
         {

@@ -32,7 +32,7 @@ namespace PSStandartScenario
 
             protected override PSDBViolation Run()
             {
-                WaitDocumentStart(PSDBDocumentType.BuyerReceipt);
+                WaitDocumentStart(PSDBDocumentType.Sale);
 
                 // paypos is the last position added before the latest payment; -1 means no payment
                 // yet.
@@ -43,19 +43,19 @@ namespace PSStandartScenario
                 {
                     Wait();
                         
-                    if( Transaction.OperType == OperType.Add )
+                    if( Transaction.OperType == OperType.ДобавлениеТовараВДокумент )
                         addpos = Transaction.GetPosition( this );
-                    else if( Transaction.OperType == OperType.Payment )
+                    else if( Transaction.OperType == OperType.ОплатаВыплата )
                         paypos = addpos;
-                    else if( Transaction.OperType == OperType.RemoveItem || Transaction.OperType == OperType.Discount )
+                    else if( Transaction.OperType == OperType.УдалениеТовараИзДокумента || Transaction.OperType == OperType.НазначениеСкидкиНаТовар )
                     {
                         // Removing any position at or before paypos voids an item already paid
                         // for.
                         if( Transaction.Position <= paypos )
                             return CreateViolation( ViolationType, Transaction );
                     }
-                    else if( Transaction.OperType == OperType.CloseDoc || 
-                             Transaction.OperType == OperType.Z_Report)
+                    else if( Transaction.OperType == OperType.КонецДокумента || 
+                             Transaction.OperType == OperType.ЗакрытиеСмены)
                         break;
 
                 }
