@@ -19,7 +19,7 @@ namespace PSSDB
 		/// </summary>
 		[DMDataField("code", "Код кассира", 
 			description: "Код кассира внутри данной точки продаж.", 
-			length: 50, allow_nulls: false)]
+			length: 50, allow_nulls: false, is_primary_key: true)]
 		[DMColumn(visualization_level: DMVisualizationLevel.VisitCard)]
 		public String Code { get; set; }
 

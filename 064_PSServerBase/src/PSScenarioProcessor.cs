@@ -256,7 +256,7 @@ namespace PSServerBase
 				}
 				catch (Exception x)
 				{
-					LogError("Сценарий \"{0}\" ({1}, {2}) не загружен: {3}", type.Name, type.Assembly, type.Type, x.Message);
+					LogError("Сценарий \"{0}\" ({1}, {2}) не загружен: {3}", type.Name, type.Assembly, type.Type, x);
 				}
 			}
 
