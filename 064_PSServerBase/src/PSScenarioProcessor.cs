@@ -172,7 +172,17 @@ namespace PSServerBase
 			if (transaction != null || document != null)
 			{
 				if (f_scenarios == null || NeedUpdate)
-					LoadScenarios(transaction != null ? transaction.Database : document.Database);
+				{
+					try
+					{
+						LoadScenarios(transaction != null ? transaction.Database : document.Database);
+					}
+					catch (Exception x)
+					{
+						// The data still goes on; the next datum tries again.
+						LogError("Типы нарушений не загружены: {0}", x);
+					}
+				}
 
 				if (transaction != null)
 					f_now = transaction.Date;
@@ -184,7 +194,7 @@ namespace PSServerBase
 				}
 				try
 				{
-					foreach (Scenario scenario in f_scenarios)
+					foreach (Scenario scenario in f_scenarios ?? new List<Scenario>())
 					{
 						try
 						{
