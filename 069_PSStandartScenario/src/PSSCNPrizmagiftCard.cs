@@ -56,7 +56,7 @@ namespace PSStandartScenario
       protected override PSDBViolation Run()
       {
         // The list is read when Run starts. Later edits are not seen by this loop.
-        PSDBGoodList gls = PSStatic.GetDatabase().GoodLists.GetByKey(Owner.ListCode);
+        PSDBGoodList gls = PSStatic.GetDatabase(false).GoodLists.GetByKey(Owner.ListCode);
         if (gls != null && gls.GoodRefs.Count() > 0)
         {
           goods = new HashSet<String>(gls.GoodRefs.Select().Select(i=>i.Good.TypedKey));

@@ -47,7 +47,7 @@ namespace PSStandartScenario
       if (!f_was_run)
       {
         f_was_run = true;
-        PSDBGoodList gls = PSStatic.GetDatabase().GoodLists.GetByKey(ListCode);
+        PSDBGoodList gls = PSStatic.GetDatabase(false).GoodLists.GetByKey(ListCode);
         if (gls != null && gls.GoodRefs.Count() > 0)
         {
           f_goods = new HashSet<String>(gls.GoodRefs.Select().Select(i => i.Good.TypedKey));

@@ -53,7 +53,7 @@ namespace PSStandartScenario
       if (!f_was_run)
       {
         f_was_run = true;
-        PSDBGoodList gls = PSStatic.GetDatabase().GoodLists.GetByKey(ListCode);
+        PSDBGoodList gls = PSStatic.GetDatabase(false).GoodLists.GetByKey(ListCode);
         // A missing or empty list leaves f_goods null, and in list mode nothing is then flagged.
         if (gls != null && gls.GoodRefs.Count() > 0)
         {
