@@ -225,22 +225,22 @@ namespace Bars
                 int j = 0;
                 foreach (BarsFieldType type_def in field_types)
                 {
-                    PSFieldType fl_type = PSFieldType.UserString;
+                    PSFieldType fl_type = PSFieldType.Normal;
                     // Only the EventID, CashNum and DateTime fields get special packet roles; all
                     // others are plain user strings.
                     if (type_def.Name == "EventID")
-                        fl_type = PSFieldType.EventID;
+                        fl_type = PSFieldType.Event;
                     if (type_def.Name == "CashNum")
-                        fl_type = PSFieldType.CashNum;
+                        fl_type = PSFieldType.SourceID;
                     else 
                         if (type_def.Name == "DateTime")
-                        fl_type = PSFieldType.PacketStart;
+                        fl_type = PSFieldType.DateTime;
 
                     object value;
                     var cur_j = j++;
                     try
                     {
-                        if (fl_type == PSFieldType.CashNum)
+                        if (fl_type == PSFieldType.SourceID)
                         {
                             // An ident already carried by the channel takes priority; otherwise
                             // the cash number from the line becomes the source ID, and the parsed
@@ -296,7 +296,7 @@ namespace Bars
             decimal pay_account = ((decimal)pack["PayAccount"].Value);
             decimal total = pay_cash + pay_card + pay_bonus + pay_account;
             // Added as 0 so that each copy below can set its own amount.
-            pack.Add("Payment", 0, PSFieldType.UserString);
+            pack.Add("Payment", 0, PSFieldType.Normal);
             // With no payment amount at all, the packet is sent once as is, still with EventID
             // 1005 and Payment 0.
             if (total == 0)

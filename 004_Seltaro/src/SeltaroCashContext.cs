@@ -702,12 +702,12 @@ namespace Seltaro
       PSSDB.PSDBPayType t;
       // Cash is checked first, so a line containing both words counts as cash. Each type then has
       // to match its own exact text.
-      if (line.f_line.Contains(@"НАЛИЧНЫЕ")) t = PSSDB.PSDBPayType.PS_NAL;
+      if (line.f_line.Contains(@"НАЛИЧНЫЕ")) t = PSSDB.PSDBPayType.Cash;
       else
-        if (line.f_line.Contains(@"КАРТА")) t = PSSDB.PSDBPayType.PS_BANK;
+        if (line.f_line.Contains(@"КАРТА")) t = PSSDB.PSDBPayType.Card;
         else return false;
       Match mtch;
-      if (t == PSSDB.PSDBPayType.PS_NAL)
+      if (t == PSSDB.PSDBPayType.Cash)
         mtch = Regex.Match(line.f_line, @"^ОПЛАЧЕНО НАЛИЧНЫЕ\s+(?<sum>-?\d+\.\d{2})$");
       else
         mtch = Regex.Match(line.f_line, @"^ОПЛАЧЕНО КРЕД КАРТА О\s+(?<sum>-?\d+\.\d{2})$");

@@ -95,19 +95,19 @@ namespace Seltaro
         {
             var packet = new PSBase.PSPacket();
 
-            packet.Add("DTime", pack.d_time, PS3Intrf.PSFieldType.ftDateTime);
-            packet.Add("Event", (int)pack.oper, PS3Intrf.PSFieldType.ftInt32);
+            packet.Add("DTime", pack.d_time, PS3Intrf.PSFieldType.DateTime);
+            packet.Add("Event", (int)pack.oper, PS3Intrf.PSFieldType.Event);
             // The source identity is keyed by register number, so packets from different registers
             // are told apart downstream.
             var source_ident = new PSServerBase.PSSourceIDIdent(pack.cash_num, this, null);
-            packet.Add("CashNum", pack.cash_num, PS3Intrf.PSFieldType.ftUInt32);
-            packet.Add("CashierNum", pack.cashier.f_code, PS3Intrf.PSFieldType.ftString);
-            packet.Add("CashierName", pack.cashier.f_name, PS3Intrf.PSFieldType.ftString);
+            packet.Add("CashNum", pack.cash_num, PS3Intrf.PSFieldType.SourceID);
+            packet.Add("CashierNum", pack.cashier.f_code, PS3Intrf.PSFieldType.Normal);
+            packet.Add("CashierName", pack.cashier.f_name, PS3Intrf.PSFieldType.Normal);
             // Extra fields are all sent as strings; their names must match the transformer's field
             // mappings to be stored.
             foreach (var f in pack.lst_fields)
             {
-                packet.Add(f.f_name, f.f_value, PS3Intrf.PSFieldType.ftString);
+                packet.Add(f.f_name, f.f_value, PS3Intrf.PSFieldType.Normal);
             }
 
             SendData(new PSServerIntrf.PSData(packet, source_ident));

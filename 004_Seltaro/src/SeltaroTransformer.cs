@@ -29,22 +29,22 @@ namespace Seltaro
         /// </summary>
         private void AddEventMappings()
         {
-            AddEventMapping((int)SeltaroOperation.AddSale, (int)EventCode.Sale);
-            AddEventMapping((int)SeltaroOperation.Storno, (int)EventCode.Storno);
-            AddEventMapping((int)SeltaroOperation.DiscountPosition, (int)EventCode.DiscountPosition);
-            AddEventMapping((int)SeltaroOperation.DiscountPositionCancel, (int)EventCode.DiscountPositionCancel);
-            AddEventMapping((int)SeltaroOperation.DiscountDocument, (int)EventCode.DiscountDocument);
-            AddEventMapping((int)SeltaroOperation.Payment, (int)EventCode.Payment);
-            AddEventMapping((int)SeltaroOperation.Charge, (int)EventCode.Charge);
-            AddEventMapping((int)SeltaroOperation.CancelDocument, (int)EventCode.CancelDocument);
-            AddEventMapping((int)SeltaroOperation.EndDocument, (int)EventCode.EndDocument);
-            AddEventMapping((int)SeltaroOperation.StartDocument, (int)EventCode.StartDocument);
-            AddEventMapping((int)SeltaroOperation.CacherRegister, (int)EventCode.CacherRelogin);
-            AddEventMapping((int)SeltaroOperation.CacherUnregister, (int)EventCode.CacherReleave);
+            AddEventMapping((int)SeltaroOperation.AddSale, (int)OperType.ДобавлениеТовараВДокумент);
+            AddEventMapping((int)SeltaroOperation.Storno, (int)OperType.УдалениеТовараИзДокумента);
+            AddEventMapping((int)SeltaroOperation.DiscountPosition, (int)OperType.НазначениеСкидкиНаТовар);
+            AddEventMapping((int)SeltaroOperation.DiscountPositionCancel, (int)OperType.ОтменаСкидки);
+            AddEventMapping((int)SeltaroOperation.DiscountDocument, (int)OperType.НазначениеСкидкиНаДокумент);
+            AddEventMapping((int)SeltaroOperation.Payment, (int)OperType.ОплатаВыплата);
+            AddEventMapping((int)SeltaroOperation.Charge, (int)OperType.Сдача);
+            AddEventMapping((int)SeltaroOperation.CancelDocument, (int)OperType.АннулированиеДокумента);
+            AddEventMapping((int)SeltaroOperation.EndDocument, (int)OperType.КонецДокумента);
+            AddEventMapping((int)SeltaroOperation.StartDocument, (int)OperType.НачалоДокумента);
+            AddEventMapping((int)SeltaroOperation.CacherRegister, (int)OperType.АвторизацияПользователя);
+            AddEventMapping((int)SeltaroOperation.CacherUnregister, (int)OperType.РазрегистрацияПользователя);
 
-            AddEventMapping((int)SeltaroOperation.Input, (int)EventCode.Input);
-            AddEventMapping((int)SeltaroOperation.Total, (int)EventCode.Total);
-            AddEventMapping((int)SeltaroOperation.ManualQuantity, (int)EventCode.ManualQuantity);
+            AddEventMapping((int)SeltaroOperation.Input, (int)OperType.ВнесениеДенегВКассу);
+            AddEventMapping((int)SeltaroOperation.Total, (int)OperType.Итог);
+            AddEventMapping((int)SeltaroOperation.ManualQuantity, (int)OperType.ИзменениеКоличестваТовара);
         }
 
         private void AddFieldMappings()

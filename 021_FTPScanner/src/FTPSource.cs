@@ -282,21 +282,21 @@ namespace FTPScanner
                                         PSSourceIDIdent ident = null;
                                         foreach (KeyValuePair<string, object> kvp in f_fields_dic)
                                         {
-                                            PS3Intrf.PSFieldType fieldType = PS3Intrf.PSFieldType.Common;
+                                            PS3Intrf.PSFieldType fieldType = PS3Intrf.PSFieldType.Normal;
                                             if (kvp.Key == "ActionID")
                                             {
-                                                fieldType = PS3Intrf.PSFieldType.Action;
+                                                fieldType = PS3Intrf.PSFieldType.Event;
                                             }
                                             else if (kvp.Key == "PointNo")
                                             {
-                                                fieldType = PS3Intrf.PSFieldType.PointNo;
+                                                fieldType = PS3Intrf.PSFieldType.SourceID;
                                                 // The packet's source identity is the post number.
                                                 // Without a PointNo key, ident stays null.
                                                 ident = new PSSourceIDIdent(Convert.ToInt32(kvp.Value), this, null);
                                             }
                                             else if (kvp.Key == "DTime")
                                             {
-                                                fieldType = PS3Intrf.PSFieldType.Time;
+                                                fieldType = PS3Intrf.PSFieldType.DateTime;
                                             }
                                             packet.Add(kvp.Key, kvp.Value, fieldType);
                                         }
@@ -362,7 +362,7 @@ namespace FTPScanner
             // The unboxing cast needs PointType to be a boxed int, which is what the caller adds.
             switch ((PSDBPointType)f_fields_dic["PointType"])
             {
-                case PSDBPointType.ItemIn:
+                case PSDBPointType.Inspection:
                     if (f_fields_dic["Action"].ToString() != "Scan")
                     {
                         f_fields_dic["ActionID"] = FTPEventCodes.UnknownAction;
@@ -379,7 +379,7 @@ namespace FTPScanner
                         }
                     }
                     break;
-                case PSDBPointType.ItemOut:
+                case PSDBPointType.Shipment:
                     switch (f_fields_dic["Action"].ToString())
                     {
                         case "Ctrl+9":
@@ -402,7 +402,7 @@ namespace FTPScanner
                             break;
                     }
                     break;
-                case PSDBPointType.LocalControl:
+                case PSDBPointType.AuditInspection:
                     switch (f_fields_dic["Action"].ToString())
                     {
                         case "Scan":
@@ -421,7 +421,7 @@ namespace FTPScanner
                             break;
                     }
                     break;
-                case PSDBPointType.Control:
+                case PSDBPointType.AuditShipment:
                     f_fields_dic["ActionID"] = FTPEventCodes.UnknownAction;
                     break;
                 default:

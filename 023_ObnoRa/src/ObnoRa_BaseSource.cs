@@ -254,7 +254,7 @@ namespace ObnoRa
             {
                 inner_str = this.Encoding.GetString((byte[])input.Data);
 
-                if (this.Logger.MaxLogLevel >= LevelLog.LL_DEBUG3)
+                if (this.Logger.MaxLogLevel >= LOG_LEVEL_DEBUG)
                     this.LogDebug("Вход: {0}", inner_str);
 
                 string[] arr = inner_str.Split(';');
@@ -287,22 +287,22 @@ namespace ObnoRa
                 int index = 0;
                 foreach (G2FieldType tp in arr_types)
                 {
-                    PSFieldType field_type = PSFieldType.FT_NONE;
+                    PSFieldType field_type = PSFieldType.Normal;
                     // EventID and CashRegisterID are not exclusive checks, but no field carries
                     // both names, so one type per field results.
                     if (tp.Name == "EventID")
-                        field_type = PSFieldType.FT_EVENT_ID;
+                        field_type = PSFieldType.Event;
                     if (tp.Name == "CashRegisterID")
-                        field_type = PSFieldType.FT_SOURCE_ID;
+                        field_type = PSFieldType.SourceID;
                     else if (tp.Name == "DateTime")
-                        field_type = PSFieldType.FT_DATETIME;
+                        field_type = PSFieldType.DateTime;
 
                     object value;
                     int current_index = index++;
 
                     try
                     {
-                        if (field_type == PSFieldType.FT_SOURCE_ID)
+                        if (field_type == PSFieldType.SourceID)
                         {
                             // The source id from the first CashRegisterID field becomes the
                             // channel identity; when the channel already had one, the record's
@@ -415,17 +415,17 @@ namespace ObnoRa
                         converted_pack.Add("Payment", pack["Amount"].Value);
                     }
 
-                    PSFieldType field_type = PSFieldType.FT_NONE;
+                    PSFieldType field_type = PSFieldType.Normal;
                     if (field.Name == "EventID")
                     {
-                        field_type = PSFieldType.FT_EVENT_ID;
+                        field_type = PSFieldType.Event;
                         // The event is rewritten to 2024 whatever the source packet held.
                         val = 2024;
                     }
                     if (field.Name == "CashRegisterID")
-                        field_type = PSFieldType.FT_SOURCE_ID;
+                        field_type = PSFieldType.SourceID;
                     else if (field.Name == "DateTime")
-                        field_type = PSFieldType.FT_DATETIME;
+                        field_type = PSFieldType.DateTime;
 
                     converted_pack.Add(field.Name, val, field_type);
                 }
@@ -473,16 +473,16 @@ namespace ObnoRa
                     else
                         value = null;
 
-                    PSFieldType field_type = PSFieldType.FT_NONE;
+                    PSFieldType field_type = PSFieldType.Normal;
                     if (ft.Name == "EventID")
                     {
-                        field_type = PSFieldType.FT_EVENT_ID;
+                        field_type = PSFieldType.Event;
                         value = 2000;
                     }
                     if (ft.Name == "CashRegisterID")
-                        field_type = PSFieldType.FT_SOURCE_ID;
+                        field_type = PSFieldType.SourceID;
                     else if (ft.Name == "DateTime")
-                        field_type = PSFieldType.FT_DATETIME;
+                        field_type = PSFieldType.DateTime;
 
                     prolog_pack.Add(ft.Name, value, field_type);
                 }

@@ -220,9 +220,9 @@ namespace CALMEZO
                 packet = new PSPacket();
                 for (int i = 0; i < ftypes.Length; i++)
                 {
-                    PSFieldType field_type = PSFieldType.Generic;
+                    PSFieldType field_type = PSFieldType.Normal;
                     if (ftypes[i].Name == "EventID")
-                        field_type = PSFieldType.EventID;
+                        field_type = PSFieldType.Event;
                     if (ftypes[i].Name == "CashRegisterID" || ftypes[i].Name == "TSDRegisterID")
                         field_type = PSFieldType.SourceID;
                     else if (ftypes[i].Name == "DateTime")
@@ -259,7 +259,7 @@ namespace CALMEZO
                     if (int.Parse(fields[9]) == 1)
                         packet["EventID"].Value = 70051;
                     else
-                        packet.Add("DocumentType", null, PSFieldType.Generic);
+                        packet.Add("DocumentType", null, PSFieldType.Normal);
                 }
 
                 if (event_id == 70052)
@@ -267,7 +267,7 @@ namespace CALMEZO
                     if (int.Parse(fields[9]) == 1)
                         packet["EventID"].Value = 70053;
                     else
-                        packet.Add("DocumentType", null, PSFieldType.Generic);
+                        packet.Add("DocumentType", null, PSFieldType.Normal);
                 }
 
                 // For 8003, field 9 decides whether NewVal is a price (event becomes 80031) or a
@@ -278,17 +278,17 @@ namespace CALMEZO
                     {
                         packet["EventID"].Value = 80031;
                         G2Float price = new G2Float(this, "Price");
-                        packet.Add(price.Name, price.Parse(packet["NewVal"].Value.ToString()), PSFieldType.Generic);
+                        packet.Add(price.Name, price.Parse(packet["NewVal"].Value.ToString()), PSFieldType.Normal);
                     }
                     else
                     {
                         G2Float qty = new G2Float(this, "QTY");
-                        packet.Add(qty.Name, qty.Parse(packet["NewVal"].Value.ToString()), PSFieldType.Generic);
+                        packet.Add(qty.Name, qty.Parse(packet["NewVal"].Value.ToString()), PSFieldType.Normal);
                     }
                 }
 
                 if (event_id == 7009)
-                    packet.Add("QTY", packet["QtyZakaz"].Value, PSFieldType.Generic);
+                    packet.Add("QTY", packet["QtyZakaz"].Value, PSFieldType.Normal);
 
                 // расчет суммы товара для 7007 и 8002 операций
                 if (event_id == 7007 || event_id == 8002)

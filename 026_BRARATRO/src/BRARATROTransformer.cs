@@ -18,7 +18,7 @@ namespace BRARATRO
 
         public override void Load()
         {
-            f_db = PSStatic.GetDatabase();
+            f_db = PSStatic.GetDatabase(false);
 
             AddEventMappings();
             AddFieldMappings();

@@ -498,17 +498,17 @@ namespace BRARATRO
                             PSSourceIDIdent ident = null;
                             foreach (var v in f_fields_dic)
                             {
-                                PSFieldType ftype = PSFieldType.STRING;
+                                PSFieldType ftype = PSFieldType.Normal;
                                 if (v.Key == "event")
-                                    ftype = PSFieldType.INTEGER;
+                                    ftype = PSFieldType.Event;
                                 if (v.Key == "terminal")
                                 {
-                                    ftype = PSFieldType.LONG;
+                                    ftype = PSFieldType.SourceID;
                                     ident = new PSSourceIDIdent(Convert.ToInt32(v.Value), this);
                                 }
                                 else
                                     if (v.Key == "date")
-                                    ftype = PSFieldType.DATETIME;
+                                    ftype = PSFieldType.DateTime;
                                 p.Add(v.Key, v.Value, ftype);
                             }
                             if (LogData)

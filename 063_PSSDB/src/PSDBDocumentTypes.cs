@@ -14,6 +14,7 @@ namespace PSSDB
       base(12)
     {
       this[PSDBDocumentType.Unknown] = "Неопределен";
+			this[PSDBDocumentType.Open] = "Открытие смены";
 			this[PSDBDocumentType.Sale] = "Кассовый чек (продажи)";
 			this[PSDBDocumentType.Return] = "Возвратный чек";
 			this[PSDBDocumentType.CashMemo] = "Товарный чек";

@@ -274,6 +274,10 @@ namespace PSSDB
 		/// </summary>
 		Unknown = 0,
 		/// <summary>
+		/// Отчет об открытии смены (024 G2X5GK, событие 4041).
+		/// </summary>
+		Open = 16,
+		/// <summary>
 		/// Продажа.
 		/// </summary>
 		Sale = 1,
