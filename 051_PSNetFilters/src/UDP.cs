@@ -176,7 +176,7 @@ public sealed class UDP : PSSourceFilter
   protected override void FilterStart()
   {
     EndPoint endpoint = new IPEndPoint(IPAddress.Any, Port);
-    f_socket = new Socket(SocketType.Dgram, ProtocolType.Udp);
+    f_socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
     f_socket.Bind(endpoint);
     f_sender_queue = new ConcurrentQueue<PSData>();
     f_sender_thread = new Thread(SenderProc);
