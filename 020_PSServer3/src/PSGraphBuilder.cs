@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using PSServerBase;
+using PSServerIntrf;
 
 namespace PSServer3
 {
@@ -16,6 +17,42 @@ namespace PSServer3
         public PSGraphBuilder()
             : base("PSGraphBuilder")
         {
+        }
+
+        /// <summary>
+        /// Joins the graph of the config: the common Transformers make one chain in their order
+        /// (with RunScenarios a scenario processor goes in before the DB writer, or at the end);
+        /// the open end of each source's chain is joined to its head. A Destination the config
+        /// already gives stays. The sources are the heads the graph starts and stops.
+        /// </summary>
+        public override void LoadGraph()
+        {
+            var chain = new List<IPSTransformFilter>(Transformers);
+            if (RunScenarios)
+            {
+                var processor = new PSScenarioProcessor();
+                int index = chain.FindIndex(i => i is PSDBWriter);
+                chain.Insert(index < 0 ? chain.Count : index, processor);
+                lock (f_run_scn_processors)
+                    f_run_scn_processors.Add(processor);
+            }
+
+            for (int i = 0; i + 1 < chain.Count; i++)
+            {
+                if (chain[i].Destination == null)
+                    chain[i].Destination = chain[i + 1];
+            }
+
+            foreach (var source in Sources)
+            {
+                IPSSourceFilter end = source;
+                while (end.Destination is IPSSourceFilter && !chain.Contains(end.Destination as IPSTransformFilter))
+                    end = (IPSSourceFilter)end.Destination;
+                if (end.Destination == null && chain.Count > 0)
+                    end.Destination = chain[0];
+
+                AddFilter(source);
+            }
         }
     }
 }

@@ -7,11 +7,11 @@ namespace PSSDB
 	public class PSDBDocumentTypes : PSDBEnumNames<PSDBDocumentType>
   {
 		/// <summary>
-		/// The 12 passed to the base matches the twelve names assigned below; a new document type
+		/// The 16 passed to the base matches the sixteen names assigned below; a new document type
 		/// needs both the count and a name added here.
 		/// </summary>
 		public PSDBDocumentTypes() : 
-      base(12)
+      base(16)
     {
       this[PSDBDocumentType.Unknown] = "Неопределен";
 			this[PSDBDocumentType.Sale] = "Кассовый чек (продажи)";
@@ -26,6 +26,10 @@ namespace PSSDB
 			this[PSDBDocumentType.Bufer] = "Буфер";
 			this[PSDBDocumentType.ARQ] = "Акт разногласий";
 			this[PSDBDocumentType.R] = "Акт приема на склад";
+			this[PSDBDocumentType.EncashmentByOperator] = "Инкассация (оператором)";
+			this[PSDBDocumentType.DepCard] = "Регистрация карты";
+			this[PSDBDocumentType.WrdCard] = "Разрегистрация карты";
+			this[PSDBDocumentType.Operator] = "Авторизация оператора";
 		}
   }
 }

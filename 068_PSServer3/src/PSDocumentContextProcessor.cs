@@ -45,28 +45,28 @@ namespace PSServer3
             {
                 switch (trans.OperType)
                 {
-                    case OperType.DocIssue1:
-                    case OperType.DocIssue2:
+                    case OperType.ПечатьФинансовогоДокумента:
+                    case OperType.ПечатьТоварногоЧека:
                         break;
 
-                    case OperType.Goods:
+                    case OperType.ДобавлениеТовараВДокумент:
                         AddQuantity(trans.Good.TypedKey, trans.GetQuantity(this));
                         break;
 
-                    case OperType.Void:
-                    case OperType.FOGoods:
+                    case OperType.УдалениеТовараИзДокумента:
+                    case OperType.ОтменаСтрокиТовара:
                         // Void and FOGoods lines subtract their quantity from the same good's
                         // running total.
                         AddQuantity(trans.Good.TypedKey, -trans.GetQuantity(this));
                         break;
 
-                    case OperType.Quantity:
+                    case OperType.ИзменениеКоличестваТовара:
                         // A Quantity line overwrites the running total instead of adding to it.
                         SetQuantity(trans.Good.TypedKey, trans.GetQuantity(this));
                         break;
 
-                    case OperType.EndTrans:
-                    case OperType.XReport:
+                    case OperType.КонецДокумента:
+                    case OperType.ОтчетФР:
                         FinishDocument(trans);
                         break;
                 }
@@ -178,15 +178,15 @@ namespace PSServer3
 
         static PSDocumentContextProcessor()
         {
-            f_single_doc_opers[OperType.DepCard] = (i => PSDBDocumentType.DepCard);
-            f_single_doc_opers[OperType.WrdCard] = (i => PSDBDocumentType.WrdCard);
-            f_single_doc_opers[OperType.Operator] = (i => PSDBDocumentType.Operator);
+            f_single_doc_opers[OperType.РегистрацияКарты] = (i => PSDBDocumentType.DepCard);
+            f_single_doc_opers[OperType.РазрегистрацияКарты] = (i => PSDBDocumentType.WrdCard);
+            f_single_doc_opers[OperType.АвторизацияПользователя] = (i => PSDBDocumentType.Operator);
             // Encashment keeps its own type only if it is one of the two encashment types; any
             // other type becomes EncashmentByCashier.
-            f_single_doc_opers[OperType.Encashment] = (i =>
+            f_single_doc_opers[OperType.Инкассация] = (i =>
                 (i.DocumentType == PSDBDocumentType.EncashmentByOperator ||
-                i.DocumentType == PSDBDocumentType.EncashmentByCashier) ?
-                i.DocumentType : PSDBDocumentType.EncashmentByCashier);
+                i.DocumentType == PSDBDocumentType.CashOutcome) ?
+                i.DocumentType : PSDBDocumentType.CashOutcome);
         }
 
         public PSDocumentContextProcessor(PSDocumentProcessor owner, PSChannelIdent ident)
@@ -274,7 +274,7 @@ namespace PSServer3
             }
 
             // Either opening operation closes any open document and starts a new one.
-            if (trans.OperType == OperType.BeginTrans || (int)trans.OperType == 30002)
+            if (trans.OperType == OperType.НачалоДокумента || (int)trans.OperType == 30002)
             {
                 if (f_document != null)
                     FinishDocument(trans);
@@ -310,21 +310,21 @@ namespace PSServer3
 
                 switch (trans.OperType)
                 {
-                    case OperType.Goods:
+                    case OperType.ДобавлениеТовараВДокумент:
                         f_document.PositionCount++;
 
-                        if (trans.InputKind == PSDBInputKind.ScanCode)
+                        if (trans.InputKind == PSDBInputKind.Scanner)
                         {
                             // Looks back from the line before this one for the last Goods line,
                             // skipping only 10025 lines; any other operation ends the search.
                             for (int i = f_document.f_transactions.Count - 2; i >= 0; i--)
                             {
                                 var prev_trans = f_document.f_transactions[i];
-                                if (prev_trans.OperType == OperType.Goods)
+                                if (prev_trans.OperType == OperType.ДобавлениеТовараВДокумент)
                                 {
                                     // Scan time is measured only between two scanned lines back to
                                     // back; a manual entry breaks the pair.
-                                    if (prev_trans.InputKind != PSDBInputKind.ScanCode)
+                                    if (prev_trans.InputKind != PSDBInputKind.Scanner)
                                         break;
 
                                     trans.ScanTime = trans.Date - prev_trans.Date;
@@ -349,12 +349,12 @@ namespace PSServer3
                         }
                         break;
 
-                    case OperType.Total:
+                    case OperType.Итог:
                         f_document.Total = trans.TotalDoc;
                         break;
 
-                    case OperType.EndTrans:
-                    case OperType.XReport:
+                    case OperType.КонецДокумента:
+                    case OperType.ОтчетФР:
                         // When the closing line has a zero total, the total recorded from the
                         // Total line is used instead.
                         if (trans.TotalDoc == 0.0m)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using PS3Intrf;
+using PSIUtils;
 using PSSDB;
 using TORDENO.DataModel;
 

@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+using System.ServiceProcess;
+
+using PSBase;
+using PSServerBase;
+
+namespace PSServer3
+{
+	/// <summary>
+	/// The Windows service "PSServer3" (installed by PServerInstaller). Start: the config
+	/// (PSServerConfig.xml next to the program), the log, the default data provider and the check of
+	/// the database, then the filter graph of the config is joined and started. Stop goes the other
+	/// way.
+	/// </summary>
+	public class PSServer3Service : ServiceBase
+	{
+		public const string SERVICE_NAME = "PSServer3";
+		public const string LOG_FILE = "PSServer3.log";
+
+		private PSFilterGraph f_graph;
+
+		public PSServer3Service()
+		{
+			ServiceName = SERVICE_NAME;
+			CanStop = true;
+		}
+
+		protected override void OnStart(string[] args)
+		{
+			StartServer();
+		}
+
+		protected override void OnStop()
+		{
+			StopServer();
+		}
+
+		public void StartServer()
+		{
+			// A service starts in the system folder; the config, the log and the plug-ins of the
+			// graph are found next to the program.
+			Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+
+			PSServerConfig.InitConfig();
+			PSStatic.AddLogger(new TextLogger(LOG_FILE, PSObject.LOG_LEVEL_MESSAGE));
+			PSStatic.Logger.Log(SERVICE_NAME, "Запуск сервера.", PSObject.LOG_LEVEL_MESSAGE);
+
+			PSStatic.SetDefaultDataProvider(PSServerConfig.Current.Provider, null);
+			PSStatic.CheckDatabase();
+
+			f_graph = (PSFilterGraph)PSServerConfig.Current.Graph;
+			f_graph.LoadGraph();
+			f_graph.Start();
+			PSStatic.Logger.Log(SERVICE_NAME, "Сервер запущен.", PSObject.LOG_LEVEL_MESSAGE);
+		}
+
+		public void StopServer()
+		{
+			if (f_graph != null)
+			{
+				f_graph.Stop();
+				f_graph = null;
+			}
+			PSStatic.Logger.Log(SERVICE_NAME, "Сервер остановлен.", PSObject.LOG_LEVEL_MESSAGE);
+			PSStatic.Finish();
+		}
+	}
+}
