@@ -49,7 +49,9 @@ namespace PSServer3
 			PSStatic.SetDefaultDataProvider(PSServerConfig.Current.Provider, null);
 			PSStatic.CheckDatabase();
 
-			f_graph = (PSFilterGraph)PSServerConfig.Current.Graph;
+			f_graph = PSServerConfig.Current.Graph;
+			if (f_graph == null)
+				throw new PSException(string.Format("В {0} не задан граф фильтров (Graph).", PSServerConfig.Current.ConfigFile));
 			f_graph.LoadGraph();
 			f_graph.Start();
 			PSStatic.Logger.Log(SERVICE_NAME, "Сервер запущен.", PSObject.LOG_LEVEL_MESSAGE);
