@@ -112,6 +112,7 @@ namespace PSServer3
 							catch (Exception xcp)
 							{
 								// A failed record is dropped without retry.
+								LogError(xcp);
 								try
 								{
 									var str = r.ToString();	

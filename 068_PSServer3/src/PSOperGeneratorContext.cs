@@ -32,7 +32,7 @@ namespace PSServer3
 				if (transaction.Quantity < counted)
 				{
 					generated = (PSDBTransaction)transaction.CreateCopy();
-					generated.OperType = OperType.cSaleSaleItemCause;
+					generated.OperType = OperType.ОтменаСтрокиТовара;
 					base.Log("Сгенерирована операция: {0}", new object[]
 					{
 						generated
