@@ -9,7 +9,8 @@ using Xunit;
 namespace DataProviders.Tests
 {
     /// <summary>
-    /// DBCreator.exe as it is started: from a folder with its DLLs and the shipped PSServerConfig.xml, here pointed
+    /// DBCreator.exe as it is started: from a folder with its DLLs (and PSServer3.exe, whose graph the shipped
+    /// PSServerConfig.xml holds) and that PSServerConfig.xml, here pointed
     /// at a database of the test's own.
     /// </summary>
     public sealed class DBCreatorTests : IDisposable
@@ -21,7 +22,7 @@ namespace DataProviders.Tests
         {
             var bin = AppDomain.CurrentDomain.BaseDirectory;
             Directory.CreateDirectory(f_folder);
-            foreach (var file in Directory.GetFiles(bin, "*.dll").Concat(new[] { Path.Combine(bin, "DBCreator.exe") }))
+            foreach (var file in Directory.GetFiles(bin, "*.dll").Concat(Directory.GetFiles(bin, "*.exe")))
                 File.Copy(file, Path.Combine(f_folder, Path.GetFileName(file)));
             var database = "pss_dbcreator_" + Guid.NewGuid().ToString("N");
             var config = File.ReadAllText(Path.Combine(bin, "PSServerConfig.xml")).Replace("Database=PSSDB;", "Database=" + database + ";");
@@ -81,8 +82,9 @@ namespace DataProviders.Tests
             Assert.Equal(71, Scalar("SELECT COUNT(*) FROM pg_constraint WHERE contype = 'f'"));
             Assert.True(f_provider.GetIndexes("transaction").Length > 0);
             Assert.True(Scalar("SELECT COUNT(*) FROM oper") > 100);
-            // Without PSStandartScenario.dll only the manual violation type is written.
-            Assert.Equal(1, Scalar("SELECT COUNT(*) FROM violation_type"));
+            // PSStandartScenario.dll lies beside it (it comes with PSServer3.exe): besides the manual violation type,
+            // the types of its scenarios are written.
+            Assert.True(Scalar("SELECT COUNT(*) FROM violation_type") > 1);
             Assert.Equal(1, Scalar("SELECT COUNT(*) FROM param WHERE id = 'VERSION'"));
         }
 
