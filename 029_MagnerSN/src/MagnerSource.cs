@@ -68,7 +68,7 @@ namespace MagnerSN
                         DateTime dateValue;
                         // Only subfolders whose last path segment is a yyyyMMdd date are scanned;
                         // any other folder is ignored and never deleted.
-                        if (DateTime.TryParseExact(dir.Split('\\').Last(), "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateValue))
+                        if (DateTime.TryParseExact(dir.Split('\\', '/').Last(), "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateValue))
                             todayDirs.Add(dir);
                     }
 
@@ -117,8 +117,8 @@ namespace MagnerSN
 
                                 PSPacket P = new PSPacket();
                                 PSSourceIDIdent id = new PSSourceIDIdent(iCashNo, this);
-                                P.Add("Event", PSExchangeEvent.BankNoteAccepting, PSFieldType.Integer);
-                                P.Add("CashNo", id.SourceID, PSFieldType.String);
+                                P.Add("Event", PSExchangeEvent.BankNoteAccepting, PSFieldType.Event);
+                                P.Add("CashNo", id.SourceID, PSFieldType.SourceID);
                                 P.Add("Date", dt, PSFieldType.DateTime);
                                 P.Add("DocNum", docId);
                                 SendData(new PSData(P, id));
@@ -189,7 +189,7 @@ namespace MagnerSN
                     foreach (string dir in directories)
                     {
                         DateTime dateValue;
-                        if (DateTime.TryParseExact(dir.Split('\\').Last(), "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateValue))
+                        if (DateTime.TryParseExact(dir.Split('\\', '/').Last(), "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateValue))
                             todayDirs.Add(dir);
                     }
 
@@ -232,8 +232,8 @@ namespace MagnerSN
 
                                     PSPacket P = new PSPacket();
                                     PSSourceIDIdent id = new PSSourceIDIdent(iCashNo, this);
-                                    P.Add("Event", PSExchangeEvent.BankNoteAccepting, PSFieldType.Integer);
-                                    P.Add("CashNo", id.SourceID, PSFieldType.String);
+                                    P.Add("Event", PSExchangeEvent.BankNoteAccepting, PSFieldType.Event);
+                                    P.Add("CashNo", id.SourceID, PSFieldType.SourceID);
                                     P.Add("Date", dt, PSFieldType.DateTime);
                                     P.Add("DocNum", docId);
                                     SendData(new PSData(P, id));
@@ -292,8 +292,8 @@ namespace MagnerSN
             int iCashNo = Convert.ToInt32(data.ID.Substring((data.ID.Length - 4), 4));
             PSPacket P = new PSPacket();
             PSSourceIDIdent id = new PSSourceIDIdent(iCashNo, this);
-            P.Add("Event", PSExchangeEvent.CashMediaMsg, PSFieldType.Integer);
-            P.Add("CashNo", id.SourceID, PSFieldType.String);
+            P.Add("Event", PSExchangeEvent.CashMediaMsg, PSFieldType.Event);
+            P.Add("CashNo", id.SourceID, PSFieldType.SourceID);
             P.Add("Date", dt, PSFieldType.DateTime);
             P.Add("Nominal", data.Nominal);
             P.Add("Number", data.SerialNum);
