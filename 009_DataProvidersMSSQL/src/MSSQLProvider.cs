@@ -537,6 +537,9 @@ namespace DataProviders.MSSQL
 			if (!string.IsNullOrWhiteSpace(where))
 				sql.AppendFormat(" WHERE {0}", where);
 			var value = Execute(false, sql.ToString(), cmd => cmd.ExecuteScalar(), context.Parameters.Select(i => new SqlParameter(i.Key, i.Value)));
+			// A duration column holds milliseconds (bigint): its SUM, AVG, MIN and MAX are read back as a TimeSpan.
+			if (query.FieldDef.Type == SqlTypes.TimeSpan && query.Function != "COUNT" && !(value is DBNull))
+				value = TimeSpan.FromMilliseconds(Convert.ToDouble(value));
 			return value is DBNull ? null : value;
 		}
 

@@ -1,6 +1,5 @@
 using PSBase;
 using PS3Intrf;
-using PSIUtils;
 using SOLLERO;
 
 namespace PSClientBase

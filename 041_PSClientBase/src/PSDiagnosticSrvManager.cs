@@ -139,7 +139,7 @@ namespace PSClientBase
         {
             foreach(var item in f_dic_servers)
             {
-                SendRequestAsync(item.Value.IP, APIActions.get_status);
+                SendRequestAsync(item.Value.IP, APIActions.ping);
             }
         }
 
@@ -160,7 +160,7 @@ namespace PSClientBase
         {
             foreach (var item in f_dic_servers)
             {
-                SendRequestAsync(item.Value.IP, APIActions.get_alarm);
+                SendRequestAsync(item.Value.IP, APIActions.alarmflag);
             }
         }
 
@@ -204,7 +204,7 @@ namespace PSClientBase
             // A request counts as failed whenever the parser or transport left an error message.
             var fail = !String.IsNullOrEmpty(resp.Error);
             DiagnosticServer srv;
-            if (resp.Action == APIActions.get_status)
+            if (resp.Action == APIActions.ping)
             {
                 if (f_dic_servers.TryGetValue(resp.IP, out srv))
                 {
@@ -221,7 +221,7 @@ namespace PSClientBase
                     f_dic_servers.TryAdd(resp.IP, new DiagnosticServer() { IP = resp.IP, IsAPIEnabled = !fail }); // если вдруг сервера нет в списке, а мы его ожидали - добавим и поставим признак
                 }
             }
-            else if (resp.Action == APIActions.get_alarm)
+            else if (resp.Action == APIActions.alarmflag)
             {
                 if (f_dic_servers.TryGetValue(resp.IP, out srv))
                 {

@@ -2,7 +2,6 @@ using System;
 using TORDENO.DataModel;
 using PS3Intrf;
 using System.Windows;
-using TORDENO.Storages;
 using Microsoft.Reporting.WinForms;
 using System.IO;
 using TORDENO;

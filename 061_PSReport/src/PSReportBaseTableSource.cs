@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using TORDENO.DataModel;
-using TORDENO.DataModel.DataFilters;
+using static TORDENO.DataModel.DataFilters;
 
 namespace PSReport {
     /// <summary>
@@ -27,7 +27,7 @@ namespace PSReport {
             EditParameters(pars);
 
             // Entity tables get a typed result; any other table gets the untyped Select.
-            var data_obj = Table is BaseEntityTable ? (Table as BaseEntityTable).TypedSelect(pars.ToArray()) : Table.Select(pars.ToArray());
+            var data_obj = Table is BaseEntityTable ? (object)(Table as BaseEntityTable).TypedSelect(pars.ToArray()) : Table.Select(pars.ToArray());
 
             return data_obj;
         }

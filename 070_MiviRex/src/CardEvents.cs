@@ -3,7 +3,6 @@
 using System;
 using TORDENO.DataModel;
 using System.Linq;
-using TORDENO.Extensibility;
 using LORSAVIO;
 using PSSDB;
 using PSReport;

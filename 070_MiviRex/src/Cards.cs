@@ -2,12 +2,10 @@
 
 using System;
 using TORDENO.DataModel;
-using TORDENO.Extensibility;
 using LORSAVIO;
 using PSSDB;
 using PSReport;
-using PSReport.Attributes;
-using TORDENO.DataModel.DataFilters;
+using static TORDENO.DataModel.DataFilters;
 
 #endregion
 

@@ -4,12 +4,11 @@ using System;
 using TORDENO.DataModel;
 using System.Collections.Generic;
 using System.Linq;
-using TORDENO.Extensibility;
 using LORSAVIO;
 using PSSDB;
 using PSReport;
 using System.Text;
-using TORDENO.DataModel.DataFilters;
+using static TORDENO.DataModel.DataFilters;
 using System.Collections;
 using System.Data.SqlClient;
 using DataFilters = TORDENO.DataModel.DataFilters;
@@ -172,8 +171,8 @@ namespace MiviRex
                 TimeSpan range = TimeSpan.Zero;
                 List<Object> filters = new List<Object>();
                 filters.AddRange(GetFiltersTransaction());
-                filters.Add(DB.Transactions.Filter(i => i.Oper.TypedKey == (int)OperType.OPEN_SESSION
-                    || i.Oper.TypedKey == (int)OperType.CLOSE_SESSION));
+                filters.Add(DB.Transactions.Filter(i => i.Oper.TypedKey == (int)OperType.АвторизацияПользователя
+                    || i.Oper.TypedKey == (int)OperType.РазрегистрацияПользователя));
                 // The pairing loop below relies on rows arriving in the table's automatic sort
                 // order; unsorted rows would pair opens with the wrong closes.
                 filters.AddRange(GetAutoSortOrderTransaction());
@@ -183,9 +182,9 @@ namespace MiviRex
                 DateTime last_open = f_report.Date.From.HasValue ? f_report.Date.From.Value : DateTime.MinValue;
                 foreach (PSDBTransaction entity in query)
                 {
-                    if (entity.OperType == OperType.OPEN_SESSION)
+                    if (entity.OperType == OperType.АвторизацияПользователя)
                         last_open = entity.Date;
-                    if (entity.OperType == OperType.CLOSE_SESSION)
+                    if (entity.OperType == OperType.РазрегистрацияПользователя)
                     {
                         // A close with no open before it, or a second close in a row, adds
                         // nothing. A session still open at the end of the query is never added.
@@ -241,7 +240,7 @@ namespace MiviRex
             {
                 List<Object> filters = new List<Object>();
                 filters.AddRange(GetFiltersTransaction());
-                filters.Add(DB.Transactions.Filter(i => i.Oper.TypedKey == (int)OperType.SUSPEND_DOCUMENT));
+                filters.Add(DB.Transactions.Filter(i => i.Oper.TypedKey == (int)OperType.ОтложениеЧека));
                 // A null field means the count is of matching rows only.
                 return DB.Transactions.Count(null, new DataFilters.And(filters.OfType<IDataFilter>().ToArray()));
             }
@@ -252,7 +251,7 @@ namespace MiviRex
             {
                 List<Object> filters = new List<Object>();
                 filters.AddRange(GetFiltersTransaction());
-                filters.Add(DB.Transactions.Filter(i => i.Oper.TypedKey == (int)OperType.DELETE_GOODS || i.Oper.TypedKey == (int)OperType.DELETE_ALL_GOODS));
+                filters.Add(DB.Transactions.Filter(i => i.Oper.TypedKey == (int)OperType.УдалениеТовараИзДокумента || i.Oper.TypedKey == (int)OperType.ОтменаСтрокиТовара));
                 return DB.Transactions.Count(null, new DataFilters.And(filters.OfType<IDataFilter>().ToArray()));
             }
         }
@@ -262,7 +261,7 @@ namespace MiviRex
             {
                 List<Object> filters = new List<Object>();
                 filters.AddRange(GetFiltersTransaction());
-                filters.Add(DB.Transactions.Filter(i => i.Oper.TypedKey == (int)OperType.CANCEL_DOCUMENT));
+                filters.Add(DB.Transactions.Filter(i => i.Oper.TypedKey == (int)OperType.АннулированиеДокумента));
                 return DB.Transactions.Count(null, new DataFilters.And(filters.OfType<IDataFilter>().ToArray()));
             }
         }
@@ -272,7 +271,7 @@ namespace MiviRex
             {
                 List<Object> filters = new List<Object>();
                 filters.AddRange(GetFiltersTransaction());
-                filters.Add(DB.Transactions.Filter(i => i.Oper.TypedKey == (int)OperType.CHANGE_DOCUMENT_POSITION_QTY));
+                filters.Add(DB.Transactions.Filter(i => i.Oper.TypedKey == (int)OperType.УменьшениеКоличестваТовара));
                 return DB.Transactions.Count(null, new DataFilters.And(filters.OfType<IDataFilter>().ToArray()));
             }
         }
@@ -282,7 +281,7 @@ namespace MiviRex
             {
                 List<Object> filters = new List<Object>();
                 filters.AddRange(GetFiltersTransaction());
-                filters.Add(DB.Transactions.Filter(i => i.Oper.TypedKey == (int)OperType.CHANGE_PRICE));
+                filters.Add(DB.Transactions.Filter(i => i.Oper.TypedKey == (int)OperType.ИзменениеЦеныТовараВДокументе));
                 return DB.Transactions.Count(null, new DataFilters.And(filters.OfType<IDataFilter>().ToArray()));
             }
         }
@@ -293,12 +292,12 @@ namespace MiviRex
                 List<Object> filters = new List<Object>();
                 filters.AddRange(GetFiltersTransaction());
                 filters.Add(DB.Transactions.Filter(i =>
-                    i.Oper.TypedKey == (int)OperType.MANUAL_INPUT
-                    && (i._InputKind.TypedKey == (int)InputKind.INPUT_BY_NUMBER
-                    || i._InputKind.TypedKey == (int)InputKind.INPUT_BY_NUMBER_PART
-                    || i._InputKind.TypedKey == (int)InputKind.INPUT_ONLY_NUMBER
-                    || i._InputKind.TypedKey == (int)InputKind.INPUT_WEIGHT
-                    || i._InputKind.TypedKey == (int)InputKind.INPUT_ONLY_NUMBER_PART)));
+                    i.Oper.TypedKey == (int)OperType.ДобавлениеТовараВДокумент
+                    && (i._InputKind.TypedKey == (int)PSDBInputKind.Manual
+                    || i._InputKind.TypedKey == (int)PSDBInputKind.ManuaBarcode
+                    || i._InputKind.TypedKey == (int)PSDBInputKind.ManualCode
+                    || i._InputKind.TypedKey == (int)PSDBInputKind.Selection
+                    || i._InputKind.TypedKey == (int)PSDBInputKind.SpeedButton)));
                 return DB.Transactions.Count(null, new DataFilters.And(filters.OfType<IDataFilter>().ToArray()));
             }
         }
@@ -308,7 +307,7 @@ namespace MiviRex
             {
                 List<Object> filters = new List<Object>();
                 filters.AddRange(GetFiltersTransaction());
-                filters.Add(DB.Transactions.Filter(i => i._PayType.TypedKey == (int)PayType.CARD));
+                filters.Add(DB.Transactions.Filter(i => i._PayType.TypedKey == (int)PSDBPayType.Card));
                 return DB.Transactions.Count(null, new DataFilters.And(filters.OfType<IDataFilter>().ToArray()));
             }
         }
@@ -318,7 +317,7 @@ namespace MiviRex
             {
                 List<Object> filters = new List<Object>();
                 filters.AddRange(GetFiltersDocument());
-                filters.Add(DB.Documents.Filter(i => i._Type.TypedKey == (int)DocType.SALE));
+                filters.Add(DB.Documents.Filter(i => i._Type.TypedKey == (int)PSDBDocumentType.Sale));
                 return Convert.ToDecimal(DB.Documents.Sum(DB.Documents.GetFieldDef(i => i.Total), new DataFilters.And(filters.OfType<IDataFilter>().ToArray())));
             }
         }
@@ -328,7 +327,7 @@ namespace MiviRex
             {
                 List<Object> filters = new List<Object>();
                 filters.AddRange(GetFiltersTransaction());
-                filters.Add(DB.Transactions.Filter(i => i.Oper.TypedKey == (int)OperType.DELETE_GOODS || i.Oper.TypedKey == (int)OperType.DELETE_ALL_GOODS));
+                filters.Add(DB.Transactions.Filter(i => i.Oper.TypedKey == (int)OperType.УдалениеТовараИзДокумента || i.Oper.TypedKey == (int)OperType.ОтменаСтрокиТовара));
                 return Convert.ToDecimal(DB.Transactions.Sum(DB.Transactions.GetFieldDef(i => i.Total), new DataFilters.And(filters.OfType<IDataFilter>().ToArray())));
             }
         }
@@ -338,7 +337,7 @@ namespace MiviRex
             {
                 List<Object> filters = new List<Object>();
                 filters.AddRange(GetFiltersTransaction());
-                filters.Add(DB.Transactions.Filter(i => i.Oper.TypedKey == (int)OperType.CANCEL_DOCUMENT));
+                filters.Add(DB.Transactions.Filter(i => i.Oper.TypedKey == (int)OperType.АннулированиеДокумента));
                 // Cancellations sum TotalDoc, the whole document total, while deletions above sum
                 // the line Total.
                 return Convert.ToDecimal(DB.Transactions.Sum(DB.Transactions.GetFieldDef(i => i.TotalDoc), new DataFilters.And(filters.OfType<IDataFilter>().ToArray())));
@@ -360,7 +359,7 @@ namespace MiviRex
             {
                 List<Object> filters = new List<Object>();
                 filters.AddRange(GetFiltersDocument());
-                filters.Add(DB.Documents.Filter(i => i._Type.TypedKey == (int)DocType.SALE));
+                filters.Add(DB.Documents.Filter(i => i._Type.TypedKey == (int)PSDBDocumentType.Sale));
                 return Convert.ToDecimal(DB.Documents.Avg(DB.Documents.GetFieldDef(i => i.Total), new DataFilters.And(filters.OfType<IDataFilter>().ToArray())));
             }
         }

@@ -168,10 +168,10 @@ namespace MiviRex
                 // with no lower bound a leading close is skipped.
                 DateTime br_date = f_report.Date.From.HasValue ? f_report.Date.From.Value : DateTime.MinValue;
                 foreach(PSDBTransaction tr in q) {
-                    if(tr.OperType == OperType.KKM_SESSION_OPEN) {
+                    if(tr.OperType == OperType.АвторизацияПользователя) {
                         // регистрация
                         br_date = tr.Date;
-                    } else if(tr.OperType == OperType.KKM_SESSION_CLOSE) {
+                    } else if(tr.OperType == OperType.РазрегистрацияПользователя) {
                         // отключение
                         if(br_date > DateTime.MinValue) {
                             // Two opens in a row keep only the later one, and a session still open

@@ -5,7 +5,7 @@ using TORDENO.DataModel;
 using System.Collections.Generic;
 using System.Linq;
 using PSReport;
-using TORDENO.DataModel.DataFilters;
+using static TORDENO.DataModel.DataFilters;
 using LORSAVIO;
 using PSSDB;
 using System.Data.SqlClient;

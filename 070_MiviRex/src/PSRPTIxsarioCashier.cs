@@ -13,10 +13,10 @@ namespace MiviRex
     {
         #region Отчетные параметры
 
-        [PSReportParameter(Caption = "Дата", PropertyName = "rpt_date")]
+        [PSReportParameter(FriendlyName: "Дата", Name: "rpt_date")]
         public PSRange<DateTime> Date { get; set; }
 
-        [PSReportParameter(Caption = "Кассир", PropertyName = "code", RefDatasetName = "CashierDataSet", RefUrn = "cashier", RefKeyFieldName = "code")]
+        [PSReportParameter(FriendlyName: "Кассир", Name: "code", Destination: "CashierDataSet", Reference: "cashier", Field: "code")]
         public string Code { get; set; }
 
         #endregion Отчетные параметры

@@ -16,10 +16,10 @@ namespace MiviRex
     {
         #region Отчетные параметры
 
-        [PSReportParameter(Caption = "Дата", PropertyName = "rpt_date")]
+        [PSReportParameter(FriendlyName: "Дата", Name: "rpt_date")]
         public PSRange<DateTime> Date { get; set; }
 
-        [PSReportParameter(Caption = "Код", PropertyName = "code", NotEmpty = true, RefDatasetName = "GoodDataSet", RefUrn = "good", RefKeyFieldName = "code")]
+        [PSReportParameter(FriendlyName: "Код", Name: "code", IsRequired: true, Destination: "GoodDataSet", Reference: "good", Field: "code")]
         public string Code { get; set; }
 
         #endregion Отчетные параметры

@@ -28,19 +28,19 @@ namespace MiviRex
     {
         #region Параметры отчета
 
-        [PSReportParameter(Caption = "Дата", PropertyName = "date", RefDatasetName = "ViolationDataSet", RefKeyFieldName = "date"), PSReportParameter(Caption = null, PropertyName = "rpt_date", Virtual = true)]
+        [PSReportParameter(FriendlyName: "Дата", Name: "date", Destination: "ViolationDataSet", Field: "date"), PSReportParameter(FriendlyName: null, Name: "rpt_date", IsHidden: true)]
         public PSRange<DateTime> Date { get;set; }
 
-        [PSReportParameter(Caption = "Тип", PropertyName = "type", RefDatasetName = "ViolationDataSet", RefKeyFieldName = "type"), PSReportParameter(Caption = null, PropertyName = "rpt_type", Virtual = true)]
+        [PSReportParameter(FriendlyName: "Тип", Name: "type", Destination: "ViolationDataSet", Field: "type"), PSReportParameter(FriendlyName: null, Name: "rpt_type", IsHidden: true)]
         public int? Type { get; set; }
 
-        [PSReportParameter(Caption = "Cтатус", PropertyName = "rpt_status")]
+        [PSReportParameter(FriendlyName: "Cтатус", Name: "rpt_status")]
         public PSRPTViolationsStatus Status { get; set; }
 
-        [PSReportParameter(Caption = "Касса", PropertyName = "cash", RefDatasetName = "ViolationDataSet", RefKeyFieldName = "cash_id->code"), PSReportParameter(Caption = null, PropertyName = "rpt_cash", Virtual = true)]
+        [PSReportParameter(FriendlyName: "Касса", Name: "cash", Destination: "ViolationDataSet", Field: "cash_id->code"), PSReportParameter(FriendlyName: null, Name: "rpt_cash", IsHidden: true)]
         public int? CashNo { get; set; }
 
-        [PSReportParameter(Caption = "Кассир", PropertyName = "cashier", RefDatasetName = "ViolationDataSet", RefKeyFieldName = "cashier_code"), PSReportParameter(Caption = null, PropertyName = "rpt_cashier", Virtual = true)]
+        [PSReportParameter(FriendlyName: "Кассир", Name: "cashier", Destination: "ViolationDataSet", Field: "cashier_code"), PSReportParameter(FriendlyName: null, Name: "rpt_cashier", IsHidden: true)]
         public string Cashier { get; set; }
 
         #endregion Параметры отчета
