@@ -131,16 +131,16 @@ namespace PSClient2
 
             try
             {
-                l.AddRange(LoadReportsFromAssembly("ReportLib.dll"));
+                l.AddRange(LoadReportsFromAssembly("MiviRex.dll"));
             }
             catch (System.Reflection.TargetInvocationException x)
             {
-                Dispatcher.BeginInvoke((Action<Exception>)((ex) => MyMsgBox.Show(string.Format("Ошибка загрузки ReportLib.dll: {0}: {1}\n{2}", ex.GetType().Name, ex.Message, ex.StackTrace), null, MessageBoxButton.OK, MessageBoxImage.Error)),
+                Dispatcher.BeginInvoke((Action<Exception>)((ex) => MyMsgBox.Show(string.Format("Ошибка загрузки MiviRex.dll: {0}: {1}\n{2}", ex.GetType().Name, ex.Message, ex.StackTrace), null, MessageBoxButton.OK, MessageBoxImage.Error)),
                     System.Windows.Threading.DispatcherPriority.Background, x.InnerException);
             }
             catch (Exception x)
             {
-                Dispatcher.BeginInvoke((Action<Exception>)((ex) => MyMsgBox.Show(string.Format("Ошибка загрузки ReportLib.dll: {0}: {1}\n{2}", ex.GetType().Name, ex.Message, ex.StackTrace), null, MessageBoxButton.OK, MessageBoxImage.Error)),
+                Dispatcher.BeginInvoke((Action<Exception>)((ex) => MyMsgBox.Show(string.Format("Ошибка загрузки MiviRex.dll: {0}: {1}\n{2}", ex.GetType().Name, ex.Message, ex.StackTrace), null, MessageBoxButton.OK, MessageBoxImage.Error)),
                     System.Windows.Threading.DispatcherPriority.Background, x);
             }
 
