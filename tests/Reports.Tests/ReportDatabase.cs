@@ -98,4 +98,12 @@ namespace Reports.Tests
             Provider.DropDatabase();
         }
     }
+
+    /// <summary>
+    /// The tests on the database share it and run one after another: the data provider is process-wide.
+    /// </summary>
+    [CollectionDefinition("PostgreSQL")]
+    public sealed class PostgreSQLCollection : ICollectionFixture<ReportDatabase>
+    {
+    }
 }

@@ -14,7 +14,8 @@ namespace Reports.Tests
     /// Each report of MiviRex.dll as the client runs it: created and initialized on the database, its parameters set
     /// and checked, then its data sources filled and given with its passing parameters to its RDLC definition.
     /// </summary>
-    public class ReportTests : IClassFixture<ReportDatabase>
+    [Collection("PostgreSQL")]
+    public class ReportTests
     {
         readonly ReportDatabase f_db;
 

@@ -19,7 +19,8 @@ namespace Reports.Tests
     /// The report server's configuration against the local stand-in (stubs/ReportServer): the installer's catalog
     /// calls, then the client's settings, connection test, report lookup and rendering to a file.
     /// </summary>
-    public class SSRSTests : IClassFixture<ReportDatabase>, IDisposable
+    [Collection("PostgreSQL")]
+    public class SSRSTests : IDisposable
     {
         readonly ReportDatabase f_db;
         readonly ReportServerHost f_server;
