@@ -1,4 +1,4 @@
-// Stands in for Microsoft.Reporting.WinForms.LocalReport (ReportViewer, not served): holds the RDLC definition it is given.
+// Stands in for Microsoft.Reporting.WinForms.LocalReport (ReportViewer, not served): the RDLC definition it is given, its parameters and data sources, rendered as plain tables.
 using System;
 using System.Collections;
 using System.Collections.Generic;
