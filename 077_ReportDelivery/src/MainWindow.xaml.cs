@@ -74,7 +74,7 @@ namespace ReportDelivery
     {
       try
       {
-        var value = TmpParamManager.GetParamValue(ParamType.ThemeName);
+        var value = TmpParamManager.GetParamValue(ParamType.Theme);
         if (value != null)
         {
           string strTheme = string.Format(@"Themes\{0}.xaml", value.ToString());

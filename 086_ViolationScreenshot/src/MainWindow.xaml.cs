@@ -164,7 +164,7 @@ namespace ViolationScreenshot
             try
             {
                 // чтение темы оформления
-                var pt = SELRABEX.TmpParamManager.GetParamValue(SELRABEX.ParamType.ColorScheme);
+                var pt = SELRABEX.TmpParamManager.GetParamValue(SELRABEX.ParamType.Theme);
                 // Only a theme dictionary whose Source starts with "Themes" is swapped; if none is
                 // loaded, the theme is left unchanged.
                 if (pt != null)

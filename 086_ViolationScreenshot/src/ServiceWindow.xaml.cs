@@ -4,7 +4,6 @@ using System.ServiceProcess;
 using System.Windows.Threading;
 using System.Windows.Controls;
 using PSServerBase;
-using PSIUtils;
 
 namespace ViolationScreenshot
 {
