@@ -1,0 +1,177 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Xml.Linq;
+using DataProviders.PostgreSQL;
+using PSBase;
+using PSServerBase;
+using PSSDB;
+using Xunit;
+
+namespace ViolationScreenshot.Tests
+{
+    /// <summary>
+    /// The screenshot job built from its job config as the server builds it, run over violations of a database of its
+    /// own; the cameras are channels of the Macroscop server stand-in read through the Macroscop driver.
+    /// </summary>
+    public sealed class ScreenshotTests : IDisposable
+    {
+        static readonly int s_port = FreePort();
+        static readonly MacroscopServer.MacroscopServer s_video = new MacroscopServer.MacroscopServer(s_port, "admin", "secret");
+
+        readonly PGSQLProvider f_provider;
+        readonly SELRABEXDatabase f_db;
+        readonly string f_dir;
+        readonly DateTime f_now = DateTime.Now;
+
+        public ScreenshotTests()
+        {
+            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            f_provider = new PGSQLProvider { ConnectionString = "Host=127.0.0.1;Port=5432;Username=pss;Password=pss;Database=pss_scr_" + Guid.NewGuid().ToString("N") };
+            PSStatic.SetDefaultDataProvider(f_provider);
+            f_db = PSStatic.GetDatabase(false);
+            f_db.CreateDatabase(true);
+
+            // A violation belongs to a user: the system user that the server's start adds.
+            var role = f_db.Roles.CreateEntityRecord();
+            role.Code = 1;
+            role.Name = "Администратор";
+            role.Insert();
+            var system = f_db.Users.CreateEntityRecord();
+            system.ID = PSDBUser.SYSTEM_UUID;
+            system.Login = system.Name = "Система";
+            system.Role.TypedKey = 1;
+            system.Insert();
+            var type = f_db.ViolationTypes.GetByKey(1);
+            type.IsScreen = true;
+            type.Update();
+            var other = (PSDBViolationType)type.CreateCopy();
+            other.Code = 2;
+            other.Name = "Без скриншота";
+            other.IsScreen = false;
+            other.Insert();
+
+            f_dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "scr_" + Guid.NewGuid().ToString("N"));
+        }
+
+        public void Dispose()
+        {
+            f_provider.DropDatabase();
+            if (Directory.Exists(f_dir))
+                Directory.Delete(f_dir, true);
+        }
+
+        static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>
+        /// A cash with its camera: the driver's file and the camera's connection string.
+        /// </summary>
+        PSDBCash AddCash(int code, string driver, string ident)
+        {
+            var camera = f_db.Cameras.CreateEntityRecord();
+            camera.Code = code;
+            camera.Name = "Камера " + code;
+            camera.POSObject.TypedKey = 1;
+            camera.Driver = driver;
+            camera.Ident = ident;
+            camera.Insert();
+            var cash = f_db.Cashes.CreateEntityRecord();
+            cash.Code = code;
+            cash.Name = "Касса " + code;
+            cash.POSObject.TypedKey = 1;
+            cash.Camera.TypedKey = camera.ID;
+            cash.Insert();
+            return cash;
+        }
+
+        PSDBViolation AddViolation(PSDBCash cash, DateTime date, int type)
+        {
+            var violation = f_db.Violations.CreateEntityRecord();
+            violation.Date = date;
+            violation.Name = "Нарушение";
+            violation.Cash.SetRecord(cash);
+            violation.ViolationType.TypedKey = type;
+            violation.Insert();
+            return violation;
+        }
+
+        /// <summary>
+        /// The job as the server's dispatcher makes it: from the job config's XML (the schema PSDBScreenshot.xml).
+        /// </summary>
+        PSDBScreenshot CreateJob()
+        {
+            var xml = new XElement("PSObject", new XAttribute("assembly", "PSServerBase.dll"), new XAttribute("type", "PSServerBase.PSDBScreenshot"),
+                new XElement("JobName", "Скриншоты нарушений"),
+                Param(1, "PathSave", "string", f_dir), Param(2, "Time", "time", "03:00:00"),
+                Param(3, "Count", "int", 2), Param(4, "Interval", "int", 3), Param(5, "PreTime", "int", 2));
+            return (PSDBScreenshot)PSObject.CreateFromConfig(xml);
+        }
+
+        static XElement Param(int xid, string name, string type, object value)
+        {
+            return new XElement(name, new XAttribute("xid", xid), new XAttribute("name", name), new XAttribute("par_type", type), value);
+        }
+
+        string Ident(int port)
+        {
+            return string.Format("http://admin:secret@127.0.0.1:{0}/?channel=1", port);
+        }
+
+        /// <summary>
+        /// At its time the job saves Count frames of the camera's archive for each violation of the last day whose
+        /// type is marked for screenshots; another run leaves the saved ones alone.
+        /// </summary>
+        [Fact]
+        public void SavesFramesOfTheMarkedViolationsOfTheLastDay()
+        {
+            var cash = AddCash(2, "PSNVDMacroscop.dll", Ident(s_port));
+            var violation = AddViolation(cash, f_now.AddMinutes(-10), 1);
+            AddViolation(cash, f_now.AddDays(-2), 1);
+            AddViolation(cash, f_now.AddMinutes(-5), 2);
+            var job = CreateJob();
+            Assert.True(job.Sheduler.CheckInTime(f_now.Date.AddHours(3), DateTime.MinValue, DateTime.MinValue));
+
+            job.Run(f_now);
+
+            var dir = Path.Combine(f_dir, violation.Date.ToString("yyyy-MM-dd"));
+            var files = Directory.GetFiles(f_dir, "*.jpg", SearchOption.AllDirectories).Select(Path.GetFileName).OrderBy(i => i).ToArray();
+            Assert.Equal(new[] { violation.ID + "_1.jpg", violation.ID + "_2.jpg" }, files);
+            foreach (var file in files)
+                using (var image = Image.FromFile(Path.Combine(dir, file)))
+                    Assert.Equal(new Size(320, 240), image.Size);
+
+            var written = File.GetLastWriteTimeUtc(Path.Combine(dir, files[0]));
+            job.Run(f_now);
+            Assert.Equal(written, File.GetLastWriteTimeUtc(Path.Combine(dir, files[0])));
+        }
+
+        /// <summary>
+        /// A camera that does not answer and a camera whose driver file is not there: each violation is named in the
+        /// run's error, the others still get their screenshots.
+        /// </summary>
+        [Fact]
+        public void CamerasThatGiveNoFrameEndTheRunWithTheirErrors()
+        {
+            var good = AddViolation(AddCash(2, "PSNVDMacroscop.dll", Ident(s_port)), f_now.AddMinutes(-10), 1);
+            var unreachable = AddViolation(AddCash(3, "PSNVDMacroscop.dll", Ident(FreePort())), f_now.AddMinutes(-9), 1);
+            var no_driver = AddViolation(AddCash(4, "PSVDEmulator.dll", Ident(s_port)), f_now.AddMinutes(-8), 1);
+
+            var ex = Assert.Throws<PSException>(() => CreateJob().Run(f_now));
+
+            Assert.Contains(unreachable.ID.ToString(), ex.Message);
+            Assert.Contains(no_driver.ID.ToString(), ex.Message);
+            Assert.DoesNotContain(good.ID.ToString(), ex.Message);
+            Assert.Equal(2, Directory.GetFiles(f_dir, good.ID + "_*.jpg", SearchOption.AllDirectories).Length);
+        }
+    }
+}
