@@ -214,8 +214,8 @@ namespace ReportServer
                         foreach (var data_set in definition.Descendants().Where(i => i.Name.LocalName == "DataSet"))
                             report.DataSources.Add(new ReportDataSource((string)data_set.Attribute("Name"), new object[0]));
                         results.Add(new XElement(ns + "Result", Convert.ToBase64String(report.Render(format))));
-                        results.Add(new XElement(ns + "Extension", format == "EXCEL" ? "xls" : "doc"));
-                        results.Add(new XElement(ns + "MimeType", "text/html"));
+                        results.Add(new XElement(ns + "Extension", format == "PDF" ? "pdf" : format == "EXCEL" ? "xls" : "doc"));
+                        results.Add(new XElement(ns + "MimeType", format == "PDF" ? "application/pdf" : "text/html"));
                         results.Add(new XElement(ns + "Encoding", "utf-8"));
                         results.Add(new XElement(ns + "Warnings"));
                         results.Add(new XElement(ns + "StreamIds"));

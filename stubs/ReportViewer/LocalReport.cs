@@ -1,4 +1,4 @@
-// Stands in for Microsoft.Reporting.WinForms.LocalReport (ReportViewer, not served): the RDLC definition it is given, its parameters and data sources, rendered as plain tables.
+// Stands in for Microsoft.Reporting.WinForms.LocalReport (ReportViewer, not served): the RDLC definition it is given, its parameters and data sources, rendered as plain tables (HTML, or PDF through PdfSharpCore).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -9,6 +9,8 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Xml.Linq;
+using PdfSharpCore.Drawing;
+using PdfSharpCore.Pdf;
 
 namespace Microsoft.Reporting.WinForms
 {
@@ -62,33 +64,114 @@ namespace Microsoft.Reporting.WinForms
         }
 
         /// <summary>
-        /// Renders the report as a table document: "EXCEL" and "WORD" give an HTML document, which both programs open.
+        /// Renders the report as a table document: "EXCEL" and "WORD" give an HTML document, which both programs open;
+        /// "PDF" gives the same lines and tables as a PDF document.
         /// </summary>
         public byte[] Render(string format)
         {
             var root = CheckDefinition().Root;
-            if (!string.Equals(format, "EXCEL", StringComparison.OrdinalIgnoreCase) && !string.Equals(format, "WORD", StringComparison.OrdinalIgnoreCase))
+            bool pdf = string.Equals(format, "PDF", StringComparison.OrdinalIgnoreCase);
+            if (!pdf && !string.Equals(format, "EXCEL", StringComparison.OrdinalIgnoreCase) && !string.Equals(format, "WORD", StringComparison.OrdinalIgnoreCase))
                 throw new NotSupportedException(string.Format("Формат {0} не поддерживается.", format));
 
-            var html = new StringBuilder("<html><head><meta charset=\"utf-8\"></head><body>\n");
+            // The body's items in order: a text box is one line (null rows), a table its rows of cells.
+            var items = new List<KeyValuePair<string, List<string[]>>>();
             foreach (var item in Elements(root, "Body", "ReportItems").SelectMany(i => i.Elements()))
             {
                 if (item.Name.LocalName == "Textbox")
-                    html.AppendFormat("<p>{0}</p>\n", Encode(TextOf(item, null, null)));
+                    items.Add(new KeyValuePair<string, List<string[]>>(TextOf(item, null, null), null));
                 else if (item.Name.LocalName == "Tablix")
-                    RenderTable(root, item, html);
+                    items.Add(new KeyValuePair<string, List<string[]>>(null, TableRows(root, item)));
+            }
+            return pdf ? PdfDocumentOf(items) : HtmlDocumentOf(items);
+        }
+
+        #region Rendering
+
+        private static byte[] HtmlDocumentOf(List<KeyValuePair<string, List<string[]>>> items)
+        {
+            var html = new StringBuilder("<html><head><meta charset=\"utf-8\"></head><body>\n");
+            foreach (var item in items)
+            {
+                if (item.Value == null)
+                    html.AppendFormat("<p>{0}</p>\n", Encode(item.Key));
+                else
+                {
+                    html.Append("<table border=\"1\">\n");
+                    foreach (var row in item.Value)
+                        AppendRow(html, row);
+                    html.Append("</table>\n");
+                }
             }
             html.Append("</body></html>\n");
             return Encoding.UTF8.GetBytes(html.ToString());
         }
 
-        #region Rendering
+        /// <summary>
+        /// A4 pages of text lines and tables with their cells' borders (columns of equal width), in a font of this
+        /// machine with Cyrillic letters.
+        /// </summary>
+        private static byte[] PdfDocumentOf(List<KeyValuePair<string, List<string[]>>> items)
+        {
+            const double margin = 40, line = 16;
+            var font = new XFont(PDF_FONT, 9, XFontStyle.Regular, new XPdfFontOptions(PdfFontEncoding.Unicode));
+            using (var document = new PdfDocument())
+            {
+                PdfPage page = null;
+                XGraphics gfx = null;
+                double y = 0;
+                Action next_line = () =>
+                {
+                    if (page == null || y + line > page.Height.Point - margin)
+                    {
+                        if (gfx != null)
+                            gfx.Dispose();
+                        page = document.AddPage();
+                        page.Size = PdfSharpCore.PageSize.A4;
+                        gfx = XGraphics.FromPdfPage(page);
+                        y = margin;
+                    }
+                };
+                foreach (var item in items)
+                {
+                    var rows = item.Value ?? new List<string[]> { new[] { item.Key } };
+                    foreach (var row in rows)
+                    {
+                        next_line();
+                        double width = (page.Width.Point - 2 * margin) / Math.Max(1, row.Length);
+                        for (int i = 0; i < row.Length; i++)
+                        {
+                            var cell = new XRect(margin + i * width, y, width, line);
+                            if (item.Value != null)
+                                gfx.DrawRectangle(XPens.Black, cell);
+                            gfx.DrawString(row[i], font, XBrushes.Black, new XRect(cell.X + 2, cell.Y, cell.Width - 4, cell.Height), XStringFormats.CenterLeft);
+                        }
+                        y += line;
+                    }
+                    y += line / 2;
+                }
+                if (page == null)
+                    document.AddPage();
+                if (gfx != null)
+                    gfx.Dispose();
+                using (var stream = new MemoryStream())
+                {
+                    document.Save(stream, false);
+                    return stream.ToArray();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The font of the PDF output: DejaVu Sans (Debian's fonts-dejavu-core), which has Cyrillic letters.
+        /// </summary>
+        private const string PDF_FONT = "DejaVu Sans";
 
         /// <summary>
         /// Rows whose row hierarchy member has a group repeat for every record of the table's data set; the others are
         /// shown once.
         /// </summary>
-        private void RenderTable(XElement root, XElement tablix, StringBuilder html)
+        private List<string[]> TableRows(XElement root, XElement tablix)
         {
             string data_set = (string)Child(tablix, "DataSetName");
             var fields = Elements(root, "DataSets", "DataSet").Where(i => (string)i.Attribute("Name") == data_set)
@@ -97,19 +180,19 @@ namespace Microsoft.Reporting.WinForms
             var members = Elements(tablix, "TablixRowHierarchy", "TablixMembers", "TablixMember").ToArray();
             var rows = Elements(tablix, "TablixBody", "TablixRows", "TablixRow").ToArray();
 
-            html.Append("<table border=\"1\">\n");
+            var result = new List<string[]>();
             for (int i = 0; i < rows.Length; i++)
             {
                 var cells = Elements(rows[i], "TablixCells", "TablixCell").Select(c => c.Descendants().First(d => d.Name.LocalName == "Textbox")).ToArray();
                 if (i < members.Length && Child(members[i], "Group") != null)
                 {
                     foreach (var record in GetRecords(data_set))
-                        AppendRow(html, cells.Select(c => TextOf(c, record, fields)));
+                        result.Add(cells.Select(c => TextOf(c, record, fields)).ToArray());
                 }
                 else
-                    AppendRow(html, cells.Select(c => TextOf(c, null, null)));
+                    result.Add(cells.Select(c => TextOf(c, null, null)).ToArray());
             }
-            html.Append("</table>\n");
+            return result;
         }
 
         private static void AppendRow(StringBuilder html, IEnumerable<string> cells)

@@ -93,13 +93,13 @@ namespace ReportDelivery.Tests
         /// <summary>
         /// The job as the server's dispatcher makes it: from the job config's XML (the schema ReportDelivery.xml).
         /// </summary>
-        PSReportDelivery CreateJob(int smtp_port, bool one_message)
+        PSReportDelivery CreateJob(int smtp_port, bool one_message, string format = "EXCEL")
         {
             var xml = new XElement("PSObject", new XAttribute("assembly", "PSServerBase.dll"), new XAttribute("type", "PSServerBase.PSReportDelivery"),
                 new XElement("JobName", "Рассылка отчетов"),
                 Param(1, "Time", "time", "06:30:00"), Param(2, "SMTP", "string", "127.0.0.1"), Param(3, "Port", "int", smtp_port),
                 Param(4, "Mail", "string", "server@shop.example"), Param(5, "MailLogin", "string", ""), Param(6, "Password", "string", ""),
-                Param(7, "TempDir", "string", f_dir), Param(8, "RExtension", "string", "EXCEL"), Param(9, "IsOneMessage", "bool", one_message));
+                Param(7, "TempDir", "string", f_dir), Param(8, "RExtension", "string", format), Param(9, "IsOneMessage", "bool", one_message));
             return (PSReportDelivery)PSObject.CreateFromConfig(xml);
         }
 
@@ -156,7 +156,7 @@ namespace ReportDelivery.Tests
         }
 
         /// <summary>
-        /// At its time on a Monday the job renders the daily report for yesterday and the weekly one for the last
+        /// At its time on a Monday the job renders (as PDF) the daily report for yesterday and the weekly one for the last
         /// week, and mails each to its addresses; the monthly one is not due. A report missing on the server is a
         /// bad record: the others still go and the run ends with its error.
         /// </summary>
@@ -169,7 +169,7 @@ namespace ReportDelivery.Tests
             try
             {
                 var mails = Receive(listener);
-                var job = CreateJob(((IPEndPoint)listener.LocalEndpoint).Port, false);
+                var job = CreateJob(((IPEndPoint)listener.LocalEndpoint).Port, false, "PDF");
 
                 Assert.False(job.Sheduler.CheckInTime(Today.AddHours(6), DateTime.MinValue, DateTime.MinValue));
                 Assert.True(job.Sheduler.CheckInTime(Today.Add(new TimeSpan(6, 30, 20)), DateTime.MinValue, DateTime.MinValue));
@@ -177,8 +177,8 @@ namespace ReportDelivery.Tests
                 Assert.Contains("Карты: Не найден файл 'Cards'", ex.Message);
 
                 var files = Directory.GetFiles(f_dir).Select(Path.GetFileName).OrderBy(i => i).ToArray();
-                Assert.Equal(new[] { "Нарушения за неделю[26.02.2024 - 04.03.2024].xls", "Нарушения[03.03.2024].xls" }, files);
-                Assert.Contains(new DateTime(2024, 3, 3).ToString(), File.ReadAllText(Path.Combine(f_dir, files[1])));
+                Assert.Equal(new[] { "Нарушения за неделю[26.02.2024 - 04.03.2024].pdf", "Нарушения[03.03.2024].pdf" }, files);
+                Assert.StartsWith("%PDF-", File.ReadAllText(Path.Combine(f_dir, files[1])));
 
                 var all = WaitFor(mails, 2);
                 var daily = all.Single(i => i.Contains("RCPT TO:<audit@shop.example>"));
