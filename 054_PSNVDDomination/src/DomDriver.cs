@@ -33,7 +33,7 @@ namespace PSNVDDomination
 
         public GalneNorButtons SliderButtons
         {
-            get { return GalneNorButtons.Play | GalneNorButtons.Next | GalneNorButtons.Pause | GalneNorButtons.Prev; }
+            get { return GalneNorButtons.PlayPause | GalneNorButtons.F1 | GalneNorButtons.F2 | GalneNorButtons.F4; }
         }
 
         /// <summary>

@@ -34,7 +34,7 @@ namespace PSNVDDomination
       this.Source = source;
       this.Task = task;
       this.MajorType = PSVideoIntrf.PSFrameMajorType.Video;
-      this.Type = PSVideoIntrf.PSFrameType.NoInterlaced;
+      this.Type = PSVideoIntrf.PSFrameType.Unknown;
       this.Data = data;
       // Counted at construction, so every frame needs exactly one SetProcessed to balance it.
       System.Threading.Interlocked.Increment(ref Source.f_unprocessed_frames);

@@ -46,7 +46,7 @@ namespace PSNVDDomination
 
         object f_lock = new object();
 
-        PSVideoIntrf.PSMediaSourceState f_state = PSVideoIntrf.PSMediaSourceState.Stoped;
+        PSVideoIntrf.PSMediaSourceState f_state = PSVideoIntrf.PSMediaSourceState.Disconnected;
 
         public DomSource(DomDriver driver, DomCamera camera)
         {
@@ -85,7 +85,7 @@ namespace PSNVDDomination
         // Формат изображения с камеры
         public PSVideoIntrf.PSFrameFormat Format
         {
-            get { return PSVideoIntrf.PSFrameFormat.Jpeg; }
+            get { return PSVideoIntrf.PSFrameFormat.H264; }
         }
 
         public event PSVideoIntrf.PSMediaFrameReceivedHandler Received;
@@ -98,7 +98,7 @@ namespace PSNVDDomination
         {
             if (task == null)
                 throw new ArgumentNullException("task");
-            task.Status = PSMediaTaskStatus.Initialize;
+            task.Status = PSMediaTaskStatus.InProgress;
             f_thread = new Thread(Run);
             f_thread.Name = "Domination.DomSource";
             f_thread.IsBackground = true;
@@ -139,7 +139,7 @@ namespace PSNVDDomination
                 NetVideoChannel channel = server.Channels[Camera.Channel];        // Канал камеры
                 switch (f_task.Type)
                 {
-                    case PSMediaTaskType.Online:
+                    case PSMediaTaskType.Live:
                         #region Live
 
                         subLive = channel.Subscribe();
@@ -162,8 +162,7 @@ namespace PSNVDDomination
                             .ConfigureAwait(false);
                         break;
                     #endregion
-                    case PSMediaTaskType.Playback:
-                    case PSMediaTaskType.Export:
+                    case PSMediaTaskType.Archive:
                         #region Playback & Export
                         dt_timestamp_start = dt_start = DateTime.MinValue;
                         key_frame = 0;
@@ -195,7 +194,7 @@ namespace PSNVDDomination
             }
             catch (Exception ex)
             {
-                f_task.Status = PSVideoIntrf.PSMediaTaskStatus.Fail;
+                f_task.Status = PSVideoIntrf.PSMediaTaskStatus.Error;
                 SetSourceError(f_task, ex);
                 Disconnect();
             }
@@ -273,7 +272,7 @@ namespace PSNVDDomination
                 switch (f_task.Type)
                 {
                     // Обработка картинки на live
-                    case PSMediaTaskType.Online:
+                    case PSMediaTaskType.Live:
                         f_task.Position = DateTime.Now;
                         break;
                     default:
@@ -348,7 +347,7 @@ namespace PSNVDDomination
             is_close = true;
 
 
-            SetSourceState(f_task, PSMediaSourceState.Stoped);
+            SetSourceState(f_task, PSMediaSourceState.Disconnected);
         }
 
         private void SetSourceError(PSVideoIntrf.PSMediaTask task, Exception e)
