@@ -66,19 +66,19 @@ namespace PSDecoding
 		/// Первичный тип форматов, который может обработать источник.
 		/// </summary>
 		public PSFrameMajorType MajorType =>
-			PSFrameMajorType.VideoRGB32;
+			PSFrameMajorType.Video;
 
 		/// <summary>
 		/// Формат подкадра/типа данных на внутреннем поточном уровне.
 		/// </summary>
 		public PSFrameFormat Format =>
-			PSFrameFormat.VideoRGB32;
+			PSFrameFormat.RGB32;
 
 		/// <summary>
 		/// Тип данных внутренних кадров.
 		/// </summary>
 		public PSFrameType Type =>
-			PSFrameType.Raw;
+			PSFrameType.Unknown;
 
 		/// <summary>
 		/// Указывает, должен данный кадр в обязательном порядке быть отобржен как перевернутый вертикально.
@@ -602,19 +602,19 @@ namespace PSDecoding
 		/// Первичный тип форматов, который может обработать источник.
 		/// </summary>
 		public PSFrameMajorType MajorType =>
-			PSFrameMajorType.VideoRGB32;
+			PSFrameMajorType.Video;
 
 		/// <summary>
 		/// Формат подкадра/типа данных на внутреннем поточном уровне.
 		/// </summary>
 		public PSFrameFormat Format =>
-			PSFrameFormat.VideoRGB32;
+			PSFrameFormat.RGB32;
 
 		/// <summary>
 		/// Тип данных внутренних кадров.
 		/// </summary>
 		public PSFrameType Type =>
-			PSFrameType.Raw;
+			PSFrameType.Unknown;
 
 		/// <summary>
 		/// Указывает, должен данный кадр в обязательном порядке быть отобржен как перевернутый вертикально.

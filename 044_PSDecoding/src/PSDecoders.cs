@@ -16,8 +16,8 @@ namespace PSDecoding
 			f_decoders_map = new Dictionary<PSFrameFormat, Type>();
 			// Maps each input format to the type of decoder that handles it. Formats not listed
 			// here have no decoder.
-			f_decoders_map[PSFrameFormat.MJPG] = typeof(PSMJPEGToRGB32Decoder);
-			f_decoders_map[PSFrameFormat.H264_RGB32] = typeof(PSH264ToRGB32Decoder);
+			f_decoders_map[PSFrameFormat.MJPEG] = typeof(PSMJPEGToRGB32Decoder);
+			f_decoders_map[PSFrameFormat.H264] = typeof(PSH264ToRGB32Decoder);
 		}
 
 		/// <summary>

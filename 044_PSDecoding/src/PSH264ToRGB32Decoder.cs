@@ -11,7 +11,7 @@ using System.Windows;
 
 namespace PSDecoding
 {
-    public sealed class PSH264ToRGB32Decoder : IPSMediaDecoder, IPSEVRSupport
+    public sealed partial class PSH264ToRGB32Decoder : IPSMediaDecoder, IPSEVRSupport
     {
         /// <summary>
         /// At 6144 queued frames, a new video frame tears the graph down before it is enqueued.
@@ -32,7 +32,7 @@ namespace PSDecoding
         private object f_graph_lock = new object();
         private object f_data_lock = new object();
         private object f_state_lock = new object();
-        private volatile PSMediaSourceState f_state = PSMediaSourceState.Initializing;
+        private volatile PSMediaSourceState f_state = PSMediaSourceState.Connecting;
         private Queue<IPSMediaFrame> f_queue = new Queue<IPSMediaFrame>(MAX_QUEUE_COUNT);
         private Queue<IPSMediaFrame> f_processing_frames = new Queue<IPSMediaFrame>(MAX_QUEUE_COUNT);
         private ManualResetEvent f_push_event = new ManualResetEvent(false);
@@ -112,7 +112,7 @@ namespace PSDecoding
             bool queue_overflow = false;
             lock (f_data_lock)
             {
-                if ((f_queue.Count >= MAX_QUEUE_COUNT) && (frame.Type == PSFrameType.Video))
+                if ((f_queue.Count >= MAX_QUEUE_COUNT) && (frame.Type == PSFrameType.I))
                 {
                     Trace.WriteLine(string.Format("+++++++++++++++PushInputFrame: Clear queue: Count = {0}", f_queue.Count));
                     queue_overflow = true;
@@ -162,7 +162,7 @@ namespace PSDecoding
                 }
                 else
                 {
-                    return GraphDispatcher.Invoke(new Func<IPSMediaFrame, IMediaControl>(delegate (IPSMediaFrame _frame)
+                    return InvokeOnGraphThread(new Func<IPSMediaFrame, IMediaControl>(delegate (IPSMediaFrame _frame)
                     {
                         return InternalGetGraph(_frame);
                     }), frame) as IMediaControl;
@@ -187,7 +187,7 @@ namespace PSDecoding
                 // If this CLSID is not registered, creating it throws here, part way through
                 // building the graph.
                 Guid _class_id = Guid.Parse("EE30215D-164F-4A92-A4EB-9D4C13390F9F");
-                f_decoder = (IBaseFilter)Activator.CreateInstance(Type.GetTypeFromCLSID(_class_id, true));
+                f_decoder = DsFilters.Create(_class_id);
                 Marshal.ThrowExceptionForHR(_filter_graph.AddFilter(f_decoder, "Decoder"));
 
                 f_renderer = new MyRendererFilter(this);
@@ -200,11 +200,11 @@ namespace PSDecoding
                 f_media_control = _filter_graph as IMediaControl;
                 
                 // The renderer's StartStreaming moves the state to Running.
-                SetSourceState(PSMediaSourceState.Initializing);
+                SetSourceState(PSMediaSourceState.Connecting);
 
                 // For Play tasks the graph has no reference clock, so samples render as soon as
                 // they are decoded rather than at paced times.
-                if (frame.Task.Type == PSMediaTaskType.Play)
+                if (frame.Task.Type == PSMediaTaskType.Archive)
                 {
                     HRD((_filter_graph as IMediaFilter).SetSyncSource(IntPtr.Zero));
                 }
@@ -226,12 +226,12 @@ namespace PSDecoding
 
             f_disposed = true;
 
-            f_state = PSMediaSourceState.Stopped;
+            f_state = PSMediaSourceState.Disconnected;
 
             DestroyGraph();
             ClearData();
 
-            GraphDispatcher.BeginInvokeShutdown(DispatcherPriority.Normal);
+            ShutdownGraphThread();
         }
 
         private void DestroyGraph()
@@ -244,7 +244,7 @@ namespace PSDecoding
                 }
                 else
                 {
-                    GraphDispatcher.Invoke(delegate ()
+                    InvokeOnGraphThread((Action)delegate ()
                     {
                         InternalDestroyGraph();
                     });
@@ -479,7 +479,7 @@ namespace PSDecoding
                 // ends the fill with S_FALSE.
                 while ((input_frame = f_owner.FetchFrame(TimeSpan.FromMilliseconds(60))) == null)
                 {
-                    if (f_owner.State == PSMediaSourceState.Running || f_owner.State == PSMediaSourceState.Initializing)
+                    if (f_owner.State == PSMediaSourceState.Connected || f_owner.State == PSMediaSourceState.Connecting)
                     {
                         continue;
                     }
@@ -543,7 +543,7 @@ namespace PSDecoding
             protected override int OnThreadCreate()
             {
                 f_time = 0;
-                f_owner.SetSourceState(PSMediaSourceState.Running);
+                f_owner.SetSourceState(PSMediaSourceState.Connected);
                 return COMHelper.NOERROR;
             }
 
@@ -595,7 +595,7 @@ namespace PSDecoding
                 {
                     pMediaType.subType = MediaSubType.H264;
                 }
-                else if (f_owner.InputFormat == PSFrameFormat.RawJPEG)
+                else if (f_owner.InputFormat == PSFrameFormat.MJPEG)
                 {
                     pMediaType.subType = MediaSubType.MJPG;
                 }
@@ -615,7 +615,7 @@ namespace PSDecoding
                 {
                     _pvi.BmiHeader.Compression = COMHelper.MAKEFOURCC('H', '2', '6', '4');
                 }
-                else if (f_owner.InputFormat == PSFrameFormat.RawJPEG)
+                else if (f_owner.InputFormat == PSFrameFormat.MJPEG)
                 {
                     _pvi.BmiHeader.Compression = COMHelper.MAKEFOURCC('M', 'J', 'P', 'G');
                 }
@@ -735,13 +735,13 @@ namespace PSDecoding
 
             public override int StartStreaming()
             {
-                f_owner.SetSourceState(PSMediaSourceState.Running);
+                f_owner.SetSourceState(PSMediaSourceState.Connected);
                 return base.StartStreaming();
             }
 
             public override int StopStreaming()
             {
-                f_owner.SetSourceState(PSMediaSourceState.Stopped);
+                f_owner.SetSourceState(PSMediaSourceState.Disconnected);
                 return base.StopStreaming();
             }
         }

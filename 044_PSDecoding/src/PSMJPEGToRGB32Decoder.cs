@@ -10,8 +10,8 @@ namespace PSDecoding
 {
     public sealed class PSMJPEGToRGB32Decoder : IPSMediaDecoder
     {
-        public PSFrameFormat InputFormat { get { return PSFrameFormat.PS_MJPEG; } }
-        public PSFrameFormat OutputFormat { get { return PSFrameFormat.PS_RGB32; } }
+        public PSFrameFormat InputFormat { get { return PSFrameFormat.MJPEG; } }
+        public PSFrameFormat OutputFormat { get { return PSFrameFormat.RGB32; } }
 
         /// <summary>
         /// Transcode compressed frame format PS_MJPEG to uncompressed PS_RGB32.
@@ -92,7 +92,7 @@ namespace PSDecoding
 
         public PSMediaSourceState State
         {
-            get { return PSMediaSourceState.Active; }
+            get { return PSMediaSourceState.Connected; }
         }
 
         private volatile bool f_active = true;

@@ -83,7 +83,7 @@ namespace PSDecoding
 
 		#region PSM7 Members
 
-		public PSFrameFormat Format => PSFrameFormat.VideoRGB32;
+		public PSFrameFormat Format => PSFrameFormat.RGB32;
 
 		#region IPSProceesFrame Members
 
@@ -118,9 +118,9 @@ namespace PSDecoding
 
 		public PSMediaTask Task => SourceFrame.Task;
 
-		public PSFrameMajorType MajorType => PSFrameMajorType.VideoRGB32;
+		public PSFrameMajorType MajorType => PSFrameMajorType.Video;
 
-		public PSFrameType Type => PSFrameType.Raw;
+		public PSFrameType Type => PSFrameType.Unknown;
 
 		/// <summary>
 		/// The buffer keeps the decoder's bottom-up row order, so consumers have to flip the frame

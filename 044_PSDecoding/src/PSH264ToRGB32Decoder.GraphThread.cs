@@ -1,0 +1,50 @@
+using System;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Threading;
+
+namespace PSDecoding
+{
+    public sealed partial class PSH264ToRGB32Decoder
+    {
+        /// <summary>
+        /// Runs the delegate on the graph thread and waits for it, as Dispatcher.Invoke does, through BeginInvoke and an
+        /// event (Mono's dispatcher queues work from other threads but cannot wait for it). The delegate's exception is
+        /// thrown here.
+        /// </summary>
+        private object InvokeOnGraphThread(Delegate method, params object[] args)
+        {
+            object result = null;
+            Exception error = null;
+            using (var done = new ManualResetEvent(false))
+            {
+                GraphDispatcher.BeginInvoke(DispatcherPriority.Send, new Action(delegate ()
+                {
+                    try
+                    {
+                        result = method.DynamicInvoke(args);
+                    }
+                    catch (TargetInvocationException e)
+                    {
+                        error = e.InnerException;
+                    }
+                    finally
+                    {
+                        done.Set();
+                    }
+                }));
+                done.WaitOne();
+            }
+            if (error != null)
+                throw error;
+            return result;
+        }
+
+        /// <summary>Ends the graph thread's dispatcher from its own queue without waiting.</summary>
+        private void ShutdownGraphThread()
+        {
+            Dispatcher dispatcher = GraphDispatcher;
+            dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(dispatcher.InvokeShutdown));
+        }
+    }
+}
