@@ -169,7 +169,7 @@ namespace PSNVDVeldedor
 
 		public PSFrameFormat Format
 		{
-			get { return PSFrameFormat.BGR24; }
+			get { return PSFrameFormat.RGB32; }
 		}
 
 		public bool NeedRotate
@@ -179,12 +179,12 @@ namespace PSNVDVeldedor
 
 		public PSFrameType Type
 		{
-			get { return PSFrameType.RGB; }
+			get { return PSFrameType.Unknown; }
 		}
 
 		public PSFrameMajorType MajorType
 		{
-			get { return PSFrameMajorType.Custom; }
+			get { return PSFrameMajorType.Video; }
 		}
 
 		#endregion

@@ -516,9 +516,9 @@ namespace PSNVDVeldedor {
                 }
 
                 switch (task.Type) {
-                    case PSMediaTaskType.LiveFrame:
-                    case PSMediaTaskType.Video:
-                    case PSMediaTaskType.ArchiveFrame: {
+                    case PSMediaTaskType.Live:
+                    case PSMediaTaskType.Archive:
+                    case PSMediaTaskType.Snapshot: {
                             // INIT.
 
                             f_sdk_handles
@@ -623,7 +623,7 @@ namespace PSNVDVeldedor {
 
                 PSMediaTask task = login_params.Task;
                 switch (task.Type) {
-                    case PSMediaTaskType.LiveFrame: {
+                    case PSMediaTaskType.Live: {
                             // The call id is registered before RealPlay starts, because data
                             // callbacks can arrive before RealPlay returns. Unregistered ids are
                             // only traced and dropped.
@@ -670,8 +670,8 @@ namespace PSNVDVeldedor {
                             }
                             break;
                         }
-                    case PSMediaTaskType.ArchiveFrame:
-                    case PSMediaTaskType.Video: {
+                    case PSMediaTaskType.Snapshot:
+                    case PSMediaTaskType.Archive: {
                             // The search window is the requested position plus or minus one hour,
                             // and the closest fragment inside it is used.
                             var files
@@ -1421,7 +1421,7 @@ namespace PSNVDVeldedor {
                                     DateTime
                                         frame_stamp; ;
                                     switch (f_task.Type) {
-                                        case PSMediaTaskType.LiveFrame: {
+                                        case PSMediaTaskType.Live: {
                                                 frame_stamp
                                                     = DateTime.Now;
                                             }
@@ -1459,12 +1459,12 @@ namespace PSNVDVeldedor {
                                     // Disconnect clears f_task, so this branch must read the type
                                     // before any other f_task use below it. frame_args already
                                     // holds the task.
-                                    if (f_task.Type == PSMediaTaskType.ArchiveFrame) {
+                                    if (f_task.Type == PSMediaTaskType.Snapshot) {
                                         // Single frame task should disconnect from SDK
                                         // cause we have no way to repone SINGLE FRAME
                                         // mode from SDK components.
                                         this.Disconnect();
-                                    } else if (f_task.Type == PSMediaTaskType.Video) {
+                                    } else if (f_task.Type == PSMediaTaskType.Archive) {
                                         // Speed is applied only once, on the first frame of a
                                         // Video task, because each PlayM4_Fast or PlayM4_Slow call
                                         // changes the rate by one more step.
@@ -1660,7 +1660,7 @@ namespace PSNVDVeldedor {
         public PSFrameFormat
             Format {
             get {
-                return PSFrameFormat.Bitmap;
+                return PSFrameFormat.RGB32;
             }
         }
 
