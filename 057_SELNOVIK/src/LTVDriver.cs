@@ -116,7 +116,7 @@ namespace SELNOVIK
 
         public GalneNorButtons SliderButtons
         {
-            get { return GalneNorButtons.ShowArchive; }
+            get { return GalneNorButtons.PlayPause | GalneNorButtons.F1 | GalneNorButtons.F2 | GalneNorButtons.F4; }
         }
 
         public IPSDevice CreateDeviceFromIdent(string ident)
@@ -156,7 +156,6 @@ namespace SELNOVIK
                 // attempted and the failure only shows in the trace.
                 if (LoadLibrary(libraries[i]) == IntPtr.Zero)
                 {
-                    Debugger.Launch();
                     Trace.WriteLine(string.Format("LTVDriver: Failed to load {0}.", libraries[i]));
                 }
                 else

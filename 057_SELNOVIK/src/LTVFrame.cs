@@ -26,7 +26,7 @@ namespace SELNOVIK
         public int Width { get; set; }
         public int Height { get; set; }
         /// <summary>
-        /// Stride 0 and YV12 format are fixed, so consumers must derive plane layout from Width and
+        /// Stride 0 and H.264 format are fixed: the data is one coded picture, its size in Width and
         /// Height.
         /// </summary>
         public int Stride { get { return 0; } }
@@ -34,7 +34,7 @@ namespace SELNOVIK
 
         public PSFrameFormat Format
         {
-            get { return PSFrameFormat.YV12; }
+            get { return PSFrameFormat.H264; }
         }
 
         public PSFrameType Type { get; private set; }
@@ -44,8 +44,8 @@ namespace SELNOVIK
         {
             Source = source;
             Task = task;
-            MajorType = PSFrameMajorType.Frame;
-            Type = PSFrameType.Key;
+            MajorType = PSFrameMajorType.Video;
+            Type = PSFrameType.I;
             Data = data;
             Interlocked.Increment(ref Source.f_unprocessed_frames);
         }

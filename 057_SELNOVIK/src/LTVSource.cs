@@ -31,7 +31,7 @@ namespace SELNOVIK
         internal int f_unprocessed_frames = 0;
 
         object f_lock = new object();
-        PSMediaSourceState f_state = PSMediaSourceState.STOPED;
+        PSMediaSourceState f_state = PSMediaSourceState.Disconnected;
 
         int f_user_id = -1;
         int f_live_id = -1;
@@ -113,7 +113,7 @@ namespace SELNOVIK
             if (null == task)
                 throw new ArgumentNullException("task");
 
-            task.Status = PSMediaTaskStatus.None;
+            task.Status = PSMediaTaskStatus.NotCompleted;
 
             lock (f_lock)
             {
@@ -124,7 +124,7 @@ namespace SELNOVIK
                 f_thread.IsBackground = true;
                 // CONNECTING is set before the thread starts so listeners see the change before
                 // any frame or error from Run.
-                SetSourceState(task, PSMediaSourceState.CONNECTING);
+                SetSourceState(task, PSMediaSourceState.Connecting);
                 f_thread.Start(task);
             }
 
@@ -140,7 +140,7 @@ namespace SELNOVIK
 
             try
             {
-                SetSourceState(f_task, PSMediaSourceState.CONNECTING);
+                SetSourceState(f_task, PSMediaSourceState.Connecting);
                 f_user_id = Driver.GetUserId(Camera);
 
                 int val;
@@ -167,7 +167,6 @@ namespace SELNOVIK
                         }
                         break;
                     case PSMediaTaskType.Archive:
-                    case PSMediaTaskType.Export:
                         if (f_task.IsFromLive)
                         {
                             // A request that starts from live is moved back by LiveToArchiveDelta
@@ -231,7 +230,7 @@ namespace SELNOVIK
             {
                 // On any failure the error is published through the FAULT state before Disconnect
                 // moves the source to STOPED.
-                f_task.Status = PSMediaTaskStatus.CompletedFailed;
+                f_task.Status = PSMediaTaskStatus.Error;
                 SetSourceError(f_task, ex);
                 Disconnect();
                 return;
@@ -239,8 +238,8 @@ namespace SELNOVIK
 
             // A normal exit from the loop marks the task completed and the source stopped, since
             // Disconnect has already released the SDK handles.
-            f_task.Status = PSMediaTaskStatus.CompletedOk;
-            SetSourceState(o, PSMediaSourceState.STOPED);
+            f_task.Status = PSMediaTaskStatus.Completed;
+            SetSourceState(o, PSMediaSourceState.Disconnected);
         }
 
 
@@ -267,7 +266,7 @@ namespace SELNOVIK
 
             }
 
-            SetSourceState(f_task, PSMediaSourceState.STOPED);
+            SetSourceState(f_task, PSMediaSourceState.Disconnected);
 
         }
 
@@ -307,9 +306,9 @@ namespace SELNOVIK
             // Live frames are stamped with the local clock at arrival, not with the device time.
             f_task.Position = DateTime.Now;
 
-            if (f_state != PSMediaSourceState.RECEEVING)
+            if (f_state != PSMediaSourceState.Connected)
             {
-                SetSourceState(f_task, PSMediaSourceState.RECEEVING);
+                SetSourceState(f_task, PSMediaSourceState.Connected);
             }
 
 
@@ -346,9 +345,9 @@ namespace SELNOVIK
             if (frameInfo.frameType != 1)
                 return;
 
-            if (f_state != PSMediaSourceState.RECEEVING)
+            if (f_state != PSMediaSourceState.Connected)
             {
-                SetSourceState(f_task, PSMediaSourceState.RECEEVING);
+                SetSourceState(f_task, PSMediaSourceState.Connected);
             }
 
             int size_buffer = (int)frameInfo.length;
@@ -405,7 +404,7 @@ namespace SELNOVIK
         private void SetSourceError(PSMediaTask task, Exception e)
         {
             f_error = e;
-            SetSourceState(task, PSMediaSourceState.FAULT);
+            SetSourceState(task, PSMediaSourceState.Error);
         }
 
         private void SetSourceState(PSMediaTask task, PSMediaSourceState state)
@@ -489,8 +488,8 @@ namespace SELNOVIK
 
         public PSFrameFormat Format
         {
-            // Frames from this source are always reported to the host in NV12 format.
-            get { return PSFrameFormat.NV12; }
+            // Frames from this source are always reported to the host as H.264 (the SDK's frame type 1).
+            get { return PSFrameFormat.H264; }
         }
     }
 

@@ -21,6 +21,7 @@ namespace VideoDriverTesting
         readonly List<PSMediaSourceState> f_states = new List<PSMediaSourceState>();
         public PSMediaSourceState[] States { get { lock (f_states) return f_states.ToArray(); } }
         public IPSMediaSource Source { get; private set; }
+        public IPSMediaFrame LastFrame { get { lock (Frames) return Frames[Frames.Count - 1]; } }
         IPSMediaDecoder f_decoder;
         readonly int f_wanted;
         readonly ManualResetEvent f_done = new ManualResetEvent(false);
