@@ -5,76 +5,61 @@ using System.Linq;
 namespace SELRABEX
 {
     /// <summary>
-    /// Query part of a connection URI as name/value pairs: parsed from "?a=b&amp;c=d" (the leading '?'
-    /// optional, names and values unescaped), written back as "a=b&amp;c=d" in the order the names
-    /// were first set. A name that is absent reads as null.
+    /// Reads and builds the query part of a URI ("a=1&amp;b=2"); names keep their order, values are
+    /// escaped. ToString gives the query without the leading '?', as UriBuilder.Query expects.
     /// </summary>
-    public sealed class UriQueryEditor
+    public class UriQueryEditor
     {
-        #region Private data members
-        private readonly List<KeyValuePair<string, string>> f_items = new List<KeyValuePair<string, string>>();
-        #endregion
+        List<KeyValuePair<string, string>> f_items = new List<KeyValuePair<string, string>>();
 
-        #region Constructors
         public UriQueryEditor()
         {
         }
 
+        /// <summary>
+        /// query may start with '?', as Uri.Query gives it.
+        /// </summary>
         public UriQueryEditor(string query)
         {
             if (string.IsNullOrEmpty(query))
                 return;
-            if (query[0] == '?')
-                query = query.Substring(1);
-            foreach (string part in query.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
+            foreach (string part in query.TrimStart('?').Split(new char[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 int eq = part.IndexOf('=');
-                string name = eq < 0 ? part : part.Substring(0, eq);
-                string value = eq < 0 ? string.Empty : part.Substring(eq + 1);
-                this[Unescape(name)] = Unescape(value);
+                string name = Uri.UnescapeDataString(eq < 0 ? part : part.Substring(0, eq));
+                string value = eq < 0 ? "" : Uri.UnescapeDataString(part.Substring(eq + 1).Replace('+', ' '));
+                this[name] = value;
             }
         }
-        #endregion
 
-        #region Public members
+        /// <summary>
+        /// null when the name is absent; setting null removes the name.
+        /// </summary>
         public string this[string name]
         {
             get
             {
-                int index = IndexOf(name);
-                return index < 0 ? null : f_items[index].Value;
+                int i = f_items.FindIndex(p => p.Key == name);
+                return i < 0 ? null : f_items[i].Value;
             }
             set
             {
-                int index = IndexOf(name);
+                int i = f_items.FindIndex(p => p.Key == name);
                 if (value == null)
                 {
-                    if (index >= 0)
-                        f_items.RemoveAt(index);
+                    if (i >= 0)
+                        f_items.RemoveAt(i);
                 }
-                else if (index < 0)
+                else if (i < 0)
                     f_items.Add(new KeyValuePair<string, string>(name, value));
                 else
-                    f_items[index] = new KeyValuePair<string, string>(name, value);
+                    f_items[i] = new KeyValuePair<string, string>(name, value);
             }
         }
 
         public override string ToString()
         {
-            return string.Join("&", f_items.Select(i => Uri.EscapeDataString(i.Key) + "=" + Uri.EscapeDataString(i.Value)));
+            return string.Join("&", f_items.Select(p => Uri.EscapeDataString(p.Key) + "=" + Uri.EscapeDataString(p.Value)));
         }
-        #endregion
-
-        #region Private members
-        int IndexOf(string name)
-        {
-            return f_items.FindIndex(i => string.Equals(i.Key, name, StringComparison.OrdinalIgnoreCase));
-        }
-
-        static string Unescape(string text)
-        {
-            return Uri.UnescapeDataString(text.Replace('+', ' '));
-        }
-        #endregion
     }
 }
