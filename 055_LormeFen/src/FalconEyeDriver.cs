@@ -24,7 +24,7 @@ namespace LormeFen
 
         public GalneNorButtons SliderButtons
         {
-            get { return GalneNorButtons.Back | GalneNorButtons.Forward | GalneNorButtons.Live | GalneNorButtons.X4 | GalneNorButtons.X2 | GalneNorButtons.X1; }
+            get { return GalneNorButtons.PlayPause | GalneNorButtons.F1 | GalneNorButtons.F2 | GalneNorButtons.F4; }
         }
 
         /// <summary>

@@ -10,7 +10,6 @@ using PSSDB;
 using System.IO;
 using System.Globalization;
 using System.Windows.Threading;
-using PSDeviceInterfaces.Cameras;
 
 #pragma warning disable 1591
 
@@ -244,7 +243,7 @@ namespace LormeFen
 
                 falconEye.Login(falconEyeCamera.Host, Convert.ToUInt16(falconEyeCamera.Port), falconEyeCamera.UserName, falconEyeCamera.Password);
 
-                falconEye.DownloadByTime(falconEyeCamera.ChannelNumber, (DateTime)startDate, (DateTime)endDate, FileName, timeDownloadPositionCallBack);
+                falconEye.DownloadByTime(falconEyeCamera.ChannelNumber, (DateTime)startDate, (DateTime)endDate, FileName, timeDownloadPositionCallBack, DataCallBack);
             }
             catch (NETClientExcetion netexception)
             {

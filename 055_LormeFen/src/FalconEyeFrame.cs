@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using System.Windows;
 using LormeFen.SDK;
-using PSDeviceInterfaces.Cameras;
 using PS3Intrf;
 using PSVideoIntrf;
 
@@ -56,7 +55,7 @@ namespace LormeFen
         {
             get 
             { 
-                return PSFrameFormat.FF_YUY2; 
+                return PSFrameFormat.Unknown; 
             }
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Threading;
 using PSVideoIntrf;
-using PSDeviceInterfaces.Cameras;
 using LormeFen.SDK;
 using PS3Intrf;
 using System.Runtime.InteropServices;
@@ -24,7 +23,7 @@ namespace LormeFen
 
         FalconEye falconEye = new FalconEye();
 
-        PSMediaSourceState state = PSMediaSourceState.Stopped;
+        PSMediaSourceState state = PSMediaSourceState.Disconnected;
 
         object locker = new object();
 
@@ -68,7 +67,7 @@ namespace LormeFen
         {
             get 
             { 
-                return PSFrameFormat.FF_YUY2; 
+                return PSFrameFormat.Unknown; 
             }
         }
 
@@ -170,7 +169,7 @@ namespace LormeFen
                 System.Diagnostics.Trace.WriteLine(string.Format("{0} {1} begin", DateTime.Now, new System.Diagnostics.StackTrace().GetFrame(0).GetMethod()));
                 try
                 {
-                    this.SetSourceState(this.task, PSMediaSourceState.Stopped);
+                    this.SetSourceState(this.task, PSMediaSourceState.Disconnected);
                     this.falconEye.Dispose();
                 }
                 catch (Exception e)
@@ -199,7 +198,7 @@ namespace LormeFen
                 lock (f_lock)
                 {
                     this.task = (PSMediaTask)incoming_task;
-                    SetSourceState(this.task, PSMediaSourceState.Starting);
+                    SetSourceState(this.task, PSMediaSourceState.Connecting);
 
                     reсonnectCallBack = ReconnectCallBack;
 
@@ -226,7 +225,7 @@ namespace LormeFen
                             falconEye.PlayLiveVideo(camera.ChannelNumber, task.CurrentPlayHandle, playType, realDataCallBack, realPlayDisconnectCallBack);
                             break;
                         case PSMediaTaskType.Archive:
-                        case PSMediaTaskType.ArchiveNoTime:
+                        case PSMediaTaskType.Snapshot:
                             playBackCallBack = PlayBackCallBack;
                             falconEye.PlayPlayBackVideo(task.Position, task.Speed, camera.ChannelNumber, task.CurrentPlayHandle, playBackCallBack);                                                        
                             break;
@@ -240,7 +239,7 @@ namespace LormeFen
                 // 10 ms wait only limits how often the state is polled.
                 while (this.work == true)
                 {
-                    if (this.State == PSMediaSourceState.Stopped)
+                    if (this.State == PSMediaSourceState.Disconnected)
                     {
                         return;
                     }
@@ -284,23 +283,23 @@ namespace LormeFen
         {            
             // The first data callback marks live playback as running; the data itself is not
             // turned into frames here.
-            if (this.State == PSMediaSourceState.Starting)
+            if (this.State == PSMediaSourceState.Connecting)
             {
                 System.Diagnostics.Trace.WriteLine(string.Format("{0} start {1}", DateTime.Now, new System.Diagnostics.StackTrace().GetFrame(0).GetMethod()));
-                SetSourceState(task, PSMediaSourceState.Running);
+                SetSourceState(task, PSMediaSourceState.Connected);
             }            
         }
 
         private int PlayBackCallBack(IntPtr lRealHandle, uint dwDataType, IntPtr pBuffer, uint dwBufSize, IntPtr dwUser)
         {
-            if (this.State == PSMediaSourceState.Starting)
+            if (this.State == PSMediaSourceState.Connecting)
             {
                 System.Diagnostics.Trace.WriteLine(string.Format("{0} {1} start", DateTime.Now, new System.Diagnostics.StackTrace().GetFrame(0).GetMethod()));
-                SetSourceState(task, PSMediaSourceState.Running);                
+                SetSourceState(task, PSMediaSourceState.Connected);                
             }
             // Data arriving before Running or after Stop/Failure is ignored; 1 is returned on
             // every path.
-            if (this.State != PSMediaSourceState.Running)
+            if (this.State != PSMediaSourceState.Connected)
             {
                 return 1;
             }
@@ -351,7 +350,7 @@ namespace LormeFen
             System.Diagnostics.Trace.WriteLine(string.Format("{0} start {1}", DateTime.Now, new System.Diagnostics.StackTrace().GetFrame(0).GetMethod()));
             // An automatic SDK reconnect is reported as Failed, which lets the consumer restart
             // the source.
-            SetSourceState(task, PSMediaSourceState.Failed);
+            SetSourceState(task, PSMediaSourceState.Error);
         }
 
         private void RealPlayDisconnectCallBack(IntPtr lOperateHandle, EM_REALPLAY_DISCONNECT_EVENT_TYPE dwEventType, IntPtr param, IntPtr dwUser)
@@ -379,7 +378,7 @@ namespace LormeFen
         private void SetSourceError(PSMediaTask task, Exception ex)
         {
             this.error = ex;
-            this.SetSourceState(task, PSMediaSourceState.Failed);
+            this.SetSourceState(task, PSMediaSourceState.Error);
         }
     }
 }
