@@ -4,7 +4,6 @@ namespace WeldeTor
     using System.Diagnostics;
     using System.Linq;
     using System.Threading;
-    using PSClientBase;
     using PSVideoIntrf;
     using iVMS5200;
     using iVMS5200.Data;
@@ -33,7 +32,7 @@ namespace WeldeTor
 
         public PSFrameFormat Format
         {
-            get { return PSFrameFormat.I420; }
+            get { return PSFrameFormat.Unknown; }
         }
 
         public Object Lock
@@ -47,7 +46,7 @@ namespace WeldeTor
         }
 
         private Exception f_error;
-        private PSMediaSourceState f_state = PSMediaSourceState.Disconnect;
+        private PSMediaSourceState f_state = PSMediaSourceState.Disconnected;
         private PSMediaTask f_task;
         private Object f_lock = new Object();
         private volatile bool f_thread_stop;
@@ -96,7 +95,7 @@ namespace WeldeTor
             }
             else
             {             
-                SetSourceState(task, PSMediaSourceState.Stop);
+                SetSourceState(task, PSMediaSourceState.Error);
             }
         }
 
@@ -110,7 +109,7 @@ namespace WeldeTor
             }
 
             System.Diagnostics.Trace.WriteLine("BlzDriver: Start disconnect '" + Thread.CurrentThread.ManagedThreadId + "' " + "m_stream=" + m_StreamHander + " " + "state=" + f_state.ToString() + " login=" + Camera.Server.Userhandle + " ");
-            if (f_state != PSMediaSourceState.Disconnect) StopPlay();
+            if (f_state != PSMediaSourceState.Disconnected) StopPlay();
             this.Connected = false;
         }
 
@@ -122,7 +121,7 @@ namespace WeldeTor
         /// </summary>
         public void SetSpeed(int speed)
         {
-            CShapeSDK.PlayControlSpeed(m_StreamHander, enumPlaySpeedParamType.FrameRate);
+            CShapeSDK.PlayControlSpeed(m_StreamHander, enumPlaySpeedParamType.Normal);
             
             if (speed == 2)
             {
@@ -168,7 +167,7 @@ namespace WeldeTor
             this.f_thread_stop = false;
             this.f_task = task as PSMediaTask;
             System.Diagnostics.Trace.WriteLine("BlzDriver: Start thread '" + Thread.CurrentThread.ManagedThreadId + "' " + "m_stream=" + m_StreamHander + " " + "state=" + f_state.ToString() + " login=" + Camera.Server.Userhandle + " ");
-            SetSourceState(this.f_task, PSMediaSourceState.Connected);
+            SetSourceState(this.f_task, PSMediaSourceState.Connecting);
             // Login is tried only when no session handle exists yet and no earlier attempt has
             // locked the server or failed. Once either global flag is set, every source stops with
             // the password message without calling the server again.
@@ -189,20 +188,20 @@ namespace WeldeTor
                     {                        
                         this.SetSourceError(f_task, new Exception(string.Format("Login SDK error '{0}'", errorcode)), true);
                     }
-                    SetSourceState(f_task, PSMediaSourceState.Disconnect);
+                    SetSourceState(f_task, PSMediaSourceState.Disconnected);
                     return;
                 }
             }
             if (BlzGlobal.ServerLocked)
             {
                 this.SetSourceError(f_task, new Exception("Введен неверный пароль \r\n Введите проверочный код в настройке канала (вкладка Администрирование)"), false);
-                SetSourceState(f_task, PSMediaSourceState.Disconnect);
+                SetSourceState(f_task, PSMediaSourceState.Disconnected);
                 return;
             }
             if (BlzGlobal.ServerLoginError)
             {
                 this.SetSourceError(f_task, new Exception("Введен неверный пароль \r\n Введите проверочный код в настройке канала (вкладка Администрирование)"), false);
-                SetSourceState(f_task, PSMediaSourceState.Disconnect);
+                SetSourceState(f_task, PSMediaSourceState.Disconnected);
                 return;
             }
             // Disconnect may set this flag while login is still running, so playback is not
@@ -230,7 +229,7 @@ namespace WeldeTor
                 {
                     this.m_PlayUrl = string.Empty;
                     this.m_PlayArchUrl = string.Empty;
-                    if(f_task.Type == PSMediaTaskType.Archive || f_task.Type == PSMediaTaskType.ExportAVI)
+                    if(f_task.Type == PSMediaTaskType.Archive || f_task.Type == PSMediaTaskType.Archive)
                     {
                         SegmentList segments = this.GetSegments();
                         if(segments != null && segments.Segments.Count() > 0)
@@ -293,7 +292,7 @@ namespace WeldeTor
                     this.m_fStreamCallback = new fStreamCallback(this.CallbackVideoStream);
 
                     // Если тип задачи - текущее время 
-                    if (this.f_task.Type == PSMediaTaskType.LiveVideo)
+                    if (this.f_task.Type == PSMediaTaskType.Live)
                     {
                         int channel = this.Camera.Channel;
                         
@@ -301,16 +300,16 @@ namespace WeldeTor
                         QueryRealStreamUrlInfo RealStreamUrlInfo = new QueryRealStreamUrlInfo
                         {
                             sCameraKeyID = cameraKeyID,
-                            dwPlatformType = enumPlatformType.IPhone
+                            dwPlatformType = enumPlatformType.VSM
 
                         };
                         if(this.f_task.UseLowQuality)
                         {
-                            RealStreamUrlInfo.dwStreamType = enumStreamType.LowQuality;
+                            RealStreamUrlInfo.dwStreamType = enumStreamType.SUB_STREAM;
                         }
                         else
                         {
-                            RealStreamUrlInfo.dwStreamType = enumStreamType.HighQuality;
+                            RealStreamUrlInfo.dwStreamType = enumStreamType.MAIM_STREAM;
                         }
                         
                         int state = CShapeSDK.QueryRealStreamURL_V20(this.Camera.Server.Userhandle, ref RealStreamUrlInfo);
@@ -326,7 +325,7 @@ namespace WeldeTor
                     } 
                     BlzException.GetError(true, "PlayVideo");
 
-                    this.SetSourceState(this.f_task, PSMediaSourceState.Play);
+                    this.SetSourceState(this.f_task, PSMediaSourceState.Connected);
 
                     // Only archive tasks set the position reference for frame stamps here.
                     if (this.f_task.Type == PSMediaTaskType.Archive)
@@ -353,7 +352,7 @@ namespace WeldeTor
                 // A task that switches from live to archive starts the configured number of
                 // seconds before now. Any other archive task starts 2 seconds early, so the search
                 // window begins just before the requested moment.
-                this.f_task.Position = DateTime.Now - TimeSpan.FromSeconds(PSClientStatic.DBParamManager.LiveToArchiveDeltaS);
+                this.f_task.Position = DateTime.Now - this.f_task.LiveToArchiveDelta;
             }
             else
             {
@@ -368,13 +367,13 @@ namespace WeldeTor
             DateTime end_tutc = dt_utc.AddHours(24);
             Int64 end_time = end_tutc.ToTimetUtc();
 
-            enumRecordStorageType RecordStorageType = enumRecordStorageType.SceneRecord;
+            enumRecordStorageType RecordStorageType = enumRecordStorageType.Device;
             RecordResult recordResult;
 
             QueryRecordFileInfo info = new QueryRecordFileInfo
             {
                 sCameraKeyID = this.Camera.Channel.ToString(),
-                dwPlatformType = enumPlatformType.IPhone,
+                dwPlatformType = enumPlatformType.VSM,
                 lStartTime = start_time,
                 lEndtime = end_time,                
                 sQueryuuid = "",
@@ -415,7 +414,7 @@ namespace WeldeTor
                 PlayCtrl.PlayM4_GetPort(ref this.m_Port);
                 PlayCtrl.PlayM4_SetTimerType(this.m_Port, Convert.ToUInt32(2), 0);
                 // если задание - трансляция            
-                if (f_task.Type == PSMediaTaskType.LiveVideo)
+                if (f_task.Type == PSMediaTaskType.Live)
                 {
                     PlayCtrl.PlayM4_SetStreamOpenMode(this.m_Port, 0);
                     PlayCtrl.PlayM4_SetDisplayBuf(this.m_Port, 1);
@@ -479,7 +478,7 @@ namespace WeldeTor
                 try
                 {
                     // если тип задачи - Текущее видео
-                    if (f_task.Type == PSMediaTaskType.LiveVideo)
+                    if (f_task.Type == PSMediaTaskType.Live)
                     {
                         return;
                     }
@@ -534,7 +533,7 @@ namespace WeldeTor
                     m_StreamHander = -1;
                     m_PlayUrl = string.Empty;
                     System.Diagnostics.Trace.WriteLine("BlzDriver: StopVideo success " + "'" + Thread.CurrentThread.ManagedThreadId + "'  " + "m_stream=" + m_StreamHander + " " + "state=" + f_state.ToString() + " login=" + Camera.Server.Userhandle + " ");
-                    this.SetSourceState(this.f_task, PSMediaSourceState.Disconnect);
+                    this.SetSourceState(this.f_task, PSMediaSourceState.Disconnected);
                 }
                 else
                     BlzException.GetError(false, "StopPlay");

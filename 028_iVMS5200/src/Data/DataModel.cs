@@ -1,5 +1,4 @@
 using iVMS5200.Enum;
-using iVMS5200.Interface;
 using iVMS5200.StatusData;
 using System;
 using System.Runtime.InteropServices; //使用 Marshal 类
