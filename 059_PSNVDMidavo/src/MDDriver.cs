@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using PS3Intrf;
 using PSDeviceIntrf;
-using PSIUtils.Internal;
 using DorbeNia;
 
 namespace PSNVDMidavo
@@ -47,7 +46,7 @@ namespace PSNVDMidavo
         public GalneNorButtons SliderButtons
         {
             // Only the listed slider buttons are offered for channels of this driver.
-            get { return GalneNorButtons.Left | GalneNorButtons.LeftLeft | GalneNorButtons.LeftLeftLeft | GalneNorButtons.RightLeft | GalneNorButtons.RightLeftLeft | GalneNorButtons.RightLeftLeftLeft; }
+            get { return GalneNorButtons.PlayPause | GalneNorButtons.F1 | GalneNorButtons.F2 | GalneNorButtons.F4; }
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using AxSelvaRo;
-using PSIUtils.GUI.Wpf;
 using PSSDB;
 using System;
 using System.Windows;

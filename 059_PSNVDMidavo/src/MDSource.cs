@@ -3,7 +3,6 @@ using PSDeviceIntrf;
 using PSVideoIntrf;
 using System;
 using System.Windows.Forms;
-using PSIUtils;
 using System.Threading;
 
 namespace PSNVDMidavo
@@ -373,7 +372,7 @@ namespace PSNVDMidavo
             }
             else
             {
-                SetSourceState(task, PSMediaSourceState.Unavailable);
+                SetSourceState(task, PSMediaSourceState.Error);
             }
         }
         Exception f_error;
