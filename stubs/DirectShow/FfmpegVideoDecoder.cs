@@ -1,5 +1,6 @@
 // Stands in for the system's video decoder filter (CLSID EE30215D-164F-4A92-A4EB-9D4C13390F9F): H.264 or MJPEG in,
-// bottom-up RGB32 out, decoded by Debian's ffmpeg program through pipes.
+// bottom-up RGB32 out, decoded by Debian's ffmpeg program through pipes. ffmpeg gives the first picture once the
+// stream's second key frame has come in and keeps that lag.
 using System;
 using System.Diagnostics;
 using System.IO;

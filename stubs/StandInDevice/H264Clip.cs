@@ -12,7 +12,7 @@ namespace StandInDevice
     /// </summary>
     public sealed class H264Clip
     {
-        public const int GopSize = 25;
+        public const int GopSize = 5;
         static readonly Dictionary<string, H264Clip> f_clips = new Dictionary<string, H264Clip>();
 
         public List<byte[]> Units { get; private set; }
@@ -37,7 +37,7 @@ namespace StandInDevice
             var info = new ProcessStartInfo("ffmpeg",
                 string.Format("-hide_banner -loglevel error -f lavfi -i testsrc=size={0}x{1}:rate=25 -frames:v {2} " +
                               "-c:v libx264 -g {3} -bf 0 -pix_fmt yuv420p -bsf:v h264_metadata=aud=insert -f h264 -",
-                    width, height, GopSize * 2, GopSize))
+                    width, height, 50, GopSize))
             { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
             byte[] data;
             using (var process = Process.Start(info))

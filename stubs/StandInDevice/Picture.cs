@@ -1,4 +1,4 @@
-// Stands in for a recorder's camera picture: a test image stamped with the channel and the moment it shows.
+// Stands in for a recorder's camera picture: a test image whose colour tells the channel and whose marks tell the moment it shows.
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -8,17 +8,18 @@ namespace StandInDevice
 {
     public static class Picture
     {
-        /// <summary>A 32-bit picture: a colour field that changes with the channel, the moment written on it.</summary>
+        /// <summary>A 32-bit picture: a colour field that changes with the channel, marks placed by the moment.</summary>
         public static Bitmap Draw(int width, int height, int channel, DateTime moment)
         {
             var bitmap = new Bitmap(width, height, PixelFormat.Format32bppRgb);
             using (var g = Graphics.FromImage(bitmap))
             {
                 g.Clear(Color.FromArgb(40 * channel % 256, 90, 160));
+                // A square that runs across once every width / 20 seconds and a bar per second of the minute: no text,
+                // so no fonts are needed.
                 int x = (int)(moment.TimeOfDay.TotalSeconds * 20 % width);
                 g.FillRectangle(Brushes.White, x, height / 2, 8, 8);
-                using (var font = new Font(FontFamily.GenericSansSerif, 10))
-                    g.DrawString(string.Format("{0} {1:HH:mm:ss.fff}", channel, moment), font, Brushes.Yellow, 4, 4);
+                g.FillRectangle(Brushes.Yellow, 4, 4, moment.Second * (width - 8) / 60 + 1, 6);
             }
             return bitmap;
         }

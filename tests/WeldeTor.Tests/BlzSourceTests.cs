@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Threading;
 using PSBase;
+using PSDeviceIntrf;
 using PSVideoIntrf;
 using StandInDevice;
 using Xunit;
@@ -14,13 +16,13 @@ namespace WeldeTor.Tests
     /// </summary>
     public class BlzSourceTests : IDisposable
     {
-        static readonly BlzDriver s_driver = new BlzDriver();
+        // WeldeTor has no WPF editor, so under Mono it loads as the client loads drivers (Initialize included).
+        static readonly BlzDriver s_driver = (BlzDriver)DeviceDriverManager.Get(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "WeldeTor.dll"));
         static readonly DateTime s_record_from = DateTime.Today.AddHours(-5);
         readonly Recorder f_recorder = Recorder.Start("127.0.0.1", 9011, "admin", "Cms12345", 8, s_record_from, s_record_from.AddHours(3));
 
         static BlzSourceTests()
         {
-            s_driver.Initialize();
             s_driver.SetAllocators(PSAllocator.Managed, PSAllocator.Unmanaged);
         }
 
