@@ -39,6 +39,11 @@ namespace PSServerBase
         public int TimeCorrectionMinPeriodMS { get; set; }
         [PSObjectConfigField(false)]
         public int TimeCorrectionAccuracyMS { get; set; }
+        /// <summary>
+        /// Граф фильтров сервера (PSServer3.PSGraphBuilder): источники и общая цепочка преобразователей.
+        /// </summary>
+        [PSObjectConfigField(false)]
+        public PSAbstractGraphBuilder Graph { get; set; }
 
         /// <summary>
         /// Значения по-умолчанию остаются для полей, которых нет в файле.
