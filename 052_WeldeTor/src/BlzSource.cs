@@ -4,6 +4,7 @@ namespace WeldeTor
     using System.Diagnostics;
     using System.Linq;
     using System.Threading;
+    using PSClientBase;
     using PSVideoIntrf;
     using iVMS5200;
     using iVMS5200.Data;
@@ -352,7 +353,7 @@ namespace WeldeTor
                 // A task that switches from live to archive starts the configured number of
                 // seconds before now. Any other archive task starts 2 seconds early, so the search
                 // window begins just before the requested moment.
-                this.f_task.Position = DateTime.Now - this.f_task.LiveToArchiveDelta;
+                this.f_task.Position = DateTime.Now - TimeSpan.FromSeconds(PSClientStatic.DBParamManager.LiveToArchiveDeltaS);
             }
             else
             {
