@@ -68,6 +68,7 @@ namespace LormeFen.Tests
             source.SendTask(PSMediaTask.CreateArchive(source, asked));
             Assert.True(done.WaitOne(15000));
             source.Disconnect();
+            lock (positions) positions = new List<DateTime>(positions);
             Assert.InRange(positions[0], asked, asked.AddSeconds(1));
             Assert.InRange(positions[29], asked.AddSeconds(1), asked.AddSeconds(2));
         }

@@ -16,12 +16,16 @@ namespace VideoDriverTesting
     /// </summary>
     public sealed class DriverRun : IDisposable
     {
-        public readonly List<IPSMediaFrame> Frames = new List<IPSMediaFrame>();
-        public readonly List<Tuple<int, int, DateTime?>> Decoded = new List<Tuple<int, int, DateTime?>>();
+        readonly List<IPSMediaFrame> f_frames = new List<IPSMediaFrame>();
+        readonly List<Tuple<int, int, DateTime?>> f_decoded = new List<Tuple<int, int, DateTime?>>();
+        /// <summary>What arrived so far (the source goes on delivering while a test reads).</summary>
+        public IPSMediaFrame[] Frames { get { lock (f_frames) return f_frames.ToArray(); } }
+        /// <summary>Width, height and position of each picture decoded so far.</summary>
+        public Tuple<int, int, DateTime?>[] Decoded { get { lock (f_decoded) return f_decoded.ToArray(); } }
         readonly List<PSMediaSourceState> f_states = new List<PSMediaSourceState>();
         public PSMediaSourceState[] States { get { lock (f_states) return f_states.ToArray(); } }
         public IPSMediaSource Source { get; private set; }
-        public IPSMediaFrame LastFrame { get { lock (Frames) return Frames[Frames.Count - 1]; } }
+        public IPSMediaFrame LastFrame { get { lock (f_frames) return f_frames[f_frames.Count - 1]; } }
         IPSMediaDecoder f_decoder;
         readonly int f_wanted;
         readonly ManualResetEvent f_done = new ManualResetEvent(false);
@@ -51,7 +55,7 @@ namespace VideoDriverTesting
         void OnFrame(object sender, PSMediaFrameReceivedArgs e)
         {
             IPSMediaFrame frame = e.Frame;
-            lock (Frames) Frames.Add(frame);
+            lock (f_frames) f_frames.Add(frame);
             if (frame.Format == PSFrameFormat.RGB32)
             {
                 Keep(frame);
@@ -67,10 +71,10 @@ namespace VideoDriverTesting
 
         void Keep(IPSMediaFrame frame)
         {
-            lock (Decoded)
+            lock (f_decoded)
             {
-                Decoded.Add(Tuple.Create(frame.Width, frame.Height, frame.Position));
-                if (Decoded.Count >= f_wanted)
+                f_decoded.Add(Tuple.Create(frame.Width, frame.Height, frame.Position));
+                if (f_decoded.Count >= f_wanted)
                     f_done.Set();
             }
             frame.SetProcessed();

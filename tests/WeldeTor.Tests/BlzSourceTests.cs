@@ -60,7 +60,7 @@ namespace WeldeTor.Tests
             run.Source.SendTask(PSMediaTask.CreateLive(run.Source));
             Assert.True(run.Done.WaitOne(10000));
             run.Source.Disconnect();
-            Assert.Equal(new[] { PSMediaSourceState.Connecting, PSMediaSourceState.Connected, PSMediaSourceState.Disconnected }, run.States.ToArray());
+            lock (run.States) Assert.Equal(new[] { PSMediaSourceState.Connecting, PSMediaSourceState.Connected, PSMediaSourceState.Disconnected }, run.States.ToArray());
         }
 
         [Fact]
@@ -71,8 +71,10 @@ namespace WeldeTor.Tests
             run.Source.SendTask(PSMediaTask.CreateArchive(run.Source, asked));
             Assert.True(run.Done.WaitOne(15000));
             run.Source.Disconnect();
-            Assert.Equal(asked.AddSeconds(-2), run.Positions[0]);
-            Assert.InRange(run.Positions[29], asked.AddSeconds(-1), asked);
+            DateTime[] positions;
+            lock (run.Positions) positions = run.Positions.ToArray();
+            Assert.Equal(asked.AddSeconds(-2), positions[0]);
+            Assert.InRange(positions[29], asked.AddSeconds(-1), asked);
         }
 
         [Fact]
