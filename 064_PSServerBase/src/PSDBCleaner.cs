@@ -425,6 +425,11 @@ namespace PSServerBase
                 // default ADO.NET command timeout.
                 comm.CommandTimeout = 0; 
 
+                // Names are written in [brackets]; each is quoted as the connection's own ADO.NET
+                // provider quotes identifiers ([name] on MS SQL, "name" on PostgreSQL).
+                var builder = System.Data.Common.DbProviderFactories.GetFactory(conn).CreateCommandBuilder();
+                sql = System.Text.RegularExpressions.Regex.Replace(sql, @"\[(\w+)\]", m => builder.QuoteIdentifier(m.Groups[1].Value));
+
                 comm.CommandText = sql;
 
                 foreach (var item in pars)
