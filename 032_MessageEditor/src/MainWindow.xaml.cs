@@ -53,16 +53,16 @@ namespace MessageEditor {
 			rec.BlockNumber = 0;
 			rec.CardHolderName = "Иванов И.И.";
 			rec.CardNumber = "3210987654321";
-			rec.CardType = PSDBCardType.BankCard;
+			rec.CardType = PSDBCardType.Credit;
 			rec.Cash.SetRecord( CreateSampleCash() );
 			rec.CashNo = rec.Cash.TypedRecord.Code;
 			rec.Cashier.SetRecord( CreateSampleCashier() );
 			rec.CashierName = rec.Cashier.TypedRecord.Name;
-			rec.CashierType = PSDBCashierType.BackOffice;
+			rec.CashierType = PSDBCashierType.Administrator;
 			rec.CashRegisterMode = 0;
 			rec.Date = DateTime.Now;
 			rec.Discount = 5.25M;
-			rec.DocumentType = PSDBDocumentType.SaleDocument;
+			rec.DocumentType = PSDBDocumentType.Sale;
 			// Must follow the Cash, Cashier, CashierName and DocumentType assignments, since the
 			// document copies them.
 			rec.Document.SetRecord( CreateSampleDocument( rec ) );
@@ -75,7 +75,7 @@ namespace MessageEditor {
 			// Must follow BarCode and Name, which the good copies.
 			rec.Good.SetRecord( CreateSampleGood( rec ) );
 			rec.ID = Guid.Empty;
-			rec.InputKind = PSDBInputKind.Keyboard;
+			rec.InputKind = PSDBInputKind.Manual;
 			rec.Payback = 82.50M;
 			rec.Payment = payment;
 			rec.PayType = PSDBPayType.Cash;
