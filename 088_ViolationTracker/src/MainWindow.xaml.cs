@@ -127,8 +127,8 @@ namespace ViolationTracker
                 LogMessage("Создание запросов...");
 
                 List<DM.IDataFilter> dfilters = new List<DM.IDataFilter>();
-                // Rows already in the Deleted state are left out, so they are not matched again.
-                var transFilter = f_db.Violations.Filter(i => i.Date >= pars.From && i.Date <= pars.Till && i.DB_State != DM.DataState.Deleted);
+                // Violation states (063 PSDBViolationState) have no deleted state: every violation in the range is matched.
+                var transFilter = f_db.Violations.Filter(i => i.Date >= pars.From && i.Date <= pars.Till);
 
                 foreach (PSDBCash cash in pars.Cashes)
                 {
