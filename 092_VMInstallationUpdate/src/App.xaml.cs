@@ -126,7 +126,7 @@ namespace VMInstallationUpdate
                 arg.Parse(args);
                 // Parse fills the static ArgsObject values, so the update path is read only after
                 // parsing succeeds.
-                Settings.SetRemoteDirectoryWithUpdates(ArgsObject.UpdatePath);
+                UpdateLibrary.Settings.SetRemoteDirectoryWithUpdates(ArgsObject.UpdatePath);
                 return true;
             }
             catch (Exception ex)
@@ -142,7 +142,7 @@ namespace VMInstallationUpdate
 
         public static bool CheckBusyLogFileInInstallDirectory()
         {
-            string installLogFile = $"{Directories.GetInstallDirectory()}\\{Settings.GetLogDirectoryName()}\\{Settings.GetLogFileName()}";
+            string installLogFile = $"{Directories.GetInstallDirectory()}\\{UpdateLibrary.Settings.GetLogDirectoryName()}\\{UpdateLibrary.Settings.GetLogFileName()}";
 
             bool busyFile = new FileUtil().CheckBusy(installLogFile);
             // A false result means the log file is held open, and the user is asked to close it.

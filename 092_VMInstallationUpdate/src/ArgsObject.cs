@@ -44,17 +44,17 @@ namespace VMInstallationUpdate
             // wins.
             for (int i = 0; i < args.Length; i++)
             {
-                if (args[i] == SELRABEX.EnumUtils.GetDescription(UpdateLibrary.Enums.UpdateArgs.IsAutoUpdate))
+                if (args[i] == SELRABEX.EnumUtils.GetDescription(UpdateLibrary.Enums.UpdateArgs.StartUpdate))
                 {
                     IsStartUpdate = true;
                 }
 
-                if (args[i] == SELRABEX.EnumUtils.GetDescription(UpdateLibrary.Enums.UpdateArgs.IsManualUpdate))
+                if (args[i] == SELRABEX.EnumUtils.GetDescription(UpdateLibrary.Enums.UpdateArgs.ManualUpdate))
                 {
                     IsManualUpdate = true;
                 }
 
-                if (args[i] == SELRABEX.EnumUtils.GetDescription(UpdateLibrary.Enums.UpdateArgs.IsInstallUpdate))
+                if (args[i] == SELRABEX.EnumUtils.GetDescription(UpdateLibrary.Enums.UpdateArgs.InstallUpdate))
                 {
                     IsInstallUpdate = true;
                 }

@@ -6,6 +6,8 @@ using Xunit;
 
 namespace UpdateLibrary.Tests
 {
+    // The updater works in the process's current directory and one temp folder: its tests run one at a time.
+    [Collection("Updater")]
     public class UpdaterTests
     {
         [Fact]

@@ -816,10 +816,10 @@ namespace VMInstallationUpdate.Windows
         private void RunNewestUpdateUtility()
         {
             // Запускаем утилиту обновления.
-            string portArguments = $@"{SELRABEX.EnumUtils.GetDescription(Enums.UpdateArgs.FolderClean)}";
+            string portArguments = $@"{SELRABEX.EnumUtils.GetDescription(Enums.UpdateArgs.InstallPath)}";
             portArguments += $" \"{Directory.GetCurrentDirectory()}\"";
-            portArguments += $" {SELRABEX.EnumUtils.GetDescription(Enums.UpdateArgs.FolderSource)}";
-            portArguments += $" {SELRABEX.EnumUtils.GetDescription(Enums.UpdateArgs.SourceFolderPath)}";
+            portArguments += $" {SELRABEX.EnumUtils.GetDescription(Enums.UpdateArgs.InstallUpdate)}";
+            portArguments += $" {SELRABEX.EnumUtils.GetDescription(Enums.UpdateArgs.UpdatePath)}";
             portArguments += $" \"{Settings.GetRemoteDirectoryWithUpdates()}\"";
             portArguments += $" {SELRABEX.EnumUtils.GetDescription(Enums.UpdateArgs.UpdateVersion)}";
             portArguments += $" {ArgsObject.UpdateVersion}";
