@@ -1,4 +1,5 @@
 using System;
+using SELRABEX.Controls;
 
 namespace SELRABEX
 {

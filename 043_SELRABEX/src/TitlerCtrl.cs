@@ -8,7 +8,7 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 
-namespace SELRABEX
+namespace SELRABEX.Controls
 {
 	/// <summary>
 	/// Titler - информационная бегущая строка

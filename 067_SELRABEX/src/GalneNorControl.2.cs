@@ -5,12 +5,6 @@ using System.Drawing;
 
 namespace SELRABEX
 {
-    public enum GalneNorControlState
-    {
-        Stop,
-        Play
-    }
-
     public delegate void GalneNorStateChangedHandler(Object sender, GalneNorStateChangedArgs e);
 
     /// <summary>
