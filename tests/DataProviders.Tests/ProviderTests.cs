@@ -42,6 +42,17 @@ namespace DataProviders.Tests
         }
 
         [Fact]
+        public void Oper_WithoutItsRequiredRisk_IsRefused()
+        {
+            var db = PSStatic.GetDatabase(false);
+            var oper = db.Opers.CreateEntityRecord();
+            oper.Code = 1002;
+            oper.Name = "Без степени опасности";
+            Assert.Contains("not-null", Assert.ThrowsAny<Exception>(() => oper.Insert()).Message);
+            Assert.Null(db.Opers.GetByKey(1002));
+        }
+
+        [Fact]
         public void Roles_FilteredByJoinedUsers_SortedByName()
         {
             var db = PSStatic.GetDatabase(false);
