@@ -48,7 +48,7 @@ namespace DataProviders.Tests
             var oper = db.Opers.CreateEntityRecord();
             oper.Code = 1002;
             oper.Name = "Без степени опасности";
-            Assert.Contains("not-null", Assert.ThrowsAny<Exception>(() => oper.Insert()).Message);
+            Assert.Contains("23502", Assert.ThrowsAny<Exception>(() => oper.Insert()).Message);
             Assert.Null(db.Opers.GetByKey(1002));
         }
 
