@@ -64,7 +64,8 @@ namespace DataProviders.MSSQL
                     // A non-string value on a String field is stored as its ToString() text even
                     // when it is short enough.
                     var l_val = value.ToString();
-                    if (l_val.Length > fd.Length)
+                    // A field of length 0 is a column without a length: nothing is cut.
+                    if (fd.Length > 0 && l_val.Length > fd.Length)
                     {
                         l_val = l_val.Substring(0, fd.Length);
                         value = l_val;

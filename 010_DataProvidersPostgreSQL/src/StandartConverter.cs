@@ -39,8 +39,8 @@ namespace DataProviders.PostgreSQL
 				string strVal = value.ToString();
 				// Strings longer than the field are cut to its length, e.g. 60 chars in a 50-char
 				// field keep the first 50; shorter ones pass through unchanged. A null field skips
-				// this check.
-				if (strVal.Length > fd.Length)
+				// this check, and so does a field of length 0 (a column without a length).
+				if (fd.Length > 0 && strVal.Length > fd.Length)
 				{
 					strVal = strVal.Substring(0, fd.Length);
 					value = strVal;

@@ -4,7 +4,6 @@ using TORDENO.DataModel;
 using PSServerIntrf;
 using SOLLERO;
 using PSSDB;
-using PSSDBDef;
 using PSAPIServer;
 using System.Net;
 
@@ -23,7 +22,7 @@ namespace PSServer3
                 return;
 
             APIHttpAsyncHost api_host = new APIHttpAsyncHost(new APIHttpAsyncHandler(PSStatic.GetDatabase(false)), 10);
-            api_host.Run("http://*:19996/");
+            api_host.Run(PSServerConfig.Current.APIHostPrefix);
         }
     }
 }

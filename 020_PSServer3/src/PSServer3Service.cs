@@ -19,6 +19,7 @@ namespace PSServer3
 		public const string LOG_FILE = "PSServer3.log";
 
 		private PSFilterGraph f_graph;
+		private PSJobDispatcher f_jobs;
 
 		public PSServer3Service()
 		{
@@ -54,11 +55,22 @@ namespace PSServer3
 				throw new PSException(string.Format("В {0} не задан граф фильтров (Graph).", PSServerConfig.Current.ConfigFile));
 			f_graph.LoadGraph();
 			f_graph.Start();
+
+			// The jobs: the HTTP API and those of the job_config table.
+			f_jobs = new PSJobDispatcher();
+			f_jobs.Add(new PSHttpHostJob());
+			f_jobs.LoadJobs(PSStatic.GetDatabase(false));
+			f_jobs.Start();
 			PSStatic.Logger.Log(SERVICE_NAME, "Сервер запущен.", PSObject.LOG_LEVEL_MESSAGE);
 		}
 
 		public void StopServer()
 		{
+			if (f_jobs != null)
+			{
+				f_jobs.Stop();
+				f_jobs = null;
+			}
 			if (f_graph != null)
 			{
 				f_graph.Stop();

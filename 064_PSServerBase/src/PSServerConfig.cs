@@ -44,6 +44,11 @@ namespace PSServerBase
         /// </summary>
         [PSObjectConfigField(false)]
         public PSAbstractGraphBuilder Graph { get; set; }
+        /// <summary>
+        /// Адрес (префикс HttpListener), на котором задача PSHttpHostJob отвечает на запросы HTTP API.
+        /// </summary>
+        [PSObjectConfigField(false)]
+        public string APIHostPrefix { get; set; }
 
         /// <summary>
         /// Значения по-умолчанию остаются для полей, которых нет в файле.
@@ -54,6 +59,7 @@ namespace PSServerBase
             this.TimeCorrectionMode = PSTimeCorrectionMode.NoCorrection;
             this.TimeCorrectionMinPeriodMS = 60000;
             this.TimeCorrectionAccuracyMS = 2000;
+            this.APIHostPrefix = "http://*:19996/";
         }
 
         #region Static Properties
