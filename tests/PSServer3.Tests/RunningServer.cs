@@ -47,11 +47,13 @@ namespace PSServer3.Tests
                 "<PSObject assembly='{0}' type='{1}'><Destination><PSObject assembly='{0}' type='{2}'>" +
                 "<Destination is_null='true' /></PSObject></Destination></PSObject>",
                 tests, typeof(PacketSource).FullName, typeof(ReceiptTransformer).FullName)));
+            JobSetup.Configure(config);
             config.Save(f_config_file);
 
             f_provider = new PGSQLProvider { ConnectionString = connection };
             PSStatic.SetDefaultDataProvider(f_provider);
             PSStatic.GetDatabase(false).CreateDatabase(true);
+            JobSetup.AddJobs(PSStatic.GetDatabase(false));
 
             Service.StartServer();
         }
