@@ -6,7 +6,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
-using System.Xml.Linq;
 using DataProviders.PostgreSQL;
 using PSBase;
 using PSServerBase;
@@ -19,8 +18,9 @@ using Xunit;
 namespace ReportDelivery.Tests
 {
     /// <summary>
-    /// The report delivery job built from its job config as the server builds it, run at its time against the report
-    /// server stand-in and an SMTP receiver on 127.0.0.1, with a database of its own.
+    /// The report delivery job from its job config (063's default as the settings program saves it), run by the server's
+    /// dispatcher or at a given time, against the report server stand-in and an SMTP receiver on 127.0.0.1, with a
+    /// database of its own.
     /// </summary>
     public sealed class ReportDeliveryTests : IDisposable
     {
@@ -91,21 +91,24 @@ namespace ReportDelivery.Tests
         }
 
         /// <summary>
-        /// The job as the server's dispatcher makes it: from the job config's XML (the schema ReportDelivery.xml).
+        /// The job config as the settings program saves it (a copy of 063's default ReportDelivery.xml with its values,
+        /// active), and the job as the server's dispatcher builds it from that.
         /// </summary>
-        PSReportDelivery CreateJob(int smtp_port, bool one_message, string format = "EXCEL")
+        PSReportDelivery CreateJob(int smtp_port, bool one_message, string format = "EXCEL", string time = "06:30:00")
         {
-            var xml = new XElement("PSObject", new XAttribute("assembly", "PSServerBase.dll"), new XAttribute("type", "PSServerBase.PSReportDelivery"),
-                new XElement("JobName", "Рассылка отчетов"),
-                Param(1, "Time", "time", "06:30:00"), Param(2, "SMTP", "string", "127.0.0.1"), Param(3, "Port", "int", smtp_port),
-                Param(4, "Mail", "string", "server@shop.example"), Param(5, "MailLogin", "string", ""), Param(6, "Password", "string", ""),
-                Param(7, "TempDir", "string", f_dir), Param(8, "RExtension", "string", format), Param(9, "IsOneMessage", "bool", one_message));
-            return (PSReportDelivery)PSObject.CreateFromConfig(xml);
-        }
-
-        static XElement Param(int xid, string name, string type, object value)
-        {
-            return new XElement(name, new XAttribute("xid", xid), new XAttribute("name", name), new XAttribute("par_type", type), value);
+            var config = (PSDBJobConfig)f_db.JobConfigs.Select(i => i.Shema == "ReportDelivery.xml" && i.IsDefault == true).Single().CreateCopy();
+            config.ID = Guid.NewGuid();
+            config.IsDefault = false;
+            config.IsActive = true;
+            config.SetConfigProperty("Time", time);
+            config.SetConfigProperty("SMTP", "127.0.0.1");
+            config.SetConfigProperty("Port", smtp_port.ToString());
+            config.SetConfigProperty("Mail", "server@shop.example");
+            config.SetConfigProperty("TempDir", f_dir);
+            config.SetConfigProperty("RExtension", format);
+            config.SetConfigProperty("IsOneMessage", one_message.ToString());
+            config.Insert();
+            return (PSReportDelivery)PSObject.CreateFromConfig(config.XMLSource.Root);
         }
 
         /// <summary>
@@ -156,12 +159,42 @@ namespace ReportDelivery.Tests
         }
 
         /// <summary>
-        /// At its time on a Monday the job renders (as PDF) the daily report for yesterday and the weekly one for the last
-        /// week, and mails each to its addresses; the monthly one is not due. A report missing on the server is a
-        /// bad record: the others still go and the run ends with its error.
+        /// Started by the server's job dispatcher from its job config, at its time the job renders the daily report for
+        /// yesterday in its default format (PDF) and mails it to the report's addresses.
         /// </summary>
         [Fact]
-        public void RendersAndMailsTheDueReportsAtItsTime()
+        public void TheDispatcherRunsItAtItsTime_TheDailyReportIsMailed()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var dispatcher = new PSServer3.PSJobDispatcher();
+            try
+            {
+                var mails = Receive(listener);
+                var job = CreateJob(((IPEndPoint)listener.LocalEndpoint).Port, false, "PDF", DateTime.Now.AddSeconds(2).ToString("HH:mm:ss"));
+                dispatcher.LoadJobs(f_db);
+                dispatcher.Start();
+
+                var daily = WaitFor(mails, m => m.Any(i => i.Contains("RCPT TO:<audit@shop.example>"))).Single(i => i.Contains("RCPT TO:<audit@shop.example>"));
+                Assert.Contains("RCPT TO:<boss@shop.example>", daily);
+                Assert.Contains("MAIL FROM:<server@shop.example>", daily);
+                var file = string.Format("Нарушения[{0:dd.MM.yyyy}].pdf", DateTime.Today.AddDays(-1));
+                Assert.Equal(new[] { file }, Attachments(daily));
+                Assert.StartsWith("%PDF-", File.ReadAllText(Path.Combine(f_dir, file)));
+            }
+            finally
+            {
+                dispatcher.Stop();
+                listener.Stop();
+            }
+        }
+
+        /// <summary>
+        /// On a Monday the weekly report goes too, for the last week; the monthly one is not due. A report missing on
+        /// the server is a bad record: the others still go and the run ends with its error.
+        /// </summary>
+        [Fact]
+        public void OnAMondayTheWeeklyReportToo_AReportMissingOnTheServerIsAnError()
         {
             AddReport("/Nordavo/PSSDB6/Cards", "Карты", "boss@shop.example", true, false);
             var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -169,23 +202,13 @@ namespace ReportDelivery.Tests
             try
             {
                 var mails = Receive(listener);
-                var job = CreateJob(((IPEndPoint)listener.LocalEndpoint).Port, false, "PDF");
-
-                Assert.False(job.Sheduler.CheckInTime(Today.AddHours(6), DateTime.MinValue, DateTime.MinValue));
-                Assert.True(job.Sheduler.CheckInTime(Today.Add(new TimeSpan(6, 30, 20)), DateTime.MinValue, DateTime.MinValue));
-                var ex = Assert.Throws<PSException>(() => job.Run(Today.Add(new TimeSpan(6, 30, 20))));
+                var ex = Assert.Throws<PSException>(() => CreateJob(((IPEndPoint)listener.LocalEndpoint).Port, false).Run(Today.AddHours(7)));
                 Assert.Contains("Карты: Не найден файл 'Cards'", ex.Message);
 
                 var files = Directory.GetFiles(f_dir).Select(Path.GetFileName).OrderBy(i => i).ToArray();
-                Assert.Equal(new[] { "Нарушения за неделю[26.02.2024 - 04.03.2024].pdf", "Нарушения[03.03.2024].pdf" }, files);
-                Assert.StartsWith("%PDF-", File.ReadAllText(Path.Combine(f_dir, files[1])));
-
-                var all = WaitFor(mails, 2);
-                var daily = all.Single(i => i.Contains("RCPT TO:<audit@shop.example>"));
-                Assert.Contains("RCPT TO:<boss@shop.example>", daily);
-                Assert.Contains("MAIL FROM:<server@shop.example>", daily);
-                Assert.Equal(new[] { files[1] }, Attachments(daily));
-                Assert.DoesNotContain(all, i => i.Contains("Cards"));
+                Assert.Equal(new[] { "Нарушения за неделю[26.02.2024 - 04.03.2024].xls", "Нарушения[03.03.2024].xls" }, files);
+                Assert.Contains(new DateTime(2024, 3, 3).ToString(), File.ReadAllText(Path.Combine(f_dir, files[1])));
+                Assert.Equal(2, WaitFor(mails, 2).Count);
             }
             finally { listener.Stop(); }
         }
@@ -232,11 +255,16 @@ namespace ReportDelivery.Tests
 
         static List<string> WaitFor(List<string> mails, int count)
         {
+            return WaitFor(mails, i => i.Count >= count);
+        }
+
+        static List<string> WaitFor(List<string> mails, Func<List<string>, bool> done)
+        {
             var until = DateTime.Now.AddSeconds(10);
             while (DateTime.Now < until)
             {
                 lock (mails)
-                    if (mails.Count >= count)
+                    if (done(mails))
                         return mails.ToList();
                 System.Threading.Thread.Sleep(50);
             }

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Xml.Linq;
 using DataProviders.PostgreSQL;
 using PSBase;
 using PSServerBase;
@@ -14,8 +13,9 @@ using Xunit;
 namespace ViolationScreenshot.Tests
 {
     /// <summary>
-    /// The screenshot job built from its job config as the server builds it, run over violations of a database of its
-    /// own; the cameras are channels of the Macroscop server stand-in read through the Macroscop driver.
+    /// The screenshot job from its job config (063's default as the settings program saves it), run by the server's
+    /// dispatcher or at a given time over violations of a database of its own; the cameras are channels of the
+    /// Macroscop server stand-in read through the Macroscop driver.
     /// </summary>
     public sealed class ScreenshotTests : IDisposable
     {
@@ -106,20 +106,22 @@ namespace ViolationScreenshot.Tests
         }
 
         /// <summary>
-        /// The job as the server's dispatcher makes it: from the job config's XML (the schema PSDBScreenshot.xml).
+        /// The job config as the settings program saves it (a copy of 063's default PSDBScreenshot.xml with its values,
+        /// active), and the job as the server's dispatcher builds it from that.
         /// </summary>
-        PSDBScreenshot CreateJob()
+        PSDBScreenshot CreateJob(string time = "03:00:00")
         {
-            var xml = new XElement("PSObject", new XAttribute("assembly", "PSServerBase.dll"), new XAttribute("type", "PSServerBase.PSDBScreenshot"),
-                new XElement("JobName", "Скриншоты нарушений"),
-                Param(1, "PathSave", "string", f_dir), Param(2, "Time", "time", "03:00:00"),
-                Param(3, "Count", "int", 2), Param(4, "Interval", "int", 3), Param(5, "PreTime", "int", 2));
-            return (PSDBScreenshot)PSObject.CreateFromConfig(xml);
-        }
-
-        static XElement Param(int xid, string name, string type, object value)
-        {
-            return new XElement(name, new XAttribute("xid", xid), new XAttribute("name", name), new XAttribute("par_type", type), value);
+            var config = (PSDBJobConfig)f_db.JobConfigs.Select(i => i.Shema == "PSDBScreenshot.xml" && i.IsDefault == true).Single().CreateCopy();
+            config.ID = Guid.NewGuid();
+            config.IsDefault = false;
+            config.IsActive = true;
+            config.SetConfigProperty("PathSave", f_dir);
+            config.SetConfigProperty("Time", time);
+            config.SetConfigProperty("Count", "2");
+            config.SetConfigProperty("Interval", "3");
+            config.SetConfigProperty("PreTime", "2");
+            config.Insert();
+            return (PSDBScreenshot)PSObject.CreateFromConfig(config.XMLSource.Root);
         }
 
         string Ident(int port)
@@ -128,30 +130,38 @@ namespace ViolationScreenshot.Tests
         }
 
         /// <summary>
-        /// At its time the job saves Count frames of the camera's archive for each violation of the last day whose
-        /// type is marked for screenshots; another run leaves the saved ones alone.
+        /// Started by the server's job dispatcher from its job config, at its time the job saves Count frames of the
+        /// camera's archive for each violation of the last day whose type is marked for screenshots; another run leaves
+        /// the saved ones alone.
         /// </summary>
         [Fact]
-        public void SavesFramesOfTheMarkedViolationsOfTheLastDay()
+        public void TheDispatcherRunsItAtItsTime_FramesOfTheMarkedViolationsAreSaved()
         {
             var cash = AddCash(2, "PSNVDMacroscop.dll", Ident(s_port));
             var violation = AddViolation(cash, f_now.AddMinutes(-10), 1);
             AddViolation(cash, f_now.AddDays(-2), 1);
             AddViolation(cash, f_now.AddMinutes(-5), 2);
-            var job = CreateJob();
-            Assert.True(job.Sheduler.CheckInTime(f_now.Date.AddHours(3), DateTime.MinValue, DateTime.MinValue));
-
-            job.Run(f_now);
-
+            var job = CreateJob(DateTime.Now.AddSeconds(2).ToString("HH:mm:ss"));
+            var dispatcher = new PSServer3.PSJobDispatcher();
+            dispatcher.LoadJobs(f_db);
+            dispatcher.Start();
             var dir = Path.Combine(f_dir, violation.Date.ToString("yyyy-MM-dd"));
-            var files = Directory.GetFiles(f_dir, "*.jpg", SearchOption.AllDirectories).Select(Path.GetFileName).OrderBy(i => i).ToArray();
+            string[] files = new string[0];
+            for (int i = 0; i < 300 && files.Length < 2; i++)
+            {
+                System.Threading.Thread.Sleep(100);
+                if (Directory.Exists(f_dir))
+                    files = Directory.GetFiles(f_dir, "*.jpg", SearchOption.AllDirectories).Select(Path.GetFileName).OrderBy(n => n).ToArray();
+            }
+            dispatcher.Stop();
+
             Assert.Equal(new[] { violation.ID + "_1.jpg", violation.ID + "_2.jpg" }, files);
             foreach (var file in files)
                 using (var image = Image.FromFile(Path.Combine(dir, file)))
                     Assert.Equal(new Size(320, 240), image.Size);
 
             var written = File.GetLastWriteTimeUtc(Path.Combine(dir, files[0]));
-            job.Run(f_now);
+            job.Run(DateTime.Now);
             Assert.Equal(written, File.GetLastWriteTimeUtc(Path.Combine(dir, files[0])));
         }
 
