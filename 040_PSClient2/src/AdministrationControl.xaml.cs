@@ -7,10 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.ComponentModel;
 
-using TORDENO.Base;
-using PS3Intrf = TORDENO.Base.Interface;
-using PS3Tabl  = TORDENO.Base.Table;
-using PS3View  = TORDENO.Base.View;
 
 using TORDENO.DataModel;
 using TORDENO.DataModel.Visualization;
@@ -21,7 +17,6 @@ using LoginService = PSClient2.LoginService;
 using PSSDB;
 using SOLLERO;
 using PSClientBase;
-using PSIntrf3.Views;
 
 
 namespace PSClient2 {
@@ -1077,7 +1072,7 @@ namespace PSClient2 {
       }
 
       if (e.NewValue.Equals(true)) {
-        PSActivityLogger.Log(PSDBActivityActionType.AdministrationControlOpen, MainWindow.ALogName);
+        PSActivityLogger.Log(PSDBActivityActionType.Администрирование, MainWindow.ALogName);
       }
     }
 

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using PSClient2.Reports;
 using PSSDB;
 using LORSAVIO;
 using PSClient2.SpecialTypes;

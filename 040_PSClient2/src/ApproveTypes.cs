@@ -78,18 +78,18 @@ namespace PSClient2
         {
             List<ApproveTypeItem> list = new List<ApproveTypeItem>();
             list.Add(new ApproveTypeItem("Все",
-                    PSSDB.PSDBViolationState.Unread,
-                    PSSDB.PSDBViolationState.Rejected,
+                    PSSDB.PSDBViolationState.NonExamined,
+                    PSSDB.PSDBViolationState.Deflected,
                     PSSDB.PSDBViolationState.Approved));
             list.Add(new ApproveTypeItem("Необработанные",
-                    PSSDB.PSDBViolationState.Unread));
+                    PSSDB.PSDBViolationState.NonExamined));
             list.Add(new ApproveTypeItem("Обработанные",
-                    PSSDB.PSDBViolationState.Rejected,
+                    PSSDB.PSDBViolationState.Deflected,
                     PSSDB.PSDBViolationState.Approved));
             list.Add(new ApproveTypeItem("Подтвержденные",
                     PSSDB.PSDBViolationState.Approved));
             list.Add(new ApproveTypeItem("Отклоненные",
-                    PSSDB.PSDBViolationState.Rejected));
+                    PSSDB.PSDBViolationState.Deflected));
             f_default_item = list[1];
             f_items = list.ToArray();
         }

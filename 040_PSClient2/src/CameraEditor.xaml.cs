@@ -212,7 +212,7 @@ namespace PSClient2
 
         private void test_button_Click(object sender, RoutedEventArgs e)
         {
-            vh.SendVideoTask(f_camera, PSVideoIntrf.PSMediaTask.CreateLive(null));
+            vh.SendVideoTask(f_camera, PSVideoIntrf.PSMediaTask.CreateLive(null), false);
         }
 
         private void userControl_Loaded(object sender, RoutedEventArgs e)

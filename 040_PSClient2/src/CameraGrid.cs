@@ -12,9 +12,7 @@ using PSClientBase;
 using PSClientIntrf;
 using PSSDB;
 using PSVideoIntrf;
-using LANVETRO.PSValidators;
 using Microsoft.Win32;
-using PSD = PSSDB.PSDB;
 using System.Data;
 
 namespace PSClient2
@@ -269,7 +267,7 @@ namespace PSClient2
 								{
 									var value = DateTime.FromBinary(reader.ReadInt64());
 									var st = (PSMediaSourceState)reader.ReadInt32();
-									cc.OpenArchive(value, st != PSMediaSourceState.Pause, false, false);
+									cc.OpenArchive(value, st != PSMediaSourceState.Connected, false, false);
 								}
 								else
 									cc.Mode = mode;

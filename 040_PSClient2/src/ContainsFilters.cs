@@ -5,7 +5,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Windows.Controls;
 using TORDENO.DataModel;
-using TORDENO.DataModel.DataFilters;
+using static TORDENO.DataModel.DataFilters;
 using PSClientBase;
 
 
@@ -154,7 +154,7 @@ namespace PSClient2
             // may be met by different transactions of a document.
             TORDENO.DataModel.ContainsDataFilter cdf = new TORDENO.DataModel.ContainsDataFilter(
                 Database.Transactions.GetFieldDef(i => i.Document),
-                Database.Transactions.CreateDataFilter(i => i.Quantity >= Convert.ToDecimal(v))
+                Database.Transactions.Filter(i => i.Quantity >= Convert.ToDecimal(v))
             );
             return cdf;
         }
@@ -164,7 +164,7 @@ namespace PSClient2
         {
             TORDENO.DataModel.ContainsDataFilter cdf = new TORDENO.DataModel.ContainsDataFilter(
                 Database.Transactions.GetFieldDef(i => i.Document),
-                Database.Transactions.CreateDataFilter(i => i.Quantity <= Convert.ToDecimal(v))
+                Database.Transactions.Filter(i => i.Quantity <= Convert.ToDecimal(v))
             );
             return cdf;
         }
@@ -183,7 +183,7 @@ namespace PSClient2
             // v.
             TORDENO.DataModel.ContainsDataFilter cdf = new TORDENO.DataModel.ContainsDataFilter(
                 Database.Transactions.GetFieldDef(i => i.Document),
-                Database.Transactions.CreateDataFilter(i => i.Total >= Convert.ToDecimal(v))
+                Database.Transactions.Filter(i => i.Total >= Convert.ToDecimal(v))
             );
             return cdf;
         }
@@ -193,7 +193,7 @@ namespace PSClient2
         {
             TORDENO.DataModel.ContainsDataFilter cdf = new TORDENO.DataModel.ContainsDataFilter(
                 Database.Transactions.GetFieldDef(i => i.Document),
-                Database.Transactions.CreateDataFilter(i => i.Total <= Convert.ToDecimal(v))
+                Database.Transactions.Filter(i => i.Total <= Convert.ToDecimal(v))
             );
             return cdf;
         }
@@ -317,7 +317,7 @@ namespace PSClient2
             // least v.
             TORDENO.DataModel.ContainsDataFilter cdf = new TORDENO.DataModel.ContainsDataFilter(
                 Database.Transactions.GetFieldDef(i => i.Document),
-                Database.Transactions.CreateDataFilter(i => i.Discount >= Convert.ToDecimal(v))
+                Database.Transactions.Filter(i => i.Discount >= Convert.ToDecimal(v))
             );
             return cdf;
         }
@@ -327,7 +327,7 @@ namespace PSClient2
         {
             TORDENO.DataModel.ContainsDataFilter cdf = new TORDENO.DataModel.ContainsDataFilter(
                 Database.Transactions.GetFieldDef(i => i.Document),
-                Database.Transactions.CreateDataFilter(i => i.Discount <= Convert.ToDecimal(v))
+                Database.Transactions.Filter(i => i.Discount <= Convert.ToDecimal(v))
             );
             return cdf;
         }

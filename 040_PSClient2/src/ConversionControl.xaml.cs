@@ -7,10 +7,9 @@ using PSDeviceIntrf;
 using PSPeopleCounter;
 
 using TORDENO.DataModel;
-using TORDENO.DataModel.DataFilters;
+using static TORDENO.DataModel.DataFilters;
 
 using PSSDB;
-using PSSDBDef;
 
 using System;
 using System.IO;

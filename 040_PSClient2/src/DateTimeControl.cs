@@ -5,7 +5,6 @@ using Xceed.Wpf.Toolkit;
 
 using PSClientBase;
 using PSSDB;
-using PSSDBDef;
 using PS3Intrf;
 
 namespace PSClient2

@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
 using TORDENO.DataModel;
-using TORDENO.DataModel.DataFilters;
+using static TORDENO.DataModel.DataFilters;
 using System.Windows.Controls;
-using PSSDBDef;
 using PSBase;
 using PSClientBase;
 using System.Windows;

@@ -4,8 +4,6 @@ using System.Windows.Input;
 
 namespace PSClient2
 {
-    public delegate void ControlEvent(object sender, ControlEventType type);
-    public enum ControlEventType { Close, Dublicate };
 
     public partial class FilterContainer : UserControl
     {

@@ -13,7 +13,7 @@ using Xceed.Wpf.Toolkit;
 using PSBase;
 using PSSDB;
 using TORDENO.DataModel;
-using TORDENO.DataModel.DataFilters;
+using static TORDENO.DataModel.DataFilters;
 using Microsoft.Win32;
 using PSClient2.SpecialTypes;
 using LANVETRO;
@@ -21,6 +21,7 @@ using System.Xml.Linq;
 using System.Collections.ObjectModel;
 using SOLLERO;
 using PSClientBase;
+using Table = TORDENO.DataModel.Table;
 
 namespace PSClient2
 {
@@ -267,7 +268,7 @@ namespace PSClient2
                         result.AddAggregate(c.Defination, DMAggregateFunction.Sum, c.Defination.Name + "_sum", c.Defination.FriendlyName + "(Сумма)");
 
                     if (c.ShowAvg)
-                        result.AddAggregate(c.Defination, DMAggregateFunction.Average, c.Defination.Name + "_avg", c.Defination.FriendlyName + "(Среднее)");
+                        result.AddAggregate(c.Defination, DMAggregateFunction.Avg, c.Defination.Name + "_avg", c.Defination.FriendlyName + "(Среднее)");
 
                     if (c.ShowMin)
                         result.AddAggregate(c.Defination, DMAggregateFunction.Min, c.Defination.Name + "_min", c.Defination.FriendlyName + "(Минимум)");
@@ -470,7 +471,7 @@ namespace PSClient2
                                 // End of file leaves the method here. The finally block still
                                 // refreshes the form list.
                                 Record r = reader.Read(); if (r == null) return;
-                                rec = (PSDBRecord)r.UntypedValue;
+                                rec = (PSDBRecord)((BaseEntityRecord)r).UntypedValue;
                             }
 
                             if (rec is PSDBFilterForm)
@@ -502,7 +503,7 @@ namespace PSClient2
                                     // PSDBFilter records following the form belong to it. The
                                     // first record of any other type ends the run and is handled
                                     // by the outer loop.
-                                    rec=(PSDBRecord)r.UntypedValue;
+                                    rec=(PSDBRecord)((BaseEntityRecord)r).UntypedValue;
                                     //формируем группу.
                                     if (rec is PSDBFilter)
                                     {

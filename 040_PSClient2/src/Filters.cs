@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
 using PSClientBase;
-using TORDENO.DataModel.DataFilters;
+using static TORDENO.DataModel.DataFilters;
 using TORDENO.DataModel;
 using PSSDB;
 

@@ -250,7 +250,7 @@ using PSSDB;
             string cashier_code = null;
 
             // Пробуем вычислить последнуюю кассу
-            if (vh.Mode == VideoMode.Live && vh.State != PSMediaSourceState.Cons ||
+            if (vh.Mode == VideoMode.Live && vh.State != PSMediaSourceState.Connected ||
                 vh.Mode == VideoMode.Archive && (!vh.HasTask || !vh.HasFrame))
                 return;
 

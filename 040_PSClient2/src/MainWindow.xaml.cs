@@ -24,7 +24,7 @@ using LORSAVIO;
 using SOLLERO;
 using System.Xml.Linq;
 using System.Windows.Threading;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using System.Windows.Controls.Primitives;
 using System.Windows.Forms;
 using PSVideoIntrf;
@@ -270,7 +270,7 @@ namespace PSClient2
 
             PSActivityLogger.Start();
             var ip = PSClientStatic.ClientIP(PSClientConfig.Current.ServerHost);
-            PSActivityLogger.Log(PSSDB.PSDBActivityActionType.LoginSuccess, ALogName, ip);
+            PSActivityLogger.Log(PSSDB.PSDBActivityActionType.Вход_в_Систему, ALogName, ip);
         }
 
         private void ReloadTabs()
@@ -352,7 +352,7 @@ namespace PSClient2
 
             ObjectProcessor.Unregister(GlobalOnlineSource.Current);
 
-            PSActivityLogger.Log(PSSDB.PSDBActivityActionType.Logout, ALogName);
+            PSActivityLogger.Log(PSSDB.PSDBActivityActionType.Выход_из_Системы, ALogName);
             PSActivityLogger.Stop();
 
             VideoHost.ClearAll();

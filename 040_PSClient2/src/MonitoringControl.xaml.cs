@@ -72,14 +72,14 @@ namespace PSClient2
 					return;
 				}
 
-				if(action == APIActions.orion_status)
+				if(action == APIActions.bolidstatus)
 				{
 					SetBolidConfigStatus(resp.Data);
 					ExpandFirstTreeNodes(tree_orion);
 					orion_status.Visibility = Visibility.Collapsed;
 					return;
 				}
-				if(action == APIActions.servers_info)
+				if(action == APIActions.info)
 				{
 					SetServerInfo(resp.Data);
 					return;
@@ -87,9 +87,9 @@ namespace PSClient2
 
 				// Video and cash responses share the same list shape; only these two actions fall
 				// through to the generic list handling, any other action is ignored.
-				if(action == APIActions.video_status)
+				if(action == APIActions.videostatus)
 					VideoDevices.Clear();
-				else if(action == APIActions.cash_status)
+				else if(action == APIActions.cashstatus)
 					CashDevices.Clear();
 				else
 					return;
@@ -120,17 +120,17 @@ namespace PSClient2
 						}
 					}
 
-					if(action == APIActions.video_status)
+					if(action == APIActions.videostatus)
 						VideoDevices.Add(tree_element);
-					else if(action == APIActions.cash_status)
+					else if(action == APIActions.cashstatus)
 						CashDevices.Add(tree_element);
 				}
 
 				// The wait text is hidden only after every element was added; an exception during
 				// the loop leaves the error text visible instead.
-				if(action == APIActions.video_status)
+				if(action == APIActions.videostatus)
 					video_status.Visibility = Visibility.Collapsed;
-				else if(action == APIActions.cash_status)
+				else if(action == APIActions.cashstatus)
 					cash_status.Visibility = Visibility.Collapsed;
 			}
 			catch(Exception ex)
@@ -148,7 +148,7 @@ namespace PSClient2
 			sp_main_info.Children.Clear();
 			if(!(data is XElement[]))
 			{
-				SetRequestError(APIActions.servers_info, "Формат данных не XML");
+				SetRequestError(APIActions.info, "Формат данных не XML");
 				return;
 			}
 
@@ -272,7 +272,7 @@ namespace PSClient2
 			BolidConfigs.Clear();
 			var response_data = (List<APIBolidConfigStatus>)data;
 			if(response_data.Count == 0)
-				SetRequestError(APIActions.orion_status, "Элементы не найдены");
+				SetRequestError(APIActions.bolidstatus, "Элементы не найдены");
 			else
 			{
 				foreach(var el in response_data)
@@ -328,25 +328,25 @@ namespace PSClient2
 		/// </summary>
 		private void SetRequestError(APIActions action, string error)
 		{
-			if(action == APIActions.video_status)
+			if(action == APIActions.videostatus)
 			{
 				VideoDevices.Clear();
 				video_status.Text = error;
 				video_status.Visibility = Visibility.Visible;
 			}
-			else if(action == APIActions.orion_status)
+			else if(action == APIActions.bolidstatus)
 			{
 				BolidConfigs.Clear();
 				orion_status.Text = error;
 				orion_status.Visibility = Visibility.Visible;
 			}
-			else if(action == APIActions.cash_status)
+			else if(action == APIActions.cashstatus)
 			{
 				CashDevices.Clear();
 				cash_status.Text = error;
 				cash_status.Visibility = Visibility.Visible;
 			}
-			else if(action == APIActions.servers_info)
+			else if(action == APIActions.info)
 			{
 				// The info status text is set but its visibility is left as it was.
 				sp_main_info.Children.Clear();
@@ -440,10 +440,10 @@ namespace PSClient2
 				f_cur_server = server_el;
 				// The four requests complete independently and in any order; each one updates only
 				// its own tab.
-				PSClientStatic.DiagnosticSrvManager.SendRequestAsync(server_el.IP, APIActions.orion_status);
-				PSClientStatic.DiagnosticSrvManager.SendRequestAsync(server_el.IP, APIActions.video_status);
-				PSClientStatic.DiagnosticSrvManager.SendRequestAsync(server_el.IP, APIActions.cash_status);
-				PSClientStatic.DiagnosticSrvManager.SendRequestAsync(server_el.IP, APIActions.servers_info);
+				PSClientStatic.DiagnosticSrvManager.SendRequestAsync(server_el.IP, APIActions.bolidstatus);
+				PSClientStatic.DiagnosticSrvManager.SendRequestAsync(server_el.IP, APIActions.videostatus);
+				PSClientStatic.DiagnosticSrvManager.SendRequestAsync(server_el.IP, APIActions.cashstatus);
+				PSClientStatic.DiagnosticSrvManager.SendRequestAsync(server_el.IP, APIActions.info);
 
 				tb_pos_object.Text = GetPosObjString();
 				tab_status.Visibility = Visibility.Visible;
@@ -498,10 +498,10 @@ namespace PSClient2
 					return;
 
 				SetTabsToWait();
-				PSClientStatic.DiagnosticSrvManager.SendRequestAsync(f_cur_server.Value.IP, APIActions.orion_status);
-				PSClientStatic.DiagnosticSrvManager.SendRequestAsync(f_cur_server.Value.IP, APIActions.video_status);
-				PSClientStatic.DiagnosticSrvManager.SendRequestAsync(f_cur_server.Value.IP, APIActions.cash_status);
-				PSClientStatic.DiagnosticSrvManager.SendRequestAsync(f_cur_server.Value.IP, APIActions.servers_info);
+				PSClientStatic.DiagnosticSrvManager.SendRequestAsync(f_cur_server.Value.IP, APIActions.bolidstatus);
+				PSClientStatic.DiagnosticSrvManager.SendRequestAsync(f_cur_server.Value.IP, APIActions.videostatus);
+				PSClientStatic.DiagnosticSrvManager.SendRequestAsync(f_cur_server.Value.IP, APIActions.cashstatus);
+				PSClientStatic.DiagnosticSrvManager.SendRequestAsync(f_cur_server.Value.IP, APIActions.info);
 			}
 		}
 

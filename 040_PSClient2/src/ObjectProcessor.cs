@@ -24,7 +24,7 @@ namespace PSClient2
                 }
                 catch (System.Exception ex)
                 {
-                    PSBase.PSStatic.Logger.Log("ObjectProcessor", string.Format("{0}:{1}\n{2}", ex.GetType(), ex.Message, ex.StackTrace), PSLOG_MODE.PSLOG_MODE_DRIVER);
+                    PSBase.PSStatic.Logger.Log("ObjectProcessor", string.Format("{0}:{1}\n{2}", ex.GetType(), ex.Message, ex.StackTrace), PSObject.LOG_LEVEL_ERROR);
                 }
             }
         }

@@ -143,10 +143,10 @@ namespace PSClient2
             private String f_p1 = null;
 
             public ViolationProcessor(PSActivityLogger owner)
-                :base(owner, PSDBActivityActionType.VIOLATION_START, 
+                :base(owner, PSDBActivityActionType.Анализ_записи, 
                      new SortedSet<PSDBActivityActionType>() {
-                         PSDBActivityActionType.VIOLATION_UPDATE,
-                         PSDBActivityActionType.VIOLATION_CLOSE
+                         PSDBActivityActionType.Анализ_тревожного_события_с_подтверждением,
+                         PSDBActivityActionType.Анализ_тревожного_события_с_отклонением
                      })
             {
                 this.MarkStart = true;

@@ -10,7 +10,6 @@ using PSDecoding;
 using LORSAVIO;
 using PSSDB;
 using PSDeviceIntrf;
-using PSIUtils;
 using PSClient2;
 
 namespace PSClient2

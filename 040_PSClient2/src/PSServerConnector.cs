@@ -121,7 +121,7 @@ namespace PSClient2
                 }
                 PSClientStatic.ClientContent.Reload();
                 string client = PSClientStatic.ClientIP(PSClientConfig.Current.ServerHost);
-                PSActivityLogger.Log(PSSDB.PSDBActivityActionType.Open, MainWindow.ALogName, client);
+                PSActivityLogger.Log(PSSDB.PSDBActivityActionType.Вход_в_Систему, MainWindow.ALogName, client);
             }
             catch (Exception ex)
             {

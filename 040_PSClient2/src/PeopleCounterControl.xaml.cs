@@ -4,8 +4,6 @@ using PSClientIntrf;
 using PSDeviceIntrf;
 using PSSDB;
 using DorbeNia;
-using Hardcodet.Wpf.TaskbarNotification;
-using Xceed.Wpf.Toolkit.PropertyGrid;
 using System;
 using System.Linq;
 using System.Text;

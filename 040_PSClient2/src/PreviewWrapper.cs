@@ -165,7 +165,7 @@ namespace PSClient2
             {
                 frame.SetProcessed();
                 frame.ReleaseData();
-                if (this.f_source.State != PSMediaSourceState.Active)
+                if (this.f_source.State != PSMediaSourceState.Connected)
                     this.f_source.Disconnect();
             }
         }

@@ -43,7 +43,7 @@ namespace PSClient2
                     if (this.f_cur_record is PSDBTransaction)
                     {
                         this.f_cur_trans = (PSDBTransaction)this.f_cur_record;
-                        if (this.f_cur_trans.OperType == OperType.SaveCashierQueue)
+                        if (this.f_cur_trans.OperType == OperType.СостояниеОчереди)
                         {
                             if (this.wp_load.Visibility == this.Visibility)
                             {

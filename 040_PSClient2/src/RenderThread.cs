@@ -6,12 +6,10 @@ using PSVideoIntrf;
 using System.Windows.Threading;
 using PS3Intrf;
 using System.Diagnostics;
-using UtilityMisc;
 using System.Runtime.InteropServices;
 using System.Drawing;
 using System.Windows;
 using PSDecoding;
-using PSIUtils;
 
 namespace PSClient2
 {
@@ -336,7 +334,7 @@ namespace PSClient2
 
         private void ShowError(Exception e)
         {
-            Trace.WriteLine("RenderThread: {0}: {1}".Frmt(e.GetType(), e.Message));
+            Trace.WriteLine(string.Format("RenderThread: {0}: {1}", e.GetType(), e.Message));
             // Surfaces of 50 by 15 or less are too small for the message, so the error is only
             // traced.
             if (f_draw != null && f_draw.Width > 50 && f_draw.Height > 15)

@@ -1,4 +1,3 @@
-using Hardcodet.Wpf.TaskbarNotification;
 
 using Microsoft.Reporting.WinForms;
 
@@ -12,9 +11,7 @@ using PSClientBase;
 
 using PSClientIntrf;
 
-using PSEmail;
 
-using PSIUtils;
 
 using PSReport;
 
@@ -248,7 +245,7 @@ namespace PSClient2
                         if (!ActiveReport.SpecialParamsControlBeforeGenerate(f_special_control)) return;
                     }
 
-                    PSActivityLogger.Log(PSDBActivityActionType.Start, ALogName, ActiveReport.Name);
+                    PSActivityLogger.Log(PSDBActivityActionType.Построение_отчета, ALogName, ActiveReport.Name);
 
                     ActiveReport.Show(Window.GetWindow(this), true);
                 }
@@ -285,7 +282,7 @@ namespace PSClient2
         {
             if (e.NewValue.Equals(true))
             {
-                PSActivityLogger.Log(PSDBActivityActionType.Open, MainWindow.ALogName);
+                PSActivityLogger.Log(PSDBActivityActionType.Работа_с_отчетами, MainWindow.ALogName);
             }
         }
 

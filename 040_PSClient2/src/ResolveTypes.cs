@@ -72,9 +72,9 @@ namespace PSClient2
         {
             List<ResolveTypeItem> list = new List<ResolveTypeItem>();
             list.Add(new ResolveTypeItem("Не разрешено",
-                    PSSDB.PSDBViolationResolve.None));
+                    PSSDB.PSDBViolationResolve.NonResolved));
             list.Add(new ResolveTypeItem("Разрешено",
-                    PSSDB.PSDBViolationResolve.Allowed));
+                    PSSDB.PSDBViolationResolve.Resolved));
             f_default_item = list[0];
             f_items = list.ToArray();
         }

@@ -12,7 +12,6 @@ using TORDENO.DataModel.Visualization;
 using PSSDB;
 using PSClientBase;
 using PSVideoIntrf;
-using PSIUtils;
 using PSClientIntrf;
 using LANVETRO;
 using Microsoft.Reporting.WinForms;
@@ -268,9 +267,9 @@ namespace PSClient2
             if (e.NewValue.Equals(true))
             {
                 if (this.Mode == SeachMode.Search)
-                    PSActivityLogger.Log(PSDBActivityActionType.SEARCH, MainWindow.ALogName);
+                    PSActivityLogger.Log(PSDBActivityActionType.Поисковые_операции, MainWindow.ALogName);
                 else
-                    PSActivityLogger.Log(PSDBActivityActionType.STAT_REPORT, MainWindow.ALogName);
+                    PSActivityLogger.Log(PSDBActivityActionType.Работа_со_статистической_информацией, MainWindow.ALogName);
             }
         }
 

@@ -5,10 +5,9 @@ using System.Windows.Controls;
 using System.Windows.Media.Effects;
 using System.Linq;
 using TORDENO.DataModel;
-using TORDENO.DataModel.DataFilters;
+using static TORDENO.DataModel.DataFilters;
 using TORDENO.DataModel.Visualization;
 using PSSDB;
-using PSIUtils;
 using PS3Intrf;
 using PSClient2.SpecialTypes;
 using PSClientBase;
@@ -108,7 +107,7 @@ namespace PSClient2
                 // database.
                 var db = (PSSDB.SELRABEXDatabase)table.Database;
                 detail_table = db.Transactions;
-                ref_field = db.Transactions.GetFieldDef<PSDBTransaction>(i => i.Document);
+                ref_field = db.Transactions.GetFieldDef(i => i.Document);
                 return true;
             }
             detail_table = null;
@@ -151,7 +150,7 @@ namespace PSClient2
                 if (master_grid.SelectedRecord is PSDBDocument)
                 {
                     PSDBDocument docrecord = (PSDBDocument)master_grid.SelectedRecord;
-                    var doc_no_field = ((PSSDB.SELRABEXDatabase)f_detail_table.Database).Transactions.GetFieldDef<PSDBTransaction>(i => i.CashNo);
+                    var doc_no_field = ((PSSDB.SELRABEXDatabase)f_detail_table.Database).Transactions.GetFieldDef(i => i.CashNo);
                     parameters.Add(new Equals(doc_no_field.CreateIdent(), docrecord.CashNo));
                 }
                 // Default sort order of the detail table is appended after the filters.
@@ -172,7 +171,7 @@ namespace PSClient2
                 video.Clear();
                 // The video row shows unless the user setting says archives are never opened; the
                 // splitter follows the same visibility.
-                VideoRowHeight.IsVisible = PSClientStatic.DBParamManager.VideoRecordOpenAction != WatchArchiveAction.DontOpen;
+                VideoRowHeight.IsVisible = PSClientStatic.DBParamManager.VideoRecordOpenAction != PSDBRecordOpenAction.None;
                 detail_splitter.Visibility = VideoRowHeight.IsVisible ? Visibility.Visible : Visibility.Collapsed;
 
                 video.UCParentType = CameraControlParent.Finder;

@@ -1,6 +1,6 @@
 using SELRABEX;
 using TORDENO.DataModel;
-using TORDENO.DataModel.DataFilters;
+using static TORDENO.DataModel.DataFilters;
 using PSClientBase;
 using PSSDB;
 using LANVETRO;
@@ -130,7 +130,7 @@ namespace PSClient2
             new_ticket.Date = DateTime.Now;
             new_ticket.ServerID = PSClientStatic.Database.ActivePOSObject.ID;
             new_ticket.ServerName = PSClientStatic.Database.ActivePOSObject.Name;
-            new_ticket.TicketTypeNum = (int)TicketType.ManualTicket;
+            new_ticket.TicketTypeNum = (int)TicketType.Manual;
 
             // ElementCode is taken from the record's ID before SetExternalID is called.
             new_ticket.ElementCode = new_ticket.ID.ToString();

@@ -33,7 +33,7 @@ namespace PSClient2
                 {
                     // Clear drops the grid, the online source and any pending archive load before
                     // the control switches to the other display.
-                    if (f_mode != VideoMode.Unknown)
+                    if (f_mode != VideoMode.None)
                         Clear();
 
                     f_mode = value;
@@ -47,7 +47,7 @@ namespace PSClient2
                             if (f_camera != null)
                                 InitArchive();
                             break;
-                        case VideoMode.Unknown:
+                        case VideoMode.None:
                             break;
                         default:
                             throw new InvalidOperationException("InvalidMode");

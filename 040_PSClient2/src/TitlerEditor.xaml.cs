@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using Microsoft.Win32;
 using PS3Intrf;
 using PSClientBase;
-using PSIUtils;
 using PSSDB;
 using LANVETRO;
 using PSRecord = PSSDB.PSDBRecord;

@@ -47,7 +47,7 @@ namespace PSClient2
                     // Lists fields shown at entity level or above that have a friendly name,
                     // sorted by that name, one "Name=value" per line; the trailing newline is
                     // trimmed.
-                    foreach (var v in (Record as PSDBRecord).Wrapper.Defination.Columns.OrderedList.Where(i => i.VisualizationLevel >= VisualizationLevel.Entity && !string.IsNullOrWhiteSpace(i.FriendlyName)).OrderBy(i => i.FriendlyName))
+                    foreach (var v in (Record as PSDBRecord).Defination.Columns.OrderedList.Where(i => i.VisualizationLevel >= DMVisualizationLevel.Standart && !string.IsNullOrWhiteSpace(i.FriendlyName)).OrderBy(i => i.FriendlyName))
                     {
                         object obj = v.Property.GetValue(Record);
                         if (!IsEmptyValue(obj))

@@ -8,19 +8,11 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.ComponentModel;
 using System.Windows.Media;
-using Xceed.Wpf.Toolkit.PropertyGrid.Editors;
-using PSCameraGridIntrf;
 using PSSDB;
-using PS3.Base;
-using TORDENO.Media;
-using PSClient2.Components;
-using PSActivityLog;
-using PSSlideShowIntrf;
 using PSClient2.SpecialTypes;
 using PSVideoIntrf;
 using TORDENO.DataModel;
 using System.IO;
-using PSDatabase;
 using PSClientBase;
 
 namespace PSClient2
@@ -463,7 +455,7 @@ namespace PSClient2
                 return;
             if ((bool)e.NewValue)
             {
-                PSActivityLogger.Log(PSDBActivityActionType.EnterModule, MainWindow.ALogName);
+                PSActivityLogger.Log(PSDBActivityActionType.Работа_с_оперативной_информацией, MainWindow.ALogName);
             }
         }
 

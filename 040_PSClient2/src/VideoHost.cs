@@ -58,7 +58,7 @@ namespace PSClient2
         public VideoHost()
         {
             InitializeComponent();
-            vh_slider.Buttons = DorbeNia.GalneNorButtons.SetPosition | DorbeNia.GalneNorButtons.Backward | DorbeNia.GalneNorButtons.Export;
+            vh_slider.Buttons = DorbeNia.GalneNorButtons.PlayPause | DorbeNia.GalneNorButtons.AVI;
             ConnectSliderEvents();
         }
 
@@ -186,8 +186,8 @@ namespace PSClient2
 
                 // An archive stream that was not playing at unload time is restored as paused, so
                 // reloading shows a still frame instead of resuming playback.
-                if (Mode == VideoMode.Archive && f_state != PSMediaSourceState.Running)
-                    f_task.Type = PSMediaTaskType.Pause;
+                if (Mode == VideoMode.Archive && f_state != PSMediaSourceState.Connected)
+                    f_task.Type = PSMediaTaskType.Snapshot;
             }
 
             renderer.Child = null;
@@ -265,11 +265,11 @@ namespace PSClient2
                 StartArchPosition = task.Position;
                 // Live and playing archive continue as they were; an archive that was paused or
                 // stopped is taken over paused at the same position.
-                if (f_state == PSMediaSourceState.Running || vh.Mode == VideoMode.Live)
+                if (f_state == PSMediaSourceState.Connected || vh.Mode == VideoMode.Live)
                     SendVideoTask(vh.f_camera, task, false);
                 else
                 {
-                    task.Type = PSMediaTaskType.Pause;
+                    task.Type = PSMediaTaskType.Snapshot;
                     SendVideoTask(vh.f_camera, task, false);
                 }
             }
@@ -498,7 +498,7 @@ namespace PSClient2
         {
             switch (args.NewState)
             {
-                case PSMediaSourceState.Running:
+                case PSMediaSourceState.Connected:
                     CloseReconnectTimer();
                     ShowVideo();
                     break;
@@ -506,7 +506,7 @@ namespace PSClient2
                     CloseReconnectTimer();
                     // The "connecting" message is not shown on a first connect from Closed; there
                     // the previous error message stays until video runs.
-                    if (args.OldState != PSMediaSourceState.Closed)
+                    if (args.OldState != PSMediaSourceState.Error)
                         SetMessage("Соединение...");
                     break;
                 case PSMediaSourceState.Disconnected:
@@ -514,7 +514,7 @@ namespace PSClient2
                     break;
                 // Every Closed state shows the source error and schedules a retry of the current
                 // task; Running, Connecting and Disconnected cancel any pending retry.
-                case PSMediaSourceState.Closed:
+                case PSMediaSourceState.Error:
                     ShowError();
                     StartReconnectTimer(f_task);
                     break;
@@ -695,7 +695,7 @@ namespace PSClient2
             // A Pause task only needs one frame: once it is shown the source is disconnected so it
             // stops streaming. This runs before the render-thread check so even stale pause
             // sources are shut down.
-            if (args.Task.Type == PSMediaTaskType.Pause)
+            if (args.Task.Type == PSMediaTaskType.Snapshot)
             {
                 if (args.Source == f_source)
                 {
@@ -894,10 +894,10 @@ namespace PSClient2
                 // resuming play only if the stream was running before the seek.
                 f_task = PSMediaTask.CreateArchive(f_source, args.Position, f_task.Speed, false, false, false, default(TimeSpan));
                 f_task.ServerTimeZone = MainWindow.Current.SrvTimeZone;
-                if (f_state == PSMediaSourceState.Running)
-                    f_task.Type = PSMediaTaskType.Play;
+                if (f_state == PSMediaSourceState.Connected)
+                    f_task.Type = PSMediaTaskType.Archive;
                 else
-                    f_task.Type = PSMediaTaskType.Pause;
+                    f_task.Type = PSMediaTaskType.Snapshot;
                 f_render_thread.ClearDecoder();
                 f_source.SendTask(f_task);
             }
@@ -908,7 +908,7 @@ namespace PSClient2
         /// </summary>
         private void f_slider_ActionChanged(object Sender, DorbeNia.GalneNorActionArgs args)
         {
-            if (args.Action == DorbeNia.GalneNorControlAction.Preview)
+            if (args.Action == DorbeNia.GalneNorControlAction.PreTimePos)
             {
                 if (f_channel != null && vh_slider.SliderPreviewVisible)
                 {
@@ -936,7 +936,7 @@ namespace PSClient2
                 // While playing, a speed change to the same speed and any other action except Stop
                 // do nothing; Stop disconnects. A different speed falls through to restart
                 // playback.
-                if (f_state == PSMediaSourceState.Running)
+                if (f_state == PSMediaSourceState.Connected)
                 {
                     if (args.Action == DorbeNia.GalneNorControlAction.Speed)
                     {
@@ -946,7 +946,7 @@ namespace PSClient2
                     }
                     else
                     {
-                        if (args.Action == DorbeNia.GalneNorControlAction.Stop)
+                        if (args.Action == DorbeNia.GalneNorControlAction.PlayPause)
                             f_source.Disconnect();
                         return;
                     }
@@ -960,7 +960,7 @@ namespace PSClient2
                 // Restarts playback from the last shown frame with the requested speed on a fresh
                 // source; the decoder is cleared so no old frames mix in.
                 f_source.Disconnect();
-                f_task.Type = PSMediaTaskType.Play;
+                f_task.Type = PSMediaTaskType.Archive;
                 f_task.Position = this.Position;
                 f_task.Speed = (Single)args.Speed;
                 if (f_render_thread != null)
@@ -1018,10 +1018,10 @@ namespace PSClient2
                     {
                         if (f_source != null && f_task != null && Mode == VideoMode.Archive)
                         {
-                            if (f_source.State != PSMediaSourceState.Running)
+                            if (f_source.State != PSMediaSourceState.Connected)
                             {
                                 f_source.Disconnect();
-                                f_task.Type = PSMediaTaskType.Play;
+                                f_task.Type = PSMediaTaskType.Archive;
                                 if (f_render_thread != null)
                                     f_render_thread.ClearDecoder();
                                 RecreateSource();
@@ -1174,7 +1174,7 @@ namespace PSClient2
                     RecreateSource();
                     f_task = PSMediaTask.CreateArchive(f_source, item.Date, f_task.Speed, false, false, false, default(TimeSpan));
                     f_task.ServerTimeZone = MainWindow.Current.SrvTimeZone;
-                    f_task.Type = PSMediaTaskType.Pause;
+                    f_task.Type = PSMediaTaskType.Snapshot;
                     // The titler entry's date becomes the new start and is shown paused on a fresh
                     // source.
                     f_render_thread.ClearDecoder();

@@ -7,7 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using TORDENO.DataModel;
-using TORDENO.DataModel.DataFilters;
+using static TORDENO.DataModel.DataFilters;
 using TORDENO.DataModel.Visualization;
 using PSClient2.SpecialTypes;
 using PSBase;
@@ -476,7 +476,7 @@ namespace PSClient2
             violation.User.TypedKey = PSClientStatic.User.ID;
             violation.Update();
             //ActivityLog
-            PSActivityLogger.Log(PSDBActivityActionType.ConfirmViolation, ALogName, violation.ID, violation.ViolationType.TypedKey, null);
+            PSActivityLogger.Log(PSDBActivityActionType.Анализ_тревожного_события_с_подтверждением, ALogName, violation.ID, violation.ViolationType.TypedKey, null);
 
             // After the change the next record is selected, so reviewing moves down the list.
             Refresh(violation_grid.NextRecord);
@@ -493,7 +493,7 @@ namespace PSClient2
             violation.User.TypedKey = PSClientStatic.User.ID;
             violation.Update();
             //ActivityLog
-            PSActivityLogger.Log(PSDBActivityActionType.RejectViolation, ALogName, violation.ID, violation.ViolationType.TypedKey, null);
+            PSActivityLogger.Log(PSDBActivityActionType.Анализ_тревожного_события_с_отклонением, ALogName, violation.ID, violation.ViolationType.TypedKey, null);
 
             Refresh(violation_grid.NextRecord);
         }
@@ -562,7 +562,7 @@ namespace PSClient2
                 // transaction or neighbour receipt.
                 camera.CurrentEvent       = violation;
                 video.Camera              = camera;
-                VideoRowHeight.IsVisible  = PSClientStatic.DBParamManager.VideoRecordOpenAction != VideoRecordOpenActions.None;
+                VideoRowHeight.IsVisible  = PSClientStatic.DBParamManager.VideoRecordOpenAction != PSDBRecordOpenAction.None;
                 trans_splitter.Visibility = VideoRowHeight.IsVisible ? Visibility.Visible : Visibility.Collapsed;
                 // Playback starts VideoAdvance milliseconds before the event time, so the lead-up
                 // is visible.
@@ -768,7 +768,7 @@ namespace PSClient2
         void userControl_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             if(e.NewValue.Equals(true))
-                PSActivityLogger.Log(PSDBActivityActionType.ViewViolations, MainWindow.ALogName);
+                PSActivityLogger.Log(PSDBActivityActionType.Работа_с_журналом_тревожных_событий, MainWindow.ALogName);
         }
 
         void video_CheckChanged(object sender, CheckMode e)

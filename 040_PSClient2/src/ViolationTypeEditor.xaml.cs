@@ -1,4 +1,3 @@
-using DataModel.Visualization;
 using PS3Intrf;
 using PSBase;
 using PSClientBase;
@@ -167,28 +166,28 @@ namespace PSClient2
             IPSValueControl result;
             switch (cga.ControlType)
             {
-                case PSControlType.Reference:
+                case PSControlType.ReferenceCombo:
                     result = new ReferenceCombo();
                     break;
                 case PSControlType.TimeSpan:
                     result = new TimeSpanControl();
                     break;
-                case PSControlType.Decimal:
+                case PSControlType.DecimalBox:
                     result = new DecimalControl();
                     break;
-                case PSControlType.Integer:
+                case PSControlType.IntegerBox:
                     result = new IntegerControl();
                     break;
                 case PSControlType.CheckBox:
                     result = new CheckBoxControl();
                     break;
-                case PSControlType.File:
+                case PSControlType.FileSelector:
                     result = new FileDialogControl();
                     break;
                 case PSControlType.Combo:
                     result = new Combo(cga.Parameters);
                     break;
-                case PSControlType.Text:
+                case PSControlType.TextBox:
                     result = new TextBoxControl();
                     break;
                 default:

@@ -704,5 +704,14 @@ namespace PSSDB
 		Quantize = 90015,
 
 		#endregion
+
+		#region Операции титра клиента (040) без кода
+		// The client's archive titler draws a line over online and offline-online transactions; no
+		// driver of the product marks a transaction so, hence codes of their own that nothing sends.
+
+		OperTypeOnline = 90101,
+		OperTypeOfflineOnline = 90102,
+
+		#endregion
 	}
 }

@@ -32,6 +32,13 @@ namespace PSSDB
         [DMColumn(visualization_level: DMVisualizationLevel.Standart)]
         public string MessageFormat { get; set; }
 
+        /// <summary>
+        /// Скрытая операция: не предлагается в выборе операций (фильтры клиента).
+        /// </summary>
+        [DMDataField("is_hidden", "Скрытая")]
+        [DMColumn(visualization_level: DMVisualizationLevel.Standart)]
+        public bool IsHidden { get; set; }
+
         [DMDataField("is_hidden_titler", "Скрыть в титрах")]
         [DMColumn(visualization_level: DMVisualizationLevel.Standart)]
         public bool IsHiddenTitler { get; set; }

@@ -53,6 +53,13 @@ namespace PSSDB
         [DMColumn(visualization_level: DMVisualizationLevel.Administration)]
         public int Bottom { get; set; }
 
+        /// <summary>
+        /// Доля ширины окна камеры (из 100), отводимая боковому титру (клиент 040: VideoHost, TitlerEditor).
+        /// </summary>
+        [DMDataField("width", "Ширина, %")]
+        [DMColumn(visualization_level: DMVisualizationLevel.Standart)]
+        public int Width { get; set; }
+
         public double FontSize
         {
             get { return (double)_FontSize; }
@@ -80,6 +87,7 @@ namespace PSSDB
             Color = Colors.Black;
             Right = 100;
             Bottom = 100;
+            Width = 33;
         }
 
         public override string ToString()

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using PSClientIntrf;
-using TORDENO.DataModel.Filters;
 using PSSDB;
 using LANVETRO;
 

@@ -21,7 +21,7 @@ namespace PSClient2.DiagnosticTree
             get
             {
                 string icon = "";
-                if (StateType == StateType.Error)
+                if (StateType == StateType.Crash)
                     icon = @"Icons/error.ico";
                 else if (StateType == StateType.Repair)
                     icon = @"Icons/repair.png";
@@ -40,7 +40,7 @@ namespace PSClient2.DiagnosticTree
                 string icon = "";
                 if(Elements.Count > 0)
                 {
-                    if(Elements.Any(x => x.StateType != StateType.Valid))
+                    if(Elements.Any(x => x.StateType != StateType.Normal))
                     {
                         icon = @"Icons/alarm.ico";
                     }
@@ -58,9 +58,9 @@ namespace PSClient2.DiagnosticTree
             get
             {
                 string str_type = "";
-                if (StateType == StateType.Valid)
+                if (StateType == StateType.Normal)
                     str_type = "Работает";
-                else if (StateType == StateType.Error)
+                else if (StateType == StateType.Crash)
                     str_type = "Не работает";
                 else if (StateType == StateType.Repair)
                     str_type = "Создана заявка на ремонт";

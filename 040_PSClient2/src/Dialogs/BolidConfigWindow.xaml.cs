@@ -66,7 +66,7 @@ namespace PSClient2.Dialogs
             grid_edit.DataContext = b_config.Clone();
             grid_configs.IsEnabled = false;
             sp_dev_types.Children.OfType<RadioButton>().First(i => i.Tag.ToString() == b_config.DeviceType.ToString()).IsChecked = true;
-            if (b_config.DeviceType == (int)BolidDeviceType.RIP12)
+            if (b_config.DeviceType == (int)BolidDeviceType.PowerSupply)
                 tb_rip12_name.Text = b_config.ExtraInfo;
 
         }
@@ -106,7 +106,7 @@ namespace PSClient2.Dialogs
                     i => i.IsChecked == true).Tag.ToString());
 
                 BolidElement[] bolidElements = null;
-                if (b_config == BolidDeviceType.RIP12)
+                if (b_config == BolidDeviceType.PowerSupply)
                 {
                     String rip12Name = tb_rip12_name.Text;
                     if (string.IsNullOrEmpty(rip12Name))
@@ -116,12 +116,12 @@ namespace PSClient2.Dialogs
                         ID = 1,
                         ModbusID = 247,
                         Name = rip12Name,
-                        ElType = BolidElementType.Unit,
+                        ElType = BolidElementType.Device,
                         IsMain = true
                     };
                     bolidElements = new BolidElement[] { rip12 };
                 }
-                else if (b_config == BolidDeviceType.C2000)
+                else if (b_config == BolidDeviceType.S2000PP)
                 {
                     bool hasConfig = !string.IsNullOrEmpty(tb_file_config.Text);
                     bool hasCnu = !string.IsNullOrEmpty(tb_file_cnu.Text);
@@ -155,7 +155,7 @@ namespace PSClient2.Dialogs
                 }
                 var db_conf_rec = (PSDBBolidConfig)grid_edit.DataContext;
                 db_conf_rec.DeviceType = (int)b_config;
-                if (b_config == BolidDeviceType.RIP12)
+                if (b_config == BolidDeviceType.PowerSupply)
                 {
                     db_conf_rec.ExtraInfo = tb_rip12_name.Text;
                 }
@@ -172,10 +172,10 @@ namespace PSClient2.Dialogs
                         db_bolid_rec.OwnerCode = bolidElem.OwnerID;
                         db_bolid_rec.ModbusID = bolidElem.ModbusID;
                         db_bolid_rec.Config.TypedKey = db_conf_rec.ID;
-                        if (bolidElem.ElType == BolidElementType.Unit)
-                            db_bolid_rec.Type = ElementType.BolidUnit;
+                        if (bolidElem.ElType == BolidElementType.Device)
+                            db_bolid_rec.Type = ElementType.BolidDevice;
                         else
-                            db_bolid_rec.Type = ElementType.BolidZone;
+                            db_bolid_rec.Type = ElementType.BolidElement;
                         db_bolid_rec.IsMain = bolidElem.IsMain;
                         db_bolid_rec.Insert();
                     }
@@ -231,7 +231,7 @@ namespace PSClient2.Dialogs
         private void RadioButton_Checked(object sender, RoutedEventArgs e)
         {
             var type = int.Parse((sender as RadioButton).Tag.ToString());
-            if (type == (int)BolidDeviceType.RIP12)
+            if (type == (int)BolidDeviceType.PowerSupply)
             {
                 var currDbConf = grid_edit.DataContext as PSDBBolidConfig;
                 var extraInfo = currDbConf.ExtraInfo;

@@ -10,11 +10,8 @@ using System.Collections;
 using System.Data.SqlClient;
 using System.Globalization;
 using TORDENO.DataModel;
-using TORDENO.DataModel.Core;
-using TORDENO.DataModel.Filters;
 using TORDENO.DataModel.Visualization;
 using PSSDB;
-using PSIntrf3;
 using PSClientBase;
 
 namespace PSClient2.Dialogs

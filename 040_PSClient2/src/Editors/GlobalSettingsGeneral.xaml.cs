@@ -11,7 +11,7 @@ using SELRABEX;
 using PSSDB;
 using LANVETRO;
 using UpdateLibrary;
-using UpdateLibrary.Enums;
+using static UpdateLibrary.Enums;
 
 namespace PSClient2.Editors
 {
@@ -67,7 +67,7 @@ namespace PSClient2.Editors
             // Logs only when the cash work count differs from the value last seen in
             // ChangedHandler.
             if (f_cashes_work != f_manager.CashWorkCount)
-                PSActivityLogger.Log(PSDBActivityActionType.DBParamChanged, "Администрирование", f_cashes_work, f_manager.CashWorkCount);
+                PSActivityLogger.Log(PSDBActivityActionType.Изменен_параметр_Действующие_кассы, "Администрирование", f_cashes_work, f_manager.CashWorkCount);
 
         }
 
@@ -161,10 +161,10 @@ namespace PSClient2.Editors
 
                 // The argument order is instant flag, from-dir flag, quoted folder path, version
                 // flag, version; the path is quoted so folders with spaces stay one argument.
-                string arguments = EnumUtils.GetDescription(UpdateArgs.Instant);
-                arguments += " " + EnumUtils.GetDescription(UpdateArgs.FromDir); // from dir
+                string arguments = EnumUtils.GetDescription(UpdateArgs.StartUpdate);
+                arguments += " " + EnumUtils.GetDescription(UpdateArgs.UpdatePath); // from dir
                 arguments += " \"" + remote_dir + "\""; //dir path
-                arguments += " " + EnumUtils.GetDescription(UpdateArgs.Version); // update version
+                arguments += " " + EnumUtils.GetDescription(UpdateArgs.UpdateVersion); // update version
                 arguments += " " + version;
 
                 var fileName = Settings.GetUpdateUtilityFileName();

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using PS3Intrf;
 using PSClientBase;
-using PSStar.ClientUtils;
 using PSSDB;
 
 namespace PSClient2.Editors

@@ -158,7 +158,7 @@ namespace PSClient2.Editors
             PSClientBase.PSDiagnosticSrvManager dsrvmanager = new PSClientBase.PSDiagnosticSrvManager();
             // Uses a new manager of its own rather than the shared one, with a timeout argument of
             // 10.
-            var resp = dsrvmanager.SendRequest(tb_ip.Text, APIResponseParser.APIActions.ObjectInfo, null, 10);
+            var resp = dsrvmanager.SendRequest(tb_ip.Text, APIResponseParser.APIActions.objinfo, null, 10);
             if (!string.IsNullOrEmpty(resp.Error))
             {
                 LANVETRO.MyMsgBox.Show(resp.Error, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -198,7 +198,7 @@ namespace PSClient2.Editors
                 if (!ConfirmDeleteTreeItem(element.RegName)) return;
                 ips.AddRange(element.Servers.Select<DiagnosticServer, string>(x => x.IP));
             }
-            else if((item as DiagnosticServer) != null)
+            else if(item is DiagnosticServer)
             {
                 DiagnosticServer obj = (DiagnosticServer)item;
                 ips.Add(obj.IP);
@@ -220,8 +220,8 @@ namespace PSClient2.Editors
         {
             // Only server leaves open the editor; a double click on a division or region node does
             // nothing.
-            var item = tree.SelectedItem as DiagnosticServer;
-            if (item != null)
+            var item = tree.SelectedItem is DiagnosticServer ? (DiagnosticServer)tree.SelectedItem : default(DiagnosticServer);
+            if (tree.SelectedItem is DiagnosticServer)
             {
                 // The IP box has no binding, so it is filled by hand, while the other fields take
                 // their values from the DataContext.

@@ -1,5 +1,4 @@
-using PSIUtils.Logs;
-using SELRABEX.SendersClass;
+using static SELRABEX.SendersClass;
 using PSSDB;
 using System;
 using System.Linq;

@@ -1,6 +1,5 @@
 using PS3Intrf;
 using PSClientBase;
-using TORDENO.Description;
 using TORDENO.DataModel;
 using PSSDB;
 using LORSAVIO;

@@ -1,4 +1,3 @@
-using Hardcodet.Wpf.TaskbarNotification;
 
 using PS3Intrf;
 
@@ -6,13 +5,10 @@ using PSBase;
 
 using PSClientBase;
 
-using PSEmail;
 
-using PSIUtils;
 
 using PSSDB;
 
-using PSWPF;
 
 using LANVETRO;
 

@@ -7,14 +7,10 @@ using PSSDB;
 using PS3Intrf;
 using PSClientBase;
 using LORSAVIO;
-using PSClient2.ServerService;
 using System.ServiceModel;
-using PSClient2.WarningsWebService;
-using PSClientIntrf.Description;
 using System.ServiceModel.Description;
 using System.ServiceModel.Channels;
 using LANVETRO;
-using PSServiceIntrf.ServerOper;
 using System.Net.Configuration;
 
 namespace PSClient2.Editors

@@ -2,8 +2,6 @@ using PS3Intrf;
 using PSClient2.Dialogs;
 using PSClient2.LoginService;
 using PSClientBase;
-using TORDENO.Description;
-using TORDENO.Utils;
 using TORDENO.DataModel;
 using SOLLERO;
 using PSSDB;

@@ -1,6 +1,5 @@
 using PS3Intrf;
 using PSClientBase;
-using TORDENO.Database;
 using TORDENO.DataModel;
 using SOLLERO;
 using PSSDB;
