@@ -37,8 +37,6 @@ namespace PSClient2
                 {
                     case "0": f_current_ctrl = new QueueControl(); break;
                     case "1": f_current_ctrl = new QueueControlSearch(); break;
-                    // No tree item carries tag "2", so this view is never reached from the tree as
-                    // declared.
                     case "2": f_current_ctrl = new PeopleCounterControl(); break;
                     case "3": f_current_ctrl = new StaffControl(); break;
                     case "4": f_current_ctrl = new StaffGraphControl(); break;

@@ -170,6 +170,16 @@ namespace PSClient2
             }
         }
 
+        /// <summary>
+        /// The size and order of a layout (its row details) are saved as soon as they change.
+        /// </summary>
+        private void layout_param_Changed(object sender, EventArgs e)
+        {
+            var layout = ((FrameworkElement)sender).DataContext as PSDBLayout;
+            if (layout != null)
+                layout.InsertOrUpdate();
+        }
+
         private void layouts_RowEditEnding(object sender, DataGridRowEditEndingEventArgs e)
         {
             PSDBLayout layout = (PSDBLayout)e.Row.Item;

@@ -285,6 +285,7 @@ namespace PSClient2
                 violation_tab.Visibility = string.IsNullOrWhiteSpace(violation_tab.Header.ToString()) ? Visibility.Collapsed : PSClientStatic.User.Role.ShowViolationTab.Visibility;
                 conversion_tab.Visibility = string.IsNullOrWhiteSpace(conversion_tab.Header.ToString()) ? Visibility.Collapsed : this.GetIsConversionVisible() ? Visibility.Visible : Visibility.Collapsed;
                 administration_tab.Visibility = string.IsNullOrWhiteSpace(administration_tab.Header.ToString()) ? Visibility.Collapsed : PSClientStatic.User.Role.ShowAdministrationTab.Visibility;
+                reports_tab.Visibility = string.IsNullOrWhiteSpace(reports_tab.Header.ToString()) ? Visibility.Collapsed : PSClientStatic.User.Role.ShowReportsTab == null ? Visibility.Visible : PSClientStatic.User.Role.ShowReportsTab.Visibility;
                 analitics_tab.Visibility = string.IsNullOrWhiteSpace(analitics_tab.Header.ToString()) ? Visibility.Collapsed : PSClientStatic.User.Role.ShowAnaliticsTab == null ? Visibility.Visible : PSClientStatic.User.Role.ShowAnaliticsTab.Visibility;
                 monitoring_tab.Visibility = string.IsNullOrWhiteSpace(monitoring_tab.Header.ToString()) ? Visibility.Collapsed : PSClientStatic.User.Role.ShowMonitoringTab == null ? Visibility.Visible : PSClientStatic.User.Role.ShowMonitoringTab.Visibility;
             }

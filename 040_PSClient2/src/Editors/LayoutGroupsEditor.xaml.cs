@@ -153,6 +153,19 @@ namespace PSClient2.Editors
 		}
 
 		/// <summary>
+		/// A layout's size and order (its row details) count as an edit of the layout.
+		/// </summary>
+		private void layout_param_Changed(object sender, EventArgs e)
+		{
+			var layout = ((FrameworkElement)sender).DataContext as PSDBLayout;
+			if (layout == null)
+				return;
+			UpdateDicEdit(layout);
+			if (Changed != null)
+				Changed(this, e);
+		}
+
+		/// <summary>
 		/// The dictionary is keyed by ID, so repeated edits of one layout are stored once.
 		/// </summary>
 		private void UpdateDicEdit(PSDBLayout lout)
