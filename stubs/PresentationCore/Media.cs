@@ -172,3 +172,16 @@ namespace System.Windows
         }
     }
 }
+
+namespace System.Windows
+{
+    /// <summary>
+    /// The shown/collapsed state the access rights (062 PSACShownRight) give a screen.
+    /// </summary>
+    public enum Visibility : byte
+    {
+        Visible = 0,
+        Hidden = 1,
+        Collapsed = 2
+    }
+}
