@@ -1,4 +1,4 @@
-// Stands in for WPF's PresentationCore (Windows only) under Mono: colours and brushes as the data model uses them.
+// Stands in for WPF's PresentationCore (Windows only) under Mono: colours and brushes as the data model uses them, the visibility state of the access rights.
 using System;
 
 namespace System.Windows.Media
