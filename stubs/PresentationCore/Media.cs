@@ -1,4 +1,4 @@
-// Stands in for WPF's PresentationCore (Windows only) under Mono: colours and brushes as the data model uses them.
+// Stands in for WPF's PresentationCore (Windows only) under Mono: colours and brushes as the data model uses them, the visibility state of the access rights.
 using System;
 
 namespace System.Windows.Media
@@ -170,5 +170,18 @@ namespace System.Windows
         {
             return f_stretch;
         }
+    }
+}
+
+namespace System.Windows
+{
+    /// <summary>
+    /// The shown/collapsed state the access rights (062 PSACShownRight) give a screen.
+    /// </summary>
+    public enum Visibility : byte
+    {
+        Visible = 0,
+        Hidden = 1,
+        Collapsed = 2
     }
 }

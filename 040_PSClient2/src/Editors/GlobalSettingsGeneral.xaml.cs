@@ -67,7 +67,7 @@ namespace PSClient2.Editors
             // Logs only when the cash work count differs from the value last seen in
             // ChangedHandler.
             if (f_cashes_work != f_manager.CashWorkCount)
-                PSActivityLogger.Log(PSDBActivityActionType.DBParamChanged, "Администрирование", f_cashes_work, f_manager.CashWorkCount);
+                PSActivityLogger.Log(PSDBActivityActionType.Изменен_параметр_Действующие_кассы, "Администрирование", f_cashes_work, f_manager.CashWorkCount);
 
         }
 

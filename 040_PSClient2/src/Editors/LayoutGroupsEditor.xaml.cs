@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using PS3Intrf;
 using PSClientBase;
-using PSStar.ClientUtils;
 using PSSDB;
 
 namespace PSClient2.Editors
@@ -151,6 +150,19 @@ namespace PSClient2.Editors
 				UpdateDicEdit((PSDBLayout)e.Row.Item);
 				if (Changed != null)
 					Changed(this, e);
+		}
+
+		/// <summary>
+		/// A layout's size and order (its row details) count as an edit of the layout.
+		/// </summary>
+		private void layout_param_Changed(object sender, EventArgs e)
+		{
+			var layout = ((FrameworkElement)sender).DataContext as PSDBLayout;
+			if (layout == null)
+				return;
+			UpdateDicEdit(layout);
+			if (Changed != null)
+				Changed(this, e);
 		}
 
 		/// <summary>
