@@ -18,9 +18,18 @@ namespace DirectShow
         public const int VFW_E_NOT_CONNECTED = unchecked((int)0x80040209);
         public const int VFW_E_TYPE_NOT_ACCEPTED = unchecked((int)0x8004022A);
         public const int VFW_E_NO_ACCEPTABLE_TYPES = unchecked((int)0x80040207);
+        public const int E_NOTIMPL = unchecked((int)0x80004001);
+        public const int E_UNEXPECTED = unchecked((int)0x8000FFFF);
+        public const int VFW_E_INVALIDMEDIATYPE = unchecked((int)0x80040200);
+        public const int VFW_E_ALREADY_CONNECTED = unchecked((int)0x80040204);
+        public const int VFW_E_WRONG_STATE = unchecked((int)0x80040227);
+        public const int VFW_S_NO_MORE_ITEMS = 0x00040103;
 
         public static bool SUCCEEDED(int hr) { return hr >= 0; }
         public static bool FAILED(int hr) { return hr < 0; }
+
+        [System.Diagnostics.Conditional("DEBUG")]
+        public static void ASSERT(bool condition) { System.Diagnostics.Debug.Assert(condition); }
 
         public static int MAKEFOURCC(char a, char b, char c, char d)
         {
@@ -62,7 +71,22 @@ namespace DirectShow
         public int SetActualDataLength(int length) { if (length > f_size) return COMHelper.E_INVALIDARG; f_length = length; return COMHelper.NOERROR; }
         public bool IsSyncPoint { get; private set; }
         public int SetSyncPoint(bool sync) { IsSyncPoint = sync; return COMHelper.NOERROR; }
-        public int SetTime(long? start, long? end) { return COMHelper.NOERROR; }
+        public int SetTime(DsLong start, DsLong end) { return COMHelper.NOERROR; }
+
+        AMMediaType f_media_type;
+
+        /// <summary>S_OK with the type the sample was given to carry (a change of format), else S_FALSE and null.</summary>
+        public int GetMediaType(out AMMediaType media_type)
+        {
+            media_type = f_media_type == null ? null : new AMMediaType(f_media_type);
+            return media_type == null ? COMHelper.S_FALSE : COMHelper.S_OK;
+        }
+
+        public int SetMediaType(AMMediaType media_type)
+        {
+            f_media_type = media_type == null ? null : new AMMediaType(media_type);
+            return COMHelper.NOERROR;
+        }
 
         internal void Free()
         {
@@ -87,6 +111,18 @@ namespace DirectShow
             Sample = new IMediaSampleImpl(request.cbBuffer);
             actual.cBuffers = 1;
             actual.cbBuffer = request.cbBuffer;
+            return COMHelper.NOERROR;
+        }
+
+        /// <summary>What SetProperties gave: one buffer of its size, none before.</summary>
+        public int GetProperties(AllocatorProperties properties)
+        {
+            if (properties == null)
+                return COMHelper.E_POINTER;
+            properties.cBuffers = Sample == null ? 0 : 1;
+            properties.cbBuffer = Sample == null ? 0 : Sample.GetSize();
+            properties.cbAlign = 1;
+            properties.cbPrefix = 0;
             return COMHelper.NOERROR;
         }
 
@@ -116,10 +152,26 @@ namespace DirectShow.BaseClasses
 
     public abstract class BaseSourceFilter : IBaseFilter
     {
+        protected const int NOERROR = COMHelper.NOERROR;
+        protected const int S_OK = COMHelper.S_OK;
+        protected const int S_FALSE = COMHelper.S_FALSE;
+        protected const int E_FAIL = COMHelper.E_FAIL;
+        protected const int E_POINTER = COMHelper.E_POINTER;
+        protected const int E_INVALIDARG = COMHelper.E_INVALIDARG;
+        protected const int E_UNEXPECTED = COMHelper.E_UNEXPECTED;
+        protected const int VFW_E_INVALIDMEDIATYPE = COMHelper.VFW_E_INVALIDMEDIATYPE;
+        protected const int VFW_E_TYPE_NOT_ACCEPTED = COMHelper.VFW_E_TYPE_NOT_ACCEPTED;
+        protected const int VFW_S_NO_MORE_ITEMS = COMHelper.VFW_S_NO_MORE_ITEMS;
+        /// <summary>Uncompressed RGB (BITMAPINFOHEADER.biCompression).</summary>
+        protected const int BI_RGB = 0;
+
         readonly List<SourceStream> f_pins = new List<SourceStream>();
+        protected readonly object m_Lock = new object();
 
         public string Name { get; private set; }
         public IList<SourceStream> Pins { get { if (f_pins.Count == 0) OnInitializePins(); return f_pins; } }
+        /// <summary>Between the graph's Run and Stop.</summary>
+        public bool IsActive { get; private set; }
 
         protected BaseSourceFilter(string name)
         {
@@ -133,10 +185,17 @@ namespace DirectShow.BaseClasses
             f_pins.Add(pin);
         }
 
+        /// <summary>Rounds up to a multiple of 16.</summary>
+        protected static int ALIGN16(int value)
+        {
+            return (value + 15) & ~15;
+        }
+
         public virtual int Pause() { return COMHelper.NOERROR; }
 
         internal int Run()
         {
+            IsActive = true;
             foreach (var pin in Pins)
             {
                 int hr = pin.Active();
@@ -145,10 +204,32 @@ namespace DirectShow.BaseClasses
             return COMHelper.NOERROR;
         }
 
-        internal void Stop()
+        public virtual int Stop()
         {
+            IsActive = false;
             foreach (var pin in Pins)
                 pin.Inactive();
+            return COMHelper.NOERROR;
+        }
+
+        /// <summary>
+        /// A notice to the graph's owner. No part here waits on the graph's events, so the notice is traced and the
+        /// pin reference that comes with a stream-control notice is released, as the graph does once it has passed it on.
+        /// </summary>
+        public int NotifyEvent(EventCode code, IntPtr param1, IntPtr param2)
+        {
+            System.Diagnostics.Trace.WriteLine(string.Format("{0}: event {1}", Name, code));
+            if (code == EventCode.StreamControlStopped && param1 != IntPtr.Zero)
+                Marshal.Release(param1);
+            return COMHelper.NOERROR;
+        }
+
+        /// <summary>Connects the pin again with the given type (the filter must be stopped).</summary>
+        public int ReconnectPin(SourceStream pin, AMMediaType media_type)
+        {
+            if (IsActive)
+                return COMHelper.VFW_E_WRONG_STATE;
+            return pin.Reconnect(media_type);
         }
     }
 
@@ -164,10 +245,15 @@ namespace DirectShow.BaseClasses
         volatile bool f_stop;
 
         protected BaseSourceFilter m_Filter;
+        /// <summary>The pin's preferred type.</summary>
+        protected AMMediaType m_mt = new AMMediaType();
         public string Name { get; private set; }
         public BaseSourceFilter Filter { get { return m_Filter; } }
         public bool IsConnected { get { return f_receiver != null; } }
-        public AMMediaType CurrentMediaType { get; private set; }
+        /// <summary>The pin this one is connected to.</summary>
+        public IPin Connected { get { return f_receiver as IPin; } }
+        public IMemAllocatorImpl Allocator { get { return f_allocator; } }
+        public AMMediaType CurrentMediaType { get; private set; } = new AMMediaType();
 
         protected SourceStream(string name, BaseSourceFilter filter)
         {
@@ -175,18 +261,63 @@ namespace DirectShow.BaseClasses
             m_Filter = filter;
         }
 
-        public abstract int GetMediaType(ref AMMediaType media_type);
+        // A pin gives its types through one of the two GetMediaType forms: the one it overrides.
+        public virtual int GetMediaType(ref AMMediaType media_type)
+        {
+            return GetMediaType(0, ref media_type);
+        }
+
+        public virtual int GetMediaType(int position, ref AMMediaType media_type)
+        {
+            if (position < 0)
+                return COMHelper.E_INVALIDARG;
+            return position == 0 ? GetMediaType(ref media_type) : COMHelper.VFW_S_NO_MORE_ITEMS;
+        }
+
+        public virtual int CheckMediaType(AMMediaType media_type)
+        {
+            return media_type == null ? COMHelper.E_POINTER : COMHelper.NOERROR;
+        }
+
+        /// <summary>Takes a copy of the type as the connection's.</summary>
+        public virtual int SetMediaType(AMMediaType media_type)
+        {
+            if (media_type == null)
+                return COMHelper.E_POINTER;
+            CurrentMediaType = new AMMediaType(media_type);
+            return COMHelper.NOERROR;
+        }
+
         public abstract int DecideBufferSize(ref IMemAllocatorImpl allocator, ref AllocatorProperties properties);
         public abstract int FillBuffer(ref IMediaSampleImpl sample);
         protected virtual int OnThreadCreate() { return COMHelper.NOERROR; }
         protected virtual int OnThreadDestroy() { return COMHelper.NOERROR; }
 
-        internal void Connect(ISampleReceiver receiver)
+        /// <summary>The pin checks and takes the type, then delivers to the receiver.</summary>
+        internal int Connect(ISampleReceiver receiver, AMMediaType media_type)
         {
-            var media_type = new AMMediaType();
-            GetMediaType(ref media_type);
-            CurrentMediaType = media_type;
+            int hr = CheckMediaType(media_type);
+            if (hr != COMHelper.NOERROR)
+                return hr < 0 ? hr : COMHelper.VFW_E_TYPE_NOT_ACCEPTED;
+            hr = SetMediaType(media_type);
+            if (hr < 0)
+                return hr;
             f_receiver = receiver;
+            return COMHelper.NOERROR;
+        }
+
+        internal int Reconnect(AMMediaType media_type)
+        {
+            var receiver = f_receiver;
+            if (receiver == null)
+                return COMHelper.VFW_E_NOT_CONNECTED;
+            int hr = Connected != null ? Connected.QueryAccept(media_type) : COMHelper.NOERROR;
+            if (hr != COMHelper.NOERROR)
+                return COMHelper.VFW_E_TYPE_NOT_ACCEPTED;
+            hr = Connect(receiver, media_type);
+            if (hr == COMHelper.NOERROR && receiver is RendererInputPin)
+                ((RendererInputPin)receiver).CurrentMediaType = new AMMediaType(media_type);
+            return hr;
         }
 
         internal int Active()
@@ -231,8 +362,14 @@ namespace DirectShow.BaseClasses
         }
     }
 
+    /// <summary>An input pin as an output pin sees it: asked whether it would take a type.</summary>
+    public interface IPin
+    {
+        int QueryAccept(AMMediaType media_type);
+    }
+
     /// <summary>The input pin of a renderer: each sample goes to the filter's DoRenderSample.</summary>
-    public sealed class RendererInputPin : ISampleReceiver
+    public sealed class RendererInputPin : ISampleReceiver, IPin
     {
         readonly BaseRendererFilter f_filter;
 
@@ -252,6 +389,11 @@ namespace DirectShow.BaseClasses
 
         public void EndOfStream()
         {
+        }
+
+        public int QueryAccept(AMMediaType media_type)
+        {
+            return f_filter.CheckMediaType(media_type);
         }
     }
 
@@ -284,7 +426,7 @@ namespace DirectShow.BaseClasses
     }
 
     /// <summary>A filter between a source and a renderer: takes samples of InputType, delivers samples to Output.</summary>
-    public abstract class TransformFilter : IBaseFilter, ISampleReceiver
+    public abstract class TransformFilter : IBaseFilter, ISampleReceiver, IPin
     {
         public AMMediaType InputType { get; internal set; }
         public ISampleReceiver Output { get; internal set; }
@@ -295,5 +437,10 @@ namespace DirectShow.BaseClasses
         public abstract void EndOfStream();
         public virtual int Start() { return COMHelper.NOERROR; }
         public virtual void Stop() { }
+
+        public int QueryAccept(AMMediaType media_type)
+        {
+            return CheckInputType(media_type);
+        }
     }
 }

@@ -88,6 +88,37 @@ namespace DirectShow
         public int formatSize;
         internal VideoInfoHeader format;
 
+        public AMMediaType()
+        {
+        }
+
+        public AMMediaType(AMMediaType type)
+        {
+            Set(type);
+        }
+
+        /// <summary>Takes the other type's fields and format (a copy of the type).</summary>
+        public void Set(AMMediaType type)
+        {
+            majorType = type.majorType;
+            subType = type.subType;
+            fixedSizeSamples = type.fixedSizeSamples;
+            temporalCompression = type.temporalCompression;
+            sampleSize = type.sampleSize;
+            formatType = type.formatType;
+            formatPtr = type.formatPtr;
+            formatSize = type.formatSize;
+            format = type.format;
+        }
+
+        /// <summary>Frees the format block.</summary>
+        public void Free()
+        {
+            format = null;
+            formatPtr = IntPtr.Zero;
+            formatSize = 0;
+        }
+
         public bool IsValid()
         {
             return majorType != Guid.Empty && formatType != Guid.Empty;
@@ -108,6 +139,12 @@ namespace DirectShow
         public static explicit operator VideoInfoHeader(AMMediaType type)
         {
             return type?.format;
+        }
+
+        /// <summary>Types here carry their format as a VideoInfoHeader (SetFormat), never as a VideoInfoHeader2.</summary>
+        public static explicit operator VideoInfoHeader2(AMMediaType type)
+        {
+            return null;
         }
     }
 
@@ -218,7 +255,7 @@ namespace DirectShow
 
             SourceStream output = source_filter.Pins[0];
             var media_type = new AMMediaType();
-            int hr = output.GetMediaType(ref media_type);
+            int hr = output.GetMediaType(0, ref media_type);
             if (hr != COMHelper.NOERROR)
                 return COMHelper.VFW_E_NO_ACCEPTABLE_TYPES;
             if (transform != null)
@@ -233,7 +270,9 @@ namespace DirectShow
             if (hr != COMHelper.NOERROR)
                 return hr;
 
-            output.Connect(transform != null ? (ISampleReceiver)transform : renderer_filter.InputPin);
+            hr = output.Connect(transform != null ? (ISampleReceiver)transform : renderer_filter.InputPin, transform != null ? transform.InputType : media_type);
+            if (hr != COMHelper.NOERROR)
+                return hr;
             renderer_filter.InputPin.CurrentMediaType = media_type;
             if (transform != null)
                 transform.Output = renderer_filter.InputPin;

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Runtime.InteropServices;
 using DirectShow;
 using DirectShow.BaseClasses;
-using pc=PSDecoding.common;
 using Sonic;
 
 namespace DShowExporter

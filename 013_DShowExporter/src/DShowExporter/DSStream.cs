@@ -250,7 +250,7 @@ namespace DShowExporter
 
 		private void ProcessBitmap(ref Bitmap bmp, DateTime position)
 		{
-			((m_Filter as DSFilter).ProcessBitmap(ref bmp, position));
+			(m_Filter as DSFilter).ProcessBitmap(ref bmp, position);
 		}
 
 		#endregion

@@ -9,7 +9,7 @@ namespace DShowExporter
 	/// <summary>
 	/// Handler signature used when a decoded frame is received.
 	/// </summary>
-	public delegate void FrameReceivedHandler( object sender , FrameReceivedArgs args );
+	public delegate void FrameReceivedHandler( object sender , PSVideoIntrf.PSMediaFrameReceivedArgs args );
 	public enum StreamState
 	{
 		NotStarted,
