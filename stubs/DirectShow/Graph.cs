@@ -72,7 +72,7 @@ namespace DirectShow
         public int BitRate;
         public int BitErrorRate;
         public long AvgTimePerFrame;
-        public BitmapInfoHeader BmiHeader;
+        public BitmapInfoHeader BmiHeader = new BitmapInfoHeader();
     }
 
     /// <summary>A media type; its format block is kept as the VideoInfoHeader it was set from.</summary>
