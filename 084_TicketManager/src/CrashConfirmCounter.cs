@@ -174,7 +174,7 @@ namespace TicketManager
 		public bool CheckCreateTicket(PSSDB.PSDBTicket ticket)
 		{
 			// Если новый заказ не на создание элемента, то всегда создавать и обновлять
-			if (ticket.TicketType != PSSDB.TicketType.CreateOrUpdate) return true;
+			if (ticket.TicketType != PSSDB.TicketType.Automatic) return true;
 
 			// Проверить ID сервера
 			var srv_id = ticket.ServerID;

@@ -113,7 +113,7 @@ namespace TicketManager
                     ptc.ElementCode = ticket.ID;
                     ptc.Name = ticket.Name;
                     ptc.TicketTypeNum = (int)ticket.Type;
-                    ptc.StateNum = (int)TicketState.New;
+                    ptc.StateNum = (int)TicketState.Created;
                     ptc.Comment = ticket.Comment;
                     ptc.SetExternalID();
 
@@ -186,7 +186,7 @@ namespace TicketManager
                 }
             }
 
-            foreach (ElementStatus decoder in crash_elements.Where(x => x.ElementType == ElementType.Decoder))
+            foreach (ElementStatus decoder in crash_elements.Where(x => x.ElementType == ElementType.VideoDecoder))
             {
                 open_auto_tickets = open_auto_tickets.Where(x => x.ElementOwner != decoder.ElementName);
             }
@@ -218,7 +218,7 @@ namespace TicketManager
                 }
                 else
                 {
-                    check_ticket.StateNum = (int)TicketState.Reopen;
+                    check_ticket.StateNum = (int)TicketState.ReOpened;
                     check_ticket.Update();
                     check_ticket.SaveTicketChange();
                     this.f_send_tickets.Add(check_ticket);
@@ -255,7 +255,7 @@ namespace TicketManager
                 ticket.ElementOwner = crash_element.OwnerID;
                 ticket.ElementType = crash_element.ElementType;
                 ticket.ElementStatus = crash_element.Status;
-                ticket.StateNum = (int)TicketState.New;
+                ticket.StateNum = (int)TicketState.Created;
                 ticket.Comment = crash_element.Comment;
                 ticket.ExtraInfo = crash_element.ExtraInfo;
                 ticket.SetExternalID();
@@ -318,7 +318,7 @@ namespace TicketManager
                     }
                     else if (db_ticket.StateType == TicketState.Completed)
                     {
-                        db_ticket.StateNum = (int)TicketState.Reopen;
+                        db_ticket.StateNum = (int)TicketState.ReOpened;
                         db_ticket.Update();
                         db_ticket.SaveTicketChange();
                         f_send_tickets.Add(db_ticket);
@@ -365,14 +365,14 @@ namespace TicketManager
 
                 // Обработка автоматических заявок
                 var root_crash_elements = root.Root.Element("CrashElements");
-                var open_auto_tickets = open_tickets.Where(x => x.TicketType == TicketType.Auto);
-                var check_auto_tickets = check_tickets.Where(x => x.TicketType == TicketType.Auto);
+                var open_auto_tickets = open_tickets.Where(x => x.TicketType == TicketType.Automatic);
+                var check_auto_tickets = check_tickets.Where(x => x.TicketType == TicketType.Automatic);
                 UpdateAutoTickets(root_crash_elements, open_auto_tickets, check_auto_tickets);
 
                 /* Обработка ручных заявок. */
                 var root_manual_tickets = root.Root.Element("ManualTickets");
-                open_auto_tickets = open_tickets.Where(x => x.TicketType != TicketType.Auto);
-                check_auto_tickets = check_tickets.Where(x => x.TicketType != TicketType.Auto);
+                open_auto_tickets = open_tickets.Where(x => x.TicketType != TicketType.Automatic);
+                check_auto_tickets = check_tickets.Where(x => x.TicketType != TicketType.Automatic);
                 UpdateManualTickets(root_manual_tickets, open_auto_tickets, check_auto_tickets);
   
                 /* Отсыал новых/закрытых заявок по почте. */
@@ -462,11 +462,11 @@ namespace TicketManager
                 MailSender ms = new MailSender(sender_param[0], Int32.Parse(sender_param[1]), sender_param[2], "", sender_param[3]);
                 
                 string header_prefix = "";
-                if (ticket.StateType == TicketState.New )
+                if (ticket.StateType == TicketState.Created )
                 {
                     header_prefix = "[NEW]";
                 }
-                else if (ticket.StateType == TicketState.Reopen)
+                else if (ticket.StateType == TicketState.ReOpened)
                 {
                     header_prefix = "[REOPENED]";
                 }
@@ -476,7 +476,7 @@ namespace TicketManager
                 }
 
                 string header_type = "Неисправность оборудования";
-                if( ticket.TicketType == TicketType.Regular )
+                if( ticket.TicketType == TicketType.Reglament )
                 {
                     header_type = "Техническое обслуживание";
                 }
@@ -486,17 +486,17 @@ namespace TicketManager
                 string text = "";
                 string err_type = "";
                 string err_status = "";
-                if( ticket.ElementType == ElementType.Zone || ticket.ElementType == ElementType.Line )
+                if( ticket.ElementType == ElementType.BolidElement || ticket.ElementType == ElementType.BolidDevice )
                 {
                     err_type += ticket.ExtraInfo;
                     err_status = BolidUtils.GetStatusName(ticket.ElementStatus);
                 }
-                else if( ticket.ElementType == ElementType.Decoder || ticket.ElementType == ElementType.Controller )
+                else if( ticket.ElementType == ElementType.VideoDecoder || ticket.ElementType == ElementType.VideoCh )
                 {
                     err_type += "СОТН";
                     err_status = "Не работает";
                 }
-                else if( ticket.ElementType == ElementType.SKZI )
+                else if( ticket.ElementType == ElementType.SrvDiagnostic )
                 {
                     err_type += "СККО";
                     err_status = "Не доступна";
@@ -518,13 +518,13 @@ namespace TicketManager
                 }
                 text += "</p>";
                 text += "<p>";
-                if (ticket.TicketType != TicketType.Auto)
+                if (ticket.TicketType != TicketType.Automatic)
                 {
                     if (ticket.TicketType == TicketType.Manual)
                     {
                         text += "<strong>Заявка создана вручную</strong>";
                     }
-                    else if (ticket.TicketType == TicketType.Regular)
+                    else if (ticket.TicketType == TicketType.Reglament)
                     {
                         text += "<strong>Регламентная заявка</strong>";
                     }

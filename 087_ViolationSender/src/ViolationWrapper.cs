@@ -2,8 +2,7 @@ using PS3Intrf;
 using PSBase;
 using SELRABEX;
 using TORDENO.DataModel;
-using TORDENO.DataModel.DataFilters;
-using TORDENO.DataModel.Entities;
+using static TORDENO.DataModel.DataFilters;
 using PSSDB;
 using PSServerBase;
 using PSServerIntrf;
@@ -127,7 +126,7 @@ namespace ViolationSender
                                 {                                   
                                     var vt = viol_type.Key;
                                     var vt_cnt = viol_type.Count();
-                                    var vt_c_cnt = viol_type.Count(x => x.State == PSDBViolationState.Confirmed);
+                                    var vt_c_cnt = viol_type.Count(x => x.State == PSDBViolationState.Approved);
                                     var x_s = new XElement("stat", new XAttribute("v_type", vt), new XAttribute("cnt", vt_cnt), new XAttribute("c_cnt", vt_c_cnt));
                                     x_stat_day.Add(x_s);
                                 }
@@ -147,7 +146,7 @@ namespace ViolationSender
                                     {
                                         var vt = viol_type.Key;
                                         var vt_cnt = viol_type.Count();
-                                        var vt_c_cnt = viol_type.Count(x => x.State == PSDBViolationState.Confirmed);
+                                        var vt_c_cnt = viol_type.Count(x => x.State == PSDBViolationState.Approved);
                                         var x_s = new XElement("stat", 
                                             new XAttribute("date", cashier_d.Key.ToString("dd.MM.yyyy")), 
                                             new XAttribute("v_type", vt), 
