@@ -1,11 +1,12 @@
 // Stands in for the Telegram.Bot client library (old event API) as 034 NotificationSender calls it: a bot client that polls the Bot API at the setting TelegramBotApiUrl for messages and sends text messages.
 using System;
-using System.Configuration;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Telegram.Bot.Args;
@@ -51,7 +52,7 @@ namespace Telegram.Bot
                 throw new ArgumentException("Invalid token format", "token");
             BotId = id;
             f_token = token;
-            f_url = (ConfigurationManager.AppSettings["TelegramBotApiUrl"] ?? DefaultApiUrl).TrimEnd('/');
+            f_url = ApiUrl().TrimEnd('/');
         }
 
         public long BotId { get; private set; }
@@ -93,6 +94,19 @@ namespace Telegram.Bot
             if (disableNotification)
                 request["disable_notification"] = true;
             return Task.Run(() => Call("sendMessage", request, 30, CancellationToken.None).ToObject<Message>());
+        }
+
+        /// <summary>
+        /// The setting TelegramBotApiUrl from the appSettings of the program's config file, read from the file itself:
+        /// under Mono, System.Web (HttpUtility.HtmlEncode, which 084 calls in the same server) puts web.config's
+        /// settings in place of ConfigurationManager's.
+        /// </summary>
+        static string ApiUrl()
+        {
+            var file = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+            var setting = file == null || !File.Exists(file) ? null : XDocument.Load(file).Descendants("appSettings").Elements("add")
+                .FirstOrDefault(i => (string)i.Attribute("key") == "TelegramBotApiUrl");
+            return setting == null ? DefaultApiUrl : (string)setting.Attribute("value");
         }
 
         void Receive(CancellationToken cancel)
