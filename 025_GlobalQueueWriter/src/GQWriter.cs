@@ -39,7 +39,6 @@ namespace GlobalQueueWriter
 
 		public GQWriter() : base("GQWriter")
         {
-			f_db = PSStatic.GetDatabase(false);
 		}
 
 		/// <summary>
@@ -241,6 +240,8 @@ namespace GlobalQueueWriter
 		/// <returns></returns>
 		protected override void FilterStart()
 		{
+			// The database is opened at the start: the server makes its graph's filters before it has a data provider.
+			if (f_db == null) f_db = PSStatic.GetDatabase(false);
 		}
 
 		/// <summary>

@@ -40,7 +40,6 @@ namespace TicketManager
          
         public TicketWrapper() :base("TicketWrapper")
 		{
-            f_db = PSStatic.GetDatabase(true);
             f_send_tickets = new List<PSDBTicket>();
             f_crash_counter = new CrashConfirmCounter();
         }
@@ -630,7 +629,10 @@ namespace TicketManager
         { }
 
         protected override void FilterStart()
-        { }
+        {
+            // The database is opened at the start: the server makes its graph's filters before it has a data provider.
+            if (f_db == null) f_db = PSStatic.GetDatabase(true);
+        }
 
         protected override void FilterStop()
         { }

@@ -36,12 +36,13 @@ namespace ViolationSender
 
         public GlobalSender() : base("GlobalSender")
         {
-            this.f_db = PSStatic.GetDatabase(true);
             if (Delay <= 0) Delay = 10;
         }
 
         protected override void FilterStart()
         {
+            // The database is opened at the start: the server makes its graph's filters before it has a data provider.
+            if (this.f_db == null) this.f_db = PSStatic.GetDatabase(true);
             string[] hostParts = this.Host.Replace(" ", "").Split(':');
             IPAddress ipAddr;
             int ipAddrPort;

@@ -58,11 +58,12 @@ namespace ViolationSender
 
         public ViolationWrapper() : base("ViolationSender")
         {
-            this.f_db = PSStatic.GetDatabase(true);
         }
 
         protected override void FilterStart()
         {
+            // The database is opened at the start: the server makes its graph's filters before it has a data provider.
+            if (this.f_db == null) this.f_db = PSStatic.GetDatabase(true);
             string[] hostParts = this.Host.Replace(" ", "").Split(':');
             IPAddress ipAddr;
             int ipAddrPort;

@@ -22,7 +22,6 @@ namespace ViolationSender
 
         public ViolationWriter() : base("ViolationWriter")
         {
-            this.f_db = PSStatic.GetDatabase(true);
         }
 
         protected override bool ProcessData(PSData input)
@@ -181,6 +180,8 @@ namespace ViolationSender
 
         protected override void FilterStart()
         {
+            // The database is opened at the start: the server makes its graph's filters before it has a data provider.
+            if (this.f_db == null) this.f_db = PSStatic.GetDatabase(true);
         }
 
         protected override void FilterStop()

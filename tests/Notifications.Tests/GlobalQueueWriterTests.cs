@@ -9,14 +9,13 @@ using System.Xml.Linq;
 using PSBase;
 using PSDrivers.Tests;
 using PSSDB;
-using SELRABEX;
 using Xunit;
 
 namespace Notifications.Tests
 {
     /// <summary>
     /// 025: the records come as an object server sends them with PSServerStatic.SendRecord (a BinaryFormatter record
-    /// over TCP, 050's TCPSender) to the TCP source of the part's graph element.
+    /// in one UDP datagram) to the UDP source of the part's graph element.
     /// </summary>
     [Collection("Notifications")]
     public class GlobalQueueWriterTests
@@ -26,7 +25,7 @@ namespace Notifications.Tests
             using (var ms = new MemoryStream())
             {
                 new BinaryFormatter().Serialize(ms, record);
-                SendersClass.TCPSender.Send("127.0.0.1", port, ms.ToArray());
+                Sink.SendUdp(port, ms.ToArray());
             }
         }
 
@@ -60,7 +59,7 @@ namespace Notifications.Tests
                 status.IDObject = "S1";
                 status.QueueCount = 4;
 
-                SendersClass.TCPSender.Send("127.0.0.1", port, Encoding.ASCII.GetBytes("no record"));
+                Sink.SendUdp(port, Encoding.ASCII.GetBytes("no record"));
                 SendRecord(port, alarm);
                 Assert.True(Wait.Until(() => db.QueueAlarms.SelectWithAutoSort().Any()), DriverDatabase.Text);
                 alarm.IsResolved = true;

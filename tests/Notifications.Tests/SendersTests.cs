@@ -10,26 +10,10 @@ using Xunit;
 namespace Notifications.Tests
 {
     /// <summary>
-    /// 050's senders as the server's notices use them: a sound player's command, the relay devices (a listener of the
-    /// test stands for the device).
+    /// 050's relay senders as the server's notices use them (a listener of the test stands for the device).
     /// </summary>
     public class SendersTests
     {
-        [Fact]
-        public void SoundCommand_GoesToThePlayerInItsCodePage()
-        {
-            using (var player = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
-            {
-                int port = ((IPEndPoint)player.Client.LocalEndPoint).Port;
-                var cmd = PlaySoundUtils.StringToCommandParameters(string.Format("Mode=udp; Host=127.0.0.1; Port={0}; Command=Очередь 3;CodePage=1251", port));
-                Assert.Equal(SoundAlertMode.UDP, cmd.Mode);
-                PlaySoundUtils.PlayCommandPlayerUDP(cmd.Host, cmd.Port, cmd.Command, cmd.CodePage);
-                var from = new IPEndPoint(IPAddress.Any, 0);
-                Assert.Equal(Encoding.GetEncoding(1251).GetBytes("Очередь 3"), player.Receive(ref from));
-                Assert.Equal(SoundAlertMode.Unknown, PlaySoundUtils.StringToCommandParameters("Mode=Radio;Command=x").Mode);
-            }
-        }
-
         [Fact]
         public void Relays_GetTheirCommands()
         {

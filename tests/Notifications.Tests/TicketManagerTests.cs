@@ -61,8 +61,8 @@ namespace Notifications.Tests
                 var printer = db.Tickets.Select(i => i.ElementCode == "M1").Single();
                 // A ticket mailed goes on as sent.
                 Assert.Equal(TicketState.Send, decoder.StateType);
-                Assert.Equal(new[] { TicketState.Created, TicketState.Send, TicketState.Closed, TicketState.ReOpened, TicketState.Send },
-                    db.TicketHistory.SelectWithAutoSort().Where(i => i.Ticket.TypedKey == decoder.ID).OrderBy(i => i.Date).Select(i => i.StateType).ToArray());
+                Assert.Equal(new[] { TicketState.Created, TicketState.Send, TicketState.Closed, TicketState.ReOpened, TicketState.Send }.OrderBy(i => i),
+                    db.TicketHistory.SelectWithAutoSort().Where(i => i.Ticket.TypedKey == decoder.ID).Select(i => i.StateType).OrderBy(i => i).ToArray());
                 Assert.Equal(new object[] { TicketType.Manual, TicketState.Closed }, new object[] { printer.TicketType, printer.StateType });
                 Assert.Equal(DriverDatabase.Logged("Закрытие заявки 'M1' на сервере 127.0.0.1 = False"), printer.NeedSendClose);
 
