@@ -43,26 +43,27 @@ namespace Notifications.Tests
                 Assert.True(Wait.Until(() => smtp.Mails.Length == 1), DriverDatabase.Text);
                 Assert.True(DriverDatabase.Logged("Ошибка обработки статуса элемента"));
                 Sink.SendUdp(port, Diagnostic(Decoder, Printer));
-                Assert.True(Wait.Until(() => smtp.Mails.Length == 2), DriverDatabase.Text);
+                // A ticket mailed goes on as sent.
+                Func<TicketState?> decoder_state = () => db.Tickets.Select(i => i.ElementCode == "D1").Select(i => (TicketState?)i.StateType).SingleOrDefault();
+                Assert.True(Wait.Until(() => smtp.Mails.Length == 2 && decoder_state() == TicketState.Send), DriverDatabase.Text);
                 var decoder = db.Tickets.Select(i => i.ElementCode == "D1").Single();
                 Assert.Equal(new object[] { TicketType.Automatic, TicketState.Send, ElementType.VideoDecoder, "Shop" },
                     new object[] { decoder.TicketType, decoder.StateType, decoder.ElementType, decoder.ServerName });
 
                 // Both gone: both closed.
                 Sink.SendUdp(port, Diagnostic("", ""));
-                Assert.True(Wait.Until(() => smtp.Mails.Length == 4), DriverDatabase.Text);
+                Assert.True(Wait.Until(() => smtp.Mails.Length == 4 && decoder_state() == TicketState.Closed), DriverDatabase.Text);
 
                 // The decoder crashes again: its ticket re-opens. The closed manual ticket is reported to the
                 // object's API (port 19996 at the sender's address), to be tried again while that fails.
                 Sink.SendUdp(port, Diagnostic(Decoder, Printer));
-                Assert.True(Wait.Until(() => smtp.Mails.Length == 5 && DriverDatabase.Logged("Закрытие заявки 'M1' на сервере 127.0.0.1")), DriverDatabase.Text);
+                Assert.True(Wait.Until(() => smtp.Mails.Length == 5 && decoder_state() == TicketState.Send && DriverDatabase.Logged("Закрытие заявки 'M1' на сервере 127.0.0.1")), DriverDatabase.Text);
 
                 decoder = db.Tickets.Select(i => i.ElementCode == "D1").Single();
                 var printer = db.Tickets.Select(i => i.ElementCode == "M1").Single();
-                // A ticket mailed goes on as sent.
-                Assert.Equal(TicketState.Send, decoder.StateType);
-                Assert.Equal(new[] { TicketState.Created, TicketState.Send, TicketState.Closed, TicketState.ReOpened, TicketState.Send }.OrderBy(i => i),
-                    db.TicketHistory.SelectWithAutoSort().Where(i => i.Ticket.TypedKey == decoder.ID).Select(i => i.StateType).OrderBy(i => i).ToArray());
+                Func<TicketState[]> history = () => db.TicketHistory.SelectWithAutoSort().Where(i => i.Ticket.TypedKey == decoder.ID).Select(i => i.StateType).OrderBy(i => i).ToArray();
+                Assert.True(Wait.Until(() => history().Length == 5));
+                Assert.Equal(new[] { TicketState.Created, TicketState.Send, TicketState.Closed, TicketState.ReOpened, TicketState.Send }.OrderBy(i => i).ToArray(), history());
                 Assert.Equal(new object[] { TicketType.Manual, TicketState.Closed }, new object[] { printer.TicketType, printer.StateType });
                 Assert.Equal(DriverDatabase.Logged("Закрытие заявки 'M1' на сервере 127.0.0.1 = False"), printer.NeedSendClose);
 
