@@ -2,8 +2,7 @@ using PS3Intrf;
 using PSBase;
 using SELRABEX;
 using TORDENO.DataModel;
-using TORDENO.DataModel.DataFilters;
-using TORDENO.DataModel.Entities;
+using static TORDENO.DataModel.DataFilters;
 using PSSDB;
 using PSServerBase;
 using PSServerIntrf;
@@ -59,11 +58,12 @@ namespace ViolationSender
 
         public ViolationWrapper() : base("ViolationSender")
         {
-            this.f_db = PSStatic.GetDatabase(true);
         }
 
         protected override void FilterStart()
         {
+            // The database is opened at the start: the server makes its graph's filters before it has a data provider.
+            if (this.f_db == null) this.f_db = PSStatic.GetDatabase(true);
             string[] hostParts = this.Host.Replace(" ", "").Split(':');
             IPAddress ipAddr;
             int ipAddrPort;
@@ -127,7 +127,7 @@ namespace ViolationSender
                                 {                                   
                                     var vt = viol_type.Key;
                                     var vt_cnt = viol_type.Count();
-                                    var vt_c_cnt = viol_type.Count(x => x.State == PSDBViolationState.Confirmed);
+                                    var vt_c_cnt = viol_type.Count(x => x.State == PSDBViolationState.Approved);
                                     var x_s = new XElement("stat", new XAttribute("v_type", vt), new XAttribute("cnt", vt_cnt), new XAttribute("c_cnt", vt_c_cnt));
                                     x_stat_day.Add(x_s);
                                 }
@@ -147,7 +147,7 @@ namespace ViolationSender
                                     {
                                         var vt = viol_type.Key;
                                         var vt_cnt = viol_type.Count();
-                                        var vt_c_cnt = viol_type.Count(x => x.State == PSDBViolationState.Confirmed);
+                                        var vt_c_cnt = viol_type.Count(x => x.State == PSDBViolationState.Approved);
                                         var x_s = new XElement("stat", 
                                             new XAttribute("date", cashier_d.Key.ToString("dd.MM.yyyy")), 
                                             new XAttribute("v_type", vt), 

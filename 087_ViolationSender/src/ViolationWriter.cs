@@ -2,8 +2,7 @@ using PS3Intrf;
 using PSBase;
 using SELRABEX;
 using TORDENO.DataModel;
-using TORDENO.DataModel.DataFilters;
-using TORDENO.DataModel.Entities;
+using static TORDENO.DataModel.DataFilters;
 using PSSDB;
 using PSServerBase;
 using PSServerIntrf;
@@ -23,7 +22,6 @@ namespace ViolationSender
 
         public ViolationWriter() : base("ViolationWriter")
         {
-            this.f_db = PSStatic.GetDatabase(true);
         }
 
         protected override bool ProcessData(PSData input)
@@ -182,6 +180,8 @@ namespace ViolationSender
 
         protected override void FilterStart()
         {
+            // The database is opened at the start: the server makes its graph's filters before it has a data provider.
+            if (this.f_db == null) this.f_db = PSStatic.GetDatabase(true);
         }
 
         protected override void FilterStop()
