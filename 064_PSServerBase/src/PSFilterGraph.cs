@@ -1,7 +1,9 @@
 using System.Collections.Generic;
+using System.IO;
 
 using PSBase;
 using PSServerIntrf;
+using TORDENO.DataModel;
 
 namespace PSServerBase
 {
@@ -11,6 +13,11 @@ namespace PSServerBase
 	/// </summary>
 	public abstract class PSFilterGraph : PSObject
 	{
+		/// <summary>
+		/// Конфигурация БД, установленная клиентом (InstallDbInfo), в рабочей папке сервера.
+		/// </summary>
+		public const string DB_INFO_FILE = "PSSDBInfo.xml";
+
 		private readonly List<IPSFilter> f_filters;
 
 		protected PSFilterGraph(string name)
@@ -20,6 +27,14 @@ namespace PSServerBase
 		}
 
 		public abstract void LoadGraph();
+
+		/// <summary>
+		/// The database configuration the clients apply: the installed one, or an empty one.
+		/// </summary>
+		public static PSDBInfo.Storage GetCurrentDbInfo()
+		{
+			return File.Exists(DB_INFO_FILE) ? PSDBInfo.Load(DB_INFO_FILE) : new PSDBInfo();
+		}
 
 		protected void AddFilter(IPSFilter filter)
 		{

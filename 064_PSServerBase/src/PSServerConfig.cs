@@ -44,6 +44,13 @@ namespace PSServerBase
         /// </summary>
         [PSObjectConfigField(false)]
         public PSAbstractGraphBuilder Graph { get; set; }
+        /// <summary>
+        /// Адрес и порт служб WCF для клиентов (net.tcp://ServerHost:ServerPort/PSServer3/...).
+        /// </summary>
+        [PSObjectConfigField(false)]
+        public string ServerHost { get; set; }
+        [PSObjectConfigField(false)]
+        public int ServerPort { get; set; }
 
         /// <summary>
         /// Значения по-умолчанию остаются для полей, которых нет в файле.
@@ -54,6 +61,8 @@ namespace PSServerBase
             this.TimeCorrectionMode = PSTimeCorrectionMode.NoCorrection;
             this.TimeCorrectionMinPeriodMS = 60000;
             this.TimeCorrectionAccuracyMS = 2000;
+            this.ServerHost = "127.0.0.1";
+            this.ServerPort = 19999;
         }
 
         #region Static Properties

@@ -303,7 +303,7 @@ namespace PSStandartScenario
                 {
                     // The queue did not confirm again within the re-check window, so the incident
                     // is closed as resolved with no action and the server is notified.
-                    db_violation.Resolve = PSDBViolationResolve.NoAction;
+                    db_violation.Resolve = PSDBViolationResolve.Resolved;
                     db_violation.InsertOrUpdate();
                     db_alarm.IsResolved = true;
                     db_alarm.InsertOrUpdate();

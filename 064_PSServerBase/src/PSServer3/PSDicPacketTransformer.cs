@@ -56,6 +56,15 @@ namespace PSServer3
 			}
 		}
 
+		/// <summary>
+		/// The reference tables that have codes registered with SetRefCodes.
+		/// </summary>
+		public static string[] GetRefTables()
+		{
+			lock (s_ref_codes)
+				return s_ref_codes.Keys.ToArray();
+		}
+
 		#endregion
 		#region Fields
 
