@@ -76,5 +76,11 @@ namespace TORDENO.DataModel
         /// Returns a provider for the given server host.
         /// </summary>
         IDataProvider CreateClientProvider( string server_host );
+
+        /// <summary>
+        /// The provider's settings as the config XML that PSObject.CreateFromConfig reads back (the
+        /// providers are PSObjects).
+        /// </summary>
+        System.Xml.Linq.XElement SaveConfig();
     }
 }

@@ -22,6 +22,7 @@ namespace PSServer3
         /// <summary>
         /// Joins the graph of the config: the common Transformers make one chain in their order
         /// (with RunScenarios a scenario processor goes in before the DB writer, or at the end);
+        /// the server's broadcasters follow it the same way;
         /// the open end of each source's chain is joined to its head. A Destination the config
         /// already gives stays. The sources are the heads the graph starts and stops.
         /// </summary>
@@ -36,6 +37,10 @@ namespace PSServer3
                 lock (f_run_scn_processors)
                     f_run_scn_processors.Add(processor);
             }
+            // The clients' push and the notices get what the DB writer gets.
+            var tee = new PSBroadcastTee(new PSPacketBroadcaster(), new PSNotificationBroadcaster());
+            int writer = chain.FindIndex(i => i is PSDBWriter);
+            chain.Insert(writer < 0 ? chain.Count : writer, tee);
 
             for (int i = 0; i + 1 < chain.Count; i++)
             {

@@ -5,9 +5,7 @@ using PSServerBase;
 using SOLLERO;
 using LORSAVIO;
 using PSSDB;
-using PSSDBDef;
 using PSServerIntrf;
-using PSIUtils;
 using PSBase;
 using System.ServiceModel;
 using TORDENO.DataModel;
@@ -167,7 +165,7 @@ namespace PSServer3
                 {
                     f_kconnected = true;
                     PSServer3Host.SendKeyConnected(true);
-                    KLog(PSDBActivityActionType.KeyConnected);
+                    KLog(PSDBActivityActionType.Ключ_защиты_вставлен);
                 }
             }            
         }
@@ -179,7 +177,7 @@ namespace PSServer3
                 {
                     f_kconnected = false;
                     PSServer3Host.SendKeyConnected(false);
-                    KLog(PSDBActivityActionType.KeyDisconnected);
+                    KLog(PSDBActivityActionType.Ключ_защиты_извлечен);
                 }
             }   
         }

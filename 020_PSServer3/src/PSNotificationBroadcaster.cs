@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
-using SELRABEX.SendersClass;
+using static SELRABEX.SendersClass;
 using PSBase;
 using PSServerBase;
 using PSServerIntrf;
@@ -146,7 +146,7 @@ namespace PSServer3
                             if (licOk)
                             {
                                 // Включаем реле по линиям
-                                if (devType == RelayDeviceType.RelayInventor)
+                                if (devType == RelayDeviceType.NetPing)
                                 {
                                     if (!SendersClass.NetPingSender.SendInvertLine(ipAddr, login, passwd, linesNumber,
                                                                                    parManager.NTFRelayActiveSec, out errMsg,

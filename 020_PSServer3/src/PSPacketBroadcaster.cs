@@ -6,9 +6,8 @@ using PSServerIntrf;
 using PSServerBase;
 using TORDENO.DataModel;
 using PSBase;
-using PSSDBDef;
 using SELRABEX;
-using SELRABEX.SendersClass;
+using static SELRABEX.SendersClass;
 
 namespace PSServer3
 {

@@ -49,6 +49,13 @@ namespace PSServer3
 			PSStatic.SetDefaultDataProvider(PSServerConfig.Current.Provider, null);
 			PSStatic.CheckDatabase();
 
+			// Users: with new standard users the DB gets them all; the roles and the system user always.
+			if (PSServerStatic.LoadUsers())
+				PSLoginService.UpdateDBUsers();
+			PSLoginService.UpdateDBRoles();
+			PSLoginService.UpdateSystemUser(PSStatic.GetDatabase(false));
+			PSServiceHosts.Open(PSServerConfig.Current.ServerHost, PSServerConfig.Current.ServerPort);
+
 			f_graph = PSServerConfig.Current.Graph;
 			if (f_graph == null)
 				throw new PSException(string.Format("В {0} не задан граф фильтров (Graph).", PSServerConfig.Current.ConfigFile));
@@ -59,6 +66,7 @@ namespace PSServer3
 
 		public void StopServer()
 		{
+			PSServiceHosts.Close();
 			if (f_graph != null)
 			{
 				f_graph.Stop();

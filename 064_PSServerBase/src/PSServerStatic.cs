@@ -27,14 +27,16 @@ namespace PSServerBase
 		public static PSACUserManager UserManager { get; private set; }
 
 		/// <summary>
-		/// Стандартные роли; пользователи из users.dat, без файла - стандартные пользователи.
+		/// Стандартные роли; пользователи из users.dat, без файла - стандартные пользователи (тогда
+		/// true).
 		/// </summary>
-		public static void LoadUsers()
+		public static bool LoadUsers()
 		{
 			var roles = new PSACRoleManager();
 			roles.CreateStdRoles();
 			PSACUserManager users;
-			if (File.Exists(USERS_FILE))
+			bool created = !File.Exists(USERS_FILE);
+			if (!created)
 				users = (PSACUserManager)PSBinary.Deserialize(USERS_FILE);
 			else
 			{
@@ -46,6 +48,7 @@ namespace PSServerBase
 
 			RoleManager = roles;
 			UserManager = users;
+			return created;
 		}
 
 		/// <summary>

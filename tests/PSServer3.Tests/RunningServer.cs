@@ -23,6 +23,11 @@ namespace PSServer3.Tests
     {
         public readonly PSServer3Service Service = new PSServer3Service();
         public readonly int Port;
+        /// <summary>
+        /// The port of the WCF services and the listener of the notices (NTFSenderServer).
+        /// </summary>
+        public readonly int WcfPort;
+        public readonly UdpClient Notices = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
         private readonly string f_config_file;
         private readonly string f_shipped_config;
         private readonly PGSQLProvider f_provider;
@@ -34,11 +39,16 @@ namespace PSServer3.Tests
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            var wcf_probe = new TcpListener(IPAddress.Loopback, 0);
+            wcf_probe.Start();
+            WcfPort = ((IPEndPoint)wcf_probe.LocalEndpoint).Port;
+            wcf_probe.Stop();
             probe.Stop();
 
             var connection = "Host=127.0.0.1;Port=5432;Username=pss;Password=pss;Pooling=false;Database=pss_server_" + Guid.NewGuid().ToString("N");
             var config = XDocument.Parse(f_shipped_config);
             config.Root.Element("ProviderObject").Element("PSObject").Element("ConnectionString").Value = connection;
+            config.Root.Element("ServerPort").Value = WcfPort.ToString();
             var graph = config.Root.Element("Graph").Element("PSObject");
             graph.Element("RunScenarios").Value = "False";
             graph.Element("Sources").Element("PSObject").Element("Port").Value = Port.ToString();
@@ -52,6 +62,11 @@ namespace PSServer3.Tests
             f_provider = new PGSQLProvider { ConnectionString = connection };
             PSStatic.SetDefaultDataProvider(f_provider);
             PSStatic.GetDatabase(false).CreateDatabase(true);
+            var parameters = PSStatic.GetDatabase(false).CreateParamManager();
+            parameters.NTFSenderServer = "127.0.0.1:" + ((IPEndPoint)Notices.Client.LocalEndPoint).Port;
+            parameters.NTFViolationIsActive = true;
+            parameters.NTFViolationEMail = "shop@127.0.0.1";
+            parameters.NTFStartTime = parameters.NTFEndTime;
 
             Service.StartServer();
         }
@@ -66,6 +81,7 @@ namespace PSServer3.Tests
             Service.StopServer();
             File.WriteAllText(f_config_file, f_shipped_config);
             f_provider.DropDatabase();
+            Notices.Close();
         }
 
         /// <summary>
@@ -103,6 +119,11 @@ namespace PSServer3.Tests
             packet.Add("Qty", qty);
             packet.Add("Sum", sum);
             SendData(new PSData(packet, null));
+        }
+
+        public void Send(PSData data)
+        {
+            SendData(data);
         }
 
         protected override void FilterStart() { }

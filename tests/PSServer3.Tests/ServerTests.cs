@@ -13,7 +13,7 @@ using Xunit;
 
 namespace PSServer3.Tests
 {
-    public class ServerTests : IClassFixture<RunningServer>
+    public partial class ServerTests : IClassFixture<RunningServer>
     {
         private readonly RunningServer f_server;
 
