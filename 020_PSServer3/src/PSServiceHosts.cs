@@ -1,6 +1,7 @@
 using System;
 using System.ServiceModel;
 using System.Threading;
+using System.Transactions;
 
 using PSServerBase;
 
@@ -52,6 +53,9 @@ namespace PSServer3
             f_host.AddServiceEndpoint(typeof(IPSLoginService), binding, "PSLoginService/", address);
             f_host.AddServiceEndpoint(typeof(IPSServer3Host), binding, "PSServer3Host/", address);
             f_host.Open();
+            // Mono's ServiceHost.Open leaves an ambient transaction on the calling thread: the database
+            // calls after it would enlist in it and fail ("a transaction is already in progress").
+            Transaction.Current = null;
 
             PSLoginService.KInit(PSServerStatic.GetLicense(false).KeyConnected);
             f_key_timer = new Timer(CheckKey, null, KEY_CHECK_PERIOD, KEY_CHECK_PERIOD);
