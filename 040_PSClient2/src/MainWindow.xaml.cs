@@ -24,7 +24,7 @@ using LORSAVIO;
 using SOLLERO;
 using System.Xml.Linq;
 using System.Windows.Threading;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using System.Windows.Controls.Primitives;
 using System.Windows.Forms;
 using PSVideoIntrf;
@@ -270,7 +270,7 @@ namespace PSClient2
 
             PSActivityLogger.Start();
             var ip = PSClientStatic.ClientIP(PSClientConfig.Current.ServerHost);
-            PSActivityLogger.Log(PSSDB.PSDBActivityActionType.LoginSuccess, ALogName, ip);
+            PSActivityLogger.Log(PSSDB.PSDBActivityActionType.Вход_в_Систему, ALogName, ip);
         }
 
         private void ReloadTabs()
@@ -285,6 +285,7 @@ namespace PSClient2
                 violation_tab.Visibility = string.IsNullOrWhiteSpace(violation_tab.Header.ToString()) ? Visibility.Collapsed : PSClientStatic.User.Role.ShowViolationTab.Visibility;
                 conversion_tab.Visibility = string.IsNullOrWhiteSpace(conversion_tab.Header.ToString()) ? Visibility.Collapsed : this.GetIsConversionVisible() ? Visibility.Visible : Visibility.Collapsed;
                 administration_tab.Visibility = string.IsNullOrWhiteSpace(administration_tab.Header.ToString()) ? Visibility.Collapsed : PSClientStatic.User.Role.ShowAdministrationTab.Visibility;
+                reports_tab.Visibility = string.IsNullOrWhiteSpace(reports_tab.Header.ToString()) ? Visibility.Collapsed : PSClientStatic.User.Role.ShowReportsTab == null ? Visibility.Visible : PSClientStatic.User.Role.ShowReportsTab.Visibility;
                 analitics_tab.Visibility = string.IsNullOrWhiteSpace(analitics_tab.Header.ToString()) ? Visibility.Collapsed : PSClientStatic.User.Role.ShowAnaliticsTab == null ? Visibility.Visible : PSClientStatic.User.Role.ShowAnaliticsTab.Visibility;
                 monitoring_tab.Visibility = string.IsNullOrWhiteSpace(monitoring_tab.Header.ToString()) ? Visibility.Collapsed : PSClientStatic.User.Role.ShowMonitoringTab == null ? Visibility.Visible : PSClientStatic.User.Role.ShowMonitoringTab.Visibility;
             }
@@ -352,7 +353,7 @@ namespace PSClient2
 
             ObjectProcessor.Unregister(GlobalOnlineSource.Current);
 
-            PSActivityLogger.Log(PSSDB.PSDBActivityActionType.Logout, ALogName);
+            PSActivityLogger.Log(PSSDB.PSDBActivityActionType.Выход_из_Системы, ALogName);
             PSActivityLogger.Stop();
 
             VideoHost.ClearAll();

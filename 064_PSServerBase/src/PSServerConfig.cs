@@ -51,6 +51,11 @@ namespace PSServerBase
         public string ServerHost { get; set; }
         [PSObjectConfigField(false)]
         public int ServerPort { get; set; }
+        /// <summary>
+        /// Адрес (префикс HttpListener), на котором задача PSHttpHostJob отвечает на запросы HTTP API.
+        /// </summary>
+        [PSObjectConfigField(false)]
+        public string APIHostPrefix { get; set; }
 
         /// <summary>
         /// Значения по-умолчанию остаются для полей, которых нет в файле.
@@ -63,6 +68,7 @@ namespace PSServerBase
             this.TimeCorrectionAccuracyMS = 2000;
             this.ServerHost = "127.0.0.1";
             this.ServerPort = 19999;
+            this.APIHostPrefix = "http://*:19996/";
         }
 
         #region Static Properties

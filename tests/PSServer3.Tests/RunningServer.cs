@@ -57,6 +57,7 @@ namespace PSServer3.Tests
                 "<PSObject assembly='{0}' type='{1}'><Destination><PSObject assembly='{0}' type='{2}'>" +
                 "<Destination is_null='true' /></PSObject></Destination></PSObject>",
                 tests, typeof(PacketSource).FullName, typeof(ReceiptTransformer).FullName)));
+            JobSetup.Configure(config);
             config.Save(f_config_file);
 
             f_provider = new PGSQLProvider { ConnectionString = connection };
@@ -67,6 +68,7 @@ namespace PSServer3.Tests
             parameters.NTFViolationIsActive = true;
             parameters.NTFViolationEMail = "shop@127.0.0.1";
             parameters.NTFStartTime = parameters.NTFEndTime;
+            JobSetup.AddJobs(PSStatic.GetDatabase(false));
 
             Service.StartServer();
         }
