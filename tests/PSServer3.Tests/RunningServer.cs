@@ -17,7 +17,8 @@ namespace PSServer3.Tests
     /// <summary>
     /// The server as it starts (PSServer3Service.StartServer) from the PSServerConfig.xml it ships, pointed at a
     /// database of its own on the local PostgreSQL and at a free port, without scenarios, with one more source that
-    /// feeds ReceiptTransformer from the tests. Stopped and dropped at the end.
+    /// feeds ReceiptTransformer from the tests; its WCF services on another free port, its violation notices to a
+    /// local UDP listener. Stopped and dropped at the end.
     /// </summary>
     public sealed class RunningServer : IDisposable
     {
