@@ -45,6 +45,13 @@ namespace PSServerBase
         [PSObjectConfigField(false)]
         public PSAbstractGraphBuilder Graph { get; set; }
         /// <summary>
+        /// Адрес и порт служб WCF для клиентов (net.tcp://ServerHost:ServerPort/PSServer3/...).
+        /// </summary>
+        [PSObjectConfigField(false)]
+        public string ServerHost { get; set; }
+        [PSObjectConfigField(false)]
+        public int ServerPort { get; set; }
+        /// <summary>
         /// Адрес (префикс HttpListener), на котором задача PSHttpHostJob отвечает на запросы HTTP API.
         /// </summary>
         [PSObjectConfigField(false)]
@@ -59,6 +66,8 @@ namespace PSServerBase
             this.TimeCorrectionMode = PSTimeCorrectionMode.NoCorrection;
             this.TimeCorrectionMinPeriodMS = 60000;
             this.TimeCorrectionAccuracyMS = 2000;
+            this.ServerHost = "127.0.0.1";
+            this.ServerPort = 19999;
             this.APIHostPrefix = "http://*:19996/";
         }
 

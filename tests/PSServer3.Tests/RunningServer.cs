@@ -17,12 +17,18 @@ namespace PSServer3.Tests
     /// <summary>
     /// The server as it starts (PSServer3Service.StartServer) from the PSServerConfig.xml it ships, pointed at a
     /// database of its own on the local PostgreSQL and at a free port, without scenarios, with one more source that
-    /// feeds ReceiptTransformer from the tests. Stopped and dropped at the end.
+    /// feeds ReceiptTransformer from the tests; its WCF services on another free port, its violation notices to a
+    /// local UDP listener. Stopped and dropped at the end.
     /// </summary>
     public sealed class RunningServer : IDisposable
     {
         public readonly PSServer3Service Service = new PSServer3Service();
         public readonly int Port;
+        /// <summary>
+        /// The port of the WCF services and the listener of the notices (NTFSenderServer).
+        /// </summary>
+        public readonly int WcfPort;
+        public readonly UdpClient Notices = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
         private readonly string f_config_file;
         private readonly string f_shipped_config;
         private readonly PGSQLProvider f_provider;
@@ -34,11 +40,16 @@ namespace PSServer3.Tests
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            var wcf_probe = new TcpListener(IPAddress.Loopback, 0);
+            wcf_probe.Start();
+            WcfPort = ((IPEndPoint)wcf_probe.LocalEndpoint).Port;
+            wcf_probe.Stop();
             probe.Stop();
 
             var connection = "Host=127.0.0.1;Port=5432;Username=pss;Password=pss;Pooling=false;Database=pss_server_" + Guid.NewGuid().ToString("N");
             var config = XDocument.Parse(f_shipped_config);
             config.Root.Element("ProviderObject").Element("PSObject").Element("ConnectionString").Value = connection;
+            config.Root.Element("ServerPort").Value = WcfPort.ToString();
             var graph = config.Root.Element("Graph").Element("PSObject");
             graph.Element("RunScenarios").Value = "False";
             graph.Element("Sources").Element("PSObject").Element("Port").Value = Port.ToString();
@@ -53,6 +64,11 @@ namespace PSServer3.Tests
             f_provider = new PGSQLProvider { ConnectionString = connection };
             PSStatic.SetDefaultDataProvider(f_provider);
             PSStatic.GetDatabase(false).CreateDatabase(true);
+            var parameters = PSStatic.GetDatabase(false).CreateParamManager();
+            parameters.NTFSenderServer = "127.0.0.1:" + ((IPEndPoint)Notices.Client.LocalEndPoint).Port;
+            parameters.NTFViolationIsActive = true;
+            parameters.NTFViolationEMail = "shop@127.0.0.1";
+            parameters.NTFStartTime = parameters.NTFEndTime;
             JobSetup.AddJobs(PSStatic.GetDatabase(false));
 
             Service.StartServer();
@@ -68,6 +84,7 @@ namespace PSServer3.Tests
             Service.StopServer();
             File.WriteAllText(f_config_file, f_shipped_config);
             f_provider.DropDatabase();
+            Notices.Close();
         }
 
         /// <summary>
@@ -105,6 +122,11 @@ namespace PSServer3.Tests
             packet.Add("Qty", qty);
             packet.Add("Sum", sum);
             SendData(new PSData(packet, null));
+        }
+
+        public void Send(PSData data)
+        {
+            SendData(data);
         }
 
         protected override void FilterStart() { }
