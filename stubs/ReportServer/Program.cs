@@ -1,3 +1,4 @@
+// Stands in for SQL Server Reporting Services: the start of the stand-in server (see ReportServerHost.cs).
 using System;
 
 namespace ReportServer
