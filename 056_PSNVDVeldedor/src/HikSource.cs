@@ -567,7 +567,7 @@ namespace PSNVDVeldedor {
         }
 
         /// <summary>
-        /// Runs on a worker task. f_lock is taken only briefly, because the SDK login and play
+        /// Runs on a worker task. f_lock is not held around the SDK login, because the login
         /// calls block. After each blocking call the handles are compared with f_sdk_handles again.
         /// If Disconnect or an error replaced them meanwhile, the new SDK resources are cleaned up
         /// here and nothing is published.
@@ -618,6 +618,9 @@ namespace PSNVDVeldedor {
                 = login_params.Handles;
             // The handles are locked for the whole setup so that callbacks arriving during setup
             // wait until the handles and call id are complete.
+            // f_lock is taken first, in the order the callbacks take both, so that a callback waits at f_lock
+            // instead of holding it while it waits for the handles (a deadlock with the f_lock sections below).
+            lock (f_lock)
             lock (handles) {
                 handles.f_user_id = user_id;
 
