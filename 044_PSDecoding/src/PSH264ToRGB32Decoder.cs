@@ -90,7 +90,9 @@ namespace PSDecoding
             // The field must be set before the event, so that callers woken by it never read null.
             f_graph_dispatcher = Dispatcher.CurrentDispatcher;
             f_graph_dispatcher_ready_event.Set();
-            Dispatcher.Run();
+            // A frame of this thread's own, as Dispatcher.Run pushes on .NET: Mono's Dispatcher.Run pushes one frame
+            // shared by the whole process, which throws on a second graph thread while the first one still runs.
+            Dispatcher.PushFrame(new DispatcherFrame());
         }
 
         /// <summary>

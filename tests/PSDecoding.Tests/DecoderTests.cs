@@ -116,10 +116,12 @@ namespace PSDecoding.Tests
                 for (int i = 0; i < 20; i++)
                     decoder.PushInputFrame(new CodedFrame(PSFrameFormat.H264, clip[i], start.AddMilliseconds(40 * i)));
                 Assert.True(done.WaitOne(20000), "no pictures in time");
-                lock (decoded) decoded = new List<Tuple<int, int, DateTime?>>(decoded);
-                Assert.All(decoded, d => Assert.Equal(Tuple.Create(160, 120), Tuple.Create(d.Item1, d.Item2)));
-                Assert.Equal(start, decoded[0].Item3);
-                Assert.Equal(start.AddMilliseconds(40 * 9), decoded[9].Item3);
+                // A snapshot: the handler goes on adding to the list it captured while the pictures are checked.
+                Tuple<int, int, DateTime?>[] pictures;
+                lock (decoded) pictures = decoded.ToArray();
+                Assert.All(pictures, d => Assert.Equal(Tuple.Create(160, 120), Tuple.Create(d.Item1, d.Item2)));
+                Assert.Equal(start, pictures[0].Item3);
+                Assert.Equal(start.AddMilliseconds(40 * 9), pictures[9].Item3);
             }
         }
 
