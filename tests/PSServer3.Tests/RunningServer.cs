@@ -60,18 +60,26 @@ namespace PSServer3.Tests
                 tests, typeof(PacketSource).FullName, typeof(ReceiptTransformer).FullName)));
             JobSetup.Configure(config);
             config.Save(f_config_file);
+            try
+            {
+                f_provider = new PGSQLProvider { ConnectionString = connection };
+                PSStatic.SetDefaultDataProvider(f_provider);
+                PSStatic.GetDatabase(false).CreateDatabase(true);
+                var parameters = PSStatic.GetDatabase(false).CreateParamManager();
+                parameters.NTFSenderServer = "127.0.0.1:" + ((IPEndPoint)Notices.Client.LocalEndPoint).Port;
+                parameters.NTFViolationIsActive = true;
+                parameters.NTFViolationEMail = "shop@127.0.0.1";
+                parameters.NTFStartTime = parameters.NTFEndTime;
+                JobSetup.AddJobs(PSStatic.GetDatabase(false));
 
-            f_provider = new PGSQLProvider { ConnectionString = connection };
-            PSStatic.SetDefaultDataProvider(f_provider);
-            PSStatic.GetDatabase(false).CreateDatabase(true);
-            var parameters = PSStatic.GetDatabase(false).CreateParamManager();
-            parameters.NTFSenderServer = "127.0.0.1:" + ((IPEndPoint)Notices.Client.LocalEndPoint).Port;
-            parameters.NTFViolationIsActive = true;
-            parameters.NTFViolationEMail = "shop@127.0.0.1";
-            parameters.NTFStartTime = parameters.NTFEndTime;
-            JobSetup.AddJobs(PSStatic.GetDatabase(false));
-
-            Service.StartServer();
+                Service.StartServer();
+            }
+            finally
+            {
+                // The server has read its settings once it has started (or failed to): the shipped file goes back at
+                // once, so that neither a failed start nor a run killed later leaves the test's settings behind.
+                File.WriteAllText(f_config_file, f_shipped_config);
+            }
         }
 
         public PacketSource Packets
@@ -82,7 +90,6 @@ namespace PSServer3.Tests
         public void Dispose()
         {
             Service.StopServer();
-            File.WriteAllText(f_config_file, f_shipped_config);
             f_provider.DropDatabase();
             Notices.Close();
         }
