@@ -14,21 +14,17 @@ namespace MacroscopServer
     /// Serves each channel as a camera drawing a time bar; its archive holds everything up to the moment
     /// of the request. Usage: MacroscopServer.exe port login password.
     /// </summary>
-    public sealed class MacroscopServer : IDisposable
+    public sealed class MacroscopServer : StandIns.HttpStandIn
     {
         public const int FRAME_INTERVAL = 100;
 
-        HttpListener f_listener;
         string f_login, f_password;
 
         public MacroscopServer(int port, string login, string password)
         {
             f_login = login;
             f_password = password;
-            f_listener = new HttpListener();
-            f_listener.Prefixes.Add(String.Format("http://127.0.0.1:{0}/", port));
-            f_listener.Start();
-            new Thread(Listen) { IsBackground = true }.Start();
+            Start(port);
         }
 
         static void Main(string[] args)
@@ -37,18 +33,7 @@ namespace MacroscopServer
                 Thread.Sleep(Timeout.Infinite);
         }
 
-        void Listen()
-        {
-            while (f_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = f_listener.GetContext(); }
-                catch (Exception) { return; }
-                new Thread(() => Serve(context)) { IsBackground = true }.Start();
-            }
-        }
-
-        void Serve(HttpListenerContext context)
+        protected override void Serve(HttpListenerContext context)
         {
             var query = context.Request.QueryString;
             var response = context.Response;
@@ -125,11 +110,6 @@ namespace MacroscopServer
                 bmp.Save(ms, ImageFormat.Jpeg);
                 return ms.ToArray();
             }
-        }
-
-        public void Dispose()
-        {
-            f_listener.Close();
         }
     }
 }

@@ -17,9 +17,8 @@ namespace RestoServer
     /// anew on every request, so events appended later are served too) to the holders of a key; a key is given for
     /// the login and the hex SHA-1 of the password. Usage: RestoServer.exe port login password feed.xml
     /// </summary>
-    public sealed class RestoServer : IDisposable
+    public sealed class RestoServer : StandIns.HttpStandIn
     {
-        readonly HttpListener f_listener;
         readonly string f_login;
         readonly string f_pass_hash;
         readonly string f_feed_file;
@@ -32,10 +31,7 @@ namespace RestoServer
             using (var sha = SHA1.Create())
                 f_pass_hash = BitConverter.ToString(sha.ComputeHash(Encoding.ASCII.GetBytes(password))).Replace("-", "").ToLower();
             f_feed_file = feed_file;
-            f_listener = new HttpListener();
-            f_listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", port));
-            f_listener.Start();
-            new Thread(Listen) { IsBackground = true }.Start();
+            Start(port, true);
         }
 
         /// <summary>
@@ -52,18 +48,7 @@ namespace RestoServer
                 Thread.Sleep(Timeout.Infinite);
         }
 
-        void Listen()
-        {
-            while (f_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = f_listener.GetContext(); }
-                catch (Exception) { return; }
-                Serve(context);
-            }
-        }
-
-        void Serve(HttpListenerContext context)
+        protected override void Serve(HttpListenerContext context)
         {
             var query = context.Request.QueryString;
             var response = context.Response;
@@ -130,11 +115,6 @@ namespace RestoServer
                 chosen = events.Where(i => DateTime.Parse((string)i.Element("date"), CultureInfo.InvariantCulture) >= time);
             }
             return new XElement("eventsList", chosen, new XElement("revision", events.Length)).ToString();
-        }
-
-        public void Dispose()
-        {
-            f_listener.Close();
         }
     }
 }

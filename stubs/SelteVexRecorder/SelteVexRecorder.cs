@@ -17,7 +17,7 @@ namespace SelteVexRecorder
     /// Serves each channel as a camera drawing a time bar; its archive holds everything up to the moment
     /// of a request. Usage: SelteVexRecorder.exe port login password.
     /// </summary>
-    public sealed class SelteVexRecorder : IDisposable
+    public sealed class SelteVexRecorder : StandIns.HttpStandIn
     {
         public const int FRAME_INTERVAL = 100;
         const string REALM = "SelteVex";
@@ -28,7 +28,6 @@ namespace SelteVexRecorder
             public DateTime Next, End;
         }
 
-        HttpListener f_listener;
         string f_login, f_password;
         HashSet<string> f_nonces = new HashSet<string>();
         Dictionary<string, Session> f_sessions = new Dictionary<string, Session>();
@@ -37,10 +36,7 @@ namespace SelteVexRecorder
         {
             f_login = login;
             f_password = password;
-            f_listener = new HttpListener();
-            f_listener.Prefixes.Add(String.Format("http://127.0.0.1:{0}/", port));
-            f_listener.Start();
-            new Thread(Listen) { IsBackground = true }.Start();
+            Start(port);
         }
 
         static void Main(string[] args)
@@ -49,18 +45,7 @@ namespace SelteVexRecorder
                 Thread.Sleep(Timeout.Infinite);
         }
 
-        void Listen()
-        {
-            while (f_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = f_listener.GetContext(); }
-                catch (Exception) { return; }
-                new Thread(() => Serve(context)) { IsBackground = true }.Start();
-            }
-        }
-
-        void Serve(HttpListenerContext context)
+        protected override void Serve(HttpListenerContext context)
         {
             var request = context.Request;
             var response = context.Response;
@@ -254,11 +239,6 @@ namespace SelteVexRecorder
                 bmp.Save(ms, ImageFormat.Jpeg);
                 return ms.ToArray();
             }
-        }
-
-        public void Dispose()
-        {
-            f_listener.Close();
         }
     }
 }

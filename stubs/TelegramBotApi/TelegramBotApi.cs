@@ -19,7 +19,7 @@ namespace TelegramBotApi
     /// GET /chat/{chat_id} gives the messages the bot sent there, one JSON object a line.
     /// Usage: TelegramBotApi.exe port token
     /// </summary>
-    public sealed class BotApiServer : IDisposable
+    public sealed class BotApiServer : StandIns.HttpStandIn
     {
         /// <summary>
         /// A message the bot sent: chat, text, parse mode.
@@ -31,7 +31,6 @@ namespace TelegramBotApi
             public string ParseMode;
         }
 
-        readonly HttpListener f_listener;
         readonly string f_token;
         readonly List<JObject> f_updates = new List<JObject>();
         readonly Dictionary<long, string> f_chats = new Dictionary<long, string>();
@@ -41,10 +40,7 @@ namespace TelegramBotApi
         public BotApiServer(int port, string token)
         {
             f_token = token;
-            f_listener = new HttpListener();
-            f_listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", port));
-            f_listener.Start();
-            new Thread(Listen) { IsBackground = true }.Start();
+            Start(port);
         }
 
         static void Main(string[] args)
@@ -93,29 +89,7 @@ namespace TelegramBotApi
             get { lock (f_updates) return f_sent.ToArray(); }
         }
 
-        public void Dispose()
-        {
-            f_listener.Close();
-        }
-
-        void Listen()
-        {
-            while (f_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = f_listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                ThreadPool.QueueUserWorkItem(_ => Answer(context));
-            }
-        }
-
-        void Answer(HttpListenerContext context)
+        protected override void Serve(HttpListenerContext context)
         {
             try
             {

@@ -16,7 +16,7 @@ namespace TrassirServer
     /// picture until archive_play, then plays from the asked start up to the moment of that call.
     /// Usage: TrassirServer.exe port login password.
     /// </summary>
-    public sealed class TrassirServer : IDisposable
+    public sealed class TrassirServer : StandIns.HttpStandIn
     {
         public const int FRAME_INTERVAL = 100;
 
@@ -30,7 +30,6 @@ namespace TrassirServer
             public float Speed;
         }
 
-        HttpListener f_listener;
         string f_login, f_password;
         HashSet<string> f_sids = new HashSet<string>();
         Dictionary<string, Token> f_tokens = new Dictionary<string, Token>();
@@ -39,10 +38,7 @@ namespace TrassirServer
         {
             f_login = login;
             f_password = password;
-            f_listener = new HttpListener();
-            f_listener.Prefixes.Add(String.Format("http://127.0.0.1:{0}/", port));
-            f_listener.Start();
-            new Thread(Listen) { IsBackground = true }.Start();
+            Start(port);
         }
 
         static void Main(string[] args)
@@ -51,18 +47,7 @@ namespace TrassirServer
                 Thread.Sleep(Timeout.Infinite);
         }
 
-        void Listen()
-        {
-            while (f_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = f_listener.GetContext(); }
-                catch (Exception) { return; }
-                new Thread(() => Serve(context)) { IsBackground = true }.Start();
-            }
-        }
-
-        void Serve(HttpListenerContext context)
+        protected override void Serve(HttpListenerContext context)
         {
             var query = context.Request.QueryString;
             var response = context.Response;
@@ -184,11 +169,6 @@ namespace TrassirServer
                 bmp.Save(ms, ImageFormat.Jpeg);
                 return ms.ToArray();
             }
-        }
-
-        public void Dispose()
-        {
-            f_listener.Close();
         }
     }
 }
