@@ -6,6 +6,7 @@ using PSBase;
 using PSSDB;
 using PSServerBase;
 using Xunit;
+using Shared.Tests;
 
 namespace DBCleaner.Tests
 {
@@ -34,16 +35,7 @@ namespace DBCleaner.Tests
             db.CreateDatabase(true);
             try
             {
-                // New violations belong to the system user, whom the server's start adds.
-                var role = db.Roles.CreateEntityRecord();
-                role.Code = 1;
-                role.Name = "Администратор";
-                role.Insert();
-                var system = db.Users.CreateEntityRecord();
-                system.ID = PSDBUser.SYSTEM_UUID;
-                system.Login = system.Name = "Система";
-                system.Role.TypedKey = 1;
-                system.Insert();
+                SystemUser.Add(db);
                 var cash = db.Cashes.Select().First();
                 Func<DateTime, PSDBTransaction> transaction = date =>
                 {

@@ -10,6 +10,7 @@ using PSBase;
 using PSDrivers.Tests;
 using PSSDB;
 using Xunit;
+using Shared.Tests;
 
 namespace Notifications.Tests
 {
@@ -32,17 +33,7 @@ namespace Notifications.Tests
         static PSDBViolation Violation(SELRABEXDatabase db, DateTime date, string cashier, PSDBViolationState state, bool updated)
         {
             if (!db.Users.Select(i => i.ID == PSDBUser.SYSTEM_UUID).Any())
-            {
-                var role = db.Roles.CreateEntityRecord();
-                role.Code = 1;
-                role.Name = "Администратор";
-                role.Insert();
-                var system = db.Users.CreateEntityRecord();
-                system.ID = PSDBUser.SYSTEM_UUID;
-                system.Login = system.Name = "Система";
-                system.Role.TypedKey = 1;
-                system.Insert();
-            }
+                SystemUser.Add(db);
             var violation = db.Violations.CreateEntityRecord();
             violation.Date = date;
             violation.ViolationType.Key = 1;

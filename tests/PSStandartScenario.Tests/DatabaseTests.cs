@@ -7,6 +7,7 @@ using PSSDB;
 using PSServerBase;
 using PSServerIntrf;
 using Xunit;
+using Shared.Tests;
 
 namespace PSStandartScenario.Tests
 {
@@ -25,16 +26,7 @@ namespace PSStandartScenario.Tests
             PSStatic.SetDefaultDataProvider(Provider);
             var db = PSStatic.GetDatabase(false);
             db.CreateDatabase(true);
-            // The server's start adds the roles and the system user, to whom new violations belong.
-            var role = db.Roles.CreateEntityRecord();
-            role.Code = 1;
-            role.Name = "Администратор";
-            role.Insert();
-            var system = db.Users.CreateEntityRecord();
-            system.ID = PSDBUser.SYSTEM_UUID;
-            system.Login = system.Name = "Система";
-            system.Role.TypedKey = 1;
-            system.Insert();
+            SystemUser.Add(db);
         }
 
         public void Dispose()

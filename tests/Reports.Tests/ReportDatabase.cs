@@ -4,6 +4,7 @@ using DataProviders.PostgreSQL;
 using PSBase;
 using PSSDB;
 using Xunit;
+using Shared.Tests;
 
 namespace Reports.Tests
 {
@@ -59,16 +60,7 @@ namespace Reports.Tests
             // The next day: outside the reports' period.
             Add(cash, OperType.ДобавлениеТовараВДокумент, 24 * 60 + 10 * 60, t => { t.Good.TypedKey = "G1"; t.Quantity = 7; t.Total = 700; });
 
-            // A violation belongs to a user: the system user that the server's start adds.
-            var role = DB.Roles.CreateEntityRecord();
-            role.Code = 1;
-            role.Name = "Администратор";
-            role.Insert();
-            var system = DB.Users.CreateEntityRecord();
-            system.ID = PSDBUser.SYSTEM_UUID;
-            system.Login = system.Name = "Система";
-            system.Role.TypedKey = 1;
-            system.Insert();
+            SystemUser.Add(DB);
             var violation = DB.Violations.CreateEntityRecord();
             violation.Date = Day.AddHours(10).AddMinutes(5);
             violation.Name = "Удаление товара";

@@ -9,6 +9,7 @@ using PSBase;
 using PSServerBase;
 using PSSDB;
 using Xunit;
+using Shared.Tests;
 
 namespace ViolationScreenshot.Tests
 {
@@ -35,16 +36,7 @@ namespace ViolationScreenshot.Tests
             f_db = PSStatic.GetDatabase(false);
             f_db.CreateDatabase(true);
 
-            // A violation belongs to a user: the system user that the server's start adds.
-            var role = f_db.Roles.CreateEntityRecord();
-            role.Code = 1;
-            role.Name = "Администратор";
-            role.Insert();
-            var system = f_db.Users.CreateEntityRecord();
-            system.ID = PSDBUser.SYSTEM_UUID;
-            system.Login = system.Name = "Система";
-            system.Role.TypedKey = 1;
-            system.Insert();
+            SystemUser.Add(f_db);
             var type = f_db.ViolationTypes.GetByKey(1);
             type.IsScreen = true;
             type.Update();

@@ -9,6 +9,7 @@ using PSStandartScenario;
 using Xunit;
 using DM = TORDENO.DataModel;
 using Expr = TORDENO.DataModel.DataFilters;
+using Shared.Tests;
 
 namespace ViolationTracker.Tests
 {
@@ -30,16 +31,7 @@ namespace ViolationTracker.Tests
             f_db.CreateDatabase(true);
             try
             {
-                // New violations belong to the system user, whom the server's start adds.
-                var role = f_db.Roles.CreateEntityRecord();
-                role.Code = 1;
-                role.Name = "Администратор";
-                role.Insert();
-                var system = f_db.Users.CreateEntityRecord();
-                system.ID = PSDBUser.SYSTEM_UUID;
-                system.Login = system.Name = "Система";
-                system.Role.TypedKey = 1;
-                system.Insert();
+                SystemUser.Add(f_db);
 
                 var cash = f_db.Cashes.Select().First();
                 var t0 = new DateTime(2024, 3, 1, 12, 0, 0);
