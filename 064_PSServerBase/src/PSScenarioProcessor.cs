@@ -47,7 +47,6 @@ namespace PSServerBase
 		/// Violations of the datum in work, sent after it.
 		/// </summary>
 		private List<PSDBViolation> f_found;
-		private PSData f_current;
 		private volatile bool f_need_update;
 		private DateTime f_now;
 
@@ -188,10 +187,7 @@ namespace PSServerBase
 					f_now = transaction.Date;
 
 				lock (f_queue)
-				{
 					f_found = found;
-					f_current = data;
-				}
 				try
 				{
 					foreach (Scenario scenario in f_scenarios ?? new List<Scenario>())
@@ -213,10 +209,7 @@ namespace PSServerBase
 				finally
 				{
 					lock (f_queue)
-					{
 						f_found = null;
-						f_current = null;
-					}
 				}
 			}
 
@@ -233,7 +226,6 @@ namespace PSServerBase
 		/// </summary>
 		public void SendViolation(PSDBViolation violation)
 		{
-			PSChannelIdent ident = null;
 			lock (f_queue)
 			{
 				if (f_found != null)
@@ -241,10 +233,8 @@ namespace PSServerBase
 					f_found.Add(violation);
 					return;
 				}
-				if (f_current != null)
-					ident = f_current.ChannelIdent;
 			}
-			SendData(new PSData(violation, ident));
+			SendData(new PSData(violation, null));
 		}
 
 		private void LoadScenarios(SELRABEXDatabase db)
