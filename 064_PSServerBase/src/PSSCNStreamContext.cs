@@ -142,14 +142,8 @@ namespace PSServerBase
 		/// </summary>
 		protected void Wait(Func<PSDBTransaction, bool> until, Func<PSDBTransaction, bool> while_cond)
 		{
-			while (true)
-			{
-				Wait();
-				if (until == null || until(Transaction))
-					return;
-				if (while_cond != null && !while_cond(Transaction))
-					Abandon();
-			}
+			// No transaction is later than TimeSpan.MaxValue after the call.
+			Wait(TimeSpan.MaxValue, until, while_cond);
 		}
 
 		/// <summary>
