@@ -29,18 +29,19 @@ namespace PSServer3
         public override void LoadGraph()
         {
             var chain = new List<IPSTransformFilter>(Transformers);
+            int writer = chain.FindIndex(i => i is PSDBWriter);
+            if (writer < 0)
+                writer = chain.Count;
+            // The clients' push and the notices get what the DB writer gets.
+            chain.Insert(writer, new PSBroadcastTee(new PSPacketBroadcaster(), new PSNotificationBroadcaster()));
             if (RunScenarios)
             {
+                // Before the tee, so that the violations it makes are pushed and noticed too.
                 var processor = new PSScenarioProcessor();
-                int index = chain.FindIndex(i => i is PSDBWriter);
-                chain.Insert(index < 0 ? chain.Count : index, processor);
+                chain.Insert(writer, processor);
                 lock (f_run_scn_processors)
                     f_run_scn_processors.Add(processor);
             }
-            // The clients' push and the notices get what the DB writer gets.
-            var tee = new PSBroadcastTee(new PSPacketBroadcaster(), new PSNotificationBroadcaster());
-            int writer = chain.FindIndex(i => i is PSDBWriter);
-            chain.Insert(writer < 0 ? chain.Count : writer, tee);
 
             for (int i = 0; i + 1 < chain.Count; i++)
             {
