@@ -5,10 +5,10 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Runtime.Serialization;
-using System.Runtime.Serialization.Formatters.Binary;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 
+using LORSAVIO;
 using PSBase;
 using PSServerBase;
 using TORDENO.DataModel;
@@ -38,7 +38,7 @@ namespace PSServer3
         private Client f_client;
 
         /// <summary>
-        /// Передает объект (BinaryFormatter) всем зарегистрированным клиентам. Объект, который не
+        /// Передает объект (PSBinary) всем зарегистрированным клиентам. Объект, который не
         /// сериализуется, не передается.
         /// </summary>
         public static void SendObject(object obj)
@@ -52,11 +52,7 @@ namespace PSServer3
             byte[] data;
             try
             {
-                using (var stream = new MemoryStream())
-                {
-                    new BinaryFormatter().Serialize(stream, obj);
-                    data = stream.ToArray();
-                }
+                data = PSBinary.Serialize(obj);
             }
             catch (SerializationException)
             {
