@@ -20,6 +20,10 @@ namespace TORDENO.DataModel
             // filter join detection can reuse them.
             AddKnownJoiners();
             base.Prepare();
+            // Sorting may go by fields of joined tables: they are joined as the filter's are.
+            TableDefIdent[] missed;
+            if (!Source.TryJoinRange(SortFields.Select(i => i.FieldDefIdent.TableDefIdent).Where(i => !i.IsRoot).ToArray(), out missed))
+                Database.Defination.JTM.AutoGenerateJoins(Source, missed);
         }
 
         private void AddKnownJoiners()

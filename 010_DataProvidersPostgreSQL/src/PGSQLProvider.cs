@@ -491,11 +491,6 @@ namespace DataProviders.PostgreSQL
 
 		public CompiledQuery Select(SelectQuery query)
 		{
-			// Сортировка может идти по полям присоединённых таблиц: их присоединяем так же, как для фильтра.
-			TableDefIdent[] missed;
-			if (!query.Source.TryJoinRange(query.SortFields.Select(i => i.FieldDefIdent.TableDefIdent).Where(i => !i.IsRoot).ToArray(), out missed))
-				query.Database.Defination.JTM.AutoGenerateJoins(query.Source, missed);
-
 			var context = new PGSQLQueryContext(this, query);
 			var columns = new List<string>();
 			var group_by = new List<string>();
