@@ -156,9 +156,9 @@ namespace DataProviders.PostgreSQL
 			return Convert.ToInt64(Execute(maintenance, sql, cmd => cmd.ExecuteScalar(), Values(values))) > 0;
 		}
 
-		private string[] ReadStrings(string sql, params object[] values)
+		private string[] ReadStrings(bool maintenance, string sql, params object[] values)
 		{
-			return Execute(false, sql, cmd =>
+			return Execute(maintenance, sql, cmd =>
 			{
 				var list = new List<string>();
 				using (var r = cmd.ExecuteReader())
@@ -178,14 +178,7 @@ namespace DataProviders.PostgreSQL
 
 		public string[] GetDatabases()
 		{
-			return Execute(true, "SELECT datname FROM pg_database WHERE NOT datistemplate ORDER BY datname", cmd =>
-			{
-				var list = new List<string>();
-				using (var r = cmd.ExecuteReader())
-					while (r.Read())
-						list.Add(r.GetString(0));
-				return list.ToArray();
-			}, Values());
+			return ReadStrings(true, "SELECT datname FROM pg_database WHERE NOT datistemplate ORDER BY datname");
 		}
 
 		public bool DatabaseExists()
@@ -298,7 +291,7 @@ namespace DataProviders.PostgreSQL
 
 		public bool IndexExists(IndexDef id)
 		{
-			return ReadStrings(SELECT_INDEXES + " AND i.relname = @p1", id.TableDef.Name, id.Name).Length > 0;
+			return ReadStrings(false, SELECT_INDEXES + " AND i.relname = @p1", id.TableDef.Name, id.Name).Length > 0;
 		}
 
 		public void DropTable(string name)
@@ -346,7 +339,7 @@ namespace DataProviders.PostgreSQL
 
 		public string[] GetTables()
 		{
-			return ReadStrings("SELECT table_name FROM information_schema.tables WHERE table_schema = current_schema() AND table_type = 'BASE TABLE' ORDER BY table_name");
+			return ReadStrings(false, "SELECT table_name FROM information_schema.tables WHERE table_schema = current_schema() AND table_type = 'BASE TABLE' ORDER BY table_name");
 		}
 
 		/// <summary>
@@ -354,12 +347,12 @@ namespace DataProviders.PostgreSQL
 		/// </summary>
 		public string[] GetIndexes(string table_name)
 		{
-			return ReadStrings(SELECT_INDEXES + " AND NOT x.indisprimary ORDER BY i.relname", table_name);
+			return ReadStrings(false, SELECT_INDEXES + " AND NOT x.indisprimary ORDER BY i.relname", table_name);
 		}
 
 		public string GetPKIndexName(string table_name)
 		{
-			return ReadStrings(SELECT_INDEXES + " AND x.indisprimary", table_name).SingleOrDefault();
+			return ReadStrings(false, SELECT_INDEXES + " AND x.indisprimary", table_name).SingleOrDefault();
 		}
 
 		#endregion
