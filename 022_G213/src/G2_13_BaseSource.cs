@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Text;
 
 using PS3Intrf;
@@ -110,7 +109,7 @@ namespace G2_13
 					return true;
 				}
 
-				G2FieldType[] types = oper_def.GetFieldTypes().ToArray();
+				G2FieldType[] types = oper_def.FieldTypes;
 				if (fields.Length != types.Length)
 					throw new PSObjectException(this, string.Format("Несоответствие количества полей в пакете для события {0}.", event_id));
 
