@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Text;
-using PSNetFilters;
 using PSSDB;
 using Xunit;
 
@@ -18,24 +17,10 @@ namespace PSDrivers.Tests
         [Fact]
         public void UdpLinesBecomeTransactions()
         {
-            var sink = new Sink();
-            var udp = (UDP)sink.Load("GraphElement.xml");
-            udp.Port = Sink.FreePort();
-            udp.Start();
-            try
-            {
-                Sink.SendUdp(udp.Port,
-                    Line("#BARS;1001;2024-01-15 10:30:00.000;5;12;Иванов;3;99"),
-                    Line("#BARS;1001;2024-01-15 10:30:00.000;5;12;Иванов;3"),
-                    Line("#BARS;1005;2024-01-15 10:31:00.000;5;12;Иванов;3;7;101;555;100.00;50.00;0;0;150.00;;;"));
-                Assert.True(sink.WaitFor(3), DriverDatabase.Text);
-            }
-            finally
-            {
-                udp.Stop();
-            }
-
-            var t = sink.Transactions.ToArray();
+            var t = new Sink().ReceiveUdp(3,
+                Line("#BARS;1001;2024-01-15 10:30:00.000;5;12;Иванов;3;99"),
+                Line("#BARS;1001;2024-01-15 10:30:00.000;5;12;Иванов;3"),
+                Line("#BARS;1005;2024-01-15 10:31:00.000;5;12;Иванов;3;7;101;555;100.00;50.00;0;0;150.00;;;"));
             Assert.Equal(3, t.Length);
             Assert.Equal(OperType.АвторизацияПользователя, t[0].OperType);
             Assert.Equal(5, t[0].CashNo);

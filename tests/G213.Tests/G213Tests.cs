@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Text;
-using PSNetFilters;
 using PSSDB;
 using Xunit;
 
@@ -17,24 +16,10 @@ namespace PSDrivers.Tests
         [Fact]
         public void UdpRecordsBecomeTransactions()
         {
-            var sink = new Sink();
-            var udp = (UDP)sink.Load("GraphElement.xml");
-            udp.Port = Sink.FreePort();
-            udp.Start();
-            try
-            {
-                Sink.SendUdp(udp.Port,
-                    Record("G2;1001;Maker;Model;\"Shop\";5;15012024103000000;12;\"Ivanov\";1;0*OK;0"),
-                    Record("G2;1001;Maker;Model;\"Shop\";5;15012024103000000;12;\"Ivanov\";1;0*OK"),
-                    Record("G2;2002;Maker;Model;\"Shop\";5;15012024103100000;12;\"Ivanov\";1;1;101;1;4600000000001;777;\"Milk &31L\";55.50;2;111.00;111.00;1;0;;0;0;0*OK"));
-                Assert.True(sink.WaitFor(2), DriverDatabase.Text);
-            }
-            finally
-            {
-                udp.Stop();
-            }
-
-            var t = sink.Transactions.ToArray();
+            var t = new Sink().ReceiveUdp(2,
+                Record("G2;1001;Maker;Model;\"Shop\";5;15012024103000000;12;\"Ivanov\";1;0*OK;0"),
+                Record("G2;1001;Maker;Model;\"Shop\";5;15012024103000000;12;\"Ivanov\";1;0*OK"),
+                Record("G2;2002;Maker;Model;\"Shop\";5;15012024103100000;12;\"Ivanov\";1;1;101;1;4600000000001;777;\"Milk &31L\";55.50;2;111.00;111.00;1;0;;0;0;0*OK"));
             Assert.Equal(2, t.Length);
             Assert.Equal(OperType.АвторизацияПользователя, t[0].OperType);
             Assert.Equal(5, t[0].CashNo);

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Text;
-using PSNetFilters;
 using PSSDB;
 using Xunit;
 
@@ -18,24 +17,10 @@ namespace PSDrivers.Tests
         [Fact]
         public void UdpRecordsBecomeTransactions()
         {
-            var sink = new Sink();
-            var udp = (UDP)sink.Load("GraphElement.xml");
-            udp.Port = Sink.FreePort();
-            udp.Start();
-            try
-            {
-                Sink.SendUdp(udp.Port,
-                    Record("G2;1;1001;Maker;Model;Shop;5;15012024102900000;12;\"Ivanov\";1;0*"),
-                    Record("G2;1;1001;Maker;Model;\"Shop\";5;15012024103000000;12;\"Ivanov|\";1;0*"),
-                    Record("G2;1;2002;Maker;Model;\"Shop\";5;15012024103100000;12;\"Ivanov\";1;1;D1;101;1;4600000000001;777;\"Milk\";55.50;2;111.00;643;111.00;;;;;;0*"));
-                Assert.True(sink.WaitFor(2), DriverDatabase.Text);
-            }
-            finally
-            {
-                udp.Stop();
-            }
-
-            var t = sink.Transactions.ToArray();
+            var t = new Sink().ReceiveUdp(2,
+                Record("G2;1;1001;Maker;Model;Shop;5;15012024102900000;12;\"Ivanov\";1;0*"),
+                Record("G2;1;1001;Maker;Model;\"Shop\";5;15012024103000000;12;\"Ivanov|\";1;0*"),
+                Record("G2;1;2002;Maker;Model;\"Shop\";5;15012024103100000;12;\"Ivanov\";1;1;D1;101;1;4600000000001;777;\"Milk\";55.50;2;111.00;643;111.00;;;;;;0*"));
             Assert.Equal(new[] { OperType.АвторизацияПользователя, OperType.ДобавлениеТовараВДокумент }, t.Select(i => i.OperType).ToArray());
             Assert.All(t, i => Assert.Equal(5, i.CashNo));
             Assert.Equal(new DateTime(2024, 1, 15, 10, 30, 0), t[0].Date);

@@ -110,6 +110,28 @@ namespace PSDrivers.Tests
         }
 
         /// <summary>
+        /// Loads the driver's example (GraphElement.xml, a UDP source at its root) on a free port, sends the records
+        /// to it and waits for count items to come through (the log is the message if they don't); the source is
+        /// stopped after. Returns the transactions that came.
+        /// </summary>
+        public PSDBTransaction[] ReceiveUdp(int count, params byte[][] records)
+        {
+            var udp = (PSNetFilters.UDP)Load("GraphElement.xml");
+            udp.Port = FreePort();
+            udp.Start();
+            try
+            {
+                SendUdp(udp.Port, records);
+                Xunit.Assert.True(WaitFor(count), DriverDatabase.Text);
+            }
+            finally
+            {
+                udp.Stop();
+            }
+            return Transactions.ToArray();
+        }
+
+        /// <summary>
         /// Sends each record as one datagram to the UDP source on 127.0.0.1.
         /// </summary>
         public static void SendUdp(int port, params byte[][] records)
