@@ -3,62 +3,29 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
-using DataProviders.PostgreSQL;
-using PSBase;
+using PSDrivers.Tests;
 using PSSDB;
-using PSServerBase;
 using PSServerIntrf;
 using Xunit;
 
 namespace Drivers2.Tests
 {
     /// <summary>
-    /// A database of its own on the local PostgreSQL (role pss) with the model and its default rows (POS object 1, the
-    /// opers), the server's config with POS object 1 active, the test folder as the working folder (the graph names
-    /// the drivers by file). Dropped at the end.
+    /// The drivers share the harness's database of this run (POS object 1, the opers; the test folder is the working
+    /// folder, as the graph names the drivers by file).
     /// </summary>
-    public sealed class TestDatabase : IDisposable
-    {
-        readonly PGSQLProvider f_provider;
-
-        public TestDatabase()
-        {
-            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
-            f_provider = new PGSQLProvider { ConnectionString = "Host=127.0.0.1;Port=5432;Username=pss;Password=pss;Database=pss_drv_" + Guid.NewGuid().ToString("N") };
-            PSStatic.SetDefaultDataProvider(f_provider);
-            PSConfig.Current = new PSServerConfig { ActivePOSObjectCode = 1 };
-            PSStatic.GetDatabase(false).CreateDatabase(true);
-        }
-
-        public void Dispose()
-        {
-            f_provider.DropDatabase();
-        }
-    }
-
     [CollectionDefinition("Drivers")]
-    public sealed class DriversCollection : ICollectionFixture<TestDatabase>
+    public sealed class DriversCollection : ICollectionFixture<DriverDatabase>
     {
     }
 
     /// <summary>
     /// The driver's chain made from its graph element (the part after the network source, which the test stands in
-    /// for), its open end joined to a collector, started.
+    /// for), its open end joined to the harness's sink, started.
     /// </summary>
     public sealed class Chain : IDisposable
     {
-        sealed class Collector : PSDestinationFilter
-        {
-            public readonly List<PSData> Data = new List<PSData>();
-            public Collector() : base("TestCollector") { }
-            protected override void InternalPushData(PSData data) { lock (Data) Data.Add(data); }
-            protected override void FilterStart() { }
-            protected override void FilterAskStop() { }
-            protected override void FilterStop() { }
-            protected override void StartChildren() { }
-        }
-
-        readonly Collector f_collector = new Collector();
+        readonly Sink f_sink = new Sink();
 
         public readonly IPSSourceFilter Head;
 
@@ -69,14 +36,9 @@ namespace Drivers2.Tests
             var element = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "graphs", part + ".xml")).Root;
             if (skip_network)
                 element = element.Element("Destination").Element("PSObject");
-            Head = (IPSSourceFilter)PSObject.CreateFromConfig(element);
+            Head = f_sink.Load(element);
             if (configure != null)
                 configure(Head);
-
-            IPSSourceFilter end = Head;
-            while (end.Destination is IPSSourceFilter)
-                end = (IPSSourceFilter)end.Destination;
-            end.Destination = f_collector;
             Head.Start();
         }
 
@@ -87,12 +49,12 @@ namespace Drivers2.Tests
 
         public List<PSData> Output
         {
-            get { lock (f_collector.Data) return f_collector.Data.ToList(); }
+            get { lock (f_sink.Data) return f_sink.Data.ToList(); }
         }
 
         public List<PSDBTransaction> Transactions
         {
-            get { return Output.Select(i => i.Data).OfType<PSDBTransaction>().ToList(); }
+            get { return f_sink.Transactions.ToList(); }
         }
 
         public void Dispose()

@@ -90,7 +90,12 @@ namespace PSDrivers.Tests
         /// </summary>
         public IPSSourceFilter Load(string file)
         {
-            var source = (IPSSourceFilter)PSObject.CreateFromConfig(XDocument.Load(file).Root);
+            return Load(XDocument.Load(file).Root);
+        }
+
+        public IPSSourceFilter Load(XElement element)
+        {
+            var source = (IPSSourceFilter)PSObject.CreateFromConfig(element);
             IPSSourceFilter end = source;
             while (end.Destination is IPSSourceFilter)
                 end = (IPSSourceFilter)end.Destination;
