@@ -230,7 +230,7 @@ namespace WeldeTor
                 {
                     this.m_PlayUrl = string.Empty;
                     this.m_PlayArchUrl = string.Empty;
-                    if(f_task.Type == PSMediaTaskType.Archive || f_task.Type == PSMediaTaskType.Archive)
+                    if(f_task.Type == PSMediaTaskType.Archive)
                     {
                         SegmentList segments = this.GetSegments();
                         if(segments != null && segments.Segments.Count() > 0)
