@@ -20,8 +20,7 @@ namespace WeldeTor
             if (uri == null) throw new ArgumentNullException(nameof(uri));
             try
             {
-                string[] user = uri.UserInfo.Split(new[] { ':' }, 2);
-                Server = driver.GetServer(uri.Host, uri.Port, Uri.UnescapeDataString(user[0]), user.Length > 1 ? Uri.UnescapeDataString(user[1]) : "");
+                Server = driver.GetServer(uri);
                 Channel = int.Parse(new UriQueryEditor(uri.Query)["chID"]);
             }
             catch (Exception e)

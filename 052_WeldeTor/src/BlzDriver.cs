@@ -56,14 +56,16 @@ namespace WeldeTor
             CShapeSDK.Free();
         }
 
-        /// <summary>One server (and so one CMS login) per address and account.</summary>
-        public BlzServer GetServer(string host, int port, string login, string password)
+        /// <summary>One server (and so one CMS login) per address and account of the URI (blz://login:password@host:port).</summary>
+        public BlzServer GetServer(Uri uri)
         {
-            string key = string.Join("\n", host, port, login, password);
+            string[] user = uri.UserInfo.Split(new[] { ':' }, 2);
+            string login = Uri.UnescapeDataString(user[0]), password = user.Length > 1 ? Uri.UnescapeDataString(user[1]) : "";
+            string key = string.Join("\n", uri.Host, uri.Port, login, password);
             lock (f_servers)
             {
                 if (!f_servers.TryGetValue(key, out BlzServer server))
-                    f_servers[key] = server = new BlzServer(this, host, port, login, password);
+                    f_servers[key] = server = new BlzServer(this, uri.Host, uri.Port, login, password);
                 return server;
             }
         }
@@ -75,9 +77,7 @@ namespace WeldeTor
 
         public IPSDeviceServer CreateServerFromIdent(string ident)
         {
-            Uri uri = new Uri(ident);
-            string[] user = uri.UserInfo.Split(new[] { ':' }, 2);
-            return GetServer(uri.Host, uri.Port, Uri.UnescapeDataString(user[0]), user.Length > 1 ? Uri.UnescapeDataString(user[1]) : "");
+            return GetServer(new Uri(ident));
         }
 
         /// <summary>ident: blz://login:password@host:port/?chID=N</summary>
