@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Threading;
 
@@ -8,13 +7,12 @@ namespace PSDecoding
     public sealed partial class PSH264ToRGB32Decoder
     {
         /// <summary>
-        /// Runs the delegate on the graph thread and waits for it, as Dispatcher.Invoke does, through BeginInvoke and an
-        /// event (Mono's dispatcher queues work from other threads but cannot wait for it). The delegate's exception is
+        /// Runs the action on the graph thread and waits for it, as Dispatcher.Invoke does, through BeginInvoke and an
+        /// event (Mono's dispatcher queues work from other threads but cannot wait for it). The action's exception is
         /// thrown here.
         /// </summary>
-        private object InvokeOnGraphThread(Delegate method, params object[] args)
+        private void InvokeOnGraphThread(Action method)
         {
-            object result = null;
             Exception error = null;
             using (var done = new ManualResetEvent(false))
             {
@@ -22,11 +20,11 @@ namespace PSDecoding
                 {
                     try
                     {
-                        result = method.DynamicInvoke(args);
+                        method();
                     }
-                    catch (TargetInvocationException e)
+                    catch (Exception e)
                     {
-                        error = e.InnerException;
+                        error = e;
                     }
                     finally
                     {
@@ -37,7 +35,6 @@ namespace PSDecoding
             }
             if (error != null)
                 throw error;
-            return result;
         }
 
         /// <summary>Ends the graph thread's dispatcher from its own queue without waiting.</summary>

@@ -164,10 +164,12 @@ namespace PSDecoding
                 }
                 else
                 {
-                    return InvokeOnGraphThread(new Func<IPSMediaFrame, IMediaControl>(delegate (IPSMediaFrame _frame)
+                    IMediaControl graph = null;
+                    InvokeOnGraphThread(delegate ()
                     {
-                        return InternalGetGraph(_frame);
-                    }), frame) as IMediaControl;
+                        graph = InternalGetGraph(frame);
+                    });
+                    return graph;
                 }
             }
         }
@@ -246,7 +248,7 @@ namespace PSDecoding
                 }
                 else
                 {
-                    InvokeOnGraphThread((Action)delegate ()
+                    InvokeOnGraphThread(delegate ()
                     {
                         InternalDestroyGraph();
                     });
