@@ -136,7 +136,8 @@ namespace DirectShow
                     return;
             int size = f_width * f_height * 4;
             var picture = new byte[size];
-            IntPtr buffer = Marshal.AllocHGlobal(size);
+            // The samples point into the pinned picture: Receive is done with one before the next is read into it.
+            GCHandle pinned = GCHandle.Alloc(picture, GCHandleType.Pinned);
             try
             {
                 var renderer = Output as RendererInputPin;
@@ -152,8 +153,7 @@ namespace DirectShow
                             return;
                         read += n;
                     }
-                    Marshal.Copy(picture, 0, buffer, size);
-                    Output?.Receive(new IMediaSampleImpl(buffer, size));
+                    Output?.Receive(new IMediaSampleImpl(pinned.AddrOfPinnedObject(), size));
                 }
             }
             catch (IOException)
@@ -164,7 +164,7 @@ namespace DirectShow
             }
             finally
             {
-                Marshal.FreeHGlobal(buffer);
+                pinned.Free();
             }
         }
     }
