@@ -181,7 +181,7 @@ namespace PSClient2
         {
             if (f_camera == null)
                 return false;
-            var cash = PSClientStatic.ClientContent.Cashes.FirstOrDefault(i => i.ID == cash_id);
+            var cash = PSClientStatic.ClientContent.GetCash(cash_id);
             return cash != null && (cash.Camera.TypedKey == f_camera.ID || cash.GetExtraCameras().Contains(f_camera.Code));
         }
 
