@@ -31,7 +31,7 @@ namespace PSClient2
             var violation = Violation;
             if (violation == null)
                 return;
-            cb_type.SelectedItem = PSClientStatic.ClientContent.ViolationTypes.FirstOrDefault(i => i.Code == violation.ViolationType.TypedKey);
+            cb_type.SelectedItem = PSClientStatic.ClientContent.GetViolationType(violation.ViolationType.TypedKey);
             cb_resolve.SelectedItem = new ResolveTypes().FirstOrDefault(i => i.Resolves.Contains(violation.Resolve));
             tb_comment.Text = violation.Comment;
         }
