@@ -220,8 +220,7 @@ namespace PSClient2.Editors
         {
             // Only server leaves open the editor; a double click on a division or region node does
             // nothing.
-            var item = tree.SelectedItem is DiagnosticServer ? (DiagnosticServer)tree.SelectedItem : default(DiagnosticServer);
-            if (tree.SelectedItem is DiagnosticServer)
+            if (tree.SelectedItem is DiagnosticServer item)
             {
                 // The IP box has no binding, so it is filled by hand, while the other fields take
                 // their values from the DataContext.
