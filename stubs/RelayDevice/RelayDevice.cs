@@ -1,6 +1,5 @@
-// Stands in for the HTTP relay controllers that 050's SendersClass drives (NetPing relay.cgi/io.cgi, Rodos rbNs/n/f.cgi): keeps the line states and prints each change.
+// Stands in for the HTTP relay controllers that 050's SendersClass drives (NetPing relay.cgi/io.cgi, Rodos rbNs/n/f.cgi): prints each change of a line's state.
 using System;
-using System.Collections.Generic;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -14,7 +13,6 @@ namespace RelayDevice
     /// </summary>
     internal static class Program
     {
-        private static readonly Dictionary<string, string> f_lines = new Dictionary<string, string>();
         private static string f_credentials;
 
         private static int Main(string[] args)
@@ -70,7 +68,6 @@ namespace RelayDevice
 
         private static void Change(string line, string state)
         {
-            f_lines[line] = state;
             Console.WriteLine("{0:HH:mm:ss} {1} = {2}", DateTime.Now, line, state);
         }
     }
