@@ -57,11 +57,6 @@ namespace Telegram.Bot
 
         public long BotId { get; private set; }
 
-        public bool IsReceiving
-        {
-            get { return f_receiving != null; }
-        }
-
         /// <summary>
         /// Starts polling for messages (from the next one not yet received).
         /// </summary>
