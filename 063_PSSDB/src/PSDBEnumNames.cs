@@ -116,7 +116,7 @@ namespace PSSDB
 		public PSDBEditTypes()
 			: base(22)
 		{
-			this[PSDBEditType.Unknown] = "Members after Unknown take implicit values: EditNDS is 1 and so on up to EditPrice at 21. Inserting or reordering a member shifts every later value";
+			this[PSDBEditType.Unknown] = "Unknown";
 			this[PSDBEditType.EditNDS] = "EditNDS";
 			this[PSDBEditType.EditNum] = "EditNum";
 			this[PSDBEditType.EditDate] = "EditDate";
@@ -260,7 +260,7 @@ namespace PSSDB
 			this[PSDBPayType.Tara] = "Залог тары (через РМ кассира - РМ 8)";
 			this[PSDBPayType.Card] = "Банковская карта (через РМ кассира - РМ 8)";
 			this[PSDBPayType.Certificat] = "Сертификат";
-			this[PSDBPayType.Талон] = "Like the other members, the value is explicit, so the numbering does not depend on member order";
+			this[PSDBPayType.Талон] = "Талон";
 			this[PSDBPayType.Ведомости] = "Ведомости";
 			this[PSDBPayType.BonusCard] = "Бонусная карта";
 			this[PSDBPayType.PDSCard] = "Дисконтная карта";
