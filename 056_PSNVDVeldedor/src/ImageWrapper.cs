@@ -10,8 +10,8 @@ namespace PSUtils
 {
 	/// <summary>
 	/// Pixels of a 32-bit frame (its Data, HeadSize bytes of head first, then Height rows of Stride bytes, blue-green-red
-	/// order): enumerates every point and reads the colour at one. The frame's data is read in place, so the wrapper
-	/// must be disposed before the frame releases it.
+	/// order): enumerates every point and reads the colour at one. The pixels are copied out of the frame's data when the
+	/// wrapper is made.
 	/// </summary>
 	public sealed class ImageWrapper : IEnumerable<Point>, IDisposable
 	{

@@ -182,7 +182,7 @@ namespace PSServer3
             f_single_doc_opers[OperType.РазрегистрацияКарты] = (i => PSDBDocumentType.WrdCard);
             f_single_doc_opers[OperType.АвторизацияПользователя] = (i => PSDBDocumentType.Operator);
             // Encashment keeps its own type only if it is one of the two encashment types; any
-            // other type becomes EncashmentByCashier.
+            // other type becomes CashOutcome.
             f_single_doc_opers[OperType.Инкассация] = (i =>
                 (i.DocumentType == PSDBDocumentType.EncashmentByOperator ||
                 i.DocumentType == PSDBDocumentType.CashOutcome) ?

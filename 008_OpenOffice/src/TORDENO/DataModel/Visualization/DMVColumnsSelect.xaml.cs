@@ -21,7 +21,7 @@ namespace TORDENO.DataModel.Visualization {
             this.Table = table;
             if (columns!=null) this.Columns = new List<DMVDataView.ColumnInfo>(columns);
             else this.Columns = new List<DMVDataView.ColumnInfo>();
-            // The lowest level among the current columns, capped at User, so every column already
+            // The lowest level among the current columns, capped at Standart, so every column already
             // shown stays listed.
             var level = this.Columns.Count > 0 ? this.Columns.Min(i => i.Column.VisualizationLevel) : DMVisualizationLevel.Standart;
             if (level > DMVisualizationLevel.Standart) level = DMVisualizationLevel.Standart;
