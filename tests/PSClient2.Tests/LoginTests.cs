@@ -115,20 +115,19 @@ namespace PSClient2.Tests
         [Fact]
         public void AWrongPasswordIsRefusedAndAChangeOfUserKeepsTheDatabase()
         {
+            // One connection for both sign-ins: Mono's net.tcp listener now and then leaves a second connection
+            // to the same host unaccepted, and the client then waits for ever.
             using (var client = Client())
             {
                 Assert.ThrowsAny<FaultException>(() => ClientLogin.Login(client, "Оператор", "12", true));
-            }
-            Assert.Null(PSClientStatic.User);
+                Assert.Null(PSClientStatic.User);
 
-            // A change of user (the main window's button) does not ask for the database again.
-            PSClientConfig.Current.ProviderObject = null;
-            int requests = f_server.ProviderRequests;
-            using (var client = Client())
-            {
+                // A change of user (the main window's button) does not ask for the database again.
+                PSClientConfig.Current.ProviderObject = null;
+                int requests = f_server.ProviderRequests;
                 ClientLogin.Login(client, "Оператор", "123", false);
+                Assert.Equal(requests, f_server.ProviderRequests);
             }
-            Assert.Equal(requests, f_server.ProviderRequests);
             Assert.Equal("Оператор", PSClientStatic.User.Name);
         }
 
