@@ -1,6 +1,6 @@
 // Stands in for the system's video decoder filter (CLSID EE30215D-164F-4A92-A4EB-9D4C13390F9F): H.264 or MJPEG in,
-// bottom-up RGB32 out, decoded by Debian's ffmpeg program through pipes. ffmpeg gives the first picture once the
-// stream's second key frame has come in and keeps that lag.
+// bottom-up RGB32 out, decoded by Debian's ffmpeg program through pipes. ffmpeg gives each picture a few coded frames
+// after it came in; the frames it probes the stream with are decoded too (no -fflags nobuffer, which dropped them).
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -105,7 +105,7 @@ namespace DirectShow
         {
             string input = InputType.subType == MediaSubType.MJPG ? "mjpeg" : "h264";
             var info = new ProcessStartInfo("ffmpeg",
-                "-hide_banner -nostats -probesize 32 -analyzeduration 0 -fflags nobuffer -flags low_delay -threads 1 " +
+                "-hide_banner -nostats -probesize 32 -analyzeduration 0 -flags low_delay -threads 1 " +
                 "-f " + input + " -i pipe:0 -vf vflip -f rawvideo -pix_fmt bgra pipe:1")
             {
                 UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true
