@@ -31,8 +31,6 @@ namespace QueueAnalysis
 		public PelroRaSource()
 			: base("PelroRaSource")
 		{
-            f_db = PSStatic.GetDatabase(true);
-            f_lic = PSServerStatic.GetLicense(false);
 		}
 
 
@@ -449,6 +447,8 @@ namespace QueueAnalysis
 
 		protected override void FilterStart()
 		{
+            f_db = PSStatic.GetDatabase(true);
+            f_lic = PSServerStatic.GetLicense(false);
 		   // Host must be "IPv4:port". An IPv6 address splits into more than two parts and is
 		   // rejected. Any parse failure leaves f_endPoint null, which disables sending.
 		   if (!string.IsNullOrEmpty(Host))
