@@ -59,5 +59,29 @@ namespace Drivers2.Tests
                 Assert.Same(bad, chain.Output.Last().Data);
             }
         }
+
+        /// <summary>
+        /// A return document in one datagram with a filtered block (1046) and a block without Terminal inside it: only
+        /// those two are skipped, the payment and the end after them still come.
+        /// </summary>
+        [Fact]
+        public void SkippedBlocksLeaveTheLaterBlocksOfTheDatagram()
+        {
+            using (var chain = new Chain("027"))
+            {
+                chain.Push(Encoding.UTF8.GetBytes(string.Concat(
+                    "<TransactionBlock><Terminal>5</Terminal><FunctionNumber>1004</FunctionNumber><CashTime>2024-01-15 11:00:00</CashTime><CheckNumber>102</CheckNumber></TransactionBlock>",
+                    "<TransactionBlock><Terminal>5</Terminal><FunctionNumber>1046</FunctionNumber><CashTime>2024-01-15 11:00:05</CashTime><CheckNumber>102</CheckNumber></TransactionBlock>",
+                    "<TransactionBlock><FunctionNumber>1010</FunctionNumber><CashTime>2024-01-15 11:00:06</CashTime><CheckNumber>102</CheckNumber></TransactionBlock>",
+                    "<TransactionBlock><Terminal>5</Terminal><FunctionNumber>1014</FunctionNumber><CashTime>2024-01-15 11:00:10</CashTime><CheckNumber>102</CheckNumber><Amount>25.00</Amount><CurrencyCode>1</CurrencyCode></TransactionBlock>",
+                    "<TransactionBlock><Terminal>5</Terminal><FunctionNumber>8</FunctionNumber><CashTime>2024-01-15 11:00:20</CashTime><CheckNumber>102</CheckNumber><Amount>25.00</Amount></TransactionBlock>")));
+
+                var t = chain.Transactions;
+                Assert.Equal(new[] { OperType.НачалоДокумента, OperType.ОплатаВыплата, OperType.КонецДокумента },
+                    t.Select(i => i.OperType).ToArray());
+                Assert.Equal(PSDBDocumentType.Return, t[0].DocumentType);
+                Assert.Equal(25m, t[1].Payment);
+            }
+        }
     }
 }

@@ -27,7 +27,7 @@ namespace ITV
         private Dictionary<string, string> dicFieldRefs = new Dictionary<string, string>();
 
         /// <summary>
-        /// Function numbers whose blocks end processing of the whole input without a packet.
+        /// Function numbers whose blocks are skipped without a packet.
         /// </summary>
         private readonly int[] noEvents = new int[] { 1046, 1047, 1052 };
 
@@ -58,8 +58,8 @@ namespace ITV
         }
 
         /// <summary>
-        /// Returns false only for non-byte input or when any block fails; a block that returns true
-        /// early skips every later block in the same input.
+        /// Returns false only for non-byte input or when any block fails; a skipped block leaves the
+        /// later blocks in the same input to be sent.
         /// </summary>
         protected override bool ProcessData(PSData input)
         {
@@ -107,12 +107,12 @@ namespace ITV
 
                     bool hasTerminal = dicFields.ContainsKey("Terminal");
                     // With no source ID on the channel the terminal comes from the data; without a
-                    // Terminal field the block and the rest of the input are dropped.
+                    // Terminal field the block is skipped.
                     if (channelIdent == null)
                     {
                         if (!hasTerminal)
                         {
-                            return true;
+                            continue;
                         }
 
                         channelIdent = new PSSourceIDIdent(Convert.ToInt32(dicFields["Terminal"]), this, input.ChannelIdent);
@@ -139,9 +139,7 @@ namespace ITV
                     //Отбрасываем ненужные операции
                     if (noEvents.Contains(funcNumber))
                     {
-                        // Returns instead of skipping, so blocks after a filtered one in the same
-                        // input are not sent.
-                        return true;
+                        continue;
                     }
 
                     //Добавляем соответствующий текст для операций, в которые этот текст не передается
