@@ -73,7 +73,8 @@ namespace PSServerBase
 		#region Violations
 
 		/// <summary>
-		/// A new violation of the type, at the transaction: its date, document, cash and cashier.
+		/// A new violation of the type, at the transaction: its date, document, cash and cashier;
+		/// marked updated, so that 087's GlobalSender sends it.
 		/// It is not inserted here; the processor passes it on to the writer.
 		/// </summary>
 		public PSDBViolation CreateViolation(PSDBViolationType vtype, PSDBTransaction transaction)
@@ -92,6 +93,7 @@ namespace PSServerBase
 			violation.CashNo = transaction.CashNo;
 			violation.Cashier.Key = transaction.Cashier.Key;
 			violation.CashierName = transaction.CashierName;
+			violation.IsUpdated = true;
 			return violation;
 		}
 

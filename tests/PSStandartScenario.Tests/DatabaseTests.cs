@@ -151,6 +151,8 @@ namespace PSStandartScenario.Tests
 
             var written = db.Violations.Select().ToArray();
             Assert.True(2 == written.Length, string.Join("\n", Chain.Errors.Lines));
+            // Marked updated, so 087's GlobalSender sends them.
+            Assert.All(written, i => Assert.True(i.IsUpdated));
             var shelf = written.Single(i => i.ViolationType.TypedRecord.Type == typeof(PSSCNX5ShelfAlarm).ToString());
             Assert.Equal(Chain.T0.AddSeconds(10), shelf.Transaction.TypedRecord.Date);
             var skip = written.Single(i => i.ViolationType.TypedRecord.Type == typeof(PSSCNX5IntentionalSkipGood).ToString());
