@@ -474,6 +474,7 @@ namespace PSClient2
             violation.State = PSDBViolationState.Approved;
             // The reviewer is recorded as the current user before saving.
             violation.User.TypedKey = PSClientStatic.User.ID;
+            violation.IsUpdated = true;
             violation.Update();
             //ActivityLog
             PSActivityLogger.Log(PSDBActivityActionType.Анализ_тревожного_события_с_подтверждением, ALogName, violation.ID, violation.ViolationType.TypedKey, null);
@@ -491,6 +492,7 @@ namespace PSClient2
 
             violation.State = PSDBViolationState.Deflected;
             violation.User.TypedKey = PSClientStatic.User.ID;
+            violation.IsUpdated = true;
             violation.Update();
             //ActivityLog
             PSActivityLogger.Log(PSDBActivityActionType.Анализ_тревожного_события_с_отклонением, ALogName, violation.ID, violation.ViolationType.TypedKey, null);

@@ -50,6 +50,7 @@ namespace PSClient2
                 violation.Resolve = ((ResolveTypeItem)cb_resolve.SelectedItem).Resolves[0];
             violation.Comment = tb_comment.Text;
             violation.User.TypedKey = PSClientStatic.User.ID;
+            violation.IsUpdated = true;
             if (CreateMode)
                 violation.Insert();
             else
