@@ -36,6 +36,8 @@ namespace PSServer3
                 default:
                     throw new NotSupportedException(string.Format("{0} не поддерживается.", PSServerConfig.Current.TimeCorrectionMode));
 
+                // MachineFully: the cash sets the time and the server leaves it, as with NoCorrection.
+                case PSTimeCorrectionMode.MachineFully:
                 case PSTimeCorrectionMode.NoCorrection:
                     SendTransaction(transaction, ident);
                     return true;

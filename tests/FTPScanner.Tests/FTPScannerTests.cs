@@ -14,7 +14,8 @@ namespace PSDrivers.Tests
     {
         /// <summary>
         /// A scan log on an FTP server (Debian's python3-pyftpdlib on 127.0.0.1): its events become transactions of
-        /// the post and the file is deleted; a post without a number is refused.
+        /// the post that pass the server's date corrector with their own time, and the file is deleted; a post without a
+        /// number is refused.
         /// </summary>
         [Fact]
         public void ScanLogOnFtpBecomesTransactions()
@@ -40,6 +41,8 @@ namespace PSDrivers.Tests
                 WaitForPort(port);
                 var sink = new Sink();
                 var source = (FTPSource)sink.Load("GraphElement.xml");
+                // The open end joins the head of the server's shipped chain, its date corrector (TimeCorrectionMode MachineFully).
+                PSServerBase.PSFilter.Connect((PSServerIntrf.IPSFilter)source.Destination, new PSServer3.PSDateCorrector(), sink);
                 source.Host = "127.0.0.1:" + port;
                 source.Start();
                 try

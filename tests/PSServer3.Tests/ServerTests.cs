@@ -146,8 +146,10 @@ namespace PSServer3.Tests
                 corrector.PushData(new PSData(trans, null, true));
                 Assert.InRange(trans.Date, before, DateTime.Now);
 
+                trans.Date = old;
                 PSServerConfig.Current.TimeCorrectionMode = PSTimeCorrectionMode.MachineFully;
-                Assert.Throws<NotSupportedException>(() => corrector.PushData(new PSData(trans, null, true)));
+                corrector.PushData(new PSData(trans, null, true));
+                Assert.Equal(old, trans.Date);
             }
             finally
             {
@@ -155,7 +157,7 @@ namespace PSServer3.Tests
                 corrector.Stop();
             }
 
-            Assert.Equal(2, collector.Data.Count);
+            Assert.Equal(3, collector.Data.Count);
             Assert.All(collector.Data, i => Assert.True(i.SaveData));
         }
     }
