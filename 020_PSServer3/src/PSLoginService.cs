@@ -115,7 +115,7 @@ namespace PSServer3
                 foreach (PSDBUser db_user in PSServerStatic.UserManager.Select(i => CreateDBUser(db, i)))
                     db_user.InsertOrUpdate();
 
-                foreach (PSDBUser db_user in db.Users.Select().Where(i => !PSServerStatic.UserManager.Contains(i.ID)).ToArray())
+                foreach (PSDBUser db_user in db.Users.Select().Where(i => i.ID != PSDBUser.SYSTEM_UUID && !PSServerStatic.UserManager.Contains(i.ID)).ToArray())
                     db_user.Delete();
 
                 UpdateSystemUser(db);
