@@ -50,7 +50,6 @@ namespace PSServer3.Tests
                 violation.Date = date;
                 violation.Name = "Нарушение " + date.ToString("dd HH:mm");
                 violation.Cash.SetRecord(cash);
-                violation.User.TypedKey = Guid.Empty;
                 violation.Insert();
             }
         }

@@ -16,7 +16,8 @@ namespace PSServer3.Tests
 {
     /// <summary>
     /// The server as it starts (PSServer3Service.StartServer) from the PSServerConfig.xml it ships, pointed at a
-    /// database of its own on the local PostgreSQL and at a free port, without scenarios, with one more source that
+    /// database of its own on the local PostgreSQL (holding the users an earlier start wrote and violations of the
+    /// system user) and at a free port, without scenarios, with one more source that
     /// feeds ReceiptTransformer from the tests; its WCF services on another free port, its violation notices to a
     /// local UDP listener. Stopped and dropped at the end.
     /// </summary>
@@ -70,6 +71,10 @@ namespace PSServer3.Tests
                 parameters.NTFViolationIsActive = true;
                 parameters.NTFViolationEMail = "shop@127.0.0.1";
                 parameters.NTFStartTime = parameters.NTFEndTime;
+                // The users step of an earlier start without users.dat; the violations stored since then are the
+                // system user's.
+                PSServerStatic.LoadUsers();
+                PSLoginService.UpdateDBUsers();
                 JobSetup.AddJobs(PSStatic.GetDatabase(false));
 
                 Service.StartServer();

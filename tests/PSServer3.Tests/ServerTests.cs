@@ -69,6 +69,15 @@ namespace PSServer3.Tests
             Assert.Null(trans.Single(i => i.Good.TypedKey == "G1").TotalDoc);
         }
 
+        [Fact]
+        public void Start_OverViolationsOfTheSystemUser_KeepsTheSystemUser()
+        {
+            var db = PSStatic.GetDatabase(false);
+
+            Assert.Contains(db.Violations.Select().ToArray(), i => i.User.TypedKey == PSDBUser.SYSTEM_UUID);
+            Assert.Equal("Система", db.Users.Select(i => i.ID == PSDBUser.SYSTEM_UUID).Single().Login);
+        }
+
         private sealed class Update : RecordUpdate
         {
             public static int Count;
