@@ -22,7 +22,7 @@ namespace PSServer3
     /// получает отказ (Disconnect), остальные - SendAccepted. Она же - служба входа (PSLoginService):
     /// обе службы слушают один адрес (PSServiceHosts); GetServerVersion и GetCurrentDbInfo у них общие.
     /// </summary>
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, ConcurrencyMode = ConcurrencyMode.Multiple)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, ConcurrencyMode = ConcurrencyMode.Multiple, IncludeExceptionDetailInFaults = true)]
     public sealed class PSServer3Host : PSLoginService, IPSServer3Host
     {
         #region Clients
