@@ -1,95 +1,90 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
+using System.Net;
+using System.Net.Sockets;
 using System.ServiceModel;
 using System.Text;
-using LORSAVIO;
+using System.Threading;
+using System.Xml.Linq;
 using PSBase;
 using PSClient2.LoginService;
 using PSClientBase;
-using PSSDB;
-using SOLLERO;
-using TORDENO.DataModel;
 using Xunit;
 
 namespace PSClient2.Tests
 {
     /// <summary>
-    /// The sign-in of LoginWindow (ClientLogin) against a login service on 127.0.0.1 that answers the client's
-    /// contract as the server does: the provider of the test database, one user "Оператор" with password "123".
-    /// Mono has no reliable sessions, so the client here uses the plain TCP binding (PSServer's adds them).
+    /// The sign-in of LoginWindow (ClientLogin) against the real server: PSServer3.exe started as its README says
+    /// (`PSServer3.exe /console`) from a copy of its folder, its PSServerConfig.xml pointed at the test database and at
+    /// free ports; its users are the standard ones. The provider it describes is loaded from the test folder, where
+    /// only 040's references put it. Mono has no reliable sessions, so the client here uses the plain TCP binding
+    /// (PSServer's adds them; the server's binding goes without them under Mono).
     /// </summary>
     [Collection("PostgreSQL")]
     public class LoginTests : IDisposable
     {
-        [ServiceContract(Name = "IPSLoginService")]
-        public interface ILoginServer
+        readonly string f_folder = Path.Combine(Path.GetTempPath(), "psserver3_" + Guid.NewGuid().ToString("N"));
+        readonly Process f_server;
+        readonly int f_port;
+
+        static int FreePort()
         {
-            [OperationContract(Action = "http://tempuri.org/IPSLoginService/GetUserNames", ReplyAction = "http://tempuri.org/IPSLoginService/GetUserNamesResponse")]
-            string[] GetUserNames();
-
-            [OperationContract(Action = "http://tempuri.org/IPSLoginService/Login", ReplyAction = "http://tempuri.org/IPSLoginService/LoginResponse")]
-            PSACUser Login(string user_name, byte[] pwd_hash);
-
-            [OperationContract(Action = "http://tempuri.org/IPSLoginService/GetRoleManager", ReplyAction = "http://tempuri.org/IPSLoginService/GetRoleManagerResponse")]
-            byte[] GetRoleManager(string user_name, byte[] pwd_hash);
-
-            [OperationContract(Action = "http://tempuri.org/IPSLoginService/CreateClientDataProvider", ReplyAction = "http://tempuri.org/IPSLoginService/CreateClientDataProviderResponse")]
-            string CreateClientDataProvider(string server_host);
-
-            [OperationContract(Action = "http://tempuri.org/IPSLoginService/GetCurrentDbInfo", ReplyAction = "http://tempuri.org/IPSLoginService/GetCurrentDbInfoResponse")]
-            PSDBInfo.Storage GetCurrentDbInfo();
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
-
-        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
-        public class LoginServer : ILoginServer
-        {
-            public string ConnectionString;
-            public int ProviderRequests;
-            static readonly byte[] Hash = MD5.Create().ComputeHash(Encoding.UTF8.GetBytes("123"));
-
-            public string[] GetUserNames() { return new[] { "Оператор" }; }
-
-            public PSACUser Login(string user_name, byte[] pwd_hash)
-            {
-                if (user_name != "Оператор" || !Hash.SequenceEqual(pwd_hash))
-                    throw new FaultException("Неверное имя пользователя или пароль.");
-                return new PSACUser(PSDBUser.SYSTEM_UUID, new PSACRole(1, "Администратор"), user_name);
-            }
-
-            public byte[] GetRoleManager(string user_name, byte[] pwd_hash)
-            {
-                Login(user_name, pwd_hash);
-                return PSBinary.Serialize(new PSACRoleManager(new[] { new PSACRole(1, "Администратор") }));
-            }
-
-            public string CreateClientDataProvider(string server_host)
-            {
-                ProviderRequests++;
-                return "<PSObject assembly=\"DataProvider.PostgreSQL.dll\" type=\"DataProviders.PostgreSQL.PGSQLProvider\">" +
-                    "<ConnectionString is_null=\"false\">" + ConnectionString + "</ConnectionString></PSObject>";
-            }
-
-            public PSDBInfo.Storage GetCurrentDbInfo() { return null; }
-        }
-
-        const string ADDRESS = "net.tcp://127.0.0.1:19979/PSServer3/PSLoginService/";
-        readonly LoginServer f_server;
-        readonly ServiceHost f_host;
 
         public LoginTests(ClientDatabase db)
         {
-            f_server = new LoginServer { ConnectionString = db.ConnectionString };
-            f_host = new ServiceHost(f_server);
-            f_host.AddServiceEndpoint(typeof(ILoginServer), new NetTcpBinding(SecurityMode.None), ADDRESS);
-            f_host.Open();
+            // 020's output folder beside this one (tests/PSClient2.Tests/bin/Debug/net48).
+            var bin = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../020_PSServer3/bin/Debug/net48");
+            Directory.CreateDirectory(f_folder);
+            foreach (var file in Directory.GetFiles(bin))
+                if (file.EndsWith(".dll") || file.EndsWith(".exe") || file.EndsWith(".config"))
+                    File.Copy(file, Path.Combine(f_folder, Path.GetFileName(file)));
+            var config = XDocument.Load(Path.Combine(bin, "PSServerConfig.xml"));
+            config.Root.Element("ProviderObject").Element("PSObject").Element("ConnectionString").Value = db.ConnectionString;
+            config.Root.Element("ServerPort").Value = (f_port = FreePort()).ToString();
+            config.Root.Element("APIHostPrefix").Value = string.Format("http://127.0.0.1:{0}/", FreePort());
+            config.Root.Element("Graph").Element("PSObject").Element("Sources").Element("PSObject").Element("Port").Value = FreePort().ToString();
+            config.Save(Path.Combine(f_folder, "PSServerConfig.xml"));
+
+            var mono = Type.GetType("Mono.Runtime") != null;
+            var psi = new ProcessStartInfo(mono ? "mono" : Path.Combine(f_folder, "PSServer3.exe"), (mono ? "PSServer3.exe " : "") + "/console")
+            {
+                WorkingDirectory = f_folder,
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                StandardOutputEncoding = Encoding.UTF8,
+            };
+            psi.EnvironmentVariables["LANG"] = "C.UTF-8";
+            var output = new StringBuilder();
+            var started = new ManualResetEvent(false);
+            f_server = new Process { StartInfo = psi };
+            f_server.OutputDataReceived += (sender, e) =>
+            {
+                lock (output)
+                    output.AppendLine(e.Data);
+                if (e.Data == null || e.Data.StartsWith("Сервер работает"))
+                    started.Set();
+            };
+            f_server.Start();
+            f_server.BeginOutputReadLine();
+            bool running = started.WaitOne(60000) && !f_server.HasExited;
+            if (!running)
+                Dispose();
+            Assert.True(running, output.ToString());
             PSClientStatic.Logout();
             PSClientConfig.Current.ProviderObject = null;
         }
 
-        static PSLoginServiceClient Client()
+        PSLoginServiceClient Client()
         {
-            return new PSLoginServiceClient(new NetTcpBinding(SecurityMode.None), new EndpointAddress(ADDRESS));
+            return new PSLoginServiceClient(new NetTcpBinding(SecurityMode.None), new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/PSServer3/PSLoginService/", f_port)));
         }
 
         [Fact]
@@ -97,15 +92,12 @@ namespace PSClient2.Tests
         {
             using (var client = Client())
             {
-                Assert.Equal(new[] { "Оператор" }, client.GetUserNames());
-                ClientLogin.Login(client, "Оператор", "123", true);
+                Assert.Equal(new[] { "Администратор", "Аналитик", "Оператор" }, client.GetUserNames());
+                ClientLogin.Login(client, "Оператор", "333", true);
             }
 
-            Assert.Equal(1, f_server.ProviderRequests);
             Assert.IsType<DataProviders.PostgreSQL.PGSQLProvider>(PSStatic.DataProvider);
-            Assert.Equal("Оператор", PSClientStatic.User.Name);
-            Assert.Equal("Администратор", PSClientStatic.User.RoleManager[1].Name);
-            Assert.Equal(MD5.Create().ComputeHash(Encoding.UTF8.GetBytes("123")), PSClientStatic.PasswordHash);
+            Assert.Equal("Оператор", PSClientStatic.User.Role.Name);
             Assert.Equal(1, PSClientStatic.ClientContent.Cashes.Single().Code);
             // The user's own parameters are now read and written.
             PSClientStatic.DBParamManager.WriteUser("MAINWINDOW_TAB_SHOWN", 3);
@@ -113,27 +105,29 @@ namespace PSClient2.Tests
         }
 
         [Fact]
-        public void AWrongPasswordIsRefusedAndAChangeOfUserKeepsTheDatabase()
+        public void AWrongPasswordIsRefusedWithTheServersMessageAndAChangeOfUserKeepsTheDatabase()
         {
             // One connection for both sign-ins: Mono's net.tcp listener now and then leaves a second connection
             // to the same host unaccepted, and the client then waits for ever.
             using (var client = Client())
             {
-                Assert.ThrowsAny<FaultException>(() => ClientLogin.Login(client, "Оператор", "12", true));
+                Assert.Equal("Неверный пароль.", Assert.ThrowsAny<FaultException>(() => ClientLogin.Login(client, "Оператор", "12", true)).Message);
                 Assert.Null(PSClientStatic.User);
 
                 // A change of user (the main window's button) does not ask for the database again.
                 PSClientConfig.Current.ProviderObject = null;
-                int requests = f_server.ProviderRequests;
-                ClientLogin.Login(client, "Оператор", "123", false);
-                Assert.Equal(requests, f_server.ProviderRequests);
+                ClientLogin.Login(client, "Оператор", "333", false);
+                Assert.Null(PSClientConfig.Current.ProviderObject);
             }
             Assert.Equal("Оператор", PSClientStatic.User.Name);
         }
 
         public void Dispose()
         {
-            f_host.Close();
+            if (!f_server.HasExited)
+                f_server.Kill();
+            f_server.WaitForExit();
+            Directory.Delete(f_folder, true);
         }
     }
 }
