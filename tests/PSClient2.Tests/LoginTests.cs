@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.ServiceModel;
 using System.Text;
 using System.Threading;
@@ -11,6 +9,7 @@ using System.Xml.Linq;
 using PSBase;
 using PSClient2.LoginService;
 using PSClientBase;
+using Shared.Tests;
 using Xunit;
 
 namespace PSClient2.Tests
@@ -29,15 +28,6 @@ namespace PSClient2.Tests
         readonly Process f_server;
         readonly int f_port;
 
-        static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
         public LoginTests(ClientDatabase db)
         {
             // 020's output folder beside this one (tests/PSClient2.Tests/bin/Debug/net48).
@@ -48,9 +38,9 @@ namespace PSClient2.Tests
                     File.Copy(file, Path.Combine(f_folder, Path.GetFileName(file)));
             var config = XDocument.Load(Path.Combine(bin, "PSServerConfig.xml"));
             config.Root.Element("ProviderObject").Element("PSObject").Element("ConnectionString").Value = db.ConnectionString;
-            config.Root.Element("ServerPort").Value = (f_port = FreePort()).ToString();
-            config.Root.Element("APIHostPrefix").Value = string.Format("http://127.0.0.1:{0}/", FreePort());
-            config.Root.Element("Graph").Element("PSObject").Element("Sources").Element("PSObject").Element("Port").Value = FreePort().ToString();
+            config.Root.Element("ServerPort").Value = (f_port = Ports.Free()).ToString();
+            config.Root.Element("APIHostPrefix").Value = string.Format("http://127.0.0.1:{0}/", Ports.Free());
+            config.Root.Element("Graph").Element("PSObject").Element("Sources").Element("PSObject").Element("Port").Value = Ports.Free().ToString();
             config.Save(Path.Combine(f_folder, "PSServerConfig.xml"));
 
             var mono = Type.GetType("Mono.Runtime") != null;

@@ -13,6 +13,7 @@ using PSSDB;
 using ReportLib.WebReference;
 using ReportServer;
 using SSRSUtils;
+using Shared.Tests;
 using Xunit;
 
 namespace ReportDelivery.Tests
@@ -39,7 +40,7 @@ namespace ReportDelivery.Tests
             f_db = PSStatic.GetDatabase(false);
             f_db.CreateDatabase(true);
 
-            var url = string.Format("http://127.0.0.1:{0}/ReportServer/", FreePort());
+            var url = string.Format("http://127.0.0.1:{0}/ReportServer/", Ports.Free());
             f_server = new ReportServerHost(url);
             f_server.Start();
             Warning[] warnings;
@@ -67,15 +68,6 @@ namespace ReportDelivery.Tests
             f_server.Dispose();
             f_provider.DropDatabase();
             Directory.Delete(f_dir, true);
-        }
-
-        static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         void AddReport(string path, string name, string address, bool day, bool week)
@@ -239,7 +231,7 @@ namespace ReportDelivery.Tests
         [Fact]
         public void UnreachableReceiverEndsWithTheMailError()
         {
-            var ex = Assert.Throws<PSException>(() => CreateJob(FreePort(), false).Run(Today.AddHours(7)));
+            var ex = Assert.Throws<PSException>(() => CreateJob(Ports.Free(), false).Run(Today.AddHours(7)));
             Assert.Contains("Нарушения: ", ex.Message);
             Assert.Equal(2, Directory.GetFiles(f_dir).Length);
         }

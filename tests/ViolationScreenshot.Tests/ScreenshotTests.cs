@@ -2,8 +2,6 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using DataProviders.PostgreSQL;
 using PSBase;
 using PSServerBase;
@@ -20,7 +18,7 @@ namespace ViolationScreenshot.Tests
     /// </summary>
     public sealed class ScreenshotTests : IDisposable
     {
-        static readonly int s_port = FreePort();
+        static readonly int s_port = Ports.Free();
         static readonly MacroscopServer.MacroscopServer s_video = new MacroscopServer.MacroscopServer(s_port, "admin", "secret");
 
         readonly PGSQLProvider f_provider;
@@ -54,15 +52,6 @@ namespace ViolationScreenshot.Tests
             f_provider.DropDatabase();
             if (Directory.Exists(f_dir))
                 Directory.Delete(f_dir, true);
-        }
-
-        static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         /// <summary>
@@ -165,7 +154,7 @@ namespace ViolationScreenshot.Tests
         public void CamerasThatGiveNoFrameEndTheRunWithTheirErrors()
         {
             var good = AddViolation(AddCash(2, "PSNVDMacroscop.dll", Ident(s_port)), f_now.AddMinutes(-10), 1);
-            var unreachable = AddViolation(AddCash(3, "PSNVDMacroscop.dll", Ident(FreePort())), f_now.AddMinutes(-9), 1);
+            var unreachable = AddViolation(AddCash(3, "PSNVDMacroscop.dll", Ident(Ports.Free())), f_now.AddMinutes(-9), 1);
             var no_driver = AddViolation(AddCash(4, "PSVDEmulator.dll", Ident(s_port)), f_now.AddMinutes(-8), 1);
 
             var ex = Assert.Throws<PSException>(() => CreateJob().Run(f_now));
