@@ -49,9 +49,9 @@ namespace FTPScanner
                 string streamContent = sr.ReadToEnd();
                 if (!string.IsNullOrEmpty(streamContent))
                 {
-                    // Splits on Environment.NewLine, which is CRLF on Windows. A server that ends
+                    // Splits on CRLF, which ends each name of an FTP listing. A server that ends
                     // lines with LF only would return one single entry.
-                    f_lst_files = streamContent.Trim().Split(new string[] { Environment.NewLine }, StringSplitOptions.None).ToList<string>();
+                    f_lst_files = streamContent.Trim().Split(new string[] { "\r\n" }, StringSplitOptions.None).ToList<string>();
                 }
             }
             response.Close();

@@ -15,7 +15,7 @@ namespace PSDrivers.Tests
         /// <summary>
         /// A scan log on an FTP server (Debian's python3-pyftpdlib on 127.0.0.1): its events become transactions of
         /// the post that pass the server's date corrector with their own time, and the file is deleted; a post without a
-        /// number is refused.
+        /// number is refused. The server ends each listed name with CRLF: all the logs are read in one poll.
         /// </summary>
         [Fact]
         public void ScanLogOnFtpBecomesTransactions()
@@ -33,6 +33,11 @@ namespace PSDrivers.Tests
     <Event ID=""4"" EmpID=""77"" DTime=""2024-01-15T10:33:00"" Action=""Ctrl+1"" />
   </Events></Point>
 </EntryPoints></PointsScanLog>");
+            foreach (var n in new[] { 4, 5 })
+                File.WriteAllText(Path.Combine(folder, "scan" + n + ".xml"), string.Format(
+@"<PointsScanLog><EntryPoints><Point PointNo=""{0}"" PointType=""0""><Events>
+  <Event ID=""1"" EmpID=""77"" DTime=""2024-01-15T10:3{0}:00"" Action=""Ctrl+1"" />
+</Events></Point></EntryPoints></PointsScanLog>", n));
             int port = Sink.FreePort();
             var ftp = Process.Start(new ProcessStartInfo("/usr/bin/python3",
                 string.Format("-m pyftpdlib -i 127.0.0.1 -p {0} -w -d {1} -u scan -P scan", port, folder)) { UseShellExecute = false });
@@ -47,8 +52,8 @@ namespace PSDrivers.Tests
                 source.Start();
                 try
                 {
-                    Assert.True(sink.WaitFor(3), DriverDatabase.Text);
-                    for (int i = 0; i < 100 && File.Exists(Path.Combine(folder, "scan1.xml")); i++)
+                    Assert.True(sink.WaitFor(5), DriverDatabase.Text);
+                    for (int i = 0; i < 100 && Directory.GetFiles(folder).Length > 0; i++)
                         Thread.Sleep(100);
                 }
                 finally
@@ -56,10 +61,10 @@ namespace PSDrivers.Tests
                     source.Stop();
                 }
 
-                var t = sink.Transactions.ToArray();
+                Assert.Equal(new[] { 4, 5 }, sink.Transactions.Where(i => i.CashNo != 3).Select(i => i.CashNo).OrderBy(i => i).ToArray());
+                var t = sink.Transactions.Where(i => i.CashNo == 3).ToArray();
                 Assert.Equal(new[] { OperType.КонецДокумента, OperType.ОперацияНаВнешнемУстройстве, OperType.ПодозрительноеДействие },
                     t.Select(i => i.OperType).ToArray());
-                Assert.All(t, i => Assert.Equal(3, i.CashNo));
                 Assert.Equal(new[] { 30, 31, 32 }, t.Select(i => i.Date.Minute).ToArray());
                 Assert.Equal(new DateTime(2024, 1, 15, 10, 30, 0), t[0].Date);
                 Assert.Equal("77", t[0].Cashier.TypedKey);
@@ -69,7 +74,7 @@ namespace PSDrivers.Tests
                 Assert.Equal(2, t[1].Number);
 
                 Assert.True(DriverDatabase.Logged("Не определен номер поста в файле scan1.xml"));
-                Assert.False(File.Exists(Path.Combine(folder, "scan1.xml")));
+                Assert.Empty(Directory.GetFiles(folder));
             }
             finally
             {
