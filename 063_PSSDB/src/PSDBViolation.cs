@@ -224,9 +224,9 @@ namespace PSSDB
         {
             get
             {
-                // Returns zero both when there is no document and when the document has no total,
+                // Returns zero when there is no document, or it isn't stored yet, and when it has no total,
                 // so a zero here does not by itself mean the receipt summed to zero.
-                if (!Document.HasReference || (!Document.TypedRecord.Total.HasValue))
+                if (!Document.HasReference || Document.TypedRecord == null || (!Document.TypedRecord.Total.HasValue))
                     return Decimal.Zero;
                 else
                     return Document.TypedRecord.Total.Value;

@@ -123,6 +123,8 @@ namespace PSServer3.Tests
             violation.Date = DateTime.Now;
             violation.CashNo = 9;
             violation.User.Key = PSDBUser.SYSTEM_UUID;
+            // Its receipt, which the DB writer stores on its own thread, isn't stored yet.
+            violation.Document.Key = Guid.NewGuid();
             f_server.Packets.Send(new PSData(violation, new PSSourceIDIdent(9, f_server.Packets, null)));
 
             f_server.Notices.Client.ReceiveTimeout = 10000;
@@ -132,6 +134,7 @@ namespace PSServer3.Tests
             Assert.Equal(new[] { "shop@127.0.0.1" }, notice.EMailRecipients);
             Assert.Null(notice.TelegramRecipients);
             Assert.Equal(1, notice.GetViolationStatistics()[type.Code]);
+            Assert.Equal(0M, notice.Sum);
         }
 
         [Fact]
