@@ -433,7 +433,7 @@ namespace Seltaro
       BLLine line = PeekLine();
       if (line.f_line_type != BLLineType.Printer) return false;
       // Any printer line containing '*' and ending in " *" is taken as a position discount. The
-      // amount is the text after the last space.
+      // amount is the last word, not counting a trailing " *".
       if (!line.f_line.Contains('*')) return false;
       string text = null;
       // Тут косяк - для строки с символом * обязательно должен быть отступ при печати слева! Иначе искать будет, а найдет не верный!
@@ -444,9 +444,11 @@ namespace Seltaro
       if (line.f_line.Trim().StartsWith("RUNDUNG") || line.f_line.Trim().StartsWith("ОКРУГЛЕНИЕ"))
         text = "Скидка - округление копеек";
       decimal discount;
-      // With the trailing " *" the last space is followed by "*", which cannot be parsed, and the
-      // line is rejected. A line ending in "... -0.50" with the "*" placed before it does parse.
-      if (!decimal.TryParse(line.f_line.Substring(line.f_line.LastIndexOf(' ')), NumberStyles.Number, f_nf, out discount)) return false;
+      // A trailing " *" is skipped, so the amount is the last word before it. A line ending in
+      // "... -0.50" with the "*" placed before it also parses.
+      string amount = line.f_line.TrimEnd();
+      if (amount.EndsWith(@" *")) amount = amount.Remove(amount.Length - 2).TrimEnd();
+      if (!decimal.TryParse(amount.Substring(amount.LastIndexOf(' ') + 1), NumberStyles.Number, f_nf, out discount)) return false;
       // The text is whatever comes before the last " *", so it overwrites the rounding label set
       // just above.
       text = line.f_line.Remove(line.f_line.LastIndexOf(@" *")).Trim();
@@ -462,6 +464,7 @@ namespace Seltaro
         fields.Add(new BLField() { f_name = "GoodPrice", f_value = f_new_price });
         fields.Add(new BLField() { f_name = "GoodQuantity", f_value = f_new_quantity });
         fields.Add(new BLField() { f_name = "GoodTotal", f_value = f_new_quantity * f_new_price });
+        f_last_scan = null;
       }
 
       SendBLPacket(SeltaroOperation.DiscountPosition, fields);
@@ -767,18 +770,18 @@ namespace Seltaro
         
         // Тут разбор строки - ЕСЛИ РАЗОБРАТЬ КОЛ-ВО ПО ТЕКСИОСНОВОЙ СТРОКЕ НЕ УДАЛОСЬ, ТО РАЗБИРАЕМ ЧЕРЕЗ ВТОРУЮ СТРОКУ ОПЕРАТОРА.
         int end_position = 0;
-        // The third field from the end is read with the current culture, not with the '.' format.
+        // The third field from the end is read with the '.' format.
         // If it is not a number, the quantity is 1 and the name takes one more field.
-        if (!decimal.TryParse(sa[sa.Length - 3].Trim(), out qu))
+        if (!decimal.TryParse(sa[sa.Length - 3].Trim(), NumberStyles.Number, f_nf, out qu))
         {
           qu = 1.0m;
           end_position = sa.Length - 2;
         }
         else
-          end_position = sa.Length - 1;
+          end_position = sa.Length - 3;
 
         // With no scanned code, the first word of the line stands in as the item code. The code is
-        // never cleared afterwards, so later sales keep the last one.
+        // cleared once the sale (or its changed-quantity discount) has been reported.
         if (f_last_scan == null) f_last_scan = sa[0]; // Если скан-код не опредлен, то обрабатываем ручной ввод с ИНН, 0.0м - установка цены по умолчанию
 
         ReadLine();
@@ -847,6 +850,7 @@ namespace Seltaro
           }        
         }
         f_new_quantity = f_new_price = 0.0m; // Дополнение для того чтобы после изменения скидки на округление не добавлялось количество
+        f_last_scan = null;
         return true;
       }
 
@@ -984,7 +988,7 @@ namespace Seltaro
       new System.Text.RegularExpressions.Regex(@"RE-NR: \d+-\d{8}-\d+-(\d+)", RegexOptions.Compiled | RegexOptions.Singleline);
 
     /// <summary>
-    /// Null until the first scan or the first manual sale. It is kept across sales and receipts.
+    /// Null until a scan or a manual sale. It is cleared after the sale, or its changed-quantity discount, is reported.
     /// </summary>
     private string f_last_scan = null; // Последний сканкод
     private string f_good_name = @"Из прошлого добавления";
