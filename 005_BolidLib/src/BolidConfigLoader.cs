@@ -148,20 +148,20 @@ namespace BolidLib
                             case "[Приборы]": // узнаем все приборы в конфигурации
                                 fs.ReadLine(); // строка с названиями колонок
                                 // Each section ends at its first empty line. If the file ends
-                                // first, ReadLine returns null and Trim throws.
-                                str_line = fs.ReadLine().Trim();
+                                // first, the end of file counts as that empty line.
+                                str_line = (fs.ReadLine() ?? "").Trim();
                                 while (str_line != "")
                                 {
                                     // A loop line must contain both "Шлейф" and "Раздел"; a loop
                                     // with no zone is dropped.
                                     if (str_line.StartsWith("Адрес") || (str_line.StartsWith("Шлейф") && str_line.Contains("Раздел")))
                                         dev_lines.Add(str_line);
-                                    str_line = fs.ReadLine().Trim();
+                                    str_line = (fs.ReadLine() ?? "").Trim();
                                 }
                                 break;
                             case "[Типы_приборов]": // узнаем названия моделей приборов
                                 fs.ReadLine(); // строка с названиями колонок
-                                str_line = fs.ReadLine().Trim();
+                                str_line = (fs.ReadLine() ?? "").Trim();
                                 // The number is group 1 and the quoted name is group 2. Greedy
                                 // ".*" takes the name up to the last quote on the line.
                                 Regex re_devname = new Regex(@"Тип_прибора:\s+(\d+).*Название:\s+""(.*)""");
@@ -177,12 +177,12 @@ namespace BolidLib
                                             mtc.Groups[2].Value
                                             );
                                     }
-                                    str_line = fs.ReadLine().Trim();
+                                    str_line = (fs.ReadLine() ?? "").Trim();
                                 }
                                 break;
                             case "[Разделы]": // узнаем названия шлейфов
                                 fs.ReadLine(); // строка с названиями колонок
-                                str_line = fs.ReadLine().Trim();
+                                str_line = (fs.ReadLine() ?? "").Trim();
                                 Regex re_elname = new Regex(@"Раздел:\s+(\d+).*Описание:\s+""(.*)""");
                                 while (str_line != "")
                                 {
@@ -196,7 +196,7 @@ namespace BolidLib
                                             mtc.Groups[2].Value
                                             );
                                     }
-                                    str_line = fs.ReadLine().Trim();
+                                    str_line = (fs.ReadLine() ?? "").Trim();
                                 }
                                 break;
                         }

@@ -72,5 +72,20 @@ namespace BolidLib.Tests
             }
             finally { File.Delete(file); }
         }
+
+        [Fact]
+        public void ConfigEndingInsideASection_Loads()
+        {
+            var file = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllLines(file, new[] { "[Приборы]", "Колонки", "Адрес: 1  Тип_прибора: 36" }, Encoding.Default);
+                string error;
+                var elements = new BolidConfigLoader().GetBolidElements(file, out error);
+                Assert.Equal("", error);
+                Assert.Equal(new[] { "1.0" }, elements.Select(i => i.Path));
+            }
+            finally { File.Delete(file); }
+        }
     }
 }
