@@ -48,6 +48,12 @@ namespace BolidLib
                 error = "";
                 if (f_mode == Mode.TCP)
                 {
+                    if (f_socket != null && !f_socket.Connected)
+                    {
+                        f_socket.Close();
+                        f_socket = null;
+                    }
+
                     if (f_socket == null)
                     {
                         f_socket = new Socket(IPAddress.Parse(f_ip).AddressFamily, SocketType.Stream, ProtocolType.Tcp);
@@ -57,10 +63,12 @@ namespace BolidLib
                         return true;
 
                     // Для асинхронного метода Connect()
-                    if (!f_socket.BeginConnect(new IPEndPoint(IPAddress.Parse(f_ip), f_port), null, null).AsyncWaitHandle.WaitOne(3000, true))
+                    IAsyncResult connect_result = f_socket.BeginConnect(new IPEndPoint(IPAddress.Parse(f_ip), f_port), null, null);
+                    if (!connect_result.AsyncWaitHandle.WaitOne(3000, true))
                     {
                         throw new Exception(String.Format("Не удалось подключиться к хосту {0}:{1}", f_ip, f_port));
                     }
+                    f_socket.EndConnect(connect_result);
                     // Timeouts of 500 ms stop a silent device from blocking a poll.
                     f_socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.SendTimeout, 500);
                     f_socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, 500);
