@@ -268,6 +268,7 @@ namespace TORDENO.DataModel
         }
 
         private HashSet<RecordIdent> f_written_records = new HashSet<RecordIdent>();
+        private HashSet<RecordIdent> f_pending_records = new HashSet<RecordIdent>();
         private Dictionary<TableDef, TableInfo> f_tables = new Dictionary<TableDef, TableInfo>();
 
         /// <summary>
@@ -300,8 +301,19 @@ namespace TORDENO.DataModel
             if( WriteMasterRecords )
             {
                 // Masters are written first, so on import a child never comes before the records
-                // it references; the recursion can reach this same record through a cycle.
-                DoWriteMasterRecords( record );
+                // it references; a record whose masters are being written is skipped in a cycle.
+                bool added = f_pending_records.Add( ident );
+                try
+                {
+                    DoWriteMasterRecords( record );
+                }
+                finally
+                {
+                    if( added )
+                    {
+                        f_pending_records.Remove( ident );
+                    }
+                }
             }
             // запись инфо о таблице
             TableInfo ti;
@@ -341,8 +353,18 @@ namespace TORDENO.DataModel
             if( WriteNestedRecords )
             {
                 // Children are written after their master, which keeps the masters-first order on
-                // import.
-                DoWriteNestedRecords( record );
+                // import. They start a master chain of their own, so a record pending above still
+                // goes before a child that references it.
+                var pending = f_pending_records;
+                f_pending_records = new HashSet<RecordIdent>();
+                try
+                {
+                    DoWriteNestedRecords( record );
+                }
+                finally
+                {
+                    f_pending_records = pending;
+                }
             }
             return true;
         }
@@ -402,7 +424,7 @@ namespace TORDENO.DataModel
                 {
                     var ri = CreateReferenceRecordIdent( f );
                     // если запись еще не сохранялась
-                    if( !f_written_records.Contains( ri ) )
+                    if( !f_written_records.Contains( ri ) && !f_pending_records.Contains( ri ) )
                     {
                         var master_table = DB.Tables[fd.MasterTableDef.Name];
                         // проверка, нело-ли указан список сохраняемых таблиц

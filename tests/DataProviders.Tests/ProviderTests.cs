@@ -115,6 +115,24 @@ namespace DataProviders.Tests
         }
 
         [Fact]
+        public void DBWriter_MastersInACycle_AreWrittenOnce()
+        {
+            var db = PSStatic.GetDatabase(false);
+            var first = db.FilterGroups.CreateEntityRecord();
+            first.Insert();
+            var second = db.FilterGroups.CreateEntityRecord();
+            second.ParentGroup.TypedKey = first.ID;
+            second.Insert();
+            PSStatic.DataProvider.Select(string.Format("UPDATE filter_group SET parent_group = '{0}' WHERE id = '{1}'", second.ID, first.ID)).Dispose();
+
+            using (var writer = new DBWriter(db, new System.IO.MemoryStream()) { WriteMasterRecords = true })
+            {
+                Assert.True(writer.Write(db.FilterGroups.GetByKey(first.ID).Wrapper));
+                Assert.False(writer.Write(second.Wrapper));
+            }
+        }
+
+        [Fact]
         public void CheckDatabase_RefusesAnotherVersion()
         {
             PSStatic.CheckDatabase();
