@@ -453,15 +453,15 @@ namespace TORDENO.DataModel
 		}
 
 		/// <summary>
-		/// Parts that produce blank text are skipped. With no filters the result is null. If every
-		/// part is blank, the result is "()".
+		/// Parts that produce blank text are skipped. With no filters, or if every part is blank,
+		/// the result is null.
 		/// </summary>
 		public string GenerateFilterString(IDataQueryContext context, bool use_alias)
 		{
-			return (f_filters.Length > 0)
-				? String.Format("({0})", String.Join(String.Format(" {0} ", Operator), f_filters.Select(i =>
-										i.GenerateFilterString(context, use_alias)).Where(i =>
-											!String.IsNullOrWhiteSpace(i))))
+			string[] parts = f_filters.Select(i => i.GenerateFilterString(context, use_alias))
+				.Where(i => !String.IsNullOrWhiteSpace(i)).ToArray();
+			return (parts.Length > 0)
+				? String.Format("({0})", String.Join(String.Format(" {0} ", Operator), parts))
 				: null;
 		}
 
