@@ -152,9 +152,8 @@ namespace TORDENO.DataModel
                 {
                     this.FriendlyName = attr.FriendlyName;
                 }
-                // The select name is set only when it differs from the friendly name from the
-                // attribute.
-                if( attr.SelectName != null && attr.FriendlyName != attr.SelectName )
+                // A select name from the attribute overrides the one taken from the field or lookup.
+                if( attr.SelectName != null )
                 {
                     this.SelectName = attr.SelectName;
                 }
