@@ -58,8 +58,8 @@ namespace TORDENO.DataModel {
             f_binary_operators[ExpressionType.SubtractChecked] = "-";
             f_binary_operators[ExpressionType.NotEqual] = "!=";
 
-            // Only Not is translated; other unary nodes such as Convert fall through to evaluation
-            // of the whole node.
+            // Only Not is translated; a Convert around a record field is passed through, other unary
+            // nodes fall through to evaluation of the whole node.
             f_unary_operators[ExpressionType.Not] = "NOT";
         }
 
@@ -89,6 +89,15 @@ namespace TORDENO.DataModel {
                 var be = expr as BinaryExpression;
                 string op;
 
+                if (be.NodeType == ExpressionType.Equal || be.NodeType == ExpressionType.NotEqual) {
+                    Expression operand = IsNullConstant(be.Right) ? be.Left : IsNullConstant(be.Left) ? be.Right : null;
+                    if (operand != null) {
+                        return string.Format("({0} {1})",
+                            InternalGenerateFilterString(operand, ctx, use_alias),
+                            be.NodeType == ExpressionType.Equal ? "IS NULL" : "IS NOT NULL");
+                    }
+                }
+
                 if (!f_binary_operators.TryGetValue(be.NodeType, out op)) {
                     throw new DataModelException(string.Format("Оператор для {0} не определен.", be.NodeType));
                 }
@@ -111,6 +120,11 @@ namespace TORDENO.DataModel {
                     return string.Format("{0} {1}",
                         op,
                         InternalGenerateFilterString(ue.Operand, ctx, use_alias));
+                }
+
+                if ((ue.NodeType == ExpressionType.Convert || ue.NodeType == ExpressionType.ConvertChecked)
+                    && IsParameterChain(ue.Operand)) {
+                    return InternalGenerateFilterString(ue.Operand, ctx, use_alias);
                 }
 
             }
@@ -144,6 +158,17 @@ namespace TORDENO.DataModel {
 
             // Пытаемся найти значение выражения и если не получаемся - вываливаем эксепшн.
             return ctx.AddParameter(ctx.Provider.ToSqlValue(null, Evaluate(expr)));
+        }
+
+        static bool IsNullConstant(Expression e) {
+            return e is ConstantExpression && (e as ConstantExpression).Value == null;
+        }
+
+        static bool IsParameterChain(Expression e) {
+            while (e is MemberExpression) {
+                e = (e as MemberExpression).Expression;
+            }
+            return e is ParameterExpression;
         }
 
         static object Evaluate(Expression expr) {
