@@ -119,7 +119,7 @@ namespace TORDENO.DataModel {
         Type GetRecordType(Type type) {
             // Only a public static property is found; an instance or non-public one gives the
             // error below.
-            var prop = type.GetProperty("StaticRecordType", BindingFlags.Static | BindingFlags.Public);
+            var prop = type.GetProperty("StaticRecordType", BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy);
 
             if (prop == null) {
                 throw new DBObjectEception(this, "Свойство RecordType не найдено.");
