@@ -144,6 +144,7 @@ namespace TORDENO.DataModel
         #region События объекта.
 
         // Событие изменения свойств объекта.
+        [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
 
         #endregion События объекта.
