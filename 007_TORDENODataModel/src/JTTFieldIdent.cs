@@ -62,7 +62,7 @@ namespace TORDENO.DataModel
 		public static bool operator !=(JTTFieldIdent a, JTTFieldIdent b)
 		{
 			if (a == null)
-				return b != null;
+				return !ReferenceEquals(b, null);
 
 			return !a.Equals(b);
 		}
