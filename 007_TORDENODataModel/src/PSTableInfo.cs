@@ -85,7 +85,7 @@ namespace TORDENO.DataModel
                var table = new PSTableInfo(storage.Table)
                {
                   FriendlyName = storage.FriendlyName,
-                  AllowedCodes = storage.AllowedCodes != null ? new SortedSet<Int32>(storage.AllowedCodes.Split(',').Select(i => Int32.Parse(i))) : null,
+                  AllowedCodes = storage.AllowedCodes != null ? (storage.AllowedCodes.Length == 0 ? new SortedSet<Int32>() : new SortedSet<Int32>(storage.AllowedCodes.Split(',').Select(i => Int32.Parse(i)))) : null,
                   RefNames = (storage.RefItems == null) ? null : storage.RefItems.ToDictionary(key => key.Code, el => el.Name),
                   Values = (storage.RefItems == null) ? null : storage.RefItems.ToDictionary(key => key.Code, el => el.Value),
                };

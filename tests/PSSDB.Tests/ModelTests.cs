@@ -40,6 +40,19 @@ namespace PSSDB.Tests
         }
 
         [Fact]
+        public void DBInfoWithNoAllowedCodes_LoadsBack()
+        {
+            var info = new PSDBInfo();
+            info.Add(new PSTableInfo("cash") { AllowedCodes = new System.Collections.Generic.SortedSet<int>() });
+            var text = new System.IO.StringWriter();
+            info.Save(text);
+
+            var loaded = PSDBInfo.Load(new System.IO.StringReader(text.ToString()));
+
+            Assert.Empty(loaded["cash"].AllowedCodes);
+        }
+
+        [Fact]
         public void KeysAndNullRulesFollowTheDeclarations()
         {
             // Every GUID record is keyed by "id", every int record by "code".
