@@ -110,7 +110,7 @@ namespace TORDENO.DataModel
 				, () => System.Guid.NewGuid());
 			Binary = new SqlType(typeof(byte[]), "binary"
 				, SqlTypeCaps.Index
-				, () => "", 4086);
+				, () => new byte[0], 4086);
 			Boolean = new SqlType(typeof(bool), "bool"
 				, SqlTypeCaps.FixedLength
 				, () => false);
