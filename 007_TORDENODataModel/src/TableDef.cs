@@ -165,9 +165,11 @@ namespace TORDENO.DataModel
 
             if ( collection == FieldDefs )
             {
-                // Only PrimaryKey is reset here; CodeField, NameField and DateField keep their old
-                // values.
+                // PrimaryKey, CodeField, NameField and DateField are all reset here.
                 PrimaryKey = null;
+                CodeField = null;
+                NameField = null;
+                DateField = null;
             }
         }
 
