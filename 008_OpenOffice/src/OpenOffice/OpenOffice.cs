@@ -334,10 +334,18 @@ namespace OpenOffice
 				}
 				return result;
 			}
-			// The value is passed through unchanged; it is not transposed back to the layout the
-			// getter reads.
+			// The value is converted back to the outer/inner array layout the getter reads.
 			set {
-				Procedure("setDataArray", value);
+				int       height  = value.GetLength(0);
+				int       width   = value.GetLength(1);
+				object[]  columns = new object[width];
+				for (int i = 0; i < width; i++) {
+					object[] row = new object[height];
+					for (int j = 0; j < height; j++)
+						row[j] = value[j, i];
+					columns[i] = row;
+				}
+				Procedure("setDataArray", (object)columns);
 			}
 		}
 	}
