@@ -14,7 +14,7 @@ namespace DataProviders.MSSQL
         /// Специальные преобразователи
         /// </summary>
         public static readonly SpecialConverter[] SpecialConverters = new[] {
-            new SpecialConverter(SqlTypes.TimeSpan, "bigint", (fd, value) => value == null || value is DBNull ? 0L : (long)((TimeSpan)value).TotalMilliseconds, (fd, value) => value is DBNull ? null : (object)TimeSpan.FromMilliseconds((double)(long)value)),
+            new SpecialConverter(SqlTypes.TimeSpan, "bigint", (fd, value) => value == null || value is DBNull ? null : (object)(long)((TimeSpan)value).TotalMilliseconds, (fd, value) => value is DBNull ? null : (object)TimeSpan.FromMilliseconds((double)(long)value)),
         };
 
         /// <summary>
