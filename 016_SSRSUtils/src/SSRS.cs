@@ -60,8 +60,6 @@ namespace SSRSUtils
                     f_credential = System.Net.CredentialCache.DefaultNetworkCredentials;
                 }
 
-                var document = System.Xml.Linq.XDocument.Load("ReportConfig.xml");
-
                 ssrs = new ReportingService2010();
                 // The url should end with '/'. If it does not, Path.Combine inserts a backslash
                 // before the file name.

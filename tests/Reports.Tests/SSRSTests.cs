@@ -76,6 +76,27 @@ namespace Reports.Tests
             Assert.Equal(3, Catalog().ListChildren("/", true).Length);
         }
 
+        /// <summary>
+        /// The server's report delivery job starts in the service's folder, where no ReportConfig.xml lies.
+        /// </summary>
+        [Fact]
+        public void InitializeNeedsNoReportConfigInTheWorkingFolder()
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+            var cwd = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(dir);
+            try
+            {
+                var server = new SSRS();
+                Assert.True(server.Initialize(f_url, null), server.LastError);
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(cwd);
+                Directory.Delete(dir);
+            }
+        }
+
         [Fact]
         public void ClientSettingsFindTheServerAndItsReportsAndRenderOne()
         {
