@@ -66,9 +66,9 @@ namespace FTPScanner
         public byte[] GetFileData(string file_path)
         {
             byte[] resultArr;
-            // WebClient is used here without EnableSsl. The download does not follow the SSL
+            // The WebClient sets EnableSsl on its request. The download follows the SSL
             // setting used by the other calls.
-            using (WebClient request = new WebClient())
+            using (WebClient request = new SslWebClient(f_use_ssl))
             {
                 request.Credentials = f_credential;
                 string url = f_uri;
@@ -84,6 +84,27 @@ namespace FTPScanner
                 resultArr = request.DownloadData(url);
             }
             return resultArr;
+        }
+
+        private class SslWebClient : WebClient
+        {
+            bool f_ssl;
+
+            public SslWebClient(bool use_ssl)
+            {
+                f_ssl = use_ssl;
+            }
+
+            protected override WebRequest GetWebRequest(Uri address)
+            {
+                WebRequest req = base.GetWebRequest(address);
+                FtpWebRequest ftpReq = req as FtpWebRequest;
+                if (ftpReq != null)
+                {
+                    ftpReq.EnableSsl = f_ssl;
+                }
+                return req;
+            }
         }
 
         public void RenameFile(string file_path, string new_file_path)
