@@ -158,9 +158,9 @@ namespace G2_13
 				// line's own value.
 				return (p.ContainsField("GoodsPosDiscount")) ? p["GoodsPosDiscount"].Value : v;
 			});
-			// Only codes 1 and 2 are registered here, although the lambda below can also return 3
-			// and 4.
-			SetRefCodes(t.GetFieldDef(i => i._PayType).MasterTableDef, 1, 2);
+			// Codes 1 to 4 and 0 are registered here, matching what the lambda below can
+			// return.
+			SetRefCodes(t.GetFieldDef(i => i._PayType).MasterTableDef, 1, 2, 3, 4, 0);
 			AddFieldMapping("PayType", t.GetFieldDef(i => i._PayType), 0, delegate(IPSPacket p, object v)
 			{
 				var bt = Convert.ToInt32(v);
