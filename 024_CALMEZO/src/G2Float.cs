@@ -50,9 +50,9 @@ namespace CALMEZO
                 //Обработка пустой строки
                 return null;
             }
-            // The default Number style allows leading and trailing spaces, a leading sign and a
+            // Spaces are removed first; the default Number style then allows a leading sign and a
             // decimal point. Any other text throws.
-            return decimal.Parse(source,f_nf);
+            return decimal.Parse(source.Replace(" ", string.Empty),f_nf);
         }
     }
 
