@@ -399,6 +399,8 @@ namespace BRARATRO
                     // monitor before the events that depend on it.
                     foreach (@event e in events.@event.OrderBy(x => x.Date))
                     {
+                        try
+                        {
                         if (!Enum.IsDefined(typeof(TypesEvent), e.type))
                         {
                             continue;
@@ -465,7 +467,7 @@ namespace BRARATRO
                                 continue;
                             }
                             // A repeated attribute name throws on Add, and the catch around the
-                            // loop then drops the whole remaining batch for this poll.
+                            // event then skips only this event.
                             f_fields_dic.Add(a.name, a.value);
                         }
                         if (!string.IsNullOrEmpty(terminal))
@@ -547,6 +549,11 @@ namespace BRARATRO
                             {
                                 SendData(new PSData(p, ident));
                             }
+                        }
+                        }
+                        catch (Exception ex)
+                        {
+                            Log($"Ошибка EventReceived: {ex.Message}{ex.StackTrace}");
                         }
                     }
                 }

@@ -76,5 +76,47 @@ namespace PSDrivers.Tests
             }
             File.Delete(feed);
         }
+
+        /// <summary>
+        /// A payment without "sumCredit" fails after its parts are sent; the later events of the same poll still
+        /// come through.
+        /// </summary>
+        [Fact]
+        public void FailedEventKeepsTheRestOfItsPoll()
+        {
+            var feed = Path.GetTempFileName();
+            var history = Event("sessionOpened", "2024-01-15T09:00:00", "terminal=Bar");
+            File.WriteAllText(feed, "<eventsList>" + history + "</eventsList>");
+            int port = Sink.FreePort();
+            using (var server = new RestoServer.RestoServer(port, "admin", "secret", feed))
+            {
+                var sink = new Sink();
+                var source = (BRARATROSource)sink.Load("GraphElement.xml");
+                source.Host = "http://127.0.0.1:" + port;
+                source.Password = "secret";
+                source.Terminals = "Bar(3)";
+                source.Delay = 1;
+                source.Start();
+                try
+                {
+                    for (int i = 0; i < 100 && server.EventRequests == 0; i++)
+                        Thread.Sleep(100);
+                    File.WriteAllText(feed, "<eventsList>" + history +
+                        Event("orderPaid", "2024-01-15T10:32:00", "terminal=Bar", "orderNum=101", "sum=10.00", "sumCash=10.00", "sumCard=0", "changeSum=0") +
+                        Event("orderOpened", "2024-01-15T10:33:00", "terminal=Bar", "orderNum=102") +
+                        "</eventsList>");
+                    Assert.True(sink.WaitFor(2), DriverDatabase.Text);
+                }
+                finally
+                {
+                    source.Stop();
+                }
+
+                var t = sink.Transactions.ToArray();
+                Assert.Equal(new[] { OperType.ОплатаВыплата, OperType.НачалоДокумента }, t.Select(i => i.OperType).ToArray());
+                Assert.Equal("102", t[1].DocumentNumber);
+            }
+            File.Delete(feed);
+        }
     }
 }
