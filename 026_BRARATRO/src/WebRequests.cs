@@ -44,7 +44,7 @@ namespace BRARATRO
             {
                 var cRequest = WebRequest.Create(address + "/resto/api/logout?key=" + token);
                 cRequest.Timeout = 2000;
-                cRequest.GetResponse();
+                cRequest.GetResponse().Close();
             }
         }
 
