@@ -98,6 +98,7 @@ namespace iVMS5200.Data
             s_login_info.dwCMSPort = dwCMSPort;
             s_login_info.sUserName = sUserName;
             s_login_info.sPassword = sPassword;
+            s_login_info.dwPlatformType = (UInt32)dwPlatformType;
             s_login_info.sVerificationCode = sVerificationCode;
             s_login_info.pVerificationCodeImage = IntPtr.Zero;
             s_login_info.dwVerificationCodeImageLen = 0;
