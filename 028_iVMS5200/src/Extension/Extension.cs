@@ -17,12 +17,11 @@ namespace iVMS5200.Extension
             //左加右减。DataTime是本地时间，服务端会计算成时区的UTC时间
 
             //使用标准的 协调世界时（UTC）进行计算
-            double utc = Math.Abs((DateTime.Now.ToUniversalTime() - DateTime.Now).TotalSeconds);
+            double utc = (DateTime.Now.ToUniversalTime() - DateTime.Now).TotalSeconds;
 
-            // Takes the local-to-UTC gap away from the local seconds. The gap is taken as an
-            // absolute value, so its sign is lost. In UTC+8 local 1970-01-02 00:00 gives 86400 -
-            // 28800 = 57600.
-            double TimetUTC = result.TotalSeconds - utc;
+            // Adds the signed local-to-UTC gap to the local seconds. In UTC+8 local 1970-01-02
+            // 00:00 gives 86400 - 28800 = 57600.
+            double TimetUTC = result.TotalSeconds + utc;
             // Math.Abs turns times before the epoch into positive counts, and Convert.ToInt32
             // throws OverflowException past 2147483647 seconds.
             int ReTimetUTC = Convert.ToInt32(Math.Abs(TimetUTC));
@@ -51,12 +50,12 @@ namespace iVMS5200.Extension
             DateTime startTime = new DateTime(1970, 1, 1, 0, 0, 0, 0);
 
             //计算当前的时差
-            double utc = Math.Abs((DateTime.Now.ToUniversalTime() - DateTime.Now).TotalSeconds);
+            double utc = (DateTime.Now.ToUniversalTime() - DateTime.Now).TotalSeconds;
 
-            // Adds the absolute local-to-UTC gap back, so in UTC+8 an input of 57600 gives 86400
+            // Takes the signed local-to-UTC gap away, so in UTC+8 an input of 57600 gives 86400
             // and yields 1970-01-02 00:00. Because the gap is taken from DateTime.Now, results can
             // shift by an hour across a daylight-saving change.
-            double centTime = time + utc;
+            double centTime = time - utc;
             //左加右减
             DateTime reDataTime = startTime.AddSeconds(centTime);
             return reDataTime;
