@@ -147,12 +147,13 @@ namespace MagnerSN
                             }
                             else
                             {
+                                NoLogProblem = false;
                                 Log(error);
                             }
                         }
-                        // NoLogProblem is never cleared here, so every processed older day folder
-                        // is deleted with all its contents, including unreadable SNI files; the
-                        // newest folder is kept because the machine may still be writing to it.
+                        // An older day folder is deleted with all its contents only when every SNI
+                        // file in it was read; the newest folder is kept because the machine may
+                        // still be writing to it.
                         if (!SaveTmpFile && NoLogProblem && !isLastDir)
                             Directory.Delete(dir, true);
                     }
@@ -226,9 +227,8 @@ namespace MagnerSN
                                     DateTime dt = DateTime.ParseExact(docId, "yyyyMMddHHmmss", CultureInfo.InvariantCulture);
 
                                     // Unlike the other mode, the cash number is the last four
-                                    // characters of the ID; IDs shorter than four characters
-                                    // throw.
-                                    int iCashNo = Convert.ToInt32(mData[0].ID.Substring((mData[0].ID.Length - 4), 4));
+                                    // characters of the ID (the whole ID if shorter).
+                                    int iCashNo = Convert.ToInt32(mData[0].ID.Length < 4 ? mData[0].ID : mData[0].ID.Substring((mData[0].ID.Length - 4), 4));
 
                                     PSPacket P = new PSPacket();
                                     PSSourceIDIdent id = new PSSourceIDIdent(iCashNo, this);
@@ -250,9 +250,12 @@ namespace MagnerSN
                                 {
                                     if (SaveTmpFile)
                                     {
-                                        // Unlike the other mode, an existing tmpSNI target is not
-                                        // deleted first, so this Move throws and aborts the pass.
-                                        File.Move(file, file.Replace(".SNI", ".tmpSNI"));
+                                        // File.Move fails if the target exists, so an older tmpSNI
+                                        // of the same name is removed first.
+                                        string tmpfile = file.Replace(".SNI", ".tmpSNI");
+                                        if (File.Exists(tmpfile))
+                                            File.Delete(tmpfile);
+                                        File.Move(file, tmpfile);
                                     }
                                     else
                                     {
@@ -287,9 +290,9 @@ namespace MagnerSN
 
         private void SendInfo(DateTime dt, MagnerData data)
         {
-            // Cash number from the last four characters of the ID, so it can differ from the
-            // header's number when the main mode took three.
-            int iCashNo = Convert.ToInt32(data.ID.Substring((data.ID.Length - 4), 4));
+            // Cash number from the last four characters of the ID (the whole ID if shorter), so it
+            // can differ from the header's number when the main mode took three.
+            int iCashNo = Convert.ToInt32(data.ID.Length < 4 ? data.ID : data.ID.Substring((data.ID.Length - 4), 4));
             PSPacket P = new PSPacket();
             PSSourceIDIdent id = new PSSourceIDIdent(iCashNo, this);
             P.Add("Event", PSExchangeEvent.CashMediaMsg, PSFieldType.Event);

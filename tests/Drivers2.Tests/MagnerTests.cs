@@ -61,5 +61,30 @@ namespace Drivers2.Tests
             }
             Directory.Delete(root, true);
         }
+
+        /// <summary>
+        /// A machine ID of one digit: the batch and its note are sent once and the file is deleted.
+        /// </summary>
+        [Fact]
+        public void ShortMachineIdIsSentOnce()
+        {
+            var root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "magner_" + Guid.NewGuid().ToString("N"));
+            var file = Path.Combine(Directory.CreateDirectory(Path.Combine(root, "20240115")).FullName, "A_20240115_103000.SNI");
+            File.WriteAllText(file, new string('H', 106) + "ID 5".PadRight(19) + new string('H', 20)
+                + "\x0E\x01\x00" + Note("100", "USD", "AB  ", "7654321"));
+
+            using (var chain = new Chain("029", false, i => ((MagnerSource)i).RootDir = root))
+            {
+                var watch = Stopwatch.StartNew();
+                while (File.Exists(file) && watch.Elapsed < TimeSpan.FromSeconds(20))
+                    Thread.Sleep(100);
+                Thread.Sleep(500);
+
+                var t = chain.Transactions;
+                Assert.Equal(new[] { OperType.ВнесениеДенегВКассу, OperType.Сообщение }, t.Select(i => i.OperType).ToArray());
+                Assert.All(t, i => Assert.Equal(5, i.CashNo));
+            }
+            Directory.Delete(root, true);
+        }
     }
 }
