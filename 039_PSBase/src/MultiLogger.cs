@@ -50,6 +50,8 @@ namespace PSBase
             lock (f_lock)
             {
                 // Disposing owns the children: each added logger is disposed here.
+                if (f_disposed)
+                    return;
                 f_disposed = true;
                 foreach (var item in f_loggers)
                     item.Dispose();
