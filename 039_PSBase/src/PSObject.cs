@@ -77,7 +77,7 @@ namespace PSBase
         protected static readonly string IPSOBJECT_TYPE_NAME = typeof(IPSObject).Name;
 
         /// <summary>
-        /// True only for a generic type with one argument that implements IPSObject, where the type
+        /// True only for a generic type with one argument that is or implements IPSObject, where the type
         /// is ICollection&lt;T&gt; itself or implements it; List&lt;T&gt; of such items qualifies,
         /// a dictionary does not.
         /// </summary>
@@ -89,7 +89,7 @@ namespace PSBase
             if (args.Length != 1)
                 return false;
             var item_type = args[0];
-            if (item_type.GetInterface(IPSOBJECT_TYPE_NAME) == null)
+            if (!item_type.Equals(typeof(IPSObject)) && item_type.GetInterface(IPSOBJECT_TYPE_NAME) == null)
                 return false;
             var coll_type = typeof(ICollection<>).MakeGenericType(new Type[] { item_type });
             return (pt.Equals(coll_type) || pt.GetInterfaces().Contains(coll_type));
@@ -294,7 +294,7 @@ namespace PSBase
         private XElement SaveCollection(XElement dest, PropertyInfo pi, object value)
         {
             var result = new XElement(GetTagName(pi));
-            foreach (var obj in (value as ICollection))
+            foreach (var obj in (value as IEnumerable))
                 dest.Add((obj as IPSObject).SaveConfig());
 
             return result;
@@ -350,7 +350,7 @@ namespace PSBase
             else if (pt.IsEnum)
                 val = Enum.Parse(pt, element.Value);
             else
-                val = Convert.ChangeType(element.Value, pt, PSNumberFormat.Provider);
+                val = Convert.ChangeType(element.Value, Nullable.GetUnderlyingType(pt) ?? pt, PSNumberFormat.Provider);
             pi.SetValue(this, val);
         }
 
