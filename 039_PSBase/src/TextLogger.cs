@@ -78,7 +78,7 @@ namespace PSBase
         }
 
         /// <summary>
-        /// Rotates the log once it passes 30 MB and keeps only the ten newest files in its folder.
+        /// Rotates the log once it passes 30 MB and keeps only the ten newest rotated copies of it.
         /// </summary>
         private void CheckSize()
         {
@@ -98,12 +98,15 @@ namespace PSBase
                 f_writer.Close();
                 f_file_info.MoveTo(newpath);
 
-                // Every file in the folder counts toward the ten kept, not only this logger's
-                // logs, and the oldest by write time are deleted first.
-                var all_files = f_file_info.Directory.GetFiles().OrderBy(x => x.LastWriteTime).ToArray();
+                // Only rotated copies of this log count toward the ten kept, and the oldest by
+                // write time are deleted first.
+                var all_files = f_file_info.Directory.GetFiles("????????_??????_" + Path.GetFileName(f_file_name)).OrderBy(x => x.LastWriteTime).ToArray();
                 var last = all_files.Count() - 10;
                 for (int i = 0; i < last; i++)
-                    all_files[i].Delete();
+                {
+                    try { all_files[i].Delete(); }
+                    catch { }
+                }
 
                 f_writer = new StreamWriter(f_file_name, false, Encoding.GetEncoding(1251));
             }
