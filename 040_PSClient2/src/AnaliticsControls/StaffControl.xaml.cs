@@ -240,6 +240,7 @@ namespace PSClient2.AnaliticsControls
             {
                 if (graph.FormatPeriod != format_period || graph.TimeDinner != dinner_min)
                 {
+                    graph.FormatPeriod = format_period;
                     this.SetCalculatedFields(format_period, dinner_min, ref graph);
                     graph.Update();
                     SetGraphForDays(new PSDBStaffGraph[] { graph });
