@@ -132,6 +132,11 @@ namespace PSClient2
                 if (value == null || value is PSDBCamera)
                 {
                     f_camera = (PSDBCamera)value;
+                    if (f_camera == null)
+                    {
+                        this.DataContext = null;
+                        return;
+                    }
 
                     // A camera without a site gets the first site in auto-sorted order; First
                     // throws if there are no sites.
