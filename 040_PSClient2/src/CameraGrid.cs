@@ -140,7 +140,8 @@ namespace PSClient2
 			// new one.
 			if (old_value != null)
 			{
-				LayoutSaveData(LayoutSave(old_value));
+				if (f_layout_loaded)
+					LayoutSaveData(LayoutSave(old_value));
 				LayoutSaveID(old_value);
 			}
 			f_layout_data = null;
@@ -324,8 +325,11 @@ namespace PSClient2
 		{
 			if (Layout != null)
 			{
-				f_layout_data = LayoutSave(Layout);
-				LayoutSaveData(f_layout_data);
+				if (f_layout_loaded)
+				{
+					f_layout_data = LayoutSave(Layout);
+					LayoutSaveData(f_layout_data);
+				}
 				LayoutSaveID(Layout);
 			}
 			else
