@@ -38,6 +38,7 @@ namespace PSClient2
                 if (value == null || value is PSDBCash)
                 {
                     f_cash = (PSDBCash)value;
+                    if (f_cash == null) { DataContext = null; return; }
 
                     if (!f_cash.POSObject.HasReference)
                     {
@@ -83,9 +84,9 @@ namespace PSClient2
 
         public void Refresh()
         {
-            // Reloads the cash by Code. No match leaves f_cash null, and more than one match makes
+            // Reloads the cash by ID. No match leaves f_cash null, and more than one match makes
             // SingleOrDefault throw.
-            f_cash = PSClientStatic.Database.Cashes.Select(i => i.Code == f_cash.Code).SingleOrDefault();
+            f_cash = PSClientStatic.Database.Cashes.Select(i => i.ID == f_cash.ID).SingleOrDefault();
             PSClientStatic.ClientContent.InsertOrUpdate(f_cash);
         }
 
@@ -124,9 +125,9 @@ namespace PSClient2
             var cameras = f_cash.POSObject.TypedRecord.Cameras.SelectWithAutoSort().ToArray();
             int[] cashCams = f_cash.GetExtraCameras();
 
-            // If the cash has no extra cameras, or the POS object has no cameras, the list is left
+            // If the POS object has no cameras, the list is left
             // empty.
-            if (cashCams.Count() == 0 || cameras.Count() == 0)
+            if (cameras.Count() == 0)
             {
                 return;
             }
