@@ -89,6 +89,7 @@ namespace PSClient2.Dialogs
                 if (e.EditAction == DataGridEditAction.Commit && (e.Column is DataGridBoundColumn))
                 {
                     PSDBElementType item = e.Row.DataContext as PSDBElementType;
+                    PushEditedValue(e.EditingElement);
                     if (item != null)
                         item.Update();
                 }
@@ -116,6 +117,7 @@ namespace PSClient2.Dialogs
                         return;
                     }
                     PSDBServicePriority item = e.Row.DataContext as PSDBServicePriority;
+                    PushEditedValue(e.EditingElement);
                     if (item != null)
                         item.Update();
                 }
@@ -124,6 +126,24 @@ namespace PSClient2.Dialogs
             {
                 Refresh();
                 MessageBox.Show(err.Message);
+            }
+        }
+
+        private static void PushEditedValue(FrameworkElement el)
+        {
+            var tb = el as TextBox;
+            if (tb != null)
+            {
+                var be = tb.GetBindingExpression(TextBox.TextProperty);
+                if (be != null)
+                    be.UpdateSource();
+            }
+            var cb = el as CheckBox;
+            if (cb != null)
+            {
+                var be = cb.GetBindingExpression(CheckBox.IsCheckedProperty);
+                if (be != null)
+                    be.UpdateSource();
             }
         }
 
