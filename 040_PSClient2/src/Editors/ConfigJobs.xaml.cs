@@ -66,7 +66,7 @@ namespace PSClient2.Editors
 		}
 
         /// <summary>
-        /// The job being edited. It is null when nothing is open, and it is set by a row action or
+        /// The job being edited. It is null when nothing is open, and it is set by the Edit row action or
         /// by choosing a type.
         /// </summary>
         private JobConfigurator cur_configurator;
@@ -74,19 +74,20 @@ namespace PSClient2.Editors
         void EditControl_OnAction(object sender, ConfigJobEditor.JobEditorAction action, object par)
         {
             var edit_control = ((ConfigJobEditor)sender);
-            cur_configurator = (JobConfigurator)edit_control.DataContext;
+            var conf = (JobConfigurator)edit_control.DataContext;
 
             if (action == ConfigJobEditor.JobEditorAction.Delete)
             {
                  sp_jobs.Children.Remove(edit_control);
                  // The row is removed first, then the database record with the same ID.
-                 PSClientStatic.Database.JobConfigs.Delete(i => i.ID == cur_configurator.ID);
-                 cur_configurator = null;
+                 PSClientStatic.Database.JobConfigs.Delete(i => i.ID == conf.ID);
+                 if (cur_configurator == conf) cur_configurator = null;
             }
             else if (action == ConfigJobEditor.JobEditorAction.Edit)
             {
                 // This flag makes edit_jobs_SelectionChanged ignore the change, so selecting the
                 // matching type keeps the edited job. First throws if no type has the same Shema.
+                cur_configurator = conf;
                 lock_job_selected = true;
                 edit_jobs.SelectedItem = edit_jobs.Items.Cast<JobConfigurator>().First(i => i.Shema == cur_configurator.Shema); 
                 edit_jobs.IsEnabled = false;
@@ -97,7 +98,7 @@ namespace PSClient2.Editors
             else if (action == ConfigJobEditor.JobEditorAction.ActiveChange)
             {
                 // par is the checkbox's IsChecked; Convert.ToBoolean(null) gives false.
-                cur_configurator.SetJobActive(Convert.ToBoolean(par));
+                conf.SetJobActive(Convert.ToBoolean(par));
             }
         }
 
