@@ -222,7 +222,7 @@ namespace PSClient2.Editors
                 return; // вызывается только из за сброса к дефолтному значению
             }
             var selectedTag = ((sender as ComboBox)
-            .SelectedItem as ComboBoxItem).Tag.ToString();
+            ?.SelectedItem as ComboBoxItem)?.Tag?.ToString();
 
             // With no theme stored yet, the selection is saved and the loaded resources are left
             // unchanged.
