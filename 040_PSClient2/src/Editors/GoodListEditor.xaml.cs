@@ -197,6 +197,7 @@ namespace PSClient2.Editors
             ofd.Title = "Выберите файлы для импорта";
             ofd.Filter = "XML-файлы|*.xml";
             ofd.Multiselect = true;
+            ofd.RestoreDirectory = true;
 
             if (ofd.ShowDialog() != System.Windows.Forms.DialogResult.OK)
             {
