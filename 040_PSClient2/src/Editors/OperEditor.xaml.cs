@@ -38,6 +38,12 @@ namespace PSClient2.Editors
 				{
 					f_oper = (PSDBOper)value;
 
+					if (f_oper == null)
+					{
+						DataContext = null;
+						return;
+					}
+
 					if (f_oper.Code <= 0)
 						f_oper.Code = f_oper.Database.Opers.Max(i=>i.Code) + 1;
 
