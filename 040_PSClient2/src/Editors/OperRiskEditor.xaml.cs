@@ -33,7 +33,7 @@ namespace PSClient2.Editors
 				{
                     f_oper_risk = (PSDBOperRisk)value;
 
-                    if (f_oper_risk.Code <= 0)
+                    if (f_oper_risk != null && f_oper_risk.Code <= 0)
                         f_oper_risk.Code = f_oper_risk.Database.OperRisks.Max(i => i.Code) + 1;
 
 					DataContext = f_oper_risk;
