@@ -89,6 +89,8 @@ namespace PSClient2.Editors
 			{
 				// Удаляем запись с неактуальным ключом
 				PSClientStatic.ServerManager.DeleteServer(ident);
+				if (action != ServerEditControl.ServerAction.Delete)
+					PSClientStatic.ServerManager.UpdateServerInfo(f_server);
 			}
 
 			f_vm_server = (sender as ServerEditControl).RServer;
