@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -61,7 +62,9 @@ namespace PSClient2
                 try
                 {
                     //чтобы не писать кучу ToColor, ToHorAlignment и т.п.
-                    pi.SetValue(obj, Convert.ChangeType(Value, pi.PropertyType));
+                    // An object or string property (Header, Content) takes the text as it is; the base
+                    // TypeConverter of object can't convert from a string.
+                    pi.SetValue(obj, pi.PropertyType.IsInstanceOfType(Value) ? Value : TypeDescriptor.GetConverter(pi.PropertyType).ConvertFrom(Value));
                 }
                 catch (Exception err)
                 {
