@@ -205,9 +205,9 @@ namespace PSClient2
             foreach (GroupBox g in group_panel.Children.Cast<GroupBox>())
             {
                 // Each OR group box becomes one Or term that is ANDed with the main filters. Only
-                // boxes holding more than one container produce a term.
+                // boxes holding at least one container produce a term.
                 FilterContainer[] fcs2 = (g.Content as System.Windows.Controls.StackPanel).Children.OfType<FilterContainer>().OrderBy(i => i.Filter.ID).ToArray();
-                if (fcs2.Count() > 1)
+                if (fcs2.Count() > 0)
                 {
                     List<IDataFilter> tmp = new List<IDataFilter>();
                     foreach (FilterContainer fc in fcs2)
@@ -527,7 +527,7 @@ namespace PSClient2
                                     }
 
                                     form.Group.SetRecord(fg);
-                                    form.Group.TypedRecord.Delete();
+                                    form.Group.TypedRecord.Insert();
                                     form.Insert();
 
                                     foreach (PSDBFilter fc in records.OfType<PSDBFilter>())
@@ -707,9 +707,10 @@ namespace PSClient2
                 {
                     if (filter != null)
                     {
-                        // Unlike AddFilter, this does not check for a null result from GetFilter
-                        // or for IsOnly.
+                        // Like AddFilter, unregistered filter IDs are skipped. Unlike AddFilter,
+                        // this does not check for IsOnly.
                         Filter f = Filters.GetFilter(filter.FilterID);
+                        if (f == null) continue;
                         FilterContainer fc = new FilterContainer();
                         fc.Init(f, new ControlEvent(this.ControlEvent));
                         fc.AllowDragAndDrop = false;
