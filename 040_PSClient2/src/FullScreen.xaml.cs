@@ -232,6 +232,8 @@ using PSSDB;
         private void navigate_button_Click(object sender, RoutedEventArgs e)
         {
             vh.OpenArchive(vh.Camera, navigate_dtc.Value, false, false, false, 1f);
+            Mode = VideoMode.Archive;
+            archive_mode_button.IsChecked = true;
             navigate_popup.IsOpen = false;
             add_violation_button.Visibility = System.Windows.Visibility.Visible;
             queue_txt.Text = "";
