@@ -217,10 +217,11 @@ namespace PSClient2
                 Monitor.Pulse(this.f_lock);
             }
 
-            this.f_thread.Join(5000);
+            bool joined = this.f_thread.Join(5000);
 
             this.f_thread = null;
-            this.f_queue = null;
+            if (joined)
+                this.f_queue = null;
         }
 
         /// <summary>
