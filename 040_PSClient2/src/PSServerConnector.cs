@@ -64,7 +64,12 @@ namespace PSClient2
                 CloseLoadDialog();
                 //Восстановить предыдущего провадера
                 PSClientConfig.Current.ServerHost = old_server_host;
-                SetProvider(old_server_host);
+                try
+                {
+                    SetProvider(old_server_host);
+                }
+                catch
+                { }
                 return false;
             }
             catch (Exception ex)
@@ -103,7 +108,12 @@ namespace PSClient2
                 CloseLoadDialog();
                 //Востановить предыдущего провадера
                 PSClientConfig.Current.ServerHost = old_server_host;
-                SetProvider(old_server_host);
+                try
+                {
+                    SetProvider(old_server_host);
+                }
+                catch
+                { }
                 error = "Ошибка авторизации";
                 return false;
             }
@@ -128,7 +138,12 @@ namespace PSClient2
                 CloseLoadDialog();
                 //Востановить предыдущего провадера
                 PSClientConfig.Current.ServerHost = old_server_host;
-                SetProvider(old_server_host);
+                try
+                {
+                    SetProvider(old_server_host);
+                }
+                catch
+                { }
                 error = string.Format("Ошибка внутренней операции на Клиенте:{0}{1}", Environment.NewLine,ex.Message);
                 return false;
             }
