@@ -253,7 +253,7 @@ namespace PSClient2
             for (int i = 0; i < height; i++)
             {
                 var s = (stride * i) + head_size;
-                var d = dest + (stride * (height - i - 1)) + head_size;
+                var d = dest + (stride * (height - i - 1));
                 src.CopyTo(d, 0, s, stride);
             }
         }
