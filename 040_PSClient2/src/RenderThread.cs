@@ -377,7 +377,7 @@ namespace PSClient2
             for (int i = 0; i < height; i++)
             {
                 int srci = stride * i + head_size;
-                var npos = dest + stride * (height - i - 1) + head_size;
+                var npos = dest + stride * (height - i - 1);
                 src.CopyTo(npos, 0, srci, stride);
             }
         }
