@@ -232,9 +232,10 @@ namespace PSClient2
             video.Clear();
             if (VideoRowHeight.IsVisible)
             {
+                VideoRowHeight.IsVisible = false;
                 detail_splitter.Visibility = Visibility.Collapsed;
 
-                if (VideoRowHeight.IsVisible) detail_grid.FocusData();
+                if (!MasterColWidth.IsVisible) detail_grid.FocusData();
                 else
                     if (MasterColWidth.IsVisible) master_grid.FocusData();
             }
