@@ -412,6 +412,7 @@ namespace PSClient2
                 filters.Add(db.Transactions.Filter(i => i.Date >= doc.Date.AddMinutes(-interval) && i.Date <= doc.Date.AddMinutes(interval)));
                 filters.Add(db.Transactions.Filter(i => i.Oper.TypedKey == 3 && i.CashNo == doc.CashNo)); // ВыдачаДенег     
                 filters.Add(db.Transactions.Filter(i => i.Document.TypedKey != doc.ID));
+                f_doc_current = doc;
             }
 
             var trans = db.Transactions.Select(filters.ToArray()).ToArray();
