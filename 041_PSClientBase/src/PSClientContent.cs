@@ -192,6 +192,18 @@ namespace PSClientBase
                 PSDBTitler o;
                 this.f_dic_titlers.TryRemove(id, out o);
             }
+            else if (obj is PSDBViolationType)
+            {
+                var id = (obj as PSDBViolationType).Code;
+                PSDBViolationType o;
+                this.f_dic_viol_types.TryRemove(id, out o);
+            }
+            else if (obj is PSDBOper)
+            {
+                var id = (obj as PSDBOper).Code;
+                PSDBOper o;
+                this.f_dic_opers.TryRemove(id, out o);
+            }
         }
 
         /// <summary>
