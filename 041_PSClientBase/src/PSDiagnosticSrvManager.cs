@@ -208,13 +208,12 @@ namespace PSClientBase
             {
                 if (f_dic_servers.TryGetValue(resp.IP, out srv))
                 {
-                    // srv is a struct copy; the change takes effect only once it is written back
-                    // by AddOrUpdate.
+                    // srv is a struct copy; AddOrUpdate applies the change to the current entry.
                     srv.IsAPIEnabled = !fail;
                     // The key was present a moment ago, so the update delegate normally wins; the
                     // add value only matters if the entry was removed in between.
                     f_dic_servers.AddOrUpdate(resp.IP, new DiagnosticServer() { IP = resp.IP, IsAPIEnabled = true },
-                    (key, oldValue) => oldValue = srv);
+                    (key, oldValue) => { oldValue.IsAPIEnabled = !fail; return oldValue; });
                 }
                 else
                 {
@@ -237,7 +236,7 @@ namespace PSClientBase
                         // value.
                         srv.IsAlarm = null;
                     }
-                    f_dic_servers.AddOrUpdate(resp.IP, new DiagnosticServer() { IP = resp.IP }, (key, oldValue) => oldValue = srv);
+                    f_dic_servers.AddOrUpdate(resp.IP, new DiagnosticServer() { IP = resp.IP }, (key, oldValue) => { oldValue.IsAlarm = srv.IsAlarm; return oldValue; });
                 }
                 else
                 {
