@@ -13,7 +13,7 @@ namespace SELRABEX
 	{
 		static Queue<Delegate> f_dq = new Queue<Delegate>();
 		static AutoResetEvent f_event = new AutoResetEvent(false);
-		static Thread f_thread = new Thread(Proc);
+		static Thread f_thread = new Thread(Proc) { IsBackground = true };
 
 		public static void Invoke(Delegate d)
 		{
