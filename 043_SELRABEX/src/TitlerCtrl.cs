@@ -490,7 +490,7 @@ namespace SELRABEX.Controls
 							{
 								bool b_no_data = true;
 
-								if (idx2 > 0 && idx2 < l.Count)
+								if (idx2 >= 0 && idx2 < l.Count)
 								{
 									b_no_data = false;
 
