@@ -166,8 +166,9 @@ namespace SELRABEX {
 					Titler.Top = -tj;
 				}
 
-				if(r.Bottom > f.DesktopBounds.Bottom - (f.Size.Height-f.ClientSize.Height)) {
-					var bj = (r.Bottom - f.DesktopBounds.Bottom);
+				var cb = f_form.Parent.RectangleToScreen(f_form.Parent.ClientRectangle).Bottom;
+				if(r.Bottom > cb) {
+					var bj = (r.Bottom - cb);
 					r.Height -= bj;
 				}
 		
