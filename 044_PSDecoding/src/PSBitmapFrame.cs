@@ -225,9 +225,9 @@ namespace PSDecoding
 			f_bmp = new Bitmap(img.Width, img.Height, PixelFormat.Format32bppRgb);
 			using (Graphics gr = Graphics.FromImage(f_bmp))
 			{
-				// Draws at the origin without scaling. The target has the same size, so every
-				// pixel is covered.
-				gr.DrawImageUnscaled(img, default(Point));
+				// Draws at the origin at the picture's pixel size, whatever its resolution. The
+				// target has the same size, so every pixel is covered.
+				gr.DrawImage(img, new Rectangle(0, 0, img.Width, img.Height));
 			}
 			f_bmp_data = f_bmp.LockBits(new Rectangle(0, 0, f_bmp.Width, f_bmp.Height), ImageLockMode.ReadWrite, PixelFormat.Format32bppRgb);
 
