@@ -46,7 +46,7 @@ namespace RALSAVIK
             if (error == null)
                 throw new ArgumentNullException("error");
 
-            return new IPCResponse { ID = request.ID, Result = null, f_error = error };
+            return new IPCResponse { ID = request.ID, Result = null, Error = error };
         }
     }
 }

@@ -16,6 +16,26 @@ namespace RALSAVIK.Tests
 
         private static string Echo(string text) { return text + " @" + System.Diagnostics.Process.GetCurrentProcess().Id; }
         private static int Fail(int code) { throw new ArgumentOutOfRangeException("code", code, "bad code"); }
+        private static int FailUnserializable() { throw new UnserializableError(); }
+
+        /// <summary>An exception type without [Serializable]: it can't cross the pipe as it is.</summary>
+        private sealed class UnserializableError : Exception
+        {
+            public UnserializableError() : base("not serializable") { }
+        }
+
+        private static IPCClient StartChild()
+        {
+            var exe = new Uri(typeof(IPCTests).Assembly.CodeBase).LocalPath;
+            return Type.GetType("Mono.Runtime") != null ? new IPCClient("mono", "\"" + exe + "\"") : new IPCClient(exe);
+        }
+
+        private static void StopChild(IPCClient client)
+        {
+            client.Close();
+            if (!client.Process.WaitForExit(10000))
+                client.Process.Kill();
+        }
 
         [Fact]
         public void Client_InvokesInChildProcess_AndGetsResponse()
@@ -34,6 +54,21 @@ namespace RALSAVIK.Tests
                 client.Close();
                 if (!client.Process.WaitForExit(10000))
                     client.Process.Kill();
+            }
+        }
+
+        [Fact]
+        public void Client_GetsAnUnserializableErrorAsItsMessage()
+        {
+            var client = StartChild();
+            try
+            {
+                var error = Assert.Throws<Exception>(() => client.Invoke(new Func<int>(FailUnserializable)));
+                Assert.Contains("not serializable", error.Message);
+            }
+            finally
+            {
+                StopChild(client);
             }
         }
     }
