@@ -232,7 +232,12 @@ namespace RALSAVIK
                     f_out_stream = null;
 
                     //Отменим все запросы.
-                    f_process_requests = null;
+                    foreach (var r in f_process_requests.Values)
+                    {
+                        r.Response = IPCResponse.CreateError(r, new ObjectDisposedException("IPCSocket"));
+                        r.Event.Set();
+                    }
+                    f_process_requests.Clear();
                 }
             }
         }

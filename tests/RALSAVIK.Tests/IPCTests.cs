@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using RALSAVIK;
 using Xunit;
 
@@ -17,6 +18,7 @@ namespace RALSAVIK.Tests
         private static string Echo(string text) { return text + " @" + System.Diagnostics.Process.GetCurrentProcess().Id; }
         private static int Fail(int code) { throw new ArgumentOutOfRangeException("code", code, "bad code"); }
         private static int FailUnserializable() { throw new UnserializableError(); }
+        private static string Slow(string text) { Thread.Sleep(5000); return text; }
 
         /// <summary>An exception type without [Serializable]: it can't cross the pipe as it is.</summary>
         private sealed class UnserializableError : Exception
@@ -65,6 +67,32 @@ namespace RALSAVIK.Tests
             {
                 var error = Assert.Throws<Exception>(() => client.Invoke(new Func<int>(FailUnserializable)));
                 Assert.Contains("not serializable", error.Message);
+            }
+            finally
+            {
+                StopChild(client);
+            }
+        }
+
+        [Fact]
+        public void Close_EndsAPendingCallAtOnce()
+        {
+            var client = StartChild();
+            try
+            {
+                client.Invoke(new Func<string, string>(Echo), "ping");
+                Exception error = null;
+                var call = new Thread(() =>
+                {
+                    try { client.Invoke(new Func<string, string>(Slow), "slow"); }
+                    catch (Exception e) { error = e; }
+                });
+                call.IsBackground = true;
+                call.Start();
+                Thread.Sleep(500);
+                client.Close();
+                Assert.True(call.Join(3000));
+                Assert.IsType<ObjectDisposedException>(error);
             }
             finally
             {
