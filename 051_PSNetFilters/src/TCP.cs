@@ -283,9 +283,18 @@ public sealed class TCP : PSSourceFilter
       // Once stopping has begun, the callback fired by listener shutdown returns without calling
       // EndAcceptTcpClient and does not rearm accept.
       if(State != PSServerIntrf.PSFilterState.Running) return;
-      TcpClient client  = f_listener.EndAcceptTcpClient(ar);
-      // The channel registers itself and starts its own thread, so no reference is kept here.
-      new Channel(this, client, Logger);
+      TcpClient client = null;
+      try
+      {
+        client = f_listener.EndAcceptTcpClient(ar);
+        // The channel registers itself and starts its own thread, so no reference is kept here.
+        new Channel(this, client, Logger);
+      }
+      catch(Exception e)
+      {
+        if(client != null) client.Close();
+        LogError(e);
+      }
       try
       {
         // Accept is rearmed after every connection; if this fails, no further clients are accepted
