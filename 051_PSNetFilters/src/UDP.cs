@@ -110,12 +110,23 @@ public sealed class UDP : PSSourceFilter
       Log("Поток приема запущен.");
       int rcvd_length;
       EndPoint endpoint = new IPEndPoint(IPAddress.Any, 0);
-      // A datagram longer than BufferSize makes ReceiveFrom throw, which ends the receive thread.
+      // A datagram longer than BufferSize makes ReceiveFrom throw; such a datagram is dropped.
       byte[] buffer = new byte[BufferSize];
       // Closing the socket in FilterAskStop makes ReceiveFrom throw, ending this loop through the
       // catch.
-      while((rcvd_length = f_socket.ReceiveFrom(buffer, ref endpoint)) > 0)
+      while(true)
       {
+        try
+        {
+          rcvd_length = f_socket.ReceiveFrom(buffer, ref endpoint);
+        }
+        catch(SocketException se)
+        {
+          if(se.SocketErrorCode != SocketError.MessageSize) throw;
+          LogError("Получена датаграмма, превышающая размер буфера.");
+          continue;
+        }
+        if(rcvd_length == 0) continue;
         IPEndPoint ipendpoint = (IPEndPoint)endpoint;
         if(Logger.MaxLogLevel >= 3) LogDebug("Получено {0} байт от {1}.", rcvd_length, ipendpoint);
         byte[] data_to_send = new byte[rcvd_length];

@@ -65,6 +65,27 @@ namespace PSServerBase.Tests
         }
 
         [Fact]
+        public void UdpChainFromConfig_KeepsReceivingAfterAnEmptyDatagram()
+        {
+            var probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+            int port = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
+            probe.Close();
+            var udp = (UDP)PSObject.CreateFromConfig(Chain(typeof(UDP), "<Port>" + port + "</Port>"));
+            var collector = (Collector)((Upper)udp.Destination).Destination;
+
+            udp.Start();
+            using (var client = new UdpClient())
+            {
+                client.Send(new byte[0], 0, "127.0.0.1", port);
+                client.Send(new byte[] { 1, 2, 3 }, 3, "127.0.0.1", port);
+                Assert.True(collector.WaitFor(1));
+            }
+            udp.Stop();
+
+            Assert.Equal(new byte[] { 1, 2, 3 }, (byte[])collector.Data[0].Data);
+        }
+
+        [Fact]
         public void SharedChain_StartsOnce_StopsFromTheSourceDown()
         {
             var s1 = new Source("S1");
