@@ -272,8 +272,8 @@ namespace LormeFen
 
         /// <summary>
         /// Order matters: streams are stopped while the login handle is still valid, then the
-        /// session is closed. Handles are zeroed even if a stop failed; the download handle is not
-        /// touched.
+        /// session is closed. A stream handle whose stop failed stays set so a later call can
+        /// retry it; the download handle is not touched.
         /// </summary>
         public void Dispose()
         {
@@ -281,8 +281,6 @@ namespace LormeFen
             this.StopPlayBack();
             this.Logout();
             this.loginHandle = IntPtr.Zero;
-            this.realPlayHandle = IntPtr.Zero;
-            this.playBackHandle = IntPtr.Zero;
         }
     }
 }
