@@ -262,6 +262,8 @@ namespace LormeFen
                 {
                     SetError(netexception.Message);
                 }
+                isRunningExport = false;
+                return;
             }
             catch (Exception exception)
             {
@@ -270,8 +272,10 @@ namespace LormeFen
                 Trace.WriteLine(string.Format("Method: {0}", exception.TargetSite));
                 Trace.WriteLine(string.Format("StackTrace: {0}", exception.StackTrace));
                 SetError(exception.Message);
+                isRunningExport = false;
+                return;
             }
-            // The progress timer starts even when login or download failed; the label then shows
+            // The progress timer starts only when login and download succeeded; the label then shows
             // progress until the download callback marks the end.
             timer = new DispatcherTimer(DispatcherPriority.Background);
             timer.Interval = TimeSpan.FromMilliseconds(100);
