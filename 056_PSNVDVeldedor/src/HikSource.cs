@@ -608,6 +608,9 @@ namespace PSNVDVeldedor {
                     // Login succeeded after the task was abandoned, so the logout has to happen
                     // here or the session would leak.
                     Trace.WriteLine("HikSource: Cleanup via invalid task.");
+                    lock (login_params.Handles) {
+                        login_params.Handles.f_user_id = user_id;
+                    }
                     login_params.Handles.StartCleanup();
                     return;
                 }
@@ -1116,7 +1119,7 @@ namespace PSNVDVeldedor {
                                                     Trace.WriteLine(String.Format("PlayDataCallback finished in {0}.",
                                                         watch.ElapsedMilliseconds));
                                                 }
-                                                return do_callbacks;
+                                                return true;
                                             } else {
                                                 uint
                                                     pm4_error = PlayCtrl.PlayM4_GetLastError(f_sdk_handles.f_play_port);
@@ -1135,10 +1138,10 @@ namespace PSNVDVeldedor {
                                                     Trace.WriteLine(String.Format("PlayDataCallback: Stream broken (i={0})", sleep_count));
                                                     return do_callbacks;
                                                 }
-                                                // Once a retry happens the SDK is told false even if
-                                                // a later retry succeeds. A success at that point
-                                                // returns before this value is used, so it returns
-                                                // the initial true.
+                                                // Once a retry happens this value becomes false, for
+                                                // the case where the buffer stays full. A later
+                                                // successful retry returns true directly and does
+                                                // not use this value.
                                                 do_callbacks = false;
                                                 if (sleep_count == 0) {
                                                     Trace.WriteLine("PlayDataCallback: Failed to input data.");
