@@ -123,6 +123,7 @@ namespace PSNVDMidavo
 			// Only codes of zero or below end the export here. Positive codes are ignored.
 			if (e.error_code <= 0)
 			{
+				InProgress = false;
 				progress.Visibility = Visibility.Hidden;
 				progress.Value = 0;
 				start_btn.Content = "Экспорт";
