@@ -186,6 +186,10 @@ namespace PSNVDMidavo
 
                     // Handlers are attached per task type, so a live task never receives playback
                     // events and the reverse.
+                    cam_ctrl.axUMS_Ctrl.Ctrl_Rtsp_LiveTransfer -= LiveTransfer;
+                    cam_ctrl.axUMS_Ctrl.Ctrl_Rtsp_PlaybackTime -= PlaybackTime;
+                    cam_ctrl.axUMS_Ctrl.Ctrl_Rtsp_StorLogDate -= StorLogDate;
+                    cam_ctrl.axUMS_Ctrl.Ctrl_Rtsp_StorLogInfo -= StorLogInfo;
                     if (f_task.Type == PSMediaTaskType.Live)
                     {
 
