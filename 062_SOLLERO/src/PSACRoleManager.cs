@@ -98,7 +98,7 @@ namespace SOLLERO
 		/// </exception>
 		protected override void SetItem(int index, PSACRole item)
 		{
-			CheckItem(item);
+			CheckItem(item, ((Collection<PSACRole>)this)[index]);
 			base.SetItem(index, item);
 			item.RoleManager = this;
 		} // SetItem
@@ -106,18 +106,19 @@ namespace SOLLERO
 		/// Проверяет объект на соответствие правилам добавления в данный менеджер.
 		/// </summary>
 		/// <param name="item">Объект, добавление которого необходимо проверить.</param>
+		/// <param name="replaced">The role that item replaces (SetItem), or null.</param>
 		/// <exception cref="System.ArgumentNullException">item = null.</exception>
 		/// <exception cref="System.InvalidOperationException">
 		/// Роль определена для другого менеджера ролей.
 		/// Менеджер содержит некоторую иную роль с таким же идентификатором.
 		/// Менеджер содержит некоторую иную роль уже с таким же именем.
 		/// </exception>
-		internal void CheckItem(PSACRole item)
+		internal void CheckItem(PSACRole item, PSACRole replaced = null)
 		{
 			if (item == null) throw new ArgumentNullException("item");
 			if (item.RoleManager != null && item.RoleManager != this) throw new InvalidOperationException("Роль уже принадлежит другому менеджеру.");
-			if (this.Contains(item.ID) && this[item.ID] != item) throw new InvalidOperationException("Идентификатор роли должен быть уникален.");
-			if (this.Any(i => i != item && i.Name.Equals(item.Name, StringComparison.InvariantCultureIgnoreCase))) throw new InvalidOperationException("Наименование роли должно быть уникальным.");
+			if (this.Contains(item.ID) && this[item.ID] != item && this[item.ID] != replaced) throw new InvalidOperationException("Идентификатор роли должен быть уникален.");
+			if (this.Any(i => i != item && i != replaced && i.Name.Equals(item.Name, StringComparison.InvariantCultureIgnoreCase))) throw new InvalidOperationException("Наименование роли должно быть уникальным.");
 		} // CheckItem
 	} // PSACRoleManager
 } // SOLLERO
