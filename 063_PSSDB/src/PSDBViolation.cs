@@ -599,7 +599,7 @@ namespace PSSDB
                 return;
             }
             foreach (var eit in exs_trans_id.ToList())
-                if (!id.Contains(eit))
+                if (id.Contains(eit))
                     exs_trans_id.Remove(eit);
             exs_trans_id.AddRange(id);
             RelatedTransactionsID = String.Join(" ", exs_trans_id.ToArray());
