@@ -22,7 +22,7 @@ namespace LORSAVIO {
 		/// Регулярное выражение для установления названий сборок из полного названия типа.
 		/// </summary>
 		public static readonly Regex AssemblyRegex = new Regex(
-			@"([A-z]\w+),\s*Version=\d+\.\d+\.\d+\.\d+,\s*Culture=[^,]+,\s*PublicKeyToken=\w{16}", RegexOptions.None);
+			@"([A-z][\w.]+),\s*Version=\d+\.\d+\.\d+\.\d+,\s*Culture=[^,]+,\s*PublicKeyToken=\w{16}", RegexOptions.None);
 
 		/// <summary>
 		/// When overridden in a derived class, controls the binding of a serialized object to a type.
