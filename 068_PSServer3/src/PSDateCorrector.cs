@@ -46,13 +46,14 @@ namespace PSServer3
 
         private static object f_time_cor_lock = new object();
         private static int f_time_cor_last_tick = 0;
+        private static bool f_time_cor_done = false;
         private void TimeCorrection(DateTime dt)
         {
             lock (f_time_cor_lock)
             {
                 // The unchecked difference stays correct when Environment.TickCount wraps past
                 // int.MaxValue, as long as the real gap is under about 24.8 days.
-                if (unchecked(Environment.TickCount - f_time_cor_last_tick) >= PSServerConfig.Current.TimeCorrectionMinPeriodMS)
+                if (!f_time_cor_done || unchecked(Environment.TickCount - f_time_cor_last_tick) >= PSServerConfig.Current.TimeCorrectionMinPeriodMS)
                 {
                     // The clock is set only when the gap exceeds the accuracy; for example, with
                     // an accuracy of 2000 ms, a transaction 1500 ms off leaves the clock alone.
@@ -74,6 +75,7 @@ namespace PSServer3
                     // failed, so checks run at most once per TimeCorrectionMinPeriodMS across all
                     // instances.
                     f_time_cor_last_tick = Environment.TickCount;
+                    f_time_cor_done = true;
                 }
             }
         }
