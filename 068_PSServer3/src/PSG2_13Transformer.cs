@@ -30,7 +30,7 @@ namespace PSServer3
 			base.AddFieldMapping("CASHIERID", transactions.GetFieldDef((PSSDB.PSDBTransaction i) => i.Cashier), 0, null);
 			base.AddFieldMapping("CASHIERName", transactions.GetFieldDef((PSSDB.PSDBTransaction i) => i.CashierName), 0, null);
 			// Cashier type 99 is stored as 3. Any value not listed, including 0, is stored as 0.
-			base.AddFieldMapping("СashierType", transactions.GetFieldDef((PSSDB.PSDBTransaction i) => i._CashierType), 0, delegate(IPSPacket p, object v)
+			base.AddFieldMapping("CashierType", transactions.GetFieldDef((PSSDB.PSDBTransaction i) => i._CashierType), 0, delegate(IPSPacket p, object v)
 			{
 				switch (Convert.ToInt32(v))
 				{
