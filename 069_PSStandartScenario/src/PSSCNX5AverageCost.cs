@@ -137,9 +137,9 @@ namespace PSStandartScenario
                         return;
                     }
 
-                    // For a storno of a non-barcode good, the count moves by Quantity minus 1.
-                    // Example: quantity 3 adds 2.
-                    posCnt += (int)transaction.Quantity.Value - 1;
+                    // For a storno of a non-barcode good, the count moves down by Quantity.
+                    // Example: quantity 3 removes 3.
+                    posCnt -= (int)transaction.Quantity.Value;
                     return;
                 }
             }

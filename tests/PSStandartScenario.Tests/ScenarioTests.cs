@@ -195,6 +195,22 @@ namespace PSStandartScenario.Tests
         }
 
         [Fact]
+        public void AStornoTakesItsPositionOutOfTheAverage()
+        {
+            using (var c = new Chain(new PSSCNX5AverageCost()))
+            {
+                // Two goods, one voided: one position left, under the default minimum of 2.
+                c.NewDocument();
+                c.Send(OperType.НачалоДокумента, 0, t => t.DocumentType = PSDBDocumentType.Sale);
+                c.Good(OperType.ДобавлениеТовараВДокумент, 1, 1, "A", 10);
+                c.Good(OperType.ДобавлениеТовараВДокумент, 2, 2, "B", 200);
+                c.Good(OperType.УдалениеТовараИзДокумента, 3, 2, "B", 200);
+                c.Send(OperType.КонецДокумента, 4, t => { t.DocumentType = PSDBDocumentType.Sale; t.TotalDoc = 10; });
+                Assert.Empty(c.TakeViolations());
+            }
+        }
+
+        [Fact]
         public void X5CashRulesFollowEachCashAcrossDocuments()
         {
             using (var c = new Chain(new PSSCNX5Restart(), new PSSCNX5CashCount(),
