@@ -92,9 +92,10 @@ namespace PSStandartScenario
                     }
                     else if( Transaction.OperType == OperType.УдалениеТовараИзДокумента || Transaction.OperType == OperType.НазначениеСкидкиНаТовар )
                     {
-                        // A removal or discount takes the position out of the basket and starts
-                        // the timer; a quantity change stops it.
-                        basket.Remove( Transaction.GetPosition( this ) );
+                        // A removal takes the position out of the basket; a removal or discount
+                        // starts the timer; a quantity change stops it.
+                        if( Transaction.OperType == OperType.УдалениеТовараИзДокумента )
+                            basket.Remove( Transaction.GetPosition( this ) );
                         last_decrement = Transaction.Date;
                     }
                 }

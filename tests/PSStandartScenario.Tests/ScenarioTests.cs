@@ -195,6 +195,21 @@ namespace PSStandartScenario.Tests
         }
 
         [Fact]
+        public void ADiscountKeepsThePositionInTheBasket()
+        {
+            using (var c = new Chain(new PSSCNX5StornoCancel()))
+            {
+                // A discounted good is still bought: the next good 35 s later is not flagged.
+                c.NewDocument();
+                c.Send(OperType.НачалоДокумента, 0, t => t.DocumentType = PSDBDocumentType.Sale);
+                c.Good(OperType.ДобавлениеТовараВДокумент, 1, 1, "A", 100);
+                c.Good(OperType.НазначениеСкидкиНаТовар, 5, 1, "A", 100);
+                c.Good(OperType.ДобавлениеТовараВДокумент, 40, 2, "B", 50);
+                Assert.Empty(c.TakeViolations());
+            }
+        }
+
+        [Fact]
         public void AStornoTakesItsPositionOutOfTheAverage()
         {
             using (var c = new Chain(new PSSCNX5AverageCost()))
