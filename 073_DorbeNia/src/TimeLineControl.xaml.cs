@@ -471,9 +471,9 @@ namespace DorbeNia
         private void F_timer_preview_Elapsed(object sender, ElapsedEventArgs e)
         {
             // System.Timers.Timer raises this on a thread-pool thread, not the UI thread, so
-            // handlers of ActionChanged run off the dispatcher.
-            this.RaiseOnActionChanged(GalneNorControlAction.PreTimePos, 0, this.f_date_preview);
+            // the event is passed to the dispatcher before ActionChanged is raised.
             this.f_timer_preview.Stop();
+            this.Dispatcher.BeginInvoke(new Action(() => this.RaiseOnActionChanged(GalneNorControlAction.PreTimePos, 0, this.f_date_preview)));
         }
 
         /// <summary>
@@ -598,9 +598,10 @@ namespace DorbeNia
         /// </summary>
         private void btn_next_day_Click(object sender, RoutedEventArgs e)
         {
-            // Only the date field and the event change; the slider keeps showing the same time of
+            // Only the date field, its text and the event change; the slider keeps showing the same time of
             // day.
             this.f_position = this.f_position.AddDays(1);
+            UpdateVisualTime();
             this.RaisePositionChanged(this.f_position);
         }
         /// <summary>
@@ -609,6 +610,7 @@ namespace DorbeNia
         private void btn_last_day_Click(object sender, RoutedEventArgs e)
         {
             this.f_position = this.f_position.AddDays(-1);
+            UpdateVisualTime();
             this.RaisePositionChanged(this.f_position);
 
         }
