@@ -100,7 +100,7 @@ namespace PSVideoIntrf
       // Periods below one step still use one sample; longer ones are capped to what is stored.
       if (period_length == 0)
         period_length = 1;
-      else if (period_length > cpu.Length)
+      if (period_length > cpu.Length)
         period_length = cpu.Length;
 
       float sum = 0;
