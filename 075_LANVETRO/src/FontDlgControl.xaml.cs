@@ -36,13 +36,13 @@ namespace LANVETRO
             return new System.Windows.Media.Typeface(ffw, fsw, fww, fst);
         }
         /// <summary>
-        /// Bold is set only when WPF simulates it. Both Italic and Oblique map to GDI Italic.
+        /// Bold is set when the weight is bold or heavier, or when WPF simulates it. Both Italic and Oblique map to GDI Italic.
         /// </summary>
         public static System.Drawing.Font TypefaceToGDIFont(System.Windows.Media.Typeface face, float size)
         {
             System.Drawing.FontFamily gffw = new System.Drawing.FontFamily(face.FontFamily.Source);
             System.Drawing.FontStyle fs = System.Drawing.FontStyle.Regular;
-            if (face.IsBoldSimulated)
+            if (face.IsBoldSimulated || face.Weight >= FontWeights.Bold)
             {
                 fs |= System.Drawing.FontStyle.Bold;
             }
