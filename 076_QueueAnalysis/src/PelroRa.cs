@@ -18,6 +18,7 @@ namespace QueueAnalysis
         private IPEndPoint f_endPoint; 
 		private PSDBParamManager f_manager;
         private QueueAvgStatusWrapper f_avg_wrapper;
+        private Dictionary<int, QueueAvgStatusWrapper> f_dic_avg_wrappers = new Dictionary<int, QueueAvgStatusWrapper>();
         private StaffEntryWrapper f_staff_wrapper;
         private StaffWorkWrapper f_staff_worker;
         private Dictionary<string, PSDBStaff> f_dic_staff = new Dictionary<string, PSDBStaff>();
@@ -123,18 +124,19 @@ namespace QueueAnalysis
                     f_db = PSBase.PSStatic.GetDatabase(true);
                     f_manager = f_db.CreateParamManager();
 
-                    // A single averaging wrapper is shared by all cash numbers. SavePeriod is read
+                    // Each cash number has its own averaging wrapper. SavePeriod is read
                     // only on its first creation, so a later change takes effect only after a
                     // restart.
-                    if (f_avg_wrapper == null)
+                    if (!f_dic_avg_wrappers.TryGetValue(cash_no, out f_avg_wrapper))
                     {
                         f_avg_wrapper = new QueueAvgStatusWrapper(SavePeriod);
+                        f_dic_avg_wrappers.Add(cash_no, f_avg_wrapper);
                     }
 
                     bool b_active = PSServerStatic.CashIsActive(t_ident.SourceID, f_manager.CashActiveInterval);
 
                     // Only an active cash adds a sample. An inactive cash still gets a record when
-                    // the period ends, with whatever average the other samples give, or 0 if there
+                    // the period ends, with whatever average its earlier samples give, or 0 if there
                     // are none.
                     if (b_active)
                     {
