@@ -153,8 +153,13 @@ namespace ReportDelivery
     private void btn_save_Click(object sender, RoutedEventArgs e)
     {
       Job.SMTP = tb_smtp.Text;
-      // Port is not checked before saving, so text that is not a number throws here.
-      Job.Port = int.Parse(tb_port.Text);
+      // Port text that is not a number stops the save with an error message.
+      if (!int.TryParse(tb_port.Text, out int port))
+      {
+        MyMsgBox.Show("Ошибка: Укажите порт почтового сервера", "Почтовый клиент", MessageBoxButton.OK, MessageBoxImage.Error);
+        return;
+      }
+      Job.Port = port;
       Job.Mail = tb_mail.Text;
       Job.MailLogin = tb_login.Text;
       Job.Password = tb_password.Text;
@@ -242,6 +247,7 @@ namespace ReportDelivery
     /// </summary>
     private void ShowProcess(string message)
     {
+      var ready = new ManualResetEventSlim(false);
       var t = new System.Threading.Thread(() =>
       {
         try
@@ -250,14 +256,16 @@ namespace ReportDelivery
           f_msg_box.UpdateAsProgress(message);
           f_msg_box.Closed += (object sender1, EventArgs e) => { f_msg_box.Dispatcher.InvokeShutdown(); };
           f_msg_box.Show();
+          ready.Set();
           System.Windows.Threading.Dispatcher.Run();
         }
         catch
-        { }
+        { ready.Set(); }
       }
       );
       t.SetApartmentState(System.Threading.ApartmentState.STA);
       t.Start();
+      ready.Wait();
     }
 
     private void R_control_OnSendClick(object sender)
