@@ -40,6 +40,8 @@ namespace ReportLib
         {
             f_port = Context.Parameters["port"];
 
+            base.Install(savedState);
+
             var dir_exe = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             var w_dir = Directory.GetCurrentDirectory();
 
@@ -181,7 +183,6 @@ namespace ReportLib
             // method only prints its errors.
             Rep_CreateSqlFunctions();
             
-            base.Install(savedState);
         }
 
         public override void Rollback(IDictionary savedState)
@@ -210,7 +211,7 @@ namespace ReportLib
 
         /// <summary>
         /// Takes the text after "Data Source=" up to the next ';', e.g. "srv\SQL2012;..." gives
-        /// "SQL2012". A host with no backslash, e.g. "srv", is returned whole. "." and "(local)"
+        /// "SQL2012". A host with no backslash, e.g. "srv", and "." or "(local)"
         /// map to the default instance name.
         /// </summary>
         private string GetNameSQL()
@@ -222,7 +223,7 @@ namespace ReportLib
                 var ss = con_string.Substring(con_string.IndexOf("Data Source"))
                     .Replace("Data Source=", "");
                 ss = ss.Substring(0, ss.IndexOf(";")).Trim();
-                if (ss == "." || ss == "(local)")
+                if (ss == "." || ss == "(local)" || !ss.Contains(@"\"))
                 {
                     return "MSSQLSERVER";
                 }
