@@ -82,14 +82,14 @@ namespace ReportLib
             interval = param.DateInterval;
 
             // With interval N > 1: when today is included, the range is the last N days ending
-            // now, e.g. N=3 on the 10th gives the 8th 00:00 to now. Otherwise it is N days ending
+            // today, e.g. N=3 on the 10th gives the 8th to the 10th. Otherwise it is N days ending
             // yesterday, e.g. the 7th to the 9th.
             if (interval > 1)
             {
                 if (interval_now)
                 {
                     vl1 = DateTime.Now.Date.AddDays(-(interval - 1));
-                    vl2 = now;
+                    vl2 = now.Date;
                 }
                 else
                 {
