@@ -297,9 +297,11 @@ namespace RKeeper
             XmlDocument xml = new XmlDocument();
             xml.LoadXml(packet_xml.ToString());
 
-            string cash_name = ToFileNamePart(xml.DocumentElement.SelectSingleNode(@"/Document/SysParams")["unit_code"].InnerText.Trim());
+            XmlNode sys_node = xml.DocumentElement.SelectSingleNode(@"/Document/SysParams");
+            string cash_name = ToFileNamePart(sys_node != null && sys_node["unit_code"] != null ? sys_node["unit_code"].InnerText.Trim() : "");
             string current_operation_number = packet_xml.Attribute("guid").Value;
-            string doc_no = ToFileNamePart(xml.DocumentElement.SelectSingleNode(@"/Document/Order")["item_code"].InnerText.Trim());
+            XmlNode order_node = xml.DocumentElement.SelectSingleNode(@"/Document/Order");
+            string doc_no = ToFileNamePart(order_node != null && order_node["item_code"] != null ? order_node["item_code"].InnerText.Trim() : "");
 
 
             string path_to_dir = Directory.GetCurrentDirectory() + "\\Logs";
