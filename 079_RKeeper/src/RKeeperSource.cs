@@ -94,7 +94,7 @@ namespace RKeeper
                 {
                     if (buffer.Length > 0)
                     {
-                        if (!input_str.StartsWith("<Document") || !input_str.StartsWith("<?xml"))
+                        if (!input_str.StartsWith("<Document") && !input_str.StartsWith("<?xml"))
                         {
                             if (input_str.EndsWith("</Document>"))
                             {
@@ -136,7 +136,7 @@ namespace RKeeper
                     {
                         if (!data.FieldExists("order_code") || !data.FieldExists("pay_total"))
                         {
-                            return true;
+                            continue;
                         }
                     }
 

@@ -54,5 +54,33 @@ namespace Drivers2.Tests
                 Thread.CurrentThread.CurrentCulture = culture;
             }
         }
+
+        /// <summary>
+        /// A document cut off without its end is dropped when the next read brings a whole document, which goes through.
+        /// </summary>
+        [Fact]
+        public void AWholeDocumentAfterACutOneGoesThrough()
+        {
+            using (var chain = new Chain("079"))
+            {
+                chain.Push(Encoding.UTF8.GetBytes("<Document item_code=\"21\" guid=\"g1\"><SysParams>"));
+                chain.Push(Encoding.UTF8.GetBytes("<Document item_code=\"21\" guid=\"g2\">" + SYS + "</Document>"));
+                Assert.Equal(new[] { OperType.АвторизацияПользователя }, chain.Transactions.Select(i => i.OperType).ToArray());
+            }
+        }
+
+        /// <summary>
+        /// An order payment (25) without its order is skipped; the documents after it in the same read go through.
+        /// </summary>
+        [Fact]
+        public void APaymentWithoutOrderSkipsOnlyItself()
+        {
+            using (var chain = new Chain("079"))
+            {
+                chain.Push(Encoding.UTF8.GetBytes("<Document item_code=\"25\" guid=\"g1\">" + SYS + "</Document>"
+                    + "<Document item_code=\"21\" guid=\"g2\">" + SYS + "</Document>"));
+                Assert.Equal(new[] { OperType.АвторизацияПользователя }, chain.Transactions.Select(i => i.OperType).ToArray());
+            }
+        }
     }
 }
