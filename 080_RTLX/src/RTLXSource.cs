@@ -166,7 +166,7 @@ namespace RTLX
                         f_dic_vsum.Remove(f_dic["Till Num"].ToString());
                     if (k == 4222)
                     {
-                        f_dic_vref.Add(f_dic["Till Num"].ToString(), f_dic["Reference"].ToString());
+                        f_dic_vref[f_dic["Till Num"].ToString()] = f_dic["Reference"].ToString();
                         // Sales-return starts are never sent themselves; they are replayed at
                         // logout.
                         continue;
@@ -183,6 +183,7 @@ namespace RTLX
                         if(f_dic_vref.TryGetValue((i-1).ToString(),out s2))
                         {
                             decimal d1 = decimal.Parse(f_dic["Grand Total"].ToString());
+                            var logout_fields = new Dictionary<string, object>(f_dic);
                             f_dic["Till Num"] = (i-1).ToString();
                             f_dic.Add("DocType", 2);
                             // First packet: the logout re-sent as a sale invoice start with zero
@@ -204,7 +205,10 @@ namespace RTLX
                                 f_dic["TransactionType"] = "4222";
                             }
                             else
+                            {
                                 Log((i-1).ToString() + " не найден возврат");
+                                f_dic = logout_fields;
+                            }
                         }
                     }
 

@@ -49,5 +49,24 @@ namespace Drivers2.Tests
                 Assert.Equal(PSDBPayType.Ведомости, t[3].PayType);
             }
         }
+
+        /// <summary>
+        /// A return start whose reference matches no pending collection: the logout goes on as a logout after the
+        /// zero-total invoice start, not as a second invoice start.
+        /// </summary>
+        [Fact]
+        public void AnUnpairedReturnKeepsTheLogout()
+        {
+            using (var chain = new Chain("080"))
+            {
+                chain.Push(Encoding.UTF8.GetBytes(string.Concat(
+                    Event(4090, "110000", "<P Name=\"Till Num\" Value=\"7\"/><P Name=\"Sales Amount\" Value=\"500\"/>"),
+                    Event(4222, "110010", "<P Name=\"Till Num\" Value=\"14\"/><P Name=\"Reference\" Value=\"99\"/>"),
+                    Event(4065, "110020", "<P Name=\"Till Num\" Value=\"15\"/><P Name=\"Grand Total\" Value=\"120\"/>"))));
+
+                Assert.Equal(new[] { OperType.НачалоЗаправки, OperType.НачалоДокумента, OperType.ПредварительныйИтог },
+                    chain.Transactions.Select(i => i.OperType).ToArray());
+            }
+        }
     }
 }
