@@ -590,8 +590,9 @@ namespace TicketManager
                 http_request.Method = "GET";
                 http_request.Timeout = 10000;
                 var http_response = (HttpWebResponse)http_request.GetResponse();
+                bool ok = http_response.StatusCode == HttpStatusCode.OK;
                 http_response.Close();
-                return http_response.StatusCode == HttpStatusCode.OK;
+                return ok;
             }
             catch (Exception e)
             {
