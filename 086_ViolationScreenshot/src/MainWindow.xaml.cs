@@ -98,9 +98,9 @@ namespace ViolationScreenshot
             curConfigJob.IsActive = chb_active.IsChecked.Value;
             foreach (var property in Job.GetConfigProperties())
             {
-                // Every config property is stored as text; a property whose value is null throws
-                // here before anything is saved.
-                curConfigJob.SetConfigProperty(property.Name, property.GetValue(Job).ToString());
+                // Every config property is stored as text; a property whose value is null is
+                // stored as an empty string.
+                curConfigJob.SetConfigProperty(property.Name, Convert.ToString(property.GetValue(Job)));
             }
             // The job config is written before the violation types, so a failure there still
             // leaves the job settings saved.
