@@ -146,7 +146,7 @@ namespace ViolationSender
                     // отправка сообщения
                     stream.Write(buffer, 0, buffer.Length);
 
-                    result = Convert.ToBoolean(stream.ReadByte());
+                    result = stream.ReadByte() > 0;
 
                     if (!result)
                         this.LogError("Server consolidated: data processing error!");

@@ -99,6 +99,28 @@ namespace Notifications.Tests
         }
 
         [Fact]
+        public void GlobalSender_KeepsTheMarkWhenTheReceiverClosesWithoutAnAnswer()
+        {
+            ObjectCard();
+            var db = PSStatic.GetDatabase(false);
+            var violation = Violation(db, DateTime.Now, "Ann", PSDBViolationState.Approved, true);
+            var server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            new Thread(() =>
+            {
+                while (true)
+                    using (var client = server.AcceptTcpClient())
+                        client.GetStream().Read(new byte[65535], 0, 65535);
+            }) { IsBackground = true }.Start();
+            using (new Element(Graph("GlobalSender"), "Host", "127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port))
+                Assert.True(Wait.Until(() => DriverDatabase.Logged("Server consolidated: data processing error!")), DriverDatabase.Text);
+            server.Stop();
+            Assert.True(db.Violations.Select(i => i.ID == violation.ID).Single().IsUpdated);
+            violation.IsUpdated = false;
+            violation.Update();
+        }
+
+        [Fact]
         public void ViolationWrapper_StatisticsReachTheWriter()
         {
             ObjectCard();
