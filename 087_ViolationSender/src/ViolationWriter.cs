@@ -45,7 +45,7 @@ namespace ViolationSender
 
                     // обработка основной статистики
                     var x_stat = xdoc.Root.Element("Statistics");
-                    if (x_stat != null && x_stat.HasElements)
+                    if (x_stat != null && x_stat.Elements().Any(e => e.HasElements))
                     {
                         var v_stats = new List<VStatisticStruct>();
 
@@ -100,7 +100,7 @@ namespace ViolationSender
 
                     // обработка статистики кассиров
                     var x_stat_casr = xdoc.Root.Element("StatisticsCashier");
-                    if (x_stat_casr != null && x_stat_casr.HasElements)
+                    if (x_stat_casr != null && x_stat_casr.Elements().Any(e => e.HasElements))
                     {
                         var v_stats = new List<VStatisticCashierStruct>();
 
