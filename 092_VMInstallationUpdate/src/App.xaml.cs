@@ -34,7 +34,7 @@ namespace VMInstallationUpdate
                 return;
 
             // The modes are tested in this order, so a manual update wins if several flags are
-            // set. If none is set, no startup window is chosen.
+            // set. If none is set, the application is shut down.
             if (ArgsObject.IsManualUpdate)
             {
                 RunManualUpdate();
@@ -52,6 +52,8 @@ namespace VMInstallationUpdate
                 RunInstallUpdate();
                 return;
             }
+
+            App.Current.Shutdown();
         }
 
         private void RunAutoUpdate()
