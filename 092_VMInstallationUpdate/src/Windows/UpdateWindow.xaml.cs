@@ -29,6 +29,8 @@ namespace VMInstallationUpdate.Windows
 
         private double defaulFontSize;
 
+        private bool isWorkEnding;
+
         /// <summary>
         ///  Фаза выполнения обновления.
         /// </summary>
@@ -503,15 +505,31 @@ namespace VMInstallationUpdate.Windows
 
             // копируем из темп в инсталляцию служебные файлы
             this.updater.CopyBackupFromTempToInstallDirectory();
+            if (this.isWorkEnding)
+            {
+                return;
+            }
 
             // запускаем утилиту создания таблиц.
             this.updater.RunDBCreator();
+            if (this.isWorkEnding)
+            {
+                return;
+            }
 
             // запускаем локальную версию сервера
             this.StartLocalServer();
+            if (this.isWorkEnding)
+            {
+                return;
+            }
 
             // сохраняем лог в инсталляции
             this.updater.SaveLog();
+            if (this.isWorkEnding)
+            {
+                return;
+            }
 
             // снимаем обработку событий
             this.updater.ErrorCached -= this.OnEndInstallationErrorCached;
@@ -682,6 +700,7 @@ namespace VMInstallationUpdate.Windows
             // UpdatingFiles the installed files are untouched, so only the server is restarted.
             // From UpdatingFiles through EndInstallation the files may be partly replaced, so the
             // update is cancelled before the server is restarted.
+            this.isWorkEnding = true;
             switch (this.currentPhase)
             {
                 // запускаем локальную версию сервера, сохраняем лог, завершаем работу программы
@@ -695,10 +714,10 @@ namespace VMInstallationUpdate.Windows
                 case UpdatePhase.DownloadingUpdate:
                     this.StartServerSaveLogEndWork();
                     break;
-                // After the newer updater fails to start, this process shuts down without
-                // restarting the server.
+                // After the newer updater fails to start, this process restarts the server,
+                // saves the log and shuts down.
                 case UpdatePhase.RunNewestUpdateUtility:
-                    this.Dispatcher.Invoke(() => Application.Current.Shutdown());
+                    this.StartServerSaveLogEndWork();
                     break;
                 case UpdatePhase.CheckOpportunityUpdate:
                     this.StartServerSaveLogEndWork();
@@ -829,6 +848,7 @@ namespace VMInstallationUpdate.Windows
                 Process.Start($@"{Directories.GetUpdateUtilityInTempDirectory()}\{Settings.GetUpdateUtilityFileName()}", portArguments);
                 // This process has to exit after the start; it holds files in the installation
                 // directory that the new updater will replace.
+                this.isWorkEnding = true;
                 this.Dispatcher.Invoke(() => Application.Current.Shutdown());
             }
             catch (Exception exception)
@@ -921,7 +941,7 @@ namespace VMInstallationUpdate.Windows
         {
             // When the install has ended successfully, closing goes ahead without asking, because
             // Shutdown is already under way.
-            if (this.currentPhase == UpdatePhase.UpdateSuccessEnded)
+            if (this.currentPhase == UpdatePhase.UpdateSuccessEnded || this.isWorkEnding)
             {
                 return;
             }
