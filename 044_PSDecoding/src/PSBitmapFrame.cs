@@ -28,7 +28,7 @@ namespace PSDecoding
 
 		#region Доработка
 
-		[DllImport("kernel32.dll", EntryPoint = "CopyMemory", SetLastError = true)]
+		[DllImport("kernel32.dll", EntryPoint = "RtlMoveMemory", SetLastError = true)]
 		public static extern void CopyMemory(IntPtr destination, IntPtr source, uint length);
 
 		#endregion
@@ -569,7 +569,7 @@ namespace PSDecoding
 
 		#region Доработка
 
-		[DllImport("kernel32.dll", EntryPoint = "CopyMemory", SetLastError = true)]
+		[DllImport("kernel32.dll", EntryPoint = "RtlMoveMemory", SetLastError = true)]
 		public static extern void CopyMemory(IntPtr destination, IntPtr source, uint length);
 
 		#endregion

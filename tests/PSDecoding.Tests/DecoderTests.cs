@@ -72,7 +72,7 @@ namespace PSDecoding.Tests
             Assert.Equal(PSFrameFormat.RGB32, picture.Format);
             Assert.Equal(new[] { 64, 48, 256 }, new[] { picture.Width, picture.Height, picture.Stride });
             Assert.Equal(position, picture.Position);
-            // The unmanaged copy (kernel32 CopyMemory, libc memcpy under Mono) gives the pixels out.
+            // The unmanaged copy (kernel32 RtlMoveMemory, libc memmove under Mono) gives the pixels out.
             IntPtr pixels = Marshal.AllocHGlobal(4);
             try
             {
