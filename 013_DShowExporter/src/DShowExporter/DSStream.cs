@@ -28,7 +28,7 @@ namespace DShowExporter
 		/// <summary>
 		/// Копирование блока неуправляемой памяти
 		/// </summary>
-		[DllImport("kernel32.dll", EntryPoint = "CopyMemory")]
+		[DllImport("kernel32.dll", EntryPoint = "RtlMoveMemory")]
 		private static extern void CopyMemory(IntPtr dest, IntPtr src, int count);
 
 		#region Definitions
