@@ -26,7 +26,7 @@ namespace PSClient2
         private RGB32Buffer f_tmp_buffer = null;
         private WriteableBitmap f_bmp = null;
 
-        [DllImport("kernel32.dll", EntryPoint = "CopyMemory")]
+        [DllImport("kernel32.dll", EntryPoint = "RtlMoveMemory")]
         public static extern void CopyMemory(IntPtr dest, IntPtr src, uint count);
 
         private Object obj_lock = new Object();
