@@ -19,7 +19,7 @@ namespace PSClient2
     /// </summary>
     class RenderThread
     {
-        [DllImport("kernel32.dll", EntryPoint = "CopyMemory")]
+        [DllImport("kernel32.dll", EntryPoint = "RtlMoveMemory")]
         private static extern void CopyMemory(IntPtr dest, IntPtr src, int count);
 
         public event PSMediaFrameReceivedHandler FrameRendered;
