@@ -131,7 +131,7 @@ namespace SOLLERO
 		/// </exception>
 		protected override void SetItem(int index, PSACUser item)
 		{
-			CheckItem(item);
+			CheckItem(item, this[index]);
 			base.SetItem(index, item);
 			item.UserManager = this;
 		} // SetItem
@@ -139,16 +139,17 @@ namespace SOLLERO
 		/// Проверяет объект на соответствие правилам добавления в данный менеджер.
 		/// </summary>
 		/// <param name="item">Объект, добавление которого необходимо проверить.</param>
+		/// <param name="replaced">The user that item replaces (SetItem), or null.</param>
 		/// <exception cref="System.ArgumentNullException">item = null.</exception>
 		/// <exception cref="System.InvalidOperationException">
 		/// Пользователь определён для другого менеджера.
 		/// Менеджер содержит некоторого иного пользователя уже с таким же именем.
 		/// </exception>
-		internal void CheckItem(PSACUser item)
+		internal void CheckItem(PSACUser item, PSACUser replaced = null)
 		{
 			if (item == null) throw new ArgumentNullException("item");
 			if (item.UserManager != null && item.UserManager != this) throw new InvalidOperationException("Пользователь уже принадлежит другому менеджеру.");
-			if (this.Any(i => i != item && i.Name.Equals(item.Name, StringComparison.InvariantCultureIgnoreCase))) throw new InvalidOperationException("Наименование роли должно быть уникальным.");
+			if (this.Any(i => i != item && i != replaced && i.Name.Equals(item.Name, StringComparison.InvariantCultureIgnoreCase))) throw new InvalidOperationException("Наименование роли должно быть уникальным.");
 		} // CheckItem
 	} // PSACUserManager
 } // SOLLERO
