@@ -18,8 +18,9 @@ namespace G2_13 {
                 return null;
 
             // A fresh NumberFormatInfo gives culture-independent settings, so "." is always the
-            // decimal point. For example, "12.5" gives 12.5m on any machine culture.
-            return decimal.Parse(source, f_nf);
+            // decimal point. For example, "12.5" gives 12.5m on any machine culture. Spaces, which
+            // the G2 format ignores (e.g. "- .25"), are removed first.
+            return decimal.Parse(source.Replace(" ", string.Empty), f_nf);
         }
     }
 }
