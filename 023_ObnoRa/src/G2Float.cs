@@ -31,8 +31,9 @@ namespace ObnoRa
 			}
 
 			// A fresh NumberFormatInfo makes '.' the decimal point on any machine culture. Unlike
-			// other types, "null" text throws.
-			return decimal.Parse(source, f_nf);
+			// other types, "null" text throws. Spaces, which the G2 format ignores (e.g. "- .25"),
+			// are removed first.
+			return decimal.Parse(source.Replace(" ", string.Empty), f_nf);
 		}
 	}
 }
