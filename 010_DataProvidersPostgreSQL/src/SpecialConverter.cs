@@ -70,7 +70,7 @@ namespace DataProviders.PostgreSQL
 		public static readonly SpecialConverter[] SpecialConverters = new SpecialConverter[]
 		{
 			new SpecialConverter(SqlTypes.TimeSpan, "bigint", NpgsqlDbType.Bigint,
-				(fd, value) => (value == null || value is DBNull) ? 0L : (long)(((TimeSpan)value).TotalMilliseconds),
+				(fd, value) => (value == null || value is DBNull) ? null : (object)(long)(((TimeSpan)value).TotalMilliseconds),
 				(fd, value) => (value is DBNull) ? null : (object)TimeSpan.FromMilliseconds((long)value))
 		};
 		#endregion

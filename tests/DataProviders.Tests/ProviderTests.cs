@@ -115,6 +115,29 @@ namespace DataProviders.Tests
         }
 
         [Fact]
+        public void NullDuration_IsStoredAsNull()
+        {
+            var db = PSStatic.GetDatabase(false);
+            var role = db.Roles.CreateEntityRecord();
+            role.Code = 20;
+            role.Name = "Журнал";
+            role.Insert();
+            var user = db.Users.CreateEntityRecord();
+            user.Login = "log20";
+            user.Name = "log20";
+            user.Role.TypedKey = 20;
+            user.Insert();
+            var log = db.ActivityLog.CreateEntityRecord();
+            log.Date = DateTime.Now;
+            log.User.TypedKey = user.ID;
+            log.Action = PSDBActivityActionType.Неизвестно;
+            log.Duration = null;
+            log.Insert();
+
+            Assert.Null(db.ActivityLog.GetByKey(log.ID).Duration);
+        }
+
+        [Fact]
         public void DBWriter_MastersInACycle_AreWrittenOnce()
         {
             var db = PSStatic.GetDatabase(false);
