@@ -143,10 +143,9 @@ namespace TORDENO.DataModel {
 
             IsUsed = attr.IsUsed;
 
-            // Runs before the IsPrimaryKey, IsNameField, IsCodeField and IsDateField assignments
-            // below, so it sees their values as they stood before this attribute was read.
+            // A key, name, code or date field without an explicit IsUsed counts as used.
             if (!IsUsed.HasValue) {
-                if (IsPrimaryKey || IsNameField || IsCodeField || IsDateField) {
+                if (attr.IsPrimaryKey || attr.IsNameField || attr.IsCodeField || attr.IsDateField) {
                     IsUsed = true;
                 }
             }

@@ -114,7 +114,7 @@ namespace TORDENO.DataModel
 			// A root ident always succeeds. A root already present is skipped, so it never gets a
 			// second tree.
 			if (ident.IsRoot) {
-				if (!(from i in f_roots where ident.Equals(i.Root) select i).Any()) {
+				if (!(from i in f_roots where ident.Equals(i.Root.Ident) select i).Any()) {
 					var dt = new JoinedTableDownTree();
 					dt.Add(ident);
 					f_roots.Add(dt);

@@ -53,6 +53,34 @@ namespace PSSDB.Tests
         }
 
         [Fact]
+        public void DBInfoListingSomeFieldsOfATable_HidesTheOthersButNotItsKeyAndName()
+        {
+            var def = new EntityDatabaseDef(typeof(SELRABEXDatabase));
+            var info = new PSDBInfo();
+            info.Add(new PSTableInfo("oper", new PSFieldInfo("msgformat") { IsUsed = true }));
+
+            info.Apply(def);
+
+            var fields = def.TableDefs["oper"].FieldDefs;
+            Assert.Equal(false, fields["is_hidden"].IsUsed);
+            Assert.NotEqual(false, fields["code"].IsUsed);
+            Assert.NotEqual(false, fields["name"].IsUsed);
+        }
+
+        [Fact]
+        public void JoinMap_ARootAddedAgain_KeepsOneTreeAndOneWay()
+        {
+            var map = new JoinedTableMap(f_def);
+            int roots = map.RootCount;
+            var type = new TableDefIdent(f_def.TableDefs["document_type"]);
+
+            map.Add(type);
+
+            Assert.Equal(roots, map.RootCount);
+            Assert.Single(map.FindWays(type, type));
+        }
+
+        [Fact]
         public void KeysAndNullRulesFollowTheDeclarations()
         {
             // Every GUID record is keyed by "id", every int record by "code".
