@@ -140,8 +140,8 @@ namespace PSDecoding
                     f_push_event.Set();
                 }
 
-                // Only the first frame after a teardown builds the graph. Its size then fixes the
-                // sample buffer size for the graph's lifetime.
+                // Only the first frame after a teardown builds the graph. The sample buffer holds the
+                // media type's picture size, or twelve times this frame's size if that is more.
                 GetGraph(frame);
             }
         }
@@ -649,7 +649,7 @@ namespace PSDecoding
 
                 BitmapInfoHeader _info_header = (BitmapInfoHeader)Pins[0].CurrentMediaType;
 
-                prop.cbBuffer = f_owner.f_buffer_size;
+                prop.cbBuffer = _info_header.GetBitmapSize();
 
                 if (prop.cbBuffer < f_owner.f_buffer_size) { prop.cbBuffer = f_owner.f_buffer_size; }
                 // A single buffer means one sample holds one whole input frame.

@@ -44,8 +44,8 @@ namespace PSDiagnostic
             try
             {
                 f_has_stream = false;
-                // Channel, source and task are built once and reused, so a second Start only
-                // resends the existing live task.
+                // Channel and source are built once and reused; the live task is made anew after
+                // each Stop, so a second Start sends a fresh one.
                 if (f_channel == null || f_source == null)
                 {
                     IPSDeviceDriver drv = DeviceDriverManager.Get(this.f_camera.Driver);
@@ -63,6 +63,9 @@ namespace PSDiagnostic
                     // The handler is attached only on first creation, so repeated Starts never
                     // subscribe it twice.
                     f_frame_source.Received += new PSMediaFrameReceivedHandler(f_frame_source_Received);
+                }
+                if (f_task == null)
+                {
                     f_task = PSMediaTask.CreateLive(f_source, false, true);
                     f_task.Type = PSMediaTaskType.Live;
                 }
@@ -99,7 +102,7 @@ namespace PSDiagnostic
                     if (f_source.State == PSMediaSourceState.Connected)
                         f_source.Disconnect();
                 // Only the task is cleared; channel and source stay set, so the next Start skips
-                // creation and sends a null task.
+                // their creation and makes a new task.
                 f_task = null;
             }
             catch

@@ -125,6 +125,48 @@ namespace PSDecoding.Tests
             }
         }
 
+        /// <summary>The NAL units of an access unit, each with its start code, as a driver handing on single units gives them.</summary>
+        static List<byte[]> NalUnits(byte[] unit)
+        {
+            var cuts = new List<int> { 0 };
+            for (int i = 3; i + 2 < unit.Length; i++)
+                if (unit[i] == 0 && unit[i + 1] == 0 && unit[i + 2] == 1)
+                    cuts.Add(unit[i - 1] == 0 ? i - 1 : i);
+            cuts.Add(unit.Length);
+            var units = new List<byte[]>();
+            for (int i = 1; i < cuts.Count; i++)
+            {
+                var nal = new byte[cuts[i] - cuts[i - 1]];
+                Array.Copy(unit, cuts[i - 1], nal, 0, nal.Length);
+                units.Add(nal);
+            }
+            return units;
+        }
+
+        [Fact]
+        public void H264_frames_far_larger_than_the_first_one_still_come_out_as_pictures()
+        {
+            H264Clip clip = H264Clip.Get(160, 120);
+            var done = new ManualResetEvent(false);
+            using (IPSMediaDecoder decoder = PSDecoders.GetDecoder(PSFrameFormat.H264))
+            {
+                decoder.Received += (s, e) =>
+                {
+                    done.Set();
+                    e.Frame.SetProcessed();
+                    e.Frame.ReleaseData();
+                };
+                // The first frame is the 6-byte access unit delimiter; the picture's units and frames come after it.
+                var frames = NalUnits(clip[0]);
+                for (int i = 1; i < 20; i++)
+                    frames.Add(clip[i]);
+                DateTime start = new DateTime(2024, 1, 1, 12, 0, 0);
+                for (int i = 0; i < frames.Count; i++)
+                    decoder.PushInputFrame(new CodedFrame(PSFrameFormat.H264, frames[i], start.AddMilliseconds(40 * i)));
+                Assert.True(done.WaitOne(20000), "no pictures in time");
+            }
+        }
+
         [Fact]
         public void A_format_without_decoder_is_refused()
         {
