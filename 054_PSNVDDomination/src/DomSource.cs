@@ -103,6 +103,9 @@ namespace PSNVDDomination
             f_thread.Name = "Domination.DomSource";
             f_thread.IsBackground = true;
             SetSourceState(task, PSMediaSourceState.Connecting);
+            // Cleared before the thread starts, so a Disconnect that comes while Run connects ends
+            // the run.
+            is_close = false;
             f_thread.Start(task);
         }
 
@@ -112,7 +115,6 @@ namespace PSNVDDomination
         /// </summary>
         async void Run(object state)
         {
-            is_close = false;
             // Reset per task so counts from a previous task do not carry over.
             Interlocked.Exchange(ref this.f_unprocessed_frames, 0);
             var task = (PSMediaTask)state;
@@ -191,6 +193,9 @@ namespace PSNVDDomination
                     default:
                         throw new System.Exception("Неверный тип запроса.");
                 }
+                // A Disconnect that came while connecting found no subscription yet: close it now.
+                if (is_close)
+                    Disconnect();
             }
             catch (Exception ex)
             {

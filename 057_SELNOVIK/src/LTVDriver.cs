@@ -135,11 +135,14 @@ namespace SELNOVIK
         /// </summary>
         public void Deinitialize()
         {
-            foreach (KeyValuePair<string, int> pair in f_dic_login)
+            lock (f_lock)
             {
-                DVR_NET_SDK.NET_SDK_Logout(pair.Value);
+                foreach (KeyValuePair<string, int> pair in f_dic_login)
+                {
+                    DVR_NET_SDK.NET_SDK_Logout(pair.Value);
+                }
+                f_dic_login.Clear();
             }
-            f_dic_login.Clear();
             DVR_NET_SDK.NET_SDK_Cleanup();
         }
         static void LoadLibs()
@@ -225,12 +228,15 @@ namespace SELNOVIK
             }
             if (dwType == 0x000)
             {
-                // Runs on the SDK's callback thread without f_lock, while GetUserId may modify the
-                // same dictionary.
-                string key = f_dic_login.Where(m => m.Value == lUserID).Select(m => m.Key).FirstOrDefault();
-                if (key != null)
+                // Runs on the SDK's callback thread, so it takes f_lock as GetUserId and Deinitialize
+                // do for the same dictionary.
+                lock (f_lock)
                 {
-                    f_dic_login.Remove(key);
+                    string key = f_dic_login.Where(m => m.Value == lUserID).Select(m => m.Key).FirstOrDefault();
+                    if (key != null)
+                    {
+                        f_dic_login.Remove(key);
+                    }
                 }
             }
         }

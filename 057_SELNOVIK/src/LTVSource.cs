@@ -122,6 +122,9 @@ namespace SELNOVIK
                 f_thread = new Thread(Run);
                 f_thread.Name = "LTV.LTVSource";
                 f_thread.IsBackground = true;
+                // Set before the thread starts, so a Disconnect that comes while Run connects ends
+                // the run.
+                f_work = true;
                 // CONNECTING is set before the thread starts so listeners see the change before
                 // any frame or error from Run.
                 SetSourceState(task, PSMediaSourceState.Connecting);
@@ -215,7 +218,9 @@ namespace SELNOVIK
                         throw new Exception("Неверный тип запроса.");
                 }
 
-                f_work = true;
+                // A Disconnect that came while connecting found no handles yet: stop them now.
+                if (!f_work)
+                    Disconnect();
 
                 // The worker thread stays here until Disconnect clears f_work; frames arrive on
                 // SDK callback threads meanwhile, and the wait only bounds how often the flag is

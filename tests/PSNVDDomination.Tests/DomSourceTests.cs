@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using PSVideoIntrf;
 using StandInDevice;
 using VideoDriverTesting;
@@ -42,6 +43,22 @@ namespace PSNVDDomination.Tests
                 Assert.True(run.Run(s => PSMediaTask.CreateArchive(s, asked)), "no pictures in time");
                 Assert.InRange(first.Value, asked.AddSeconds(-1), asked);
                 Assert.All(run.Decoded, d => Assert.Equal(320, d.Item1));
+            }
+        }
+
+        [Fact]
+        public void A_disconnect_while_connecting_stops_the_run()
+        {
+            using (var run = new DriverRun(s_driver, "dom://operator:secret@127.0.0.1:7011/?chID=1", 1))
+            {
+                run.Source.SendTask(PSMediaTask.CreateLive(run.Source));
+                run.Source.Disconnect();
+                Thread.Sleep(1000);
+                int frames = run.Frames.Length;
+                Thread.Sleep(500);
+                Assert.Equal(frames, run.Frames.Length);
+                Assert.Equal(PSMediaSourceState.Disconnected, run.Source.State);
+                Assert.Equal(0, f_recorder.Sessions);
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using PSVideoIntrf;
 using StandInDevice;
 using VideoDriverTesting;
@@ -44,6 +45,23 @@ namespace SELNOVIK.Tests
                 Assert.True(run.Run(s => PSMediaTask.CreateArchive(s, asked, 4)), "no pictures in time");
                 Assert.InRange(run.LastFrame.Task.Position, asked.AddSeconds(-1), asked.AddSeconds(2));
                 Assert.All(run.Decoded, d => Assert.Equal(320, d.Item1));
+            }
+        }
+
+        [Fact]
+        public void A_disconnect_while_connecting_stops_the_run()
+        {
+            using (var run = new DriverRun(s_driver, "ltv://admin:1111@127.0.0.1:8021/?chID=1", 1))
+            {
+                PSMediaTask task = PSMediaTask.CreateLive(run.Source);
+                run.Source.SendTask(task);
+                run.Source.Disconnect();
+                Thread.Sleep(1000);
+                int frames = run.Frames.Length;
+                Thread.Sleep(500);
+                Assert.Equal(frames, run.Frames.Length);
+                Assert.Equal(PSMediaSourceState.Disconnected, run.Source.State);
+                Assert.Equal(PSMediaTaskStatus.Completed, task.Status);
             }
         }
 
