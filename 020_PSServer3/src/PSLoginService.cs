@@ -10,6 +10,7 @@ using PSBase;
 using System.ServiceModel;
 using TORDENO.DataModel;
 using System.Reflection;
+using System.Security;
 
 namespace PSServer3
 {
@@ -43,7 +44,7 @@ namespace PSServer3
         {
             lock (PSServerStatic.UserManager)
             {
-                PSServerStatic.UserManager.Login(user_name, pwd_hash);
+                LoginAdministrator(user_name, pwd_hash);
                 return PSBinary.Serialize(PSServerStatic.UserManager);
             }
         }
@@ -52,7 +53,7 @@ namespace PSServer3
         {   
             lock (PSServerStatic.UserManager)
             {
-                PSServerStatic.UserManager.Login(user_name, pwd_hash);
+                LoginAdministrator(user_name, pwd_hash);
                 PSACUser mod_usr = (PSACUser)(PSBinary.Deserialize(modify_user));
                 mod_usr.RoleManager = PSServerStatic.RoleManager;
                 mod_usr = mod_usr.MakeWritableCopy();
@@ -79,13 +80,22 @@ namespace PSServer3
         {
             lock (PSServerStatic.UserManager)
             {
-                PSServerStatic.UserManager.Login(user_name, pwd_hash);
+                LoginAdministrator(user_name, pwd_hash);
                 if (PSServerStatic.UserManager.Remove(id))
                 {
                     PSStatic.GetDatabase(false).Users.Delete(i => i.ID == id);
                     PSBinary.Serialize("users.dat", PSServerStatic.UserManager);
                 }
             }
+        }
+
+        /// <summary>
+        /// Вход пользователя, чья роль показывает вкладку "Администрирование" клиента, где правятся пользователи.
+        /// </summary>
+        private static void LoginAdministrator(string user_name, byte[] pwd_hash)
+        {
+            if (!PSServerStatic.RoleManager[PSServerStatic.UserManager.Login(user_name, pwd_hash).RoleID].ShowAdministrationTab.Check(PSACRightTypes.Show))
+                throw new SecurityException("Недостаточно прав для администрирования пользователей.");
         }
 
         public static void UpdateDBRoles()

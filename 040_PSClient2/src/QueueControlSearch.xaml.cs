@@ -215,13 +215,12 @@ namespace PSClient2
                         ocr.AddRange(id_values.Values.ToArray());
                         sourceCollection.Add(ocr);
                     }
-                    this.Dispatcher.BeginInvoke(new Action<List<string>, List<object>>(
-                        ( _columns, _data) =>
-                        {
-                            this.FinishLoadQueueData(_columns, _data);
-                        }), System.Windows.Threading.DispatcherPriority.Send, intervals, sourceCollection);
-
                 }
+                this.Dispatcher.BeginInvoke(new Action<List<string>, List<object>>(
+                    ( _columns, _data) =>
+                    {
+                        this.FinishLoadQueueData(_columns, _data);
+                    }), System.Windows.Threading.DispatcherPriority.Send, intervals, sourceCollection);
             }
             catch
             {

@@ -32,9 +32,14 @@ namespace PSClient2
                 if (f_mode != value)
                 {
                     // Clear drops the grid, the online source and any pending archive load before
-                    // the control switches to the other display.
+                    // the control switches to the other display; the camera and its cashes are kept
+                    // for it.
+                    var camera = f_camera;
+                    var cashes = f_cashes;
                     if (f_mode != VideoMode.None)
                         Clear();
+                    f_camera = camera;
+                    f_cashes = cashes;
 
                     f_mode = value;
                     switch (f_mode)

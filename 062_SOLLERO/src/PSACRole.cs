@@ -95,6 +95,10 @@ namespace SOLLERO
 				{
 					try { this.RoleManager.CheckItem(this); }
 					catch { f_id = old_value; throw; }
+					// Ключ в словаре менеджера переводится со старого идентификатора на новый.
+					f_id = old_value;
+					this.RoleManager.ChangeItemKey(this, value);
+					f_id = value;
 				} // if
 			} // set
 		} // ID

@@ -103,6 +103,10 @@ namespace SOLLERO
 			item.RoleManager = this;
 		} // SetItem
 		/// <summary>
+		/// Меняет ключ роли item в словаре менеджера на new_id (при смене PSACRole.ID).
+		/// </summary>
+		internal new void ChangeItemKey(PSACRole item, int new_id) { base.ChangeItemKey(item, new_id); }
+		/// <summary>
 		/// Проверяет объект на соответствие правилам добавления в данный менеджер.
 		/// </summary>
 		/// <param name="item">Объект, добавление которого необходимо проверить.</param>

@@ -6,10 +6,12 @@ using System.ServiceModel;
 using System.Text;
 using System.Threading;
 using System.Xml.Linq;
+using LORSAVIO;
 using PSBase;
 using PSClient2.LoginService;
 using PSClientBase;
 using Shared.Tests;
+using SOLLERO;
 using Xunit;
 
 namespace PSClient2.Tests
@@ -110,6 +112,36 @@ namespace PSClient2.Tests
                 Assert.Null(PSClientConfig.Current.ProviderObject);
             }
             Assert.Equal("Оператор", PSClientStatic.User.Name);
+        }
+
+        [Fact]
+        public void OnlyARoleWithTheAdministrationTabReadsAndChangesTheUsers()
+        {
+            using (var client = Client())
+            {
+                ClientLogin.Login(client, "Администратор", "111", true);
+                var users = (PSACUserManager)PSBinary.Deserialize(client.GetUserManager(PSClientStatic.User.Name, PSClientStatic.PasswordHash));
+                var analyst = users.Single(i => i.Name == "Аналитик").ID;
+
+                // The operator's role hides the administration tab, where the client reads and edits the users.
+                ClientLogin.Login(client, "Оператор", "333", false);
+                var me = PSClientStatic.User.MakeWritableCopy();
+                me.Role = PSClientStatic.User.RoleManager[1];
+                Assert.Equal("Недостаточно прав для администрирования пользователей.",
+                    Assert.ThrowsAny<FaultException>(() => client.SetUser(PSClientStatic.User.Name, PSClientStatic.PasswordHash, PSBinary.Serialize(me))).Message);
+                Assert.ThrowsAny<FaultException>(() => client.DeleteUser(PSClientStatic.User.Name, PSClientStatic.PasswordHash, analyst));
+                Assert.ThrowsAny<FaultException>(() => client.GetUserManager(PSClientStatic.User.Name, PSClientStatic.PasswordHash));
+
+                // The administrator still edits them.
+                ClientLogin.Login(client, "Администратор", "111", false);
+                me.Role = PSClientStatic.User.RoleManager[3];
+                me.FullName = "Оператор смены";
+                client.SetUser(PSClientStatic.User.Name, PSClientStatic.PasswordHash, PSBinary.Serialize(me));
+                users = (PSACUserManager)PSBinary.Deserialize(client.GetUserManager(PSClientStatic.User.Name, PSClientStatic.PasswordHash));
+                Assert.Equal(3, users[me.ID].RoleID);
+                Assert.Equal("Оператор смены", users[me.ID].FullName);
+                Assert.Contains(users, i => i.ID == analyst);
+            }
         }
 
         public void Dispose()

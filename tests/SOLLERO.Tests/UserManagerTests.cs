@@ -24,5 +24,18 @@ namespace SOLLERO.Tests
             Assert.False(user.IsWritable);
             Assert.Throws<SecurityException>(() => users.Login(name, new byte[16]));
         }
+
+        [Fact]
+        public void RoleIDChange_MovesTheRoleToItsNewKey()
+        {
+            var roles = new PSACRoleManager();
+            roles.CreateStdRoles();
+            var role = new PSACRole(4, "Кассир");
+            roles.Add(role);
+            role.ID = 5;
+            Assert.Same(role, roles[5]);
+            Assert.False(roles.Contains(4));
+            Assert.True(roles.Remove(5));
+        }
     }
 }
