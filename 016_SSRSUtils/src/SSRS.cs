@@ -85,7 +85,7 @@ namespace SSRSUtils
         /// <summary>
         /// Проверка наличия файла отчета на сервере
         /// </summary>
-        public bool CheckReport(String file_name)
+        public bool CheckReport(String report_path)
         {
             // Retries setup with the last address and credentials given to Initialize.
             if (!IsInitialize) {  if (!Initialize(f_url, f_credential))
@@ -97,13 +97,14 @@ namespace SSRSUtils
             f_error = "";
             try
             {
-                // Searches only this fixed folder, one level deep, by exact name. The folder in
-                // report.Path is not consulted.
-                var res = ssrs.ListChildren("/Nordavo/PSSDB6", false).FirstOrDefault(i => i.Name == file_name); ;
+                // Searches the report's folder (the path up to its last '/'; the root for "/Rep"),
+                // one level deep, by exact name (the text after the last '/').
+                int slash = report_path.LastIndexOf('/');
+                var res = ssrs.ListChildren(slash > 0 ? report_path.Remove(slash) : "/", false).FirstOrDefault(i => i.Name == report_path.Substring(slash + 1)); ;
 
                 if (res == null)
                 {
-                    f_error = String.Format("Не найден файл '{0}'", file_name);
+                    f_error = String.Format("Не найден файл '{0}'", report_path.Substring(slash + 1));
                     return false;
                 }
 
@@ -130,7 +131,7 @@ namespace SSRSUtils
                 f_error = "Сервер отчетов не инициализирован";
                 return false;
             }
-            if (!CheckReport(report.FileName))
+            if (!CheckReport(report.Path))
             {
                 return false;
             }

@@ -14,7 +14,7 @@ namespace G2_13 {
 
         public G2Float(G2_13_BaseSource owner, string name) : base(owner, name) { }
         public override Object Parse(string source) {
-            if ((string.IsNullOrWhiteSpace(source)))
+            if ((string.IsNullOrWhiteSpace(source)) || source.Equals("null"))
                 return null;
 
             // A fresh NumberFormatInfo gives culture-independent settings, so "." is always the

@@ -25,14 +25,14 @@ namespace ObnoRa
 
 		public override object Parse(string source)
 		{
-			if (string.IsNullOrWhiteSpace(source))
+			if (string.IsNullOrWhiteSpace(source) || source.Equals("null"))
 			{
 				return null;
 			}
 
-			// A fresh NumberFormatInfo makes '.' the decimal point on any machine culture. Unlike
-			// other types, "null" text throws. Spaces, which the G2 format ignores (e.g. "- .25"),
-			// are removed first.
+			// A fresh NumberFormatInfo makes '.' the decimal point on any machine culture. As with
+			// the other types, "null" text gives null. Spaces, which the G2 format ignores (e.g.
+			// "- .25"), are removed first.
 			return decimal.Parse(source.Replace(" ", string.Empty), f_nf);
 		}
 	}

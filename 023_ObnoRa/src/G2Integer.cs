@@ -20,9 +20,8 @@ namespace ObnoRa
 				return result;
 			}
 
-			// Malformed or out-of-range text, such as 2147483648, yields -1 rather than null or an
-			// exception.
-			return -1;
+			// Malformed or out-of-range text, such as 2147483648, throws like the other field types.
+			throw new System.FormatException("G2Integer: Неверный формат.");
 		}
 	}
 }

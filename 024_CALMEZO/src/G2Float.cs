@@ -45,7 +45,7 @@ namespace CALMEZO
         {
             // The result is a decimal, so digits are kept exactly. For example, "-.25" gives
             // -0.25m.
-            if (string.IsNullOrWhiteSpace(source))
+            if (string.IsNullOrWhiteSpace(source) || source.Equals("null"))
             {
                 //Обработка пустой строки
                 return null;

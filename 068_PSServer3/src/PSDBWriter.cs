@@ -113,14 +113,16 @@ namespace PSServer3
 							{
 								// A failed record is dropped without retry.
 								LogError(xcp);
+								string str;
 								try
 								{
-									var str = r.ToString();	
+									str = r.ToString();	
 								}
 								catch (Exception xcp2)
 								{
-									var str = string.Format("<{0}>", xcp2.Message);
+									str = string.Format("<{0}>", xcp2.Message);
 								}
+								LogError(@"Ошибка записи: {0}", str);
 							}
 						}
 						else if (rec.Data is RecordUpdate)

@@ -41,16 +41,13 @@ namespace PSServer3
 			}
 			// The context is updated before sending, whether or not a copy was generated.
 			this.f_doc_context.Process(transaction);
-			// When a copy is generated, only the copy is forwarded and the original transaction is
-			// not sent.
+			// When a copy is generated, the copy is forwarded first and then the original transaction;
+			// both keep the input's SaveData flag.
 			if (generated != null)
 			{
-				base.SendData(new PSData(generated, input.ChannelIdent, null));
+				base.SendData(new PSData(generated, input.ChannelIdent, input.SaveData));
 			}
-			else
-			{
-				base.SendData(new PSData(transaction, input.ChannelIdent, null));
-			}
+			base.SendData(new PSData(transaction, input.ChannelIdent, input.SaveData));
 			return true;
 		}
 		protected override void FilterStart()

@@ -2,6 +2,7 @@ using PSSDB;
 using LORSAVIO;
 using PSServerBase;
 using System;
+using System.Collections.Generic;
 using PSBase;
 
 namespace PSStandartScenario
@@ -9,7 +10,8 @@ namespace PSStandartScenario
     [PSDBAutoCreate(false)]
     public sealed class PSSCNX5CancelAllAddAfter : PSSCNSimpleBasketAnalyzer
     {
-        PSDBTransaction f_last_add;
+        // The latest addition of each cash: one scenario serves the transactions of every cash.
+        Dictionary<int, PSDBTransaction> f_last_add = new Dictionary<int, PSDBTransaction>();
 
         [PSControlGenerate(PSControlType.IntegerBox, "Минимальное число удаляемых товаров")
         , PSBinaryConfigField]
@@ -35,18 +37,22 @@ namespace PSStandartScenario
 #region implemented
         protected override bool HasViolation(PSSCNBasketAnalyzerCtx context, PSDBTransaction transaction)
         {
+            // A sale fires only after at least MinChain additions and while the basket is empty,
+            // when Timeout is zero or at least Timeout has passed since the previous addition.
+            // With MinChain 3, three items added and all cancelled, the next sale is flagged.
+            PSDBTransaction last_add;
+            f_last_add.TryGetValue(transaction.CashNo, out last_add);
+            bool violation = transaction.OperType == OperType.ДобавлениеТовараВДокумент && context.AddCount >= MinChain && context.Basket.Count == 0 &&
+               (last_add == null || Timeout == TimeSpan.Zero || transaction.Date - last_add.Date >= Timeout);
             // Open, Close and DisableBasket end the chain. A sale or return becomes the latest
-            // addition, so f_last_add is already this transaction when the check below runs.
+            // addition, after the check above.
             if (transaction.OperType == OperType.КонецДокумента ||
                 transaction.OperType == OperType.НачалоДокумента ||
                 transaction.OperType == OperType.АннулированиеДокумента)
-                f_last_add = null;
+                f_last_add.Remove(transaction.CashNo);
             else if (transaction.OperType == OperType.ДобавлениеТовараВДокумент || transaction.OperType == OperType.Возврат)
-                f_last_add = transaction;
-            // A sale fires only after at least MinChain additions and while the basket is empty.
-            // With MinChain 3, three items added and all cancelled, the next sale is flagged.
-            return transaction.OperType == OperType.ДобавлениеТовараВДокумент && context.AddCount >= MinChain && context.Basket.Count == 0 &&
-               (f_last_add == null || Timeout > TimeSpan.Zero || transaction.Date - f_last_add.Date >= Timeout);
+                f_last_add[transaction.CashNo] = transaction;
+            return violation;
 
         }
 

@@ -287,7 +287,7 @@ namespace ReportDelivery
           return;
         }
 
-        if (!server.CheckReport(report.FileName))
+        if (!server.CheckReport(report.Path))
         {
           CloseLoadDialog();
           MyMsgBox.Show(server.LastError, "Сервер отчетов", MessageBoxButton.OK, MessageBoxImage.Error);

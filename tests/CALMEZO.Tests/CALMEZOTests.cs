@@ -37,5 +37,18 @@ namespace PSDrivers.Tests
             // The cancel was read and dropped for its error code, not for a fault in the record.
             Assert.False(DriverDatabase.Logged("Ошибка анализа"));
         }
+
+        /// <summary>
+        /// A float field holding "null" is a missing value, as in the other field types.
+        /// </summary>
+        [Fact]
+        public void NullFloatIsAMissingValue()
+        {
+            var t = new Sink().ReceiveUdp(1,
+                Record("G2;1;2002;Maker;Model;\"Shop\";6;15012024103100000;12;\"Ivanov\";1;1;D2;102;1;4600000000001;778;\"Milk\";null;2;111.00;643;111.00;3;0;;0;0;0;0;0"));
+            Assert.Equal("778", t.Single().Good.TypedKey);
+            Assert.Null(t.Single().Price);
+            Assert.Equal(2m, t.Single().Quantity);
+        }
     }
 }

@@ -41,5 +41,18 @@ namespace PSDrivers.Tests
 
             Assert.True(DriverDatabase.Logged("Несоответствие количества полей в пакете для события 1001."));
         }
+
+        /// <summary>
+        /// A float field holding "null" is a missing value, as in the other field types.
+        /// </summary>
+        [Fact]
+        public void NullFloatIsAMissingValue()
+        {
+            var t = new Sink().ReceiveUdp(1,
+                Record("G2;2002;Maker;Model;\"Shop\";6;15012024103100000;12;\"Ivanov\";1;1;102;1;4600000000001;778;\"Milk\";null;2;111.00;111.00;1;0;;0;0;0*OK"));
+            Assert.Equal("778", t.Single().Good.TypedKey);
+            Assert.Null(t.Single().Price);
+            Assert.Equal(2m, t.Single().Quantity);
+        }
     }
 }

@@ -37,5 +37,21 @@ namespace PSDrivers.Tests
 
             Assert.True(DriverDatabase.Logged("Ошибка анализа поля RetailerName"));
         }
+
+        /// <summary>
+        /// A float field holding "null" is a missing value; an integer field holding bad text refuses the record.
+        /// </summary>
+        [Fact]
+        public void NullFloatIsMissingAndBadIntegerRefusesTheRecord()
+        {
+            var t = new Sink().ReceiveUdp(2,
+                Record("G2;1;2002;Maker;Model;\"Shop\";6;15012024103100000;12;\"Ivanov\";1;1;D2;102;1;4600000000001;P0;\"Milk\";null;2;111.00;643;111.00;;;;;;0*"),
+                Record("G2;1;2002;Maker;Model;\"Shop\";6;15012024103200000;12;\"Ivanov\";1;1;D2;102;1x;4600000000001;P1;\"Milk\";55.50;2;111.00;643;111.00;;;;;;0*"),
+                Record("G2;1;2002;Maker;Model;\"Shop\";6;15012024103300000;12;\"Ivanov\";1;1;D2;102;3;4600000000001;P2;\"Milk\";55.50;2;111.00;643;111.00;;;;;;0*"));
+            Assert.Equal(new[] { "P0", "P2" }, t.Select(i => i.Good.TypedKey).ToArray());
+            Assert.Null(t[0].Price);
+            Assert.Equal(2m, t[0].Quantity);
+            Assert.True(DriverDatabase.Logged("Ошибка анализа поля GoodsPosID (\"1x\")"));
+        }
     }
 }

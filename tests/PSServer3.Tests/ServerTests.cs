@@ -123,6 +123,40 @@ namespace PSServer3.Tests
             Assert.Equal(2, Update.Count);
         }
 
+        private sealed class ErrorLog : PS3Intrf.ILogger
+        {
+            public readonly List<string> Lines = new List<string>();
+            public int MaxLogLevel { get { return 1; } }
+            public void Log(string sender, string message, int level = 0) { lock (Lines) Lines.Add(sender + ": " + message); }
+            public void Dispose() { }
+        }
+
+        [Fact]
+        public void DBWriter_LogsTheRecordThatFailsToInsert()
+        {
+            var log = new ErrorLog();
+            PSStatic.AddLogger(log);
+            var writer = new PSDBWriter();
+            writer.Start();
+            var db = PSStatic.GetDatabase(false);
+            var trans = db.Transactions.CreateEntityRecord();
+            trans.OperType = OperType.ПечатьСтроки;
+            trans.Date = DateTime.Now;
+            trans.Text = "Unknown card line";
+            trans.Cash.SetRecord(new PSDBCashCache(db.Cashes).GetByCode(1));
+            trans.CashNo = 1;
+            // No card type has this code: the insert breaks the foreign key.
+            trans._CardType.TypedKey = 999;
+            writer.PushData(new PSData(trans, null, true));
+            for (int i = 0; i < 100 && !log.Lines.ToArray().Any(l => l.Contains("Ошибка записи")); i++)
+                Thread.Sleep(100);
+            writer.Stop();
+
+            var lines = log.Lines.ToArray().Where(l => l.StartsWith("DBWriter: ")).ToArray();
+            Assert.Contains(lines, l => l.Contains("FK_transaction_card_type"));
+            Assert.Contains("DBWriter: Ошибка записи: Unknown card line", lines);
+        }
+
         private sealed class Collector : PSDestinationFilter
         {
             public readonly List<PSData> Data = new List<PSData>();
@@ -168,6 +202,46 @@ namespace PSServer3.Tests
 
             Assert.Equal(3, collector.Data.Count);
             Assert.All(collector.Data, i => Assert.True(i.SaveData));
+        }
+
+        [Fact]
+        public void OperGenerator_PassesEveryTransactionOnAndACancelBeforeAShortFinishingRecord()
+        {
+            var generator = new PSOperGenerator();
+            var collector = new Collector();
+            PSFilter.Connect(generator, collector);
+            generator.Start();
+            var db = PSStatic.GetDatabase(false);
+            Func<OperType, decimal, PSDBTransaction> line = (oper, quantity) =>
+            {
+                var t = db.Transactions.CreateEntityRecord();
+                t.OperType = oper;
+                t.DocumentNumber = "A";
+                t.Good.TypedKey = "G1";
+                t.Quantity = quantity;
+                generator.PushData(new PSData(t, null, true));
+                return t;
+            };
+            try
+            {
+                var sale = line(OperType.ДобавлениеТовараВДокумент, 5);
+                // The finishing record counts 3 of the 5 sold: a cancel of the line goes first, then the record itself.
+                var finishing = line(OperType.cSaleDocumentFinishing, 3);
+                var full = line(OperType.cSaleDocumentFinishing, 5);
+
+                var data = collector.Data.Select(i => (PSDBTransaction)i.Data).ToArray();
+                Assert.Equal(4, data.Length);
+                Assert.Same(sale, data[0]);
+                Assert.Equal(OperType.ОтменаСтрокиТовара, data[1].OperType);
+                Assert.Equal(3, data[1].Quantity);
+                Assert.Same(finishing, data[2]);
+                Assert.Same(full, data[3]);
+                Assert.All(collector.Data, i => Assert.True(i.SaveData));
+            }
+            finally
+            {
+                generator.Stop();
+            }
         }
     }
 }

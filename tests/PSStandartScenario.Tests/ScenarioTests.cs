@@ -195,6 +195,44 @@ namespace PSStandartScenario.Tests
         }
 
         [Fact]
+        public void AnEmptiedBasketRefilledIsFlaggedOnlyWhenTheTimeoutHasPassed()
+        {
+            using (var c = new Chain(new PSSCNX5CancelAllAddAfter() { Timeout = TimeSpan.FromSeconds(30) }))
+            {
+                // Refilled 10 s after the last add: within the timeout, nothing.
+                c.NewDocument();
+                for (int i = 0; i < 3; i++)
+                    c.Good(OperType.ДобавлениеТовараВДокумент, i, i, "G" + i, 100);
+                for (int i = 0; i < 3; i++)
+                    c.Good(OperType.УдалениеТовараИзДокумента, 5 + i, i, "G" + i, 100);
+                c.Good(OperType.ДобавлениеТовараВДокумент, 12, 3, "H", 10);
+                Assert.Empty(c.TakeViolations());
+
+                // Refilled 60 s after the last add: flagged, though another cash sold meanwhile.
+                c.NewDocument();
+                for (int i = 0; i < 3; i++)
+                    c.Good(OperType.ДобавлениеТовараВДокумент, 100 + i, i, "G" + i, 100);
+                for (int i = 0; i < 3; i++)
+                    c.Good(OperType.УдалениеТовараИзДокумента, 110 + i, i, "G" + i, 100);
+                var other = c.Db.Cashes.CreateEntityRecord();
+                other.Code = 8;
+                var other_document = Guid.NewGuid();
+                c.Send(OperType.ДобавлениеТовараВДокумент, 150, t =>
+                {
+                    t.Cash.SetRecord(other);
+                    t.CashNo = other.Code;
+                    t.Document.TypedKey = other_document;
+                    t.Position = 0;
+                    t.Good.TypedKey = "K";
+                    t.Price = 5;
+                    t.Quantity = 1;
+                });
+                var refill = c.Good(OperType.ДобавлениеТовараВДокумент, 162, 3, "H", 10);
+                Assert.Same(refill, c.TakeViolations().Single().Transaction.TypedRecord);
+            }
+        }
+
+        [Fact]
         public void ADiscountKeepsThePositionInTheBasket()
         {
             using (var c = new Chain(new PSSCNX5StornoCancel()))

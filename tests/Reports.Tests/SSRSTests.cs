@@ -124,8 +124,8 @@ namespace Reports.Tests
 
             var server = new SSRS();
             Assert.True(server.Initialize(config.ServerURL, config.Credentials), server.LastError);
-            Assert.True(server.CheckReport(report.FileName));
-            Assert.False(server.CheckReport("Cards"));
+            Assert.True(server.CheckReport(report.Path));
+            Assert.False(server.CheckReport("/Nordavo/PSSDB6/Cards"));
             Assert.Contains("Cards", server.LastError);
 
             report.RepExtension = ReportExtension.EXCEL;
@@ -140,6 +140,33 @@ namespace Reports.Tests
             var none = new SSRS();
             Assert.False(none.Initialize(f_url.Replace("ReportServer", "Nothing"), null));
             Assert.NotEmpty(none.LastError);
+        }
+
+        [Fact]
+        public void AReportIsLookedUpInItsOwnFolder()
+        {
+            Warning[] warnings;
+            var definition = Encoding.UTF8.GetBytes("<Report xmlns=\"http://schemas.microsoft.com/sqlserver/reporting/2008/01/reportdefinition\"><Body><ReportItems /></Body>" +
+                "<ReportParameters><ReportParameter Name=\"start\" /><ReportParameter Name=\"end\" /></ReportParameters></Report>");
+            var catalog = Catalog();
+            catalog.CreateFolder("Shop", "/", null);
+            catalog.CreateCatalogItem("Report", "Sales", "/Shop", true, definition, null, out warnings);
+            catalog.CreateFolder("Nordavo", "/", null);
+            catalog.CreateFolder("PSSDB6", "/Nordavo", null);
+            catalog.CreateCatalogItem("Report", "Cards", "/Nordavo/PSSDB6", true, definition, null, out warnings);
+
+            var server = new SSRS();
+            Assert.True(server.Initialize(f_url, null), server.LastError);
+            var report = new SSRSReport("/Shop/Sales") { Name = "Продажи", RepExtension = ReportExtension.EXCEL };
+            report.AddParameter("start", RepParamType.DateTime, ReportDatabase.Day);
+            report.AddParameter("end", RepParamType.DateTime, ReportDatabase.Day.AddDays(1));
+            string file;
+            Assert.True(server.RenderReport(report, AppDomain.CurrentDomain.BaseDirectory, out file), server.LastError);
+            Assert.Equal("Продажи[05.03.2024].xls", Path.GetFileName(file));
+
+            // A report of the same name in the installer's folder does not stand for one missing from its own.
+            Assert.False(server.CheckReport("/Shop/Cards"));
+            Assert.Equal("Не найден файл 'Cards'", server.LastError);
         }
     }
 }
