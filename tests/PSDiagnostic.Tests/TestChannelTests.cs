@@ -22,25 +22,7 @@ namespace PSDiagnostic.Tests
         }
 
         [Fact]
-        public void Start_SeesAFrameOfTheCamera()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            using (new MacroscopServer.MacroscopServer(port, "admin", "secret"))
-            {
-                var channel = new TestChannel(Camera("PSNVDMacroscop.dll", string.Format("http://admin:secret@127.0.0.1:{0}/?channel=2", port)));
-                channel.Start();
-                for (int i = 0; i < 300 && !channel.HasStream; i++)
-                    Thread.Sleep(50);
-                channel.Stop();
-                Assert.True(channel.HasStream);
-            }
-        }
-
-        [Fact]
-        public void Start_AfterStop_SeesAFrameOfTheCameraAgain()
+        public void Start_SeesAFrameOfTheCamera_AndAgainAfterStop()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
