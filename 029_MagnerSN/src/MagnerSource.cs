@@ -107,13 +107,13 @@ namespace MagnerSN
 
                                 string cash = mData[0].ID;
                                 int iCashNo = 0;
-                                // Keeps at most the last three characters of the first record's
-                                // ID, e.g. "12345" gives cash number 345; a non-numeric tail
-                                // throws.
-                                if (cash.Length < 3)
+                                // Keeps at most the last four characters of the first record's
+                                // ID, as the notes do, e.g. "12345" gives cash number 2345; a
+                                // non-numeric tail throws.
+                                if (cash.Length < 4)
                                     iCashNo = Convert.ToInt32(cash);
                                 else
-                                    iCashNo = Convert.ToInt32(cash.Substring(cash.Length - 3));
+                                    iCashNo = Convert.ToInt32(cash.Substring(cash.Length - 4));
 
                                 PSPacket P = new PSPacket();
                                 PSSourceIDIdent id = new PSSourceIDIdent(iCashNo, this);
@@ -290,8 +290,8 @@ namespace MagnerSN
 
         private void SendInfo(DateTime dt, MagnerData data)
         {
-            // Cash number from the last four characters of the ID (the whole ID if shorter), so it
-            // can differ from the header's number when the main mode took three.
+            // Cash number from the last four characters of the ID (the whole ID if shorter), as
+            // the header's.
             int iCashNo = Convert.ToInt32(data.ID.Length < 4 ? data.ID : data.ID.Substring((data.ID.Length - 4), 4));
             PSPacket P = new PSPacket();
             PSSourceIDIdent id = new PSSourceIDIdent(iCashNo, this);

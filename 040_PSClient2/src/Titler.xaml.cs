@@ -541,7 +541,7 @@ namespace PSClient2
                         .Where(i => !String.IsNullOrEmpty(i.ToString())).Select(i => new TitlerItem(i))
                     );
                     // The cashier and hidden-operation filters run on the list accumulated so far,
-                    // before this cash's violations are appended.
+                    // before this cash's violations are appended; earlier cashes' violations pass.
                     UpdateDataFilters(ref result);
 
                     if (f_use_violations)
@@ -599,9 +599,9 @@ namespace PSClient2
                 else if (this.Camera.CurrentEvent is PSSDB.PSDBDocument)
                     cashier = (this.Camera.CurrentEvent as PSSDB.PSDBDocument).CashierName;
 
-                // Items are cast to PSDBTransaction here, so this filter assumes the list holds
-                // transactions at this point.
-                lst = lst.Where(x => (x.Record as PSSDB.PSDBTransaction).CashierName == cashier).ToList();
+                // Only transactions are filtered; violations of the cashes read before were
+                // already limited to this cashier when they were added.
+                lst = lst.Where(x => !(x.Record is PSSDB.PSDBTransaction) || (x.Record as PSSDB.PSDBTransaction).CashierName == cashier).ToList();
             }
 
             // Operation types flagged IsHiddenTitler are removed by operation code.
@@ -609,7 +609,7 @@ namespace PSClient2
 
             if (hiddenOpers.Count() > 0)
             {
-                lst = lst.Where(x => !hiddenOpers.Contains((x.Record as PSSDB.PSDBTransaction).Oper.TypedKey)).ToList();
+                lst = lst.Where(x => !(x.Record is PSSDB.PSDBTransaction) || !hiddenOpers.Contains((x.Record as PSSDB.PSDBTransaction).Oper.TypedKey)).ToList();
             }
         }
 

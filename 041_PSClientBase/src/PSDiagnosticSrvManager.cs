@@ -215,10 +215,8 @@ namespace PSClientBase
                     f_dic_servers.AddOrUpdate(resp.IP, new DiagnosticServer() { IP = resp.IP, IsAPIEnabled = true },
                     (key, oldValue) => { oldValue.IsAPIEnabled = !fail; return oldValue; });
                 }
-                else
-                {
-                    f_dic_servers.TryAdd(resp.IP, new DiagnosticServer() { IP = resp.IP, IsAPIEnabled = !fail }); // если вдруг сервера нет в списке, а мы его ожидали - добавим и поставим признак
-                }
+                // A server missing from the list was deleted (or is being reloaded) while the request was out:
+                // its late reply adds nothing.
             }
             else if (resp.Action == APIActions.alarmflag)
             {
@@ -237,19 +235,6 @@ namespace PSClientBase
                         srv.IsAlarm = null;
                     }
                     f_dic_servers.AddOrUpdate(resp.IP, new DiagnosticServer() { IP = resp.IP }, (key, oldValue) => { oldValue.IsAlarm = srv.IsAlarm; return oldValue; });
-                }
-                else
-                {
-                    srv = new DiagnosticServer() { IP = resp.IP };
-                    if (!fail)
-                    {
-                        srv.IsAlarm = (Boolean?)resp.Data;
-                    }
-                    else
-                    {
-                        srv.IsAlarm = null;
-                    }
-                    f_dic_servers.TryAdd(resp.IP, srv); // если вдруг сервера нет в списке, а мы его ожидали - добавим и поставим признак
                 }
             }
             // ReqCompleted is never raised here; subscribers must use ReqStatusCompleted.

@@ -102,8 +102,8 @@ namespace WeldeTor
 
         public void Disconnect()
         {
-            // A thread that is still running only gets the stop flag. The flag is read once, just
-            // before StartPlay, so a thread already inside StartPlay still finishes it.
+            // A thread that is still running only gets the stop flag. It is read before StartPlay and
+            // again once StartPlay has opened the stream, which it then stops.
             if(f_thread != null && f_thread.IsAlive)
             {
                 this.f_thread_stop = true;
@@ -160,12 +160,14 @@ namespace WeldeTor
             this.f_thread = new Thread(new ParameterizedThreadStart(Run));
             this.f_thread.Name = "BlzSource";
             this.f_thread.IsBackground = true;
+            // Cleared before the thread starts, so a Disconnect that comes while Run connects ends
+            // the run.
+            this.f_thread_stop = false;
             this.f_thread.Start(task);
         }
 
         private void Run(object task)
         {
-            this.f_thread_stop = false;
             this.f_task = task as PSMediaTask;
             System.Diagnostics.Trace.WriteLine("BlzDriver: Start thread '" + Thread.CurrentThread.ManagedThreadId + "' " + "m_stream=" + m_StreamHander + " " + "state=" + f_state.ToString() + " login=" + Camera.Server.Userhandle + " ");
             SetSourceState(this.f_task, PSMediaSourceState.Connecting);
@@ -325,6 +327,13 @@ namespace WeldeTor
                         m_StreamHander = CShapeSDK.PlayVideo(m_PlayArchUrl, CShapeSDK.UserHander, this.m_fStreamCallback, this.m_PlayUserData);
                     } 
                     BlzException.GetError(true, "PlayVideo");
+                    // A Disconnect that came while the stream was being opened found no handle
+                    // to stop.
+                    if (f_thread_stop)
+                    {
+                        StopPlay();
+                        return;
+                    }
 
                     this.SetSourceState(this.f_task, PSMediaSourceState.Connected);
 

@@ -229,7 +229,15 @@ namespace SelteVex
 									if (!started)
 									{
 										started = true;
-										SetSourceState(task, PSMediaSourceState.Connected);
+										lock (f_source_state_lock)
+										{
+											// As in live: a thread replaced while it read the
+											// first pack does not set Connected over the new state.
+											if (f_fetcher_thread != Thread.CurrentThread)
+												return;
+
+											SetSourceState(task, PSMediaSourceState.Connected);
+										}
 									}
 
 									task.Position = nextPack.Timestamp;

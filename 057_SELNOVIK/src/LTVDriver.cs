@@ -219,14 +219,13 @@ namespace SELNOVIK
 
         private void ExceptionCallback(uint dwType, int lUserID, int lHandle, IntPtr pUser)
         {
-            // Type 0x001 logs the handle out but leaves it cached, while type 0x000 drops the
-            // cache entry so the next GetUserId logs in again.
+            // Type 0x001 logs the handle out first; both it and type 0x000 drop the cache entry
+            // so the next GetUserId logs in again.
             if (dwType == 0x001)
             {
                 DVR_NET_SDK.NET_SDK_Logout(lUserID);
-                return;
             }
-            if (dwType == 0x000)
+            if (dwType == 0x000 || dwType == 0x001)
             {
                 // Runs on the SDK's callback thread, so it takes f_lock as GetUserId and Deinitialize
                 // do for the same dictionary.

@@ -146,8 +146,8 @@ namespace PSNVDMidavo
         }
 
         /// <summary>
-        /// Every task starts its own background thread. Run takes f_lock, so tasks sent back to
-        /// back connect one after another, not in parallel.
+        /// Every task starts its own background thread, which hands Run to the control's thread.
+        /// Run takes f_lock, so tasks sent back to back connect one after another, not in parallel.
         /// </summary>
         public void SendTask(PSMediaTask task)
         {
@@ -175,6 +175,13 @@ namespace PSNVDMidavo
         }
         void Run(object task)
         {
+            // The ActiveX control is driven on the thread that created it, where its events are
+            // raised too; a worker thread only posts the task there.
+            if (cam_ctrl != null && cam_ctrl.InvokeRequired)
+            {
+                cam_ctrl.BeginInvoke(new Action<object>(Run), task);
+                return;
+            }
             // The same lock guards CreateCamControl and Connect_Success, so the success handler
             // cannot see f_task before it is assigned here.
             lock (f_lock)

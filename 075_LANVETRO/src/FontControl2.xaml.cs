@@ -225,8 +225,9 @@ namespace LANVETRO
 
         private void font_size_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
-            // Assumes the picker holds a number; an empty value makes .Value throw.
-            SelectedSize = font_size.Value.Value;
+            // A cleared picker holds no number and leaves SelectedSize as it was.
+            if (font_size.Value.HasValue)
+                SelectedSize = font_size.Value.Value;
         }
     }
 }

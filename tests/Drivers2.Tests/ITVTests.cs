@@ -17,7 +17,7 @@ namespace Drivers2.Tests
 
         /// <summary>
         /// A document in one datagram (the opening block sent last still comes first, the closing 8 last), then a
-        /// block without FunctionNumber: it makes no transaction and goes on as it came.
+        /// block without FunctionNumber: it makes no transaction and goes on as it came; then two receipts in one datagram.
         /// </summary>
         [Fact]
         public void DocumentBlocksBecomeTransactionsOfTheTerminalsCash()
@@ -57,6 +57,15 @@ namespace Drivers2.Tests
                 chain.Push(bad);
                 Assert.Equal(4, chain.Transactions.Count);
                 Assert.Same(bad, chain.Output.Last().Data);
+
+                // Two receipts in one datagram: both openings and both ends come.
+                chain.Push(Encoding.UTF8.GetBytes(string.Concat(
+                    "<TransactionBlock><Terminal>5</Terminal><FunctionNumber>1003</FunctionNumber><CashTime>2024-01-15 10:32:00</CashTime><CheckNumber>103</CheckNumber></TransactionBlock>",
+                    "<TransactionBlock><Terminal>5</Terminal><FunctionNumber>8</FunctionNumber><CashTime>2024-01-15 10:32:10</CashTime><CheckNumber>103</CheckNumber><Amount>5.00</Amount></TransactionBlock>",
+                    "<TransactionBlock><Terminal>5</Terminal><FunctionNumber>1003</FunctionNumber><CashTime>2024-01-15 10:33:00</CashTime><CheckNumber>104</CheckNumber></TransactionBlock>",
+                    "<TransactionBlock><Terminal>5</Terminal><FunctionNumber>8</FunctionNumber><CashTime>2024-01-15 10:33:10</CashTime><CheckNumber>104</CheckNumber><Amount>7.00</Amount></TransactionBlock>")));
+                Assert.Equal(new[] { "103 КонецДокумента", "103 НачалоДокумента", "104 КонецДокумента", "104 НачалоДокумента" },
+                    chain.Transactions.Skip(4).Select(i => i.DocumentNumber + " " + i.OperType).OrderBy(i => i).ToArray());
             }
         }
 

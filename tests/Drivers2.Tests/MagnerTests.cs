@@ -13,8 +13,8 @@ namespace Drivers2.Tests
     public class MagnerTests
     {
         /// <summary>
-        /// A counted batch as the counter writes it: a header with the machine's ID at 106 (its last digits are the
-        /// cash), then one record per note, split by 0E 01 00 / 0E 02 00: nominal at 0, currency at 30, series at 38
+        /// A counted batch as the counter writes it: a header with the machine's ID at 106 (its last four digits are
+        /// the cash), then one record per note, split by 0E 01 00 / 0E 02 00: nominal at 0, currency at 30, series at 38
         /// (for roubles two letters coded from 1251 less 176), number at 42.
         /// </summary>
         static string Note(string nominal, string currency, string series, string number)
@@ -33,7 +33,7 @@ namespace Drivers2.Tests
             var day = Directory.CreateDirectory(Path.Combine(root, "20240115")).FullName;
             var valid = Path.Combine(day, "A_20240115_103000.SNI");
             var bad = Path.Combine(day, "B_20240115_103100.SNI");
-            File.WriteAllText(valid, new string('H', 106) + "ID 000000000000005 " + new string('H', 20)
+            File.WriteAllText(valid, new string('H', 106) + "ID 000000000001205 " + new string('H', 20)
                 + "\x0E\x01\x00" + Note("1000", "RUB", "\x10 \x11 ", "1234567")
                 + "\x0E\x02\x00" + Note("100", "USD", "AB  ", "7654321"));
             File.WriteAllText(bad, "short");
@@ -46,7 +46,7 @@ namespace Drivers2.Tests
 
                 var t = chain.Transactions;
                 Assert.Equal(new[] { OperType.ВнесениеДенегВКассу, OperType.Сообщение, OperType.Сообщение }, t.Select(i => i.OperType).ToArray());
-                Assert.All(t, i => Assert.Equal(5, i.CashNo));
+                Assert.All(t, i => Assert.Equal(1205, i.CashNo));
                 Assert.Equal("20240115103000", t[0].DocumentNumber);
                 Assert.Equal(new DateTime(2024, 1, 15, 10, 30, 0), t[0].Date);
                 Assert.Equal(new DateTime(2024, 1, 15, 10, 30, 0, 2), t[2].Date);

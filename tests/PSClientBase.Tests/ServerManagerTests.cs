@@ -40,12 +40,13 @@ namespace PSClientBase.Tests
 
         /// <summary>
         /// The diagnostic API of a server on this machine (port 19996, as the server's API host listens) answers the
-        /// availability and alarm requests that the manager polls.
+        /// availability and alarm requests that the manager polls; a server deleted while a poll is out stays deleted.
         /// </summary>
         [Fact]
         public void DiagnosticServersArePolledForAvailabilityAndAlarm()
         {
             File.WriteAllText("PSDiagnosticServers.xml", "<DiagnosticServers><Server Host=\"127.0.0.1\" ID=\"1\" Name=\"Магазин\" Division=\"\" Region=\"\" Address=\"\" /></DiagnosticServers>");
+            var hold = new ManualResetEventSlim(true);
             using (var api = new HttpListener())
             {
                 api.Prefixes.Add("http://127.0.0.1:19996/");
@@ -56,6 +57,7 @@ namespace PSClientBase.Tests
                     {
                         HttpListenerContext context;
                         try { context = api.GetContext(); } catch (Exception) { return; }
+                        hold.Wait();
                         var query = context.Request.Url.AbsolutePath.Trim('/');
                         var reply = query == "alarmflag" ? "<result query=\"alarmflag\"><flag>false</flag></result>" : "<result query=\"" + query + "\" />";
                         var bytes = Encoding.UTF8.GetBytes(reply);
@@ -72,7 +74,7 @@ namespace PSClientBase.Tests
                 manager.ReqStatusCompleted += resp =>
                 {
                     answers_got.Enqueue(resp);
-                    if (answers_got.Count == 2)
+                    if (answers_got.Count % 2 == 0)
                         done.Set();
                 };
                 manager.ReloadServers();
@@ -89,6 +91,16 @@ namespace PSClientBase.Tests
                 // The synchronous request of the monitoring view; an action the server does not know is an error.
                 Assert.Equal((object)false, manager.SendRequest("127.0.0.1", APIActions.alarmflag).Data);
                 Assert.NotNull(manager.SendRequest("127.0.0.1", APIActions.dbsize, null, 2).Error);
+
+                // The server is deleted while a poll is out: its late replies don't bring it back.
+                hold.Reset();
+                done.Reset();
+                manager.UpdateServersData();
+                manager.DeleteServer("127.0.0.1");
+                hold.Set();
+                Assert.True(done.Wait(TimeSpan.FromSeconds(10)));
+                manager.Stop();
+                Assert.Empty(manager.Servers);
             }
         }
     }

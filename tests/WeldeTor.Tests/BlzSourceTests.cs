@@ -78,6 +78,17 @@ namespace WeldeTor.Tests
         }
 
         [Fact]
+        public void A_disconnect_while_the_archive_is_looked_up_leaves_no_stream_playing()
+        {
+            var run = new Run("blz://admin:Cms12345@127.0.0.1:9011/?chID=2", PSMediaSourceState.Disconnected);
+            // The position is reported once the segments are found, before the stream is opened.
+            run.Source.PositionChanged += (s, e) => run.Source.Disconnect();
+            run.Source.SendTask(PSMediaTask.CreateArchive(run.Source, s_record_from.AddHours(1)));
+            Assert.True(run.Done.WaitOne(10000));
+            lock (run.States) Assert.Equal(new[] { PSMediaSourceState.Connecting, PSMediaSourceState.Disconnected }, run.States.ToArray());
+        }
+
+        [Fact]
         public void An_archive_recorded_too_late_is_reported_with_its_start()
         {
             var run = new Run("blz://admin:Cms12345@127.0.0.1:9011/?chID=2", PSMediaSourceState.Error);

@@ -461,8 +461,8 @@ namespace ITV
             //Для корректного закрытия документа в этих случаях, специально сортируем записи так, чтобы 1003 была первой при старте, а 8 - последней при закрытии
             if (resultList.Count > 1)
             {
-                XDocument firstDoc = null;
-                XDocument lastDoc = null;
+                List<XDocument> firstDocs = new List<XDocument>();
+                List<XDocument> lastDocs = new List<XDocument>();
 
                 List<XDocument> tmpList = new List<XDocument>();
 
@@ -473,11 +473,11 @@ namespace ITV
 
                     if (startDocOpers.Contains(evNum))
                     {
-                        firstDoc = doc;
+                        firstDocs.Add(doc);
                     }
                     else if (evNum == 8)
                     {
-                        lastDoc = doc;
+                        lastDocs.Add(doc);
                     }
                     else
                     {
@@ -485,15 +485,9 @@ namespace ITV
                     }
                 }
 
-                if (firstDoc != null)
-                {
-                    tmpList.Insert(0, firstDoc);
-                }
+                tmpList.InsertRange(0, firstDocs);
 
-                if (lastDoc != null)
-                {
-                    tmpList.Add(lastDoc);
-                }
+                tmpList.AddRange(lastDocs);
 
                 resultList = tmpList;
             }

@@ -281,9 +281,9 @@ namespace PSClient2.Editors
                     var timeUpd = (Xceed.Wpf.Toolkit.TimePicker)uiElem;
                     if (timeUpd.Value != null)
                     {
-                        // Stored as a short time string in the current culture, which must still
-                        // parse with TimeSpan.TryParse when the editor is rebuilt.
-                        param.Value = timeUpd.Value.Value.ToShortTimeString();
+                        // Stored as a time of day ("06:00:00", as the job files hold it), which
+                        // TimeSpan.TryParse reads back when the editor is rebuilt in any culture.
+                        param.Value = timeUpd.Value.Value.TimeOfDay.ToString();
                     }
                 }
                 else if (param.Type == "bool")
